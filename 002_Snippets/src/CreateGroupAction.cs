@@ -1,0 +1,19 @@
+using Snippets.Storage.Entities.Models;
+using Snippets.UI.ViewModels.Sidebar;
+
+
+/// <summary>
+/// The sidebar command that adds a new group.
+/// </summary>
+internal sealed class CreateGroupAction : AddSidebarItemCommand {
+    public CreateGroupAction(SidebarElementViewModelBase n, StorageUpdater v) : base(n, v) { }
+
+    /// <summary>
+    /// Resolved from the string table on every read rather than stored.
+    /// </summary>
+    protected override string              DisplayName { get { return StringTable.GetString(-644034474); } }
+    /// <summary>
+    /// Tells the base command the new item is a group.
+    /// </summary>
+    protected override SidebarItemTypeEnum ItemType    { get { return SidebarItemTypeEnum.Group;         } }
+}

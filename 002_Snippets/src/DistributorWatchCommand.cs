@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+
+///
+/// A command that waits for the given distributor to finish and then opens the distributors screen
+///
+internal sealed class DistributorWatchCommand : CommandBase {
+
+    private readonly string _distributorKey;
+    private InstallStepBase _monitorViewModel;
+
+    public DistributorWatchCommand(String distributorKey) {
+        _distributorKey = distributorKey;
+    }
+    //
+    // Methods 
+    //
+    #region METHODS
+    public override bool CanExecute(object parameter) {
+        return true;
+    }
+
+    public override void Execute(object parameter) {
+        // Only starts watching when the key resolves to a distributor and no listed distributor
+        // already has that name; otherwise nothing happens.
+        if (ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey) == null || ServiceLocator.Resolve<DistributingFeature>().GetDistributors().Any(this.Predicate)) {
+            return;
+        }
+        ((System.Collections.Specialized.INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().GetDistributors()).CollectionChanged += this.monitors_CollectionChanged;
+        // The distributor is kept so its Owner is still reachable after the list has emptied.
+        this._monitorViewModel = ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey);
+    }
+
+    #endregion
+
+    private void monitors_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) {
+        System.Collections.ObjectModel.ReadOnlyObservableCollection<InstallStepBase> distributors = ServiceLocator.Resolve<DistributingFeature>().GetDistributors();
+        // Only an empty list counts as done; the handler unsubscribes itself so the screen opens
+        // once per subscription.
+        if (distributors.Count == 0) {
+            ((System.Collections.Specialized.INotifyCollectionChanged)distributors).CollectionChanged -= this.monitors_CollectionChanged;
+            if (this._monitorViewModel != null && this._monitorViewModel.Owner != null) {
+                ServiceLocator.CurrentApp.ViewModel.OpenDistributorsWindowCommand.Execute(this._monitorViewModel.Owner);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Matches on Name against the key, not on the distributor object itself.
+    /// </summary>
+    private bool Predicate(InstallStepBase d) {
+        return d.Name == this._distributorKey;
+    }
+    
+}

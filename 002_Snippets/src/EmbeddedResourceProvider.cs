@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using Snippets.Base;
+using Snippets.Distributing.Updates;
+
+/// <summary>
+/// Provides streams of embedded resources.
+/// </summary>
+internal sealed class EmbeddedResourceProvider : EmbeddedResources
+{
+    /// <inheritdoc />
+    public Stream GetResourceStream(string packageName)
+    {
+        string name = GetResourceName(packageName);
+        if (name == null) return null;
+
+        Assembly currentAssembly = Assembly.GetExecutingAssembly();
+        return currentAssembly.GetManifestResourceStream(name);
+    }
+
+    /// <summary>
+    /// Matches a substring of the full manifest name. No match gives null; more than one match
+    /// makes SingleOrDefault throw.
+    /// </summary>
+    private static string GetResourceName(string resourceName)
+    {
+        string[] names = Assembly.GetExecutingAssembly().GetManifestResourceNames();
+        return names.SingleOrDefault(name => name.Contains(resourceName));
+    }
+}

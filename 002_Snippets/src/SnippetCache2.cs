@@ -1,0 +1,480 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+
+using ReaderLockSlim = System.Threading.ReaderWriterLockSlim;
+using Link = Snippets.Storage.Entities.Models.Link;
+using Snippets.Storage.Entities.Models;
+
+/// <summary>
+/// Thread-safe store for snippets, sidebar items, labels, highlights and licenses, keyed by each
+/// entity's Key, plus two link sets. One ReaderWriterLockSlim guards every collection: reads share
+/// it, Apply holds it exclusively.
+/// </summary>
+internal sealed class SnippetCache2
+{
+    private readonly ReaderLockSlim rwAccess;
+
+    private readonly Dictionary<string, Snippet> snippets;
+    private readonly Dictionary<string, SidebarItem> sidebarItems;
+    private readonly Dictionary<string, Label> labels;
+    private readonly Dictionary<string, Highlight> highlights;
+    private readonly Dictionary<string, License> licenses;
+
+    private readonly LinkCollection linksBetweenSnippetsAndSidebarItems;
+    private readonly LinkCollection linksBetweenSnippetsAndLabels;
+
+    public SnippetCache2(IEnumerable<Snippet> snippets,
+                         IEnumerable<SidebarItem> sidebarItems,
+                         IEnumerable<Label> labels,
+                         IEnumerable<Highlight> highlights,
+                         IEnumerable<License> licenses,
+                         IEnumerable<Link> linksBetweenSnippetsAndSidebarItems,
+                         IEnumerable<Link> linksBetweenSnippetsAndLabels)
+    {
+        this.rwAccess = new ReaderLockSlim();
+
+        // ToDictionary throws on a duplicate Key, so the initial data must hold unique keys per
+        // entity type.
+        this.snippets = snippets.ToDictionary(c => c.Key, c => c);
+        this.sidebarItems = sidebarItems.ToDictionary(c => c.Key, c => c);
+        this.labels = labels.ToDictionary(c => c.Key, c => c);
+        this.highlights = highlights.ToDictionary(c => c.Key, c => c);
+        this.licenses = licenses.ToDictionary(c => c.Key, c => c);
+
+        this.linksBetweenSnippetsAndSidebarItems = new LinkCollection(linksBetweenSnippetsAndSidebarItems);
+        this.linksBetweenSnippetsAndLabels = new LinkCollection(linksBetweenSnippetsAndLabels);
+    }
+
+    /// <summary>
+    /// Gets shit from the cache.
+    /// </summary>
+    public IEnumerable<T> GetAll<T>() where T : class
+    {
+        // The lock only covers building the view. The returned sequence wraps the live dictionary,
+        // so enumerating it after a later Apply can throw because the collection was modified.
+        this.rwAccess.EnterReadLock();
+
+        try
+        {
+            if (typeof(T) == typeof(Snippet))
+                return this.snippets.Values.Cast<T>();
+            if (typeof(T) == typeof(SidebarItem))
+                return this.sidebarItems.Values.Cast<T>();
+            if (typeof(T) == typeof(Label))
+                return this.labels.Values.Cast<T>();
+            if (typeof(T) == typeof(Highlight))
+                return this.highlights.Values.Cast<T>();
+            if (typeof(T) == typeof(License))
+                return this.licenses.Values.Cast<T>();
+
+            throw new NotSupportedException(string.Format(@"Tried to get objects of TYPE: {0}, but this type o' object ain't supposed to be cachahable.", typeof(T)));
+        }
+        finally
+        {
+            this.rwAccess.ExitReadLock();
+        }
+    }
+
+    /// <summary>
+    /// Attempts to find an object with key into the cache and tries to retrieve it.
+    /// </summary>
+    public T Find<T>(string key) where T : class
+    {
+        // Returns null when the key is absent. An unsupported T throws NotSupportedException, even
+        // on a hit in another store.
+        this.rwAccess.EnterReadLock();
+
+        try
+        {
+            if (typeof(T) == typeof(Snippet))
+            {
+                Snippet result;
+                return this.snippets.TryGetValue(key, out result) ? result as T : default(T);
+            }
+            else if (typeof(T) == typeof(SidebarItem))
+            {
+                SidebarItem result;
+                return this.sidebarItems.TryGetValue(key, out result) ? result as T : default(T);
+            }
+            else if (typeof(T) == typeof(Label))
+            {
+                Label result;
+                return this.labels.TryGetValue(key, out result) ? result as T : default(T);
+            }
+            else if (typeof(T) == typeof(Highlight))
+            {
+                Highlight result;
+                return this.highlights.TryGetValue(key, out result) ? result as T : default(T);
+            }
+            else if (typeof(T) == typeof(License))
+            {
+                License result;
+                return this.licenses.TryGetValue(key, out result) ? result as T : default(T);
+            }
+
+            throw new NotSupportedException(string.Format(@"Tried to get objects of TYPE: {0}, but this type o' object ain't supposed to be cachahable.", typeof(T)));
+        }
+        finally
+        {
+            this.rwAccess.ExitReadLock();
+        }
+    }
+
+    /// <summary>
+    /// Returns whether there is a link between two.
+    /// </summary>
+    public bool AreLinked<T1, T2>(string key1, string key2) where T1 : class
+                                                             where T2 : class
+    {
+        this.rwAccess.EnterReadLock();
+
+        try
+        {
+            // Links are always stored as (snippet, other) pairs. Asking in the reverse order just
+            // swaps the keys before the lookup.
+            if (typeof(T1) == typeof(Snippet) && typeof(T2) == typeof(SidebarItem))
+                return this.linksBetweenSnippetsAndSidebarItems.ContainsKeys(key1, key2);
+
+            if (typeof(T1) == typeof(SidebarItem) && typeof(T2) == typeof(Snippet))
+                return this.linksBetweenSnippetsAndSidebarItems.ContainsKeys(key2, key1);
+
+            if (typeof(T1) == typeof(Snippet) && typeof(T2) == typeof(Label))
+                return this.linksBetweenSnippetsAndLabels.ContainsKeys(key1, key2);
+
+            if (typeof(T1) == typeof(Label) && typeof(T2) == typeof(Snippet))
+                return this.linksBetweenSnippetsAndLabels.ContainsKeys(key2, key1);
+
+            throw new NotSupportedException(string.Format(@"Tried to check whether there is a link between: {0} and {1}, but are not linkable!", typeof(T1), typeof(T2)));
+        }
+        finally
+        {
+            this.rwAccess.ExitReadLock();
+        }
+    }
+
+    /// <summary>
+    /// Returns links between two.
+    /// </summary>
+    public IEnumerable<Link> GetLinks<T1, T2>() where T1 : class, IEntity
+                                                where T2 : class, IEntity
+    {
+        this.rwAccess.EnterReadLock();
+
+        try
+        {
+            // The same-order cases return the live LinkCollection itself, not a copy. The reversed
+            // cases build swapped Link pairs lazily, after the lock is released.
+            if (typeof(T1) == typeof(Snippet) && typeof(T2) == typeof(SidebarItem))
+                return this.linksBetweenSnippetsAndSidebarItems;
+
+            if (typeof(T1) == typeof(SidebarItem) && typeof(T2) == typeof(Snippet))
+                return this.linksBetweenSnippetsAndSidebarItems.Select(c => new Link(c.Key2, c.Key1));
+
+            if (typeof(T1) == typeof(Snippet) && typeof(T2) == typeof(Label))
+                return this.linksBetweenSnippetsAndLabels;
+
+            if (typeof(T1) == typeof(Label) && typeof(T2) == typeof(Snippet))
+                return this.linksBetweenSnippetsAndLabels.Select(c => new Link(c.Key2, c.Key1));
+
+            throw new NotSupportedException(string.Format(@"Tried to check whether there is a link between: {0} and {1}, but are not linkable!", typeof(T1), typeof(T2)));
+        }
+        finally
+        {
+            this.rwAccess.ExitReadLock();
+        }
+    }
+
+    /// <summary>
+    /// Updates the cache with new object values.
+    /// </summary>
+    private static bool UpdateObjectCache(object obj, string key, object value)
+    {
+        // The key names a public property on the entity. For example, key "ParentKey" sets
+        // obj.ParentKey. An unknown name returns false, so the edit is neither applied nor
+        // reported.
+        var property = obj.GetType().GetProperty(key);
+
+        if (property != null)
+        {
+            property.SetValue(obj, value, BindingFlags.SetProperty, null, null, null);
+            return true;
+        }
+        else
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Saves shit into the cache.
+    /// </summary>
+    public DataSnapshot Apply(ChangeSet daUpdateBuffer)
+    {
+        // Steps run in a fixed order: adds, then property edits, then removals with repair of
+        // dependent records, then link adds, then link removals. The returned snapshot holds only
+        // what actually changed.
+        this.rwAccess.EnterWriteLock();
+
+        var retVal = new DataSnapshot();
+
+        try
+        {
+            foreach (var snippet in daUpdateBuffer.AddedSnippets())
+            {
+                // An add never overwrites an entry that already exists. Duplicates are silently
+                // dropped and not reported.
+                if (this.snippets.ContainsKey(snippet.Key))
+                    continue;
+
+                this.snippets[snippet.Key] = snippet;
+
+                retVal.Snippets().Add(snippet);
+            }
+
+            foreach (var sidebarItem in daUpdateBuffer.AddedSidebarItems())
+            {
+                if (this.sidebarItems.ContainsKey(sidebarItem.Key))
+                    continue;
+
+                this.sidebarItems[sidebarItem.Key] = sidebarItem;
+
+                retVal.SidebarItems().Add(sidebarItem);
+            }
+
+            foreach (var label in daUpdateBuffer.AddedLabels())
+            {
+                if (this.labels.ContainsKey(label.Key))
+                    continue;
+
+                this.labels[label.Key] = label;
+
+                retVal.Labels().Add(label);
+            }
+
+            foreach (var highlight in daUpdateBuffer.AddedHighlights())
+            {
+                if (this.highlights.ContainsKey(highlight.Key))
+                    continue;
+
+                this.highlights[highlight.Key] = highlight;
+
+                retVal.Highlights().Add(highlight);
+            }
+
+            foreach(var license in daUpdateBuffer.AddedLicenses())
+            {
+                if (this.licenses.ContainsKey(license.Key))
+                    continue;
+
+                this.licenses[license.Key] = license;
+
+                retVal.Licenses().Add(license);
+            }
+
+            foreach (var update in daUpdateBuffer.UpdateSnippets())
+            {
+                Snippet daSnippet;
+                // Edits for keys missing from the store, including ones removed later in this same
+                // batch, are ignored.
+                if(this.snippets.TryGetValue(update.GetName(), out daSnippet))
+                {
+                    if (!UpdateObjectCache(daSnippet, update.GetValue(), update.GetData()))
+                        continue;
+
+                    retVal.Attachments().Add(update);
+                }
+            }
+
+            foreach (var update in daUpdateBuffer.UpdateSidebarItems())
+            {
+                SidebarItem daSidebarItem;
+                if (this.sidebarItems.TryGetValue(update.GetName(), out daSidebarItem))
+                {
+                    if (!UpdateObjectCache(daSidebarItem, update.GetValue(), update.GetData()))
+                        continue;
+
+                    retVal.Bookmarks().Add(update);
+                }
+            }
+
+            foreach (var update in daUpdateBuffer.UpdateLabels())
+            {
+                Label daLabel;
+                if(this.labels.TryGetValue(update.GetName(), out daLabel))
+                {
+                    if (!UpdateObjectCache(daLabel, update.GetValue(), update.GetData()))
+                        continue;
+
+                    retVal.Notes().Add(update);
+                }
+            }
+
+            foreach (var update in daUpdateBuffer.UpdateHighlights())
+            {
+                Highlight daHighlight;
+                if (this.highlights.TryGetValue(update.GetName(), out daHighlight))
+                {
+                    if (!UpdateObjectCache(daHighlight, update.GetValue(), update.GetData()))
+                        continue;
+
+                    retVal.Comments().Add(update);
+                }
+            }
+
+            foreach (var update in daUpdateBuffer.UpdateLicenses())
+            {
+                License daLicense;
+                if (this.licenses.TryGetValue(update.GetName(), out daLicense))
+                {
+                    if (!UpdateObjectCache(daLicense, update.GetValue(), update.GetData()))
+                        continue;
+
+                    retVal.Tags().Add(update);
+                }
+            }
+
+            // Removing a snippet also drops every link where it is Key1. This runs even if the
+            // snippet itself was already gone.
+            foreach (var daKey in daUpdateBuffer.RemovedSnippets())
+            {
+                // Remove the actual object itself.
+                if (this.snippets.Remove(daKey))
+                    retVal.Keywords().Add(daKey);
+
+                // Get related links
+                foreach(var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key1.Equals(daKey)).ToArray())
+                {
+                    // If for some reason we hadn't removed the links, 
+                    // when the relational object was removed... then we'll attempt to do so now.
+                    if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
+                        retVal.SiblingLinks().Add(linkToRemove);
+                }
+
+                foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key1.Equals(daKey)).ToArray())
+                {
+                    // If for some reason we hadn't removed the links, 
+                    // when the relational object was removed... then we'll attempt to do so now.
+                    if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
+                        retVal.ParentLinks().Add(linkToRemove);
+                }
+            }
+
+            foreach (var daKey in daUpdateBuffer.RemovedSidebarItems())
+            {
+                if (this.sidebarItems.Remove(daKey))
+                    retVal.Aliases().Add(daKey);
+
+                foreach (var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key2.Equals(daKey)).ToArray())
+                {
+                    if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
+                        retVal.SiblingLinks().Add(linkToRemove);
+                }
+
+                // Children of a removed sidebar item are detached by setting ParentKey to null. If
+                // this batch already recorded a ParentKey edit for that child, the child is
+                // skipped and the edit is kept.
+                foreach (var descendent in this.sidebarItems.Values.Where(c => c.ParentKey == daKey))
+                {
+                    if (!retVal.Bookmarks().Any(c => c.GetName() == descendent.Key && c.GetValue() == @"ParentKey"))
+                    {
+                        descendent.ParentKey = null;
+                        retVal.Bookmarks().Add(new NameValuePair(descendent.Key, @"ParentKey", null));
+                    }
+                }
+            }
+
+            foreach (var daKey in daUpdateBuffer.RemovedLabels())
+            {
+                if (this.labels.Remove(daKey))
+                    retVal.Categories().Add(daKey);
+
+                foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key2.Equals(daKey)).ToArray())
+                {
+                    if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
+                        retVal.ParentLinks().Add(linkToRemove);
+                }
+            }
+
+            foreach (var daKey in daUpdateBuffer.RemovedHighlights())
+            {
+                if (this.highlights.Remove(daKey))
+                    retVal.Languages().Add(daKey);
+
+                // Snippets pointing at a removed highlight are moved to the default highlight. If
+                // no highlight is marked IsDefault, Single() needs exactly one highlight left, or
+                // it throws. An exception here leaves the earlier steps applied, because nothing
+                // is rolled back.
+                foreach (var snipz in this.snippets.Values.Where(c => c.HighlightKey == daKey))
+                {
+                    if (!retVal.Attachments().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"HighlightKey"))
+                    {
+                        // This lookup runs after the removal above, so the removed highlight can
+                        // never be picked as the replacement.
+                        var zsimchas = this.highlights.Values.FirstOrDefault(c => c.IsDefault);
+
+                        if (zsimchas == null)
+                            zsimchas = this.highlights.Values.Single();
+
+                        snipz.HighlightKey = zsimchas.Key;
+                        retVal.Attachments().Add(new NameValuePair(snipz.Key, @"HighlightKey", zsimchas.Key));
+                    }
+                }
+            }
+
+            foreach (var daKey in daUpdateBuffer.RemovedLicenses())
+            {
+                if (this.licenses.Remove(daKey))
+                    retVal.Names().Add(daKey);
+
+                // License references are cleared rather than reassigned, so LicenseKey may be
+                // null.
+                foreach (var snipz in this.snippets.Values.Where(c => c.LicenseKey == daKey))
+                {
+                    if (!retVal.Attachments().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"LicenseKey"))
+                    {
+                        snipz.LicenseKey = null;
+                        retVal.Attachments().Add(new NameValuePair(snipz.Key, @"LicenseKey", null));
+                    }
+                }
+            }
+
+            // Link adds run after all removals. A link to an entity removed in this batch is
+            // therefore still added.
+            foreach (var linkToAdd in daUpdateBuffer.AddedLinksBetweenSnippetsAndSidebarItems())
+            {
+                if (this.linksBetweenSnippetsAndSidebarItems.Add(linkToAdd))
+                    retVal.ChildLinks().Add(linkToAdd);
+            }
+
+            // A link both added and removed in the same batch ends up absent, because the removal
+            // runs last.
+            foreach (var linkToRemove in daUpdateBuffer.RemovedLinksBetweenSnippetsAndSidebarItems())
+            {
+                if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
+                    retVal.SiblingLinks().Add(linkToRemove);
+            }
+
+            foreach (var linkToAdd in daUpdateBuffer.AddedLinksBetweenSnippetsAndLabels())
+            {
+                if (this.linksBetweenSnippetsAndLabels.Add(linkToAdd))
+                    retVal.RelatedLinks().Add(linkToAdd);
+            }
+
+            foreach (var linkToRemove in daUpdateBuffer.RemovedLinksBetweenSnippetsAndLabels())
+            {
+                if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
+                    retVal.ParentLinks().Add(linkToRemove);
+            }
+        }
+        finally
+        {
+            this.rwAccess.ExitWriteLock();
+        }
+
+        return retVal;
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Snippets.Storage.Entities.Models;
+using Snippets.UI.ViewModels.Domain;
+
+internal sealed class SnippetListViewModel
+{
+	private readonly StorageUpdater _storage;
+	private readonly RootContainer2 _ui;
+
+	private readonly ObservableCollection<SnippetViewModel> _snippets;
+	private ReadOnlyObservableCollection<SnippetViewModel> _rsnippets;
+
+	/// <summary>
+	/// Constructs the collection.
+	/// </summary>
+	public SnippetListViewModel(StorageUpdater storage, RootContainer2 ui)
+	{
+		_storage = storage;
+		_ui = ui;
+		_snippets = new ObservableCollection<SnippetViewModel>();
+		Snippets = new ReadOnlyObservableCollection<SnippetViewModel>(_snippets);
+
+		foreach (var snippet in ServiceLocator.Resolve<LinkRepository>().Get<Snippet>())
+			Put(snippet);
+
+		_storage.SynchronizationPerformed(Handle);
+	}
+
+	public void Shutdown()
+	{
+		_storage.UnsubscribeFromSynchronization(Handle);
+		foreach (var snippet in _snippets)
+			snippet.Dispose();
+	}
+
+	/// <summary>
+	/// Gets the snippets.
+	/// </summary>
+	public ReadOnlyObservableCollection<SnippetViewModel> Snippets
+	{
+		get { return _rsnippets; }
+		private set { _rsnippets = value; }
+	}
+
+	private void Handle(DataSnapshot snapshot)
+	{
+		foreach (var snippet in snapshot.Snippets())
+			Put(snippet);
+
+		foreach (var id in snapshot.Keywords())
+		{
+			var snippet = _snippets.FirstOrDefault(s => s.Id == id);
+
+			if (snippet != null)
+				Remove(snippet);
+		}
+	}
+
+	private void Put(Snippet snippet)
+	{
+		var viewModel = new SnippetViewModel(snippet, _storage, _ui);
+
+		ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => _snippets.Add(viewModel)));
+	}
+
+	private void Remove(SnippetViewModel snippet)
+	{
+		ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => _snippets.Remove(snippet)));
+		snippet.Dispose();
+	}
+}

@@ -1,0 +1,121 @@
+using System;
+using Snippets.Storage.Entities.Models;
+using Snippets.UI.ViewModels.Sidebar;
+using Snippets.Core;
+using System.Collections.Generic;
+using System.Windows.Input;
+using System.Windows.Threading;
+using System.Linq;
+
+namespace Snippets.UI.ViewModels.Domain
+{
+	/// <summary>
+	/// Sidebar entry for a label; its snippets are the non-trashed ones linked to the label in
+	/// storage.
+	/// </summary>
+	public class LabelViewModel : SidebarElementViewModelBase, IDisposable
+	{
+		readonly Label _model;
+		readonly StorageUpdater _storageUpdater;
+		readonly LinkRepository _storage;
+		readonly RootContainer2 _rootContainer;
+
+		FilteredCollection<SnippetViewModel> _snippets;
+		readonly ICommand _renameCommand;
+		readonly ICommand _deleteCommand;
+
+		internal LabelViewModel(Label model, StorageUpdater storageUpdater, RootContainer2 rootContainer)
+		{
+			_model = model;
+			_storageUpdater = storageUpdater;
+			_rootContainer = rootContainer;
+			_storage = ServiceLocator.Resolve<LinkRepository>();
+
+			_storageUpdater.Subscribe(StorageUpdatedHandler);
+			_renameCommand = new BeginLabelEditCommand(this);
+			_deleteCommand = new DeleteLabelCommand(this, _storageUpdater);
+		}
+
+		public void Dispose()
+		{
+			_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+
+			if(_snippets != null)
+				_snippets.Dispose();
+		}
+
+		void StorageUpdatedHandler(DataSnapshot changes)
+		{
+			var update = changes.Notes().Where(u => u.GetName() == Key);
+
+			// Runs for every snapshot; UpdateBindings receives an empty sequence when nothing
+			// concerns this label.
+			ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
+
+			if (_snippets != null)
+			{
+				var existingSnippetKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "Snippet" && _snippets.Any(s => s.Key == (string) o.GetData()));
+				// Related or parent links naming this label as second key change which snippets
+				// belong to it.
+				var ourLabelUpdated = changes.RelatedLinks().Any(pair => pair.Key2 == Key) || changes.ParentLinks().Any(pair => pair.Key2 == Key);
+
+				if (existingSnippetKeysUpdated || ourLabelUpdated)
+					ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));
+			}
+		}
+
+		internal Label Model
+		{
+			get { return _model; }
+		}
+
+		public string Key
+		{
+			get { return _model.Key; }
+		}
+
+		public override string Name
+		{
+			get { return _model.Name; }
+			set
+			{
+				// Names are stored trimmed; null, empty or whitespace-only input and unchanged
+				// names write nothing.
+				if(value != null)
+					value = value.Trim();
+
+				if(!string.IsNullOrEmpty(value) && value != Name)
+				{
+					var batch = _storageUpdater.StartBatch();
+					batch.SetProperty<Label>(Key, "Name", value);
+					batch.Finish();
+				}
+			}
+		}
+
+		public override bool CanBeEdited
+		{
+			get { return true; }
+		}
+
+		public override IList<SnippetViewModel> Snippets
+		{
+			get
+			{
+				return _snippets ?? (_snippets = new FilteredCollection<SnippetViewModel>(
+					_rootContainer.GetMainViewModel().Snippets,
+					s => !s.IsInTrash && _storage.BelongsTo<Snippet, Label>(s.Key, Key)));
+			}
+		}
+
+		public ICommand RenameCommand
+		{
+			get { return _renameCommand; }
+		}
+
+		public ICommand DeleteCommand
+		{
+			get { return _deleteCommand; }
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Reflection;
+
+public sealed class TypeMemberMapper : Dapper.SqlMapper.ITableNameResolver {
+    private readonly Type _Type;
+
+    private readonly Func<Type, string, PropertyInfo> _PropertyInfo;
+
+    public TypeMemberMapper(Type type, Func<Type, string, PropertyInfo> propInfo) {
+        if(type == null)
+            throw new ArgumentNullException(StringTable.Get(-644040749));
+        if(propInfo == null)
+            throw new ArgumentNullException(StringTable.Get(-644040730));
+
+        this._Type = type;
+        this._PropertyInfo = propInfo;
+    }
+
+    #region ITableNameResolver Members
+
+    /// <summary>
+    /// Always returns the parameterless constructor and ignores the requested names and types; this
+    /// is null when the type has none.
+    /// </summary>
+    public ConstructorInfo FindConstructor(string[] propertyNames, Type[] args) {
+        var ci = _Type.GetConstructor(new Type[0]);
+        return ci;
+    }
+
+    /// <summary>
+    /// Constructor-parameter mapping is not supported, since only the parameterless constructor is
+    /// ever chosen.
+    /// </summary>
+    public Dapper.SqlMapper.ITableMapResult FindConstructorParameter(ConstructorInfo cInfo, string propertyName) {
+        throw new NotSupportedException();
+    }
+
+    public Dapper.SqlMapper.ITableMapResult FindProperty(string propertyName) {
+        // A null result tells Dapper that no property matches the column.
+        PropertyInfo pi = _PropertyInfo.Invoke(_Type, propertyName);
+        if(pi == null)
+            return null;
+        return new TableMapper(propertyName, pi); ;
+    }
+
+    #endregion
+}

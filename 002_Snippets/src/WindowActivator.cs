@@ -1,0 +1,32 @@
+using System.Windows;
+
+internal sealed class WindowActivator
+{
+    private static Window MyWindow
+    {
+        get { return ServiceLocator.CurrentApp().MainWindow; }
+    }
+
+    /// <summary>
+    /// Does nothing before the main window exists; otherwise shows it, restores it from minimized,
+    /// then activates it.
+    /// </summary>
+    public static void ShowMainWindow()
+    {
+        if (MyWindow == null)
+        {
+            return;
+        }
+
+        if (!MyWindow.IsVisible)
+        {
+            MyWindow.Show();
+        }
+        if (MyWindow.WindowState == WindowState.Minimized)
+        {
+            MyWindow.WindowState = WindowState.Normal;
+        }
+        MyWindow.Activate();
+        MyWindow.Focus();
+    }
+}
