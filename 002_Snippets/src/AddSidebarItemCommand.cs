@@ -23,7 +23,7 @@ internal abstract class AddSidebarItemCommand : CommandBase
 
     public override void Execute(object parameter)
     {
-        var viewModel = ServiceLocator.CurrentApp().GetMainWindowViewModel();
+        var viewModel = ServiceLocator.CurrentApp().GetMainViewModel();
         string parentKey;
 
         if (ViewModel is FolderViewModel)

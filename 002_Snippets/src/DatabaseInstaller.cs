@@ -97,7 +97,7 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 	public void ExtractDatabaseFile()
 	{
 		byte[] userDataDatabaseContents;
-		using (var resourceStream = ServiceLocator.Resolve<EmbeddedResources>().ReadFileFromManifestResourcesAsStream(StringTable.Get(-644049065)))
+		using (var resourceStream = ServiceLocator.Resolve<EmbeddedResources>().GetResourceStream(StringTable.Get(-644049065)))
 		{
 			if (resourceStream == null)
 			{

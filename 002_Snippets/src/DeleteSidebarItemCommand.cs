@@ -21,7 +21,7 @@ internal sealed class DeleteSidebarItemCommand : CommandBase
 
     public override void Execute(object parameter)
     {
-        var viewModel = ServiceLocator.CurrentApp().GetMainWindowViewModel();
+        var viewModel = ServiceLocator.CurrentApp().GetMainViewModel();
         var model = _vm.Model;
         // The parent key is captured before deletion because the model is gone from storage
         // afterwards.

@@ -27,7 +27,7 @@ internal sealed class DemoDataImporter
 	public void Import()
 	{
 		// A missing resource gives a null stream, which is reported as an installation failure.
-		using (var stream = _resources.OpenResourceStream("Snippets.Database.Demo.DemoDatabase.json"))
+		using (var stream = _resources.GetResourceStream("Snippets.Database.Demo.DemoDatabase.json"))
 		{
 			if (stream == null)
 				throw new InstallationException("DemoGeneration.Generate: cannot find demo xml in project resources");

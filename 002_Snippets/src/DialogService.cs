@@ -34,7 +34,7 @@ internal sealed partial class DialogService : ServiceBase
     /// </summary>
     private static Dispatcher Dispatcher
     {
-        get { return ServiceLocator.CurrentApp().GetDispatcher(); }
+        get { return ServiceLocator.CurrentApp().GetUiDispatcher(); }
     }
 
     #endregion

@@ -40,7 +40,7 @@ internal sealed class DistributorWatchCommand : CommandBase {
         if (distributors.Count == 0) {
             ((System.Collections.Specialized.INotifyCollectionChanged)distributors).CollectionChanged -= this.monitors_CollectionChanged;
             if (this._monitorViewModel != null && this._monitorViewModel.Owner != null) {
-                ServiceLocator.CurrentApp.ViewModel.OpenDistributorsWindowCommand.Execute(this._monitorViewModel.Owner);
+                ServiceLocator.CurrentApp().GetMainViewModel().OpenDistributorsWindowCommand.Execute(this._monitorViewModel.Owner);
             }
         }
     }

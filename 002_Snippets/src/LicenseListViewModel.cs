@@ -89,14 +89,14 @@ internal sealed class LicenseListViewModel : IDisposable
 
         // The view model is built on the calling thread, but the bound collection is only changed
         // on the UI thread; Invoke blocks until the add is done.
-        ServiceLocator.CurrentApp().UiDispatcher().Invoke(new Action(() => _items.Add(vm)));
+        ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _items.Add(vm)));
     }
 
     /// <summary>Delete removed model.</summary>
     /// <param name="model">Deleted license model.</param>
     private void Remove(LicenseViewModel model)
     {
-        ServiceLocator.CurrentApp().UiDispatcher().Invoke(new Action(() => _items.Remove(model)));
+        ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _items.Remove(model)));
         // Disposed only after it has left the collection, so the UI never binds to a disposed
         // item.
         model.Dispose();

@@ -103,14 +103,14 @@ internal sealed class SidebarViewModel2
 
         // Collection changes happen on the UI thread; Invoke waits for completion, so the later
         // removals in the same snapshot can find this item.
-        ServiceLocator.CurrentApp().UiDispatcher().Invoke(new Action(() => _items.Add(vm)));
+        ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _items.Add(vm)));
     }
 
     /// <summary>Delete removed model.</summary>
     /// <param name="model">Deleted sidebar model.</param>
     private void Remove(SidebarItemViewModelBase model)
     {
-        ServiceLocator.CurrentApp().UiDispatcher().Invoke(new Action(() => _items.Remove(model)));
+        ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _items.Remove(model)));
         // Disposed after removal so bindings drop the item before it is released.
         model.Dispose();
     }

@@ -62,12 +62,12 @@ internal sealed class SnippetListViewModel
 	{
 		var viewModel = new SnippetViewModel(snippet, _storage, _ui);
 
-		ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => _snippets.Add(viewModel)));
+		ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _snippets.Add(viewModel)));
 	}
 
 	private void Remove(SnippetViewModel snippet)
 	{
-		ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => _snippets.Remove(snippet)));
+		ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _snippets.Remove(snippet)));
 		snippet.Dispose();
 	}
 }

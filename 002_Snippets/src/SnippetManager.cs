@@ -273,7 +273,7 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
     private void Start()
     {
         string settingsFolder = ServiceLocator.Resolve<IAppPaths>().GetSettingsFolder();
-        storageUpdater = ServiceLocator.CurrentApp().GetStorage().UIStorageUpdater;
+        storageUpdater = ServiceLocator.CurrentApp().GetMainViewModel().UIStorageUpdater;
         storageUpdater.AddDataChangedHandler(OnDataChanged);
         settingsFiles = new SettingsFileStore(settingsFolder);
         settingsFiles.LoadAll();

@@ -297,7 +297,7 @@ internal sealed class TrayIconController : TrayIconBase
         result.Click += NewSnippetClicked;
         // The empty parameter starts a new snippet with no text, as dropped text is passed the
         // same way.
-        result.Command = ServiceLocator.CurrentApp().GetCommandsManager().NewSnippetCommand;
+        result.Command = ServiceLocator.CurrentApp().GetMainViewModel().NewSnippetCommand;
         result.CommandParameter = string.Empty;
 
         return result;
@@ -308,7 +308,7 @@ internal sealed class TrayIconController : TrayIconBase
         return new MenuItem
         {
             Header = StringConsts.MENU_ITEM_EXIT,
-            Command = ServiceLocator.CurrentApp().GetCommandsManager().ApplicationExitCommand
+            Command = ServiceLocator.CurrentApp().GetMainViewModel().ApplicationExitCommand
         };
     }
 

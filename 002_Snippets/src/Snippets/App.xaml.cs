@@ -121,24 +121,24 @@ namespace Snippets
 
             // Registers interface-to-implementation pairs only. Resolution happens further down,
             // after all registrations are in place.
-            ServiceLocator.CurrentApp<IAppPaths, AppPaths>();
-            ServiceLocator.CurrentApp<IDistributorInstallerService, DistributorInstallerService>();
-            ServiceLocator.CurrentApp<ITypeActivator, TypeActivator>();
-            ServiceLocator.CurrentApp<EmbeddedResources, EmbeddedResourceLoader>();
-            ServiceLocator.CurrentApp<AppInfo, AppInfoProvider>();
-            ServiceLocator.CurrentApp<IDataStore, DatabaseInstaller>();
-            ServiceLocator.CurrentApp<SettingsStore, SettingsStore2>();
-            ServiceLocator.CurrentApp<SyncTransport, SyncQueueManager>();
-            ServiceLocator.CurrentApp<LinkRepository, LinkStore>();
-            ServiceLocator.CurrentApp<IInstallerService, InstallerService>();
-            ServiceLocator.CurrentApp<UserInfoProvider, SyncBootstrapper>();
-            ServiceLocator.CurrentApp<DistributingFeature, SnippetManager>();
-            ServiceLocator.CurrentApp<INotificationCenter, NotificationCenter>();
-            ServiceLocator.CurrentApp<UpdateSource, UpdateSourceService>();
-            ServiceLocator.CurrentApp<IGlobalKeyEventService, GlobalKeyEventService>();
-            ServiceLocator.CurrentApp<IGlobalClipboardService, GlobalClipboardService>();
-            ServiceLocator.CurrentApp<BackgroundWorker2, UserInfoSyncWorker>();
-            ServiceLocator.CurrentApp<SnippetUsageTracker, SnippetUsageTrackerService>();
+            ServiceLocator.Register<IAppPaths, AppPaths>();
+            ServiceLocator.Register<IDistributorInstallerService, DistributorInstallerService>();
+            ServiceLocator.Register<ITypeActivator, TypeActivator>();
+            ServiceLocator.Register<EmbeddedResources, EmbeddedResourceProvider>();
+            ServiceLocator.Register<AppInfo, AppInfoProvider>();
+            ServiceLocator.Register<IDataStore, DatabaseInstaller>();
+            ServiceLocator.Register<SettingsStore, SettingsStore2>();
+            ServiceLocator.Register<SyncTransport, SyncQueueManager>();
+            ServiceLocator.Register<LinkRepository, LinkStore>();
+            ServiceLocator.Register<IInstallerService, InstallerService>();
+            ServiceLocator.Register<UserInfoProvider, SyncBootstrapper>();
+            ServiceLocator.Register<DistributingFeature, SnippetManager>();
+            ServiceLocator.Register<INotificationCenter, NotificationCenter>();
+            ServiceLocator.Register<UpdateSource, UpdateSourceService>();
+            ServiceLocator.Register<IGlobalKeyEventService, GlobalKeyEventService>();
+            ServiceLocator.Register<IGlobalClipboardService, GlobalClipboardService>();
+            ServiceLocator.Register<BackgroundWorker2, UserInfoSyncWorker>();
+            ServiceLocator.Register<SnippetUsageTracker, SnippetUsageTrackerService>();
 
             // The host process and the uninstall timer are paired with KillVMHostProcess and
             // StopUninstallTimer in OnExit. The cast assumes the registered implementation derives

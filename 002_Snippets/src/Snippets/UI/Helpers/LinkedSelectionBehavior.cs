@@ -43,9 +43,9 @@ namespace Snippets.UI.Helpers {
     /// </summary>
     public IList<SnippetViewModel> SelectedSnippets() {
       try {
-        if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           return _snippetsGrid.SelectedItems.Cast<SnippetViewModel>().ToList();
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.List) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.List) {
           return _snippetsList.SelectedItems.Cast<SnippetViewModel>().ToList();
         }
         return null;
@@ -57,13 +57,13 @@ namespace Snippets.UI.Helpers {
 
     public void UnSelectSnippet(SnippetViewModel snippet) {
       try {
-        if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           // Removal only happens while more than one item is selected, so this never leaves the
           // view with an empty selection.
           if (_snippetsGrid.SelectedItems.Count > 1) {
             _snippetsGrid.SelectedItems.Remove(snippet);
           }
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.List) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.List) {
           if (_snippetsList.SelectedItems.Count > 1) {
             _snippetsList.SelectedItems.Remove(snippet);
           }
@@ -75,14 +75,14 @@ namespace Snippets.UI.Helpers {
 
     public void SelectSnippet(SnippetViewModel snippet) {
       try {
-        if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           // Skipped when the snippet is already the only selected item, so no redundant
           // SelectionChanged is raised.
           if (_snippetsGrid.SelectedItems.Count != 1 || _snippetsGrid.SelectedItem != snippet) {
             _snippetsGrid.SelectedItems.Clear();
             _snippetsGrid.SelectedItem = snippet;
           }
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.List) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.List) {
           if (_snippetsList.SelectedItems.Count != 1 || _snippetsList.SelectedItem != snippet) {
             _snippetsList.SelectedItems.Clear();
             _snippetsList.SelectedItem = snippet;
@@ -99,12 +99,12 @@ namespace Snippets.UI.Helpers {
     /// </summary>
     public void SelectSnippets(IEnumerable<SnippetViewModel> snippets) {
       try {
-        if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           _snippetsGrid.SelectedItems.Clear();
           foreach (var snippet in snippets) {
             _snippetsGrid.SelectedItems.Add(snippet);
           }
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.List) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.List) {
           _snippetsList.SelectedItems.Clear();
           foreach (var snippet in snippets) {
             _snippetsList.SelectedItems.Add(snippet);
@@ -117,12 +117,12 @@ namespace Snippets.UI.Helpers {
 
     public void SelectFirstSnippet() {
       try {
-        if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           if (_snippetsGrid.Items.Count > 0) {
             _snippetsGrid.SelectedItems.Clear();
             _snippetsGrid.SelectedIndex = 0;
           }
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.List) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.List) {
           if (_snippetsList.Items.Count > 0) {
             _snippetsList.SelectedItems.Clear();
             _snippetsList.SelectedIndex = 0;
@@ -135,11 +135,11 @@ namespace Snippets.UI.Helpers {
 
     public void ScrollToSelectedSnippet() {
       try {
-        if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           if (_snippetsGrid.SelectedItem != null) {
             _snippetsGrid.ScrollIntoView(_snippetsGrid.SelectedItem);
           }
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.List) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.List) {
           if (_snippetsList.SelectedItem != null) {
             _snippetsList.ScrollIntoView(_snippetsList.SelectedItem);
           }
@@ -155,7 +155,7 @@ namespace Snippets.UI.Helpers {
     /// </summary>
     public void MoveSelectionToNextSnippet() {
       try {
-        if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           if (_snippetsGrid.Items.Count > 0) {
             // Steps back by only one, so this relies on no more than one row having gone past the
             // end since _lastSelectedIndex was recorded.
@@ -166,7 +166,7 @@ namespace Snippets.UI.Helpers {
             // later arrow keys start from it.
             _snippetsGrid.CurrentCell = new DataGridCellInfo(_snippetsGrid.SelectedItem, _snippetsGrid.Columns[0]);
           }
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.List) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.List) {
           if (_snippetsList.Items.Count > 0) {
             _snippetsList.SelectedIndex = _lastSelectedIndex >= _snippetsList.Items.Count
                                             ? _lastSelectedIndex - 1
@@ -225,14 +225,14 @@ namespace Snippets.UI.Helpers {
       try {
         // Remove is tried before Delete, so when both commands can execute only the removal runs.
         if (e.Key == Key.Delete) {
-          if (ServiceLocator.CurrentApp().AppSettings().RemoveSnippetCommand.CanExecute(null)) {
-            ServiceLocator.CurrentApp().AppSettings().RemoveSnippetCommand.Execute(null);
+          if (ServiceLocator.CurrentApp().GetMainViewModel().RemoveSnippetCommand.CanExecute(null)) {
+            ServiceLocator.CurrentApp().GetMainViewModel().RemoveSnippetCommand.Execute(null);
             e.Handled = true;
-          } else if (ServiceLocator.CurrentApp().AppSettings().DeleteSnippetCommand.CanExecute(null)) {
-            ServiceLocator.CurrentApp().AppSettings().DeleteSnippetCommand.Execute(null);
+          } else if (ServiceLocator.CurrentApp().GetMainViewModel().DeleteSnippetCommand.CanExecute(null)) {
+            ServiceLocator.CurrentApp().GetMainViewModel().DeleteSnippetCommand.Execute(null);
             e.Handled = true;
           }
-        } else if (ServiceLocator.CurrentApp().AppSettings().SnippetsView == SnippetsViewEnum.Grid) {
+        } else if (ServiceLocator.CurrentApp().GetMainViewModel().SnippetsView == SnippetsViewEnum.Grid) {
           if (e.Key == Key.Up) {
             if (_snippetsGrid.SelectedIndex > 0) {
               _snippetsGrid.SelectedIndex--;
@@ -260,14 +260,14 @@ namespace Snippets.UI.Helpers {
       if (_snippetsList.SelectedIndex != -1) {
         _lastSelectedIndex = _snippetsList.SelectedIndex;
       }
-      ServiceLocator.CurrentApp().AppSettings().RaiseSelectionChanged();
+      ServiceLocator.CurrentApp().GetMainViewModel().RaiseSelectionChanged();
     }
 
     void SnippetsGrid_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e) {
       if (_snippetsGrid.SelectedIndex != -1) {
         _lastSelectedIndex = _snippetsGrid.SelectedIndex;
       }
-      ServiceLocator.CurrentApp().AppSettings().RaiseSelectionChanged();
+      ServiceLocator.CurrentApp().GetMainViewModel().RaiseSelectionChanged();
     }
 
     public void Dispose() {

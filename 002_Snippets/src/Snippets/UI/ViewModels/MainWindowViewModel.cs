@@ -296,7 +296,7 @@ namespace Snippets.UI.ViewModels
 			// Collection-change events can arrive while the collection is still being modified,
 			// possibly off the UI thread. BeginInvoke queues the refresh on the UI dispatcher so
 			// it runs after the change completes and never blocks the sender.
-			ServiceLocator.CurrentApp.UIDispatcher.BeginInvoke(new Action(() =>
+			ServiceLocator.CurrentApp().GetUiDispatcher().BeginInvoke(new Action(() =>
 			{
 				RefreshActiveSnippetsView();
 				ViewFeedback.FocusSelectedSnippet();
@@ -440,7 +440,7 @@ namespace Snippets.UI.ViewModels
 			// highlights view is refreshed after its source list is updated so grouping and
 			// sorting are reapplied.
 			if (CollectionGuards.HasItems(changes.Comments))
-				ServiceLocator.CurrentApp.UIDispatcher.Invoke(new Action(() =>
+				ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
 				{
 					CollectionExtensions.Shuffle(_domainViewModelsContainer.HighlightsContainer.Highlights);
 					_groupedAndSortedHighlightsView.Refresh();
@@ -449,7 +449,7 @@ namespace Snippets.UI.ViewModels
 			// Each block runs only when its change set has items. A snapshot with neither produces
 			// no UI work.
 			if (CollectionGuards.HasItems(changes.Tags))
-				ServiceLocator.CurrentApp.UIDispatcher.Invoke(new Action(() =>
+				ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
 				{
 					CollectionExtensions.Shuffle(_domainViewModelsContainer.Licenses.GetMock());
 				}));

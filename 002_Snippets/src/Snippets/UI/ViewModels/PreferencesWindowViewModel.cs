@@ -192,7 +192,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _newSnippetHotKey.IsEnabled = value;
-                OnPropertyChanged("NewSnippetHotKeyEnabled");
+                RaisePropertyChanged("NewSnippetHotKeyEnabled");
                 CheckHotKeysUniqueness();
             }
         }
@@ -203,7 +203,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _newSnippetHotKey.Key = value;
-                OnPropertyChanged("NewSnippetHotKeyKey");
+                RaisePropertyChanged("NewSnippetHotKeyKey");
                 CheckHotKeysUniqueness();
             }
         }
@@ -214,7 +214,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _newSnippetHotKey.Modifiers = value;
-                OnPropertyChanged("NewSnippetHotKeyModifiers");
+                RaisePropertyChanged("NewSnippetHotKeyModifiers");
                 CheckHotKeysUniqueness();
             }
         }
@@ -230,7 +230,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _popupSearchHotKey.IsEnabled = value;
-                OnPropertyChanged("PopupSearchHotKeyEnabled");
+                RaisePropertyChanged("PopupSearchHotKeyEnabled");
                 CheckHotKeysUniqueness();
             }
         }
@@ -241,7 +241,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _popupSearchHotKey.Key = value;
-                OnPropertyChanged("PopupSearchHotKeyKey");
+                RaisePropertyChanged("PopupSearchHotKeyKey");
                 CheckHotKeysUniqueness();
             }
         }
@@ -252,7 +252,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _popupSearchHotKey.Modifiers = value;
-                OnPropertyChanged("PopupSearchHotKeyModifiers");
+                RaisePropertyChanged("PopupSearchHotKeyModifiers");
                 CheckHotKeysUniqueness();
             }
         }
@@ -390,7 +390,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _taskbarTrayVisibility = value;
-                OnPropertyChanged("TaskbarTrayVisibility");
+                RaisePropertyChanged("TaskbarTrayVisibility");
             }
         }
 
@@ -409,7 +409,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _maxRecentItems = value;
-                OnPropertyChanged("MaxRecentItems");
+                RaisePropertyChanged("MaxRecentItems");
             }
         }
 
@@ -419,7 +419,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _assistantSelectedItem = value;
-                OnPropertyChanged("AssistantSelectedItem");
+                RaisePropertyChanged("AssistantSelectedItem");
             }
         }
 
@@ -433,7 +433,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _assistantItemsPossibleChoises = value;
-                OnPropertyChanged("AssistantItemsPossibleChoises");
+                RaisePropertyChanged("AssistantItemsPossibleChoises");
             }
         }
 
@@ -464,7 +464,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _selectedFont = value;
-                OnPropertyChanged("SelectedFont");
+                RaisePropertyChanged("SelectedFont");
             }
         }
 
@@ -474,7 +474,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _fontSize = value;
-                OnPropertyChanged("FontSize");
+                RaisePropertyChanged("FontSize");
             }
         }
 
@@ -484,7 +484,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _wordWrap = value;
-                OnPropertyChanged("WordWrap");
+                RaisePropertyChanged("WordWrap");
             }
         }
 
@@ -539,7 +539,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _theme = value;
-                OnPropertyChanged("Theme");
+                RaisePropertyChanged("Theme");
             }
         }
 
@@ -554,7 +554,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _syncEnabled = value;
-                OnPropertyChanged("SyncEnabled");
+                RaisePropertyChanged("SyncEnabled");
             }
         }
 
@@ -564,7 +564,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _userName = value;
-                OnPropertyChanged("UserName");
+                RaisePropertyChanged("UserName");
             }
         }
 
@@ -574,7 +574,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _userEmail = value;
-                OnPropertyChanged("UserEmail");
+                RaisePropertyChanged("UserEmail");
             }
         }
 
@@ -584,7 +584,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _isPremium = value;
-                OnPropertyChanged("IsPremium");
+                RaisePropertyChanged("IsPremium");
             }
         }
 
@@ -594,7 +594,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _lastSyncTime = value;
-                OnPropertyChanged("LastSyncTime");
+                RaisePropertyChanged("LastSyncTime");
             }
         }
 
@@ -604,7 +604,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _userAvatar = value;
-                OnPropertyChanged("UserAvatar");
+                RaisePropertyChanged("UserAvatar");
             }
         }
 
@@ -614,7 +614,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _proxyUsing = value;
-                OnPropertyChanged("ProxyUsing");
+                RaisePropertyChanged("ProxyUsing");
             }
         }
 
@@ -624,7 +624,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _manualProxyAddress = value;
-                OnPropertyChanged("ManualProxyAddress");
+                RaisePropertyChanged("ManualProxyAddress");
             }
         }
 
@@ -634,7 +634,7 @@ namespace Snippets.UI.ViewModels
             set
             {
                 _manualProxyPort = value;
-                OnPropertyChanged("ManualProxyPort");
+                RaisePropertyChanged("ManualProxyPort");
             }
         }
 

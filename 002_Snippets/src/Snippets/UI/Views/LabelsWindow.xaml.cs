@@ -15,7 +15,7 @@ namespace Snippets.UI.Views {
         public LabelsWindow() {
             InitializeComponent();
             Owner = Application.Current.MainWindow;
-            storageUpdater = ServiceLocator.CurrentApp().GetStorageUpdaterFactory().UIStorageUpdater;
+            storageUpdater = ServiceLocator.CurrentApp().GetMainViewModel().UIStorageUpdater;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Snippets.UI.ViewModels.Distributing {
     }
 
     void Installation_ProgressChanged() {
-      NotifyOfPropertyChange("OverallProgress");
+      RaisePropertyChanged("OverallProgress");
     }
 
     void CurrentInstallations_CollectionChanged(object sender,
@@ -43,8 +43,8 @@ namespace Snippets.UI.ViewModels.Distributing {
         }
       }
 
-      NotifyOfPropertyChange("LabelContent");
-      NotifyOfPropertyChange("OverallProgress");
+      RaisePropertyChanged("LabelContent");
+      RaisePropertyChanged("OverallProgress");
     }
 
     public string LabelContent {

@@ -49,7 +49,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 return;
             }
 
-            OnPropertyChanged("Enabled");
+            RaisePropertyChanged("Enabled");
         }
 
         #endregion
@@ -66,14 +66,14 @@ namespace Snippets.UI.ViewModels.Distributing
                 return;
             }
 
-            OnPropertyChanged("HasTabTrigger");
-            OnPropertyChanged("AreStarred");
-            OnPropertyChanged("GroupsFilterType");
-            OnPropertyChanged("FilteredGroups");
-            OnPropertyChanged("HighlightsFilterType");
-            OnPropertyChanged("FilteredHighlights");
-            OnPropertyChanged("LabelsFilterType");
-            OnPropertyChanged("FilteredLabels");
+            RaisePropertyChanged("HasTabTrigger");
+            RaisePropertyChanged("AreStarred");
+            RaisePropertyChanged("GroupsFilterType");
+            RaisePropertyChanged("FilteredGroups");
+            RaisePropertyChanged("HighlightsFilterType");
+            RaisePropertyChanged("FilteredHighlights");
+            RaisePropertyChanged("LabelsFilterType");
+            RaisePropertyChanged("FilteredLabels");
         }
 
         #endregion
@@ -87,7 +87,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 return;
             }
 
-            OnPropertyChanged("IsWarningActive");
+            RaisePropertyChanged("IsWarningActive");
         }
 
         #endregion
@@ -100,15 +100,15 @@ namespace Snippets.UI.ViewModels.Distributing
         /// </summary>
         private void UpdatesAvailable_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            OnPropertyChanged("IsUpdateCommandAvailable");
-            OnPropertyChanged("IsUpdateAvailable");
-            OnPropertyChanged("UpdateCommandToolTip");
+            RaisePropertyChanged("IsUpdateCommandAvailable");
+            RaisePropertyChanged("IsUpdateAvailable");
+            RaisePropertyChanged("UpdateCommandToolTip");
         }
 
         protected override void InstallationStateChanged()
         {
-            OnPropertyChanged("IsUpdateCommandAvailable");
-            OnPropertyChanged("UpdateCommandToolTip");
+            RaisePropertyChanged("IsUpdateCommandAvailable");
+            RaisePropertyChanged("UpdateCommandToolTip");
         }
 
         #endregion
@@ -194,7 +194,7 @@ namespace Snippets.UI.ViewModels.Distributing
                     ServiceLocator.Resolve<DistributingFeature>().TurnOn(Model);
                 }
 
-                OnPropertyChanged("Enabled");
+                RaisePropertyChanged("Enabled");
             }
         }
 
@@ -265,7 +265,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.HasTabTrigger = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("HasTabTrigger");
+                this.RaisePropertyChanged("HasTabTrigger");
             }
         }
 
@@ -281,7 +281,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.AreStarred = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("AreStarred");
+                this.RaisePropertyChanged("AreStarred");
             }
         }
 
@@ -297,7 +297,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.GroupsFilterType = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("GroupsFilterType");
+                this.RaisePropertyChanged("GroupsFilterType");
             }
         }
 
@@ -313,7 +313,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.FilteredGroups = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("FilteredGroups");
+                this.RaisePropertyChanged("FilteredGroups");
             }
         }
 
@@ -329,7 +329,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.HighlightsFilterType = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("HighlightsFilterType");
+                this.RaisePropertyChanged("HighlightsFilterType");
             }
         }
 
@@ -345,7 +345,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.FilteredHighlights = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("FilteredHighlights");
+                this.RaisePropertyChanged("FilteredHighlights");
             }
         }
 
@@ -361,7 +361,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.LabelsFilterType = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("LabelsFilterType");
+                this.RaisePropertyChanged("LabelsFilterType");
             }
         }
 
@@ -377,7 +377,7 @@ namespace Snippets.UI.ViewModels.Distributing
                 filter.FilteredLabels = value;
                 this.Filter = filter;
 
-                this.OnPropertyChanged("FilteredLabels");
+                this.RaisePropertyChanged("FilteredLabels");
             }
         }
 

@@ -165,9 +165,9 @@ namespace Snippets.UI.ViewModels.Distributing
             set
             {
                 _selectedDistributor = value;
-                OnPropertyChanged("SelectedDistributor");
-                OnPropertyChanged("SelectedLocalDistributor");
-                OnPropertyChanged("SelectedOnlineDistributor");
+                RaisePropertyChanged("SelectedDistributor");
+                RaisePropertyChanged("SelectedLocalDistributor");
+                RaisePropertyChanged("SelectedOnlineDistributor");
 
                 // Checklist ticks are only synced for installed add-ins; online add-ins carry no
                 // filter.

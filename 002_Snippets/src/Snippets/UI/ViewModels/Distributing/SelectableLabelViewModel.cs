@@ -43,7 +43,7 @@ namespace Snippets.UI.ViewModels.Distributing
             {
                 _isSelected = value;
 
-                OnPropertyChanged("IsSelected");
+                RaisePropertyChanged("IsSelected");
             }
         }
 

@@ -67,7 +67,7 @@ namespace Snippets.UI.ViewModels.Distributing
             {
                 _isSelected = value;
 
-                OnPropertyChanged("IsSelected");
+                RaisePropertyChanged("IsSelected");
             }
         }
 

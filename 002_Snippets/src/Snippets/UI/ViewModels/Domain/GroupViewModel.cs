@@ -43,7 +43,7 @@ namespace Snippets.UI.ViewModels.Domain
 				var ourGroupUpdated = changes.ChildLinks().Any(pair => pair.Key2 == Key) || changes.SiblingLinks().Any(pair => pair.Key2 == Key);
 
 				if (existingSnippetKeysUpdated || ourGroupUpdated)
-					ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));
+					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));
 			}
 		}
 

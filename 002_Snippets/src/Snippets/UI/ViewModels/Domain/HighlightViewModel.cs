@@ -46,7 +46,7 @@ namespace Snippets.UI.ViewModels.Domain
 
 			// Bindings are refreshed on every snapshot, even when no comment matches this key, so
 			// the dispatcher call always happens.
-			ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
 
 			if (_snippets != null)
 			{
@@ -56,7 +56,7 @@ namespace Snippets.UI.ViewModels.Domain
 				var highlightKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "Highlight" && (((o.GetData() as string) == Key) || _snippets.Any(c => c.Key == (o.GetData() as string))));
 
 				if(existingSnippetKeysUpdated || highlightKeysUpdated)
-					ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));
+					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));
 			}
 		}
 

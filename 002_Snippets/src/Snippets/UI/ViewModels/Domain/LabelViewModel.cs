@@ -50,7 +50,7 @@ namespace Snippets.UI.ViewModels.Domain
 
 			// Runs for every snapshot; UpdateBindings receives an empty sequence when nothing
 			// concerns this label.
-			ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
 
 			if (_snippets != null)
 			{
@@ -60,7 +60,7 @@ namespace Snippets.UI.ViewModels.Domain
 				var ourLabelUpdated = changes.RelatedLinks().Any(pair => pair.Key2 == Key) || changes.ParentLinks().Any(pair => pair.Key2 == Key);
 
 				if (existingSnippetKeysUpdated || ourLabelUpdated)
-					ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));
+					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));
 			}
 		}
 

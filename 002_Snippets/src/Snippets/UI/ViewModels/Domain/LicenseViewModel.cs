@@ -43,7 +43,7 @@ namespace Snippets.UI.ViewModels.Domain
 		{
 			var update = changes.Tags().Where(u => u.GetName() == Key);
 
-			ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
 		}
 
 		internal License Model

@@ -47,11 +47,11 @@ namespace Snippets.UI.ViewModels.Domain
 		{
 			var update = changes.Bookmarks().Where(u => u.GetName() == Key);
 
-			ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
 
 			// Expansion is raised separately so tree views re-read IsExpanded from the model.
 			if (changes.Bookmarks().Any(u => u.GetName() == Key && u.GetValue() == "IsExpanded"))
-				OnPropertyChanged("IsExpanded");
+				RaisePropertyChanged("IsExpanded");
 		}
 
 		internal SidebarItem Model

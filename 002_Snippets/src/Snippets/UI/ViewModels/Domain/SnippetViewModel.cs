@@ -51,8 +51,8 @@ namespace Snippets.UI.ViewModels.Domain
             var updatedEntities = changes.Attachments().Where(o => o.GetName() == Key);
             // Invoke is synchronous, so the storage thread waits until the UI has been notified.
             // Bound views must be touched on the dispatcher thread.
-            ServiceLocator.CurrentApp().GetDispatcher().Invoke(
-                new Action(() => NotifyPropertyChanged(updatedEntities.Select(o => o.PropertyName))));
+            ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(
+                new Action(() => { foreach (var name in updatedEntities.Select(o => o.PropertyName)) RaisePropertyChanged(name); }));
             
             // Related or parent link changes for this key can change which labels are linked. The
             // filter is built lazily, so there is nothing to refresh until Labels has been read.
@@ -60,7 +60,7 @@ namespace Snippets.UI.ViewModels.Domain
                 || changes.ParentLinks().Any(l => l.Key1 == Key))
             {
                 if (_labels != null)
-                    ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => _labels.Refresh()));
+                    ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _labels.Refresh()));
             }
             // Child or sibling link changes for this key can change group membership. This is
             // skipped until Groups has been read.
@@ -68,7 +68,7 @@ namespace Snippets.UI.ViewModels.Domain
                 || changes.SiblingLinks().Any(l => l.Key1 == Key))
             {
                 if (_groups != null)
-                    ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() => _groups.Refresh()));
+                    ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _groups.Refresh()));
             }
         }
 
@@ -357,7 +357,7 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 _popupWindowOrder = value;
-                NotifyPropertyChanged("PopupWindowOrder");
+                RaisePropertyChanged("PopupWindowOrder");
             }
         }
 

@@ -45,7 +45,7 @@ namespace Snippets.UI.ViewModels.Sidebar
                 return;
             }
 
-            ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() =>
+            ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
             {
                 CollectionExtensions.ReportCollectionChanged(_highlights);
             }));
@@ -72,7 +72,7 @@ namespace Snippets.UI.ViewModels.Sidebar
             set
             {
                 ServiceLocator.Resolve<SettingsStore>().SetValue(SettingKey.Sidebar_Highlights_IsExpanded, value);
-                OnPropertyChanged("IsExpanded");
+                RaisePropertyChanged("IsExpanded");
             }
         }
 

@@ -42,7 +42,7 @@ namespace Snippets.UI.ViewModels.Sidebar
                 return;
             }
 
-            ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() =>
+            ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
             {
                 CollectionExtensions.ReportCollectionChanged(_labels);
             }));
@@ -68,7 +68,7 @@ namespace Snippets.UI.ViewModels.Sidebar
             set
             {
                 ServiceLocator.Resolve<SettingsStore>().SetValue(SettingKey.Sidebar_Labels_IsExpanded, value);
-                OnPropertyChanged("IsExpanded");
+                RaisePropertyChanged("IsExpanded");
             }
         }
 

@@ -67,7 +67,7 @@ namespace Snippets.UI.ViewModels.Sidebar
                 return;
             }
 
-            ServiceLocator.CurrentApp().GetDispatcher().Invoke(new Action(() =>
+            ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
             {
                 CollectionExtensions.ReportCollectionChanged(_children);
             }));
@@ -90,7 +90,7 @@ namespace Snippets.UI.ViewModels.Sidebar
             set
             {
                 ServiceLocator.Resolve<SettingsStore>().SetValue(SettingKey.Sidebar_Library_IsExpanded, value);
-                OnPropertyChanged("IsExpanded");
+                RaisePropertyChanged("IsExpanded");
             }
         }
 

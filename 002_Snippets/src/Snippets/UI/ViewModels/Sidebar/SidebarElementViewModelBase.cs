@@ -57,7 +57,7 @@ namespace Snippets.UI.ViewModels.Sidebar
                     _isSelected = value;
                 }
 
-                OnPropertyChanged("IsSelected");
+                RaisePropertyChanged("IsSelected");
             }
         }
 
@@ -80,7 +80,7 @@ namespace Snippets.UI.ViewModels.Sidebar
                     _inEditState = value;
                 }
 
-                OnPropertyChanged("InEditState");
+                RaisePropertyChanged("InEditState");
             }
         }
     }

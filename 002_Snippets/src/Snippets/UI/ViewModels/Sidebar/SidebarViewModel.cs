@@ -77,7 +77,7 @@ namespace Snippets.UI.ViewModels.Sidebar
                 if (_selectedNode != value)
                 {
                     _selectedNode = value;
-                    OnPropertyChanged("SelectedNode");
+                    RaisePropertyChanged("SelectedNode");
                 }
             }
         }

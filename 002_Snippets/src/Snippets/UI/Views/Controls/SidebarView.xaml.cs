@@ -23,7 +23,7 @@ namespace Snippets.UI.Views.Controls
         private void SourcesSelectionChanged(Object sender, RoutedPropertyChangedEventArgs<Object> e)
         {
             var newValue = sidebarTree.SelectedItem as SidebarElementViewModelBase;
-            MainWindowViewModel mainWindowViewModel = ServiceLocator.CurrentApp().GetMainWindowViewModel();
+            MainWindowViewModel mainWindowViewModel = ServiceLocator.CurrentApp().GetMainViewModel();
             if (newValue is LibraryElementViewModel || newValue is HighlightsElementViewModel || newValue is LabelsElementViewModel)
             {
                 mainWindowViewModel.Sidebar.SelectedNode = null;
