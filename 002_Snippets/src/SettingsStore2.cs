@@ -29,7 +29,7 @@ internal sealed class SettingsStore2 : SettingsStore
 	public void Initialize()
 	{
 		dataStore = ServiceLocator.Resolve< IDataStore >();
-		IEnumerable< KeyValuePair< string, string > > rows = dataStore.Select< KeyValuePair< string, string > >( StringTable.Get( -644024384 ) );
+		IEnumerable< KeyValuePair< string, string > > rows = dataStore.QueryCommand< KeyValuePair< string, string > >( StringTable.Get( -644024384 ) );
 		// The cache is filled from the stored rows; duplicate keys in the rows would make this
 		// constructor throw.
 		primitives = new ConcurrentDictionary< string, string >( rows );
@@ -643,7 +643,7 @@ internal sealed class SettingsStore2 : SettingsStore
 	#region private void WriteStatement( string sql )
 	private void WriteStatement( string sql )
 	{
-		dataStore.Execute( new string[] { sql } );
+		dataStore.ExecuteCommands( new string[] { sql } );
 	}
 	#endregion
 }

@@ -70,7 +70,7 @@ internal sealed class SyncQueueManager : SyncTransport
 
 	public void Enqueue(params SyncQueueItem[] items)
 	{
-		_storage.SendManyRequests(new[] { new ApiCall(UpdateCommands.AddToSyncQueue, items)});
+		_storage.ExecuteCommands(new[] { new ApiCall(UpdateCommands.AddToSyncQueue, items)});
 		this.RaiseItemAdded();
 	}
 
@@ -94,7 +94,7 @@ internal sealed class SyncQueueManager : SyncTransport
 				}
 
 				var item =
-					_storage.GetData<SyncQueueItem>(UpdateCommands.SelectSingleSyncItem).Single();
+					_storage.QueryCommand<SyncQueueItem>(UpdateCommands.SelectSingleSyncItem).Single();
 				_lockId = item.ID;
 				return new SyncQueueLease(item, SuccessOperation, FailOperation);
 			}
@@ -130,7 +130,7 @@ internal sealed class SyncQueueManager : SyncTransport
 			{
 				if (_lockId != null)
 				{
-					_storage.SendManyRequests(new[] { new ApiCall(UpdateCommands.DeleteSyncItemById,
+					_storage.ExecuteCommands(new[] { new ApiCall(UpdateCommands.DeleteSyncItemById,
 					                                              new ValueBox<long>(_lockId.Value)) });
 				}
 				queueCleared = NoItemsLeft();
@@ -170,12 +170,12 @@ internal sealed class SyncQueueManager : SyncTransport
 
 	private bool NoItemsLeft()
 	{
-		return _storage.GetData<long>(UpdateCommands.SelectSyncQueueItemsCount).Single() == 0;
+		return _storage.QueryCommand<long>(UpdateCommands.SelectSyncQueueItemsCount).Single() == 0;
 	}
 
 	private void AddCreatesBeforeLinks()
 	{
-		var items = _storage.GetData<SyncQueueItem>(UpdateCommands.GetAllSyncQueueItems).ToList();
+		var items = _storage.QueryCommand<SyncQueueItem>(UpdateCommands.GetAllSyncQueueItems).ToList();
 
 		var queueContainedKeys = new HashSet<string>();
 		foreach (var item in items)
@@ -227,7 +227,7 @@ internal sealed class SyncQueueManager : SyncTransport
 			                          String.Join(",", keys, passed, inner));
 			passed += 100;
 		}
-		_storage.SendManyRequests(result);
+		_storage.ExecuteCommands(result);
 
 	}
 	#endregion

@@ -119,7 +119,7 @@ public sealed class Version060Migration : IUpgrade
 		var db = ServiceLocator.Resolve<IDataStore>();
 
 		var pairs = new Dictionary<string, string>();
-		foreach (var pair in db.GetData<KeyValuePair<string, string>>(
+		foreach (var pair in db.QueryCommand<KeyValuePair<string, string>>(
 			"SELECT s1.Key as NewKey, s2.Key as OldKey FROM Snippets as s1 JOIN Snippets as s2 ON s2.Name = s1.Name WHERE s1.Deleted = 0 AND s1.Key LIKE 'I%' AND s2.Key LIKE 'T%'"))
 		{
 			// When several rows share a key, the last one read wins because the indexer
@@ -128,7 +128,7 @@ public sealed class Version060Migration : IUpgrade
 				pairs[pair.Key] = _filters[pair.Value];
 		}
 
-		var queueItems = db.GetData<SyncQueueItem>(UpdateCommands.GetAllSyncQueueItems).ToList();
+		var queueItems = db.QueryCommand<SyncQueueItem>(UpdateCommands.GetAllSyncQueueItems).ToList();
 
 		var actionsToUpdate = new List<ApiCall>();
 		foreach (var item in queueItems)
@@ -190,6 +190,6 @@ public sealed class Version060Migration : IUpgrade
 			actionsToUpdate.Add(new ApiCall(DeleteSnippetSql, new KeyRenamePair<string, string>(oldKey, newKey)));
 		}
 
-		db.SendManyRequests(actionsToUpdate.ToArray());
+		db.ExecuteCommands(actionsToUpdate.ToArray());
 	}
 }

@@ -35,7 +35,7 @@ namespace Snippets.UI.Views
 			{
 				try
 				{
-					ServiceLocator.Resolve<IDataStore>().Initialize();
+					ServiceLocator.Resolve<IDataStore>().CompactDatabase();
 				}
 				catch (Exception e)
 				{
