@@ -8,7 +8,7 @@ internal sealed class AppVersionProvider : IVersionProvider
 		_Database = pDatabase;
 	}
 
-	public Version GetVersion()
+	public override Version GetVersion()
 	{
 		// No stored version gives 0.0; text that is not a version throws.
 		var versionText = _Database.Query<string>(String.Format(StringTable.Get(-644048907), SettingKey.App_Version)).FirstOrDefault();
@@ -19,7 +19,7 @@ internal sealed class AppVersionProvider : IVersionProvider
 		return new Version();
 	}
 
-	public string GetVersionText()
+	public override string GetVersionText()
 	{
 		return IVersionProvider.FormatVersion(GetVersion());
 	}

@@ -28,7 +28,14 @@ internal sealed class SqliteDatabase
 		// this connection.
 		string connectionString = String.Format("Data Source={0};Foreign Keys=True;", userDataDatabase.GetUserDataDatabaseFilePath());
 		_UserDataDatabaseConnection = new SQLiteConnection(connectionString);
-		_UserDataDatabaseConnection.Open();
+		try
+		{
+			_UserDataDatabaseConnection.Open();
+		}
+		catch (SQLiteException exception)
+		{
+			throw new Snippets.Database.ADOException(exception.Message, exception);
+		}
 	}
 
 	/// <summary>

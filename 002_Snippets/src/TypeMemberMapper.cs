@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-public sealed class TypeMemberMapper : Dapper.SqlMapper.ITableNameResolver {
+public sealed class TypeMemberMapper : Dapper.SqlMapper.ITypeMap {
     private readonly Type _Type;
 
     private readonly Func<Type, string, PropertyInfo> _PropertyInfo;
@@ -27,15 +27,19 @@ public sealed class TypeMemberMapper : Dapper.SqlMapper.ITableNameResolver {
         return ci;
     }
 
+    public ConstructorInfo FindExplicitConstructor() {
+        return null;
+    }
+
     /// <summary>
     /// Constructor-parameter mapping is not supported, since only the parameterless constructor is
     /// ever chosen.
     /// </summary>
-    public Dapper.SqlMapper.ITableMapResult FindConstructorParameter(ConstructorInfo cInfo, string propertyName) {
+    public Dapper.SqlMapper.IMemberMap GetConstructorParameter(ConstructorInfo cInfo, string propertyName) {
         throw new NotSupportedException();
     }
 
-    public Dapper.SqlMapper.ITableMapResult FindProperty(string propertyName) {
+    public Dapper.SqlMapper.IMemberMap GetMember(string propertyName) {
         // A null result tells Dapper that no property matches the column.
         PropertyInfo pi = _PropertyInfo.Invoke(_Type, propertyName);
         if(pi == null)

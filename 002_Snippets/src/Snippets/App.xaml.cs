@@ -127,6 +127,7 @@ namespace Snippets
             ServiceLocator.Register<EmbeddedResources, EmbeddedResourceProvider>();
             ServiceLocator.Register<AppInfo, AppInfoProvider>();
             ServiceLocator.Register<IDataStore, DatabaseInstaller>();
+            ServiceLocator.Register<IUpgradesProvider, UpgradesProvider>();
             ServiceLocator.Register<SettingsStore, SettingsStore2>();
             ServiceLocator.Register<SyncTransport, SyncQueueManager>();
             ServiceLocator.Register<LinkRepository, LinkStore>();
