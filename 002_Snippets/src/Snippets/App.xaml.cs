@@ -301,6 +301,7 @@ namespace Snippets
         /// </summary>
         protected override void OnExit(ExitEventArgs e)
         {
+            RaiseExitHandlers();
             ServiceLocator.Resolve<SnippetUsageTracker>().Stop();
             ServiceLocator.Resolve<UserInfoProvider>().Stop();
             ServiceLocator.Resolve<DistributingFeature>().Disable();

@@ -54,7 +54,7 @@ namespace Snippets.UI.Views
 			try
 			{
 				this.SaveSettings();
-				StreamResourceInfo streamResourceInfo = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,/Snippets;component/Resources/small-loading.gif"));
+				StreamResourceInfo streamResourceInfo = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Snippets;component/Resources/small-loading.gif"));
 				if (streamResourceInfo != null)
 				{
 					var image = System.Drawing.Image.FromStream(streamResourceInfo.Stream);
