@@ -177,7 +177,7 @@ internal sealed partial class DialogService : ServiceBase
 
     public string PickSaveLocation(string defaultFileName)
     {
-        var startDir = ServiceLocator.Resolve<SettingsStore>().GetLastExportPath();
+        var startDir = ServiceLocator.Resolve<SettingsStore>().UiSnippetsExportFolder;
         // Falls back to the desktop when no folder was saved or the saved folder no longer exists.
         if (String.IsNullOrEmpty(startDir) || !Directory.Exists(startDir))
         {
@@ -191,7 +191,7 @@ internal sealed partial class DialogService : ServiceBase
         dialog.FileName = defaultFileName;
         if (dialog.ShowDialog(Application.Current.MainWindow) == true) {
             // Only a confirmed choice updates the remembered folder.
-            ServiceLocator.Resolve<SettingsStore>().SetLastExportPath(Path.GetDirectoryName(dialog.FileName));
+            ServiceLocator.Resolve<SettingsStore>().UiSnippetsExportFolder = Path.GetDirectoryName(dialog.FileName);
             return dialog.FileName;
         }
 

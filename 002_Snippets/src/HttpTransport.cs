@@ -109,13 +109,13 @@ internal sealed class HttpTransport
                 {
                     if (apiError.ApiError == ApiErrorEnum.NotAuthenticated)
                     {
-                        settingsStore.AccessToken = null;
+                        settingsStore.SyncAccessToken = null;
                     }
 
                     if (apiError.ApiError == ApiErrorEnum.ApiVersionError)
                     {
                         DialogService.GetInstance().ShowWarning();
-                        settingsStore.SyncEnabled = false;
+                        settingsStore.SyncIsEnabled = false;
                     }
                 }
 

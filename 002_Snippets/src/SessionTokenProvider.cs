@@ -27,15 +27,15 @@ internal sealed class SessionTokenProvider : RequestFactory
 		lock (_authCookieValueLockObject)
 		{
 			// A cached token is returned without contacting the server.
-			if (!string.IsNullOrEmpty(ServiceLocator.Resolve<SettingsStore>().GetAuthTokenValue()))
+			if (!string.IsNullOrEmpty(ServiceLocator.Resolve<SettingsStore>().SyncAccessToken))
 			{
-				return OAuthToken.Parse(ServiceLocator.Resolve<SettingsStore>().GetAuthTokenValue());
+				return OAuthToken.Parse(ServiceLocator.Resolve<SettingsStore>().SyncAccessToken);
 			}
 			// A stored access token without a valid cookie resets the login and turns sync off.
-			if (ServiceLocator.Resolve<SettingsStore>().Contains(SettingKey.Sync_AccessToken) && !_cookieProvider.HasCorrectCookie())
+			if (ServiceLocator.Resolve<SettingsStore>().IsExists(SettingKey.Sync_AccessToken) && !_cookieProvider.HasCorrectCookie())
 			{
 				_cookieProvider.ResetLogin();
-				ServiceLocator.Resolve<SettingsStore>().MarkSynchronizationSetup(false);
+				ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled = false;
 				throw new UserAuthenticationException("Cookie cannot be check on server");
 			}
 			// Retries for as long as ResetWithException returns true. An API version error is
@@ -47,7 +47,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 					var cookie = GenerateCookieFromInner();
 					if (cookie != null)
 					{
-						ServiceLocator.Resolve<SettingsStore>().SetAuthTokenValue(cookie.ToString());
+						ServiceLocator.Resolve<SettingsStore>().SyncAccessToken = cookie.ToString();
 						ServiceLocator.Resolve<BackgroundWorker2>().CheckUploadActive();
 						return cookie;
 					}
@@ -64,7 +64,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 					if (!_cookieProvider.ResetWithException(ex.Message))
 					{
 						_cookieProvider.ResetLogin();
-						ServiceLocator.Resolve<SettingsStore>().MarkSynchronizationSetup(false);
+						ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled = false;
 						throw;
 					}
 				}
@@ -74,7 +74,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 					if (!_cookieProvider.ResetWithException("cookieGeneration"))
 					{
 						_cookieProvider.ResetLogin();
-						ServiceLocator.Resolve<SettingsStore>().MarkSynchronizationSetup(false);
+						ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled = false;
 						throw;
 					}
 				}

@@ -616,6 +616,37 @@ internal sealed class SettingsStore2 : SettingsStore
 	}
 	#endregion
 
+	#region public bool HasAccount()
+	public bool HasAccount()
+	{
+		return !String.IsNullOrEmpty( SyncAccessToken ) || SyncUserId != 0;
+	}
+	#endregion
+	#region public void SetIncludeCrashData( bool value )
+	public void SetIncludeCrashData( bool value )
+	{
+		SetBool( SettingKey.App_IncludeCrashData, value );
+	}
+	#endregion
+	#region public bool __nf620bd0cfe774ae6ce3e4e31()
+	public bool __nf620bd0cfe774ae6ce3e4e31()
+	{
+		return SyncIsEnabled;
+	}
+	#endregion
+	#region public void __nd49261705e0292830edab85c( int userId )
+	public void __nd49261705e0292830edab85c( int userId )
+	{
+		SyncUserId = userId;
+	}
+	#endregion
+	#region public void __nc454d59deb52bc7ac17d2df2( string email )
+	public void __nc454d59deb52bc7ac17d2df2( string email )
+	{
+		SyncUserEMail = email;
+	}
+	#endregion
+
 	#region private void OnFieldUpdated( SettingKey field )
 	/// <summary>
 	/// Copying the delegate first keeps a handler that unsubscribes on another thread from causing

@@ -19,41 +19,41 @@ internal sealed class SnippetsTableLayout
 
 		var state = new TableLayoutState();
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Sort_IsLocked))
-			state.sortLockedIndex = settings.GetInt(SettingKey.UI_SnippetsTable_Sort_IsLocked);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Sort_IsLocked))
+			state.sortLockedIndex = settings.UiSnippetsTableSortIsLocked;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Sort_IsStarred))
-			state.sortStarredIndex = settings.GetInt(SettingKey.UI_SnippetsTable_Sort_IsStarred);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Sort_IsStarred))
+			state.sortStarredIndex = settings.UiSnippetsTableSortIsStarred;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Sort_Name))
-			state.sortNameIndex = settings.GetInt(SettingKey.UI_SnippetsTable_Sort_Name);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Sort_Name))
+			state.sortNameIndex = settings.UiSnippetsTableSortName;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Sort_Highlight_Name))
-			state.sortHighlightIndex = settings.GetInt(SettingKey.UI_SnippetsTable_Sort_Highlight_Name);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Sort_Highlight_Name))
+			state.sortHighlightIndex = settings.UiSnippetsTableSortHighlightName;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Sort_DateAdded))
-			state.sortDateIndex = settings.GetInt(SettingKey.UI_SnippetsTable_Sort_DateAdded);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Sort_DateAdded))
+			state.sortDateIndex = settings.UiSnippetsTableSortDateAdded;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Sort_CodeLength))
-			state.sortLengthIndex = settings.GetInt(SettingKey.UI_SnippetsTable_Sort_CodeLength);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Sort_CodeLength))
+			state.sortLengthIndex = settings.UiSnippetsTableSortCodeLength;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Visible_IsLocked))
-			state.visibleLocked = settings.GetBool(SettingKey.UI_SnippetsTable_Visible_IsLocked, state.visibleLocked);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Visible_IsLocked))
+			state.visibleLocked = settings.UiSnippetsTableVisibleIsLocked;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Visible_IsStarred))
-			state.visibleStarred = settings.GetBool(SettingKey.UI_SnippetsTable_Visible_IsStarred, state.visibleStarred);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Visible_IsStarred))
+			state.visibleStarred = settings.UiSnippetsTableVisibleIsStarred;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Visible_Name))
-			state.visibleName = settings.GetBool(SettingKey.UI_SnippetsTable_Visible_Name, state.visibleName);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Visible_Name))
+			state.visibleName = settings.UiSnippetsTableVisibleName;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Visible_Highlight_Name))
-			state.visibleHighlight = settings.GetBool(SettingKey.UI_SnippetsTable_Visible_Highlight_Name, state.visibleHighlight);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Visible_Highlight_Name))
+			state.visibleHighlight = settings.UiSnippetsTableVisibleHighlightName;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Visible_DateAdded))
-			state.visibleDate = settings.GetBool(SettingKey.UI_SnippetsTable_Visible_DateAdded, state.visibleDate);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Visible_DateAdded))
+			state.visibleDate = settings.UiSnippetsTableVisibleDateAdded;
 
-		if (settings.Contains(SettingKey.UI_SnippetsTable_Visible_CodeLength))
-			state.visibleLength = settings.GetBool(SettingKey.UI_SnippetsTable_Visible_CodeLength, state.visibleLength);
+		if (settings.IsExists(SettingKey.UI_SnippetsTable_Visible_CodeLength))
+			state.visibleLength = settings.UiSnippetsTableVisibleCodeLength;
 
 		PutState(state);
 	}
@@ -62,50 +62,50 @@ internal sealed class SnippetsTableLayout
 	{
 		var settings = ServiceLocator.Resolve<SettingsStore>();
 
-		settings.Contains(SettingKey.UI_SnippetsTable_Sort_IsLocked);
-		settings.Contains(SettingKey.UI_SnippetsTable_Sort_IsStarred);
-		settings.Contains(SettingKey.UI_SnippetsTable_Sort_Name);
-		settings.Contains(SettingKey.UI_SnippetsTable_Sort_Highlight_Name);
-		settings.Contains(SettingKey.UI_SnippetsTable_Sort_DateAdded);
-		settings.Contains(SettingKey.UI_SnippetsTable_Sort_CodeLength);
+		settings.Delete(SettingKey.UI_SnippetsTable_Sort_IsLocked);
+		settings.Delete(SettingKey.UI_SnippetsTable_Sort_IsStarred);
+		settings.Delete(SettingKey.UI_SnippetsTable_Sort_Name);
+		settings.Delete(SettingKey.UI_SnippetsTable_Sort_Highlight_Name);
+		settings.Delete(SettingKey.UI_SnippetsTable_Sort_DateAdded);
+		settings.Delete(SettingKey.UI_SnippetsTable_Sort_CodeLength);
 
 		var state = GetState();
 
 		if (state.sortLockedIndex.HasValue)
-			settings.SetInt(SettingKey.UI_SnippetsTable_Sort_IsLocked, state.sortLockedIndex.Value);
+			settings.UiSnippetsTableSortIsLocked = state.sortLockedIndex.Value;
 
 		if (state.sortStarredIndex.HasValue)
-			settings.SetInt(SettingKey.UI_SnippetsTable_Sort_IsStarred, state.sortStarredIndex.Value);
+			settings.UiSnippetsTableSortIsStarred = state.sortStarredIndex.Value;
 
 		if (state.sortNameIndex.HasValue)
-			settings.SetInt(SettingKey.UI_SnippetsTable_Sort_Name, state.sortNameIndex.Value);
+			settings.UiSnippetsTableSortName = state.sortNameIndex.Value;
 
 		if (state.sortHighlightIndex.HasValue)
-			settings.SetInt(SettingKey.UI_SnippetsTable_Sort_Highlight_Name, state.sortHighlightIndex.Value);
+			settings.UiSnippetsTableSortHighlightName = state.sortHighlightIndex.Value;
 
 		if (state.sortDateIndex.HasValue)
-			settings.SetInt(SettingKey.UI_SnippetsTable_Sort_DateAdded, state.sortDateIndex.Value);
+			settings.UiSnippetsTableSortDateAdded = state.sortDateIndex.Value;
 
 		if (state.sortLengthIndex.HasValue)
-			settings.SetInt(SettingKey.UI_SnippetsTable_Sort_CodeLength, state.sortLengthIndex.Value);
+			settings.UiSnippetsTableSortCodeLength = state.sortLengthIndex.Value;
 
 		if (state.visibleLocked.HasValue)
-			settings.SetBool(SettingKey.UI_SnippetsTable_Visible_IsLocked, state.visibleLocked.Value);
+			settings.UiSnippetsTableVisibleIsLocked = state.visibleLocked.Value;
 
 		if (state.visibleStarred.HasValue)
-			settings.SetBool(SettingKey.UI_SnippetsTable_Visible_IsStarred, state.visibleStarred.Value);
+			settings.UiSnippetsTableVisibleIsStarred = state.visibleStarred.Value;
 
 		if (state.visibleName.HasValue)
-			settings.SetBool(SettingKey.UI_SnippetsTable_Visible_Name, state.visibleName.Value);
+			settings.UiSnippetsTableVisibleName = state.visibleName.Value;
 
 		if (state.visibleHighlight.HasValue)
-			settings.SetBool(SettingKey.UI_SnippetsTable_Visible_Highlight_Name, state.visibleHighlight.Value);
+			settings.UiSnippetsTableVisibleHighlightName = state.visibleHighlight.Value;
 
 		if (state.visibleDate.HasValue)
-			settings.SetBool(SettingKey.UI_SnippetsTable_Visible_DateAdded, state.visibleDate.Value);
+			settings.UiSnippetsTableVisibleDateAdded = state.visibleDate.Value;
 
 		if (state.visibleLength.HasValue)
-			settings.SetBool(SettingKey.UI_SnippetsTable_Visible_CodeLength, state.visibleLength.Value);
+			settings.UiSnippetsTableVisibleCodeLength = state.visibleLength.Value;
 	}
 
 	private TableLayoutState GetState()

@@ -35,20 +35,20 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 
 		// Local changes are queued only after the first synchronization has happened; until then
 		// the setting-change handler turns queuing on.
-		if (ServiceLocator.Resolve<SettingsStore>().IsFirstSynchronizationOccured())
+		if (ServiceLocator.Resolve<SettingsStore>().SyncIsFirstSynchronizationOccured)
 			_queueBuilder.Subscribe();
 
 		//Setup event handlers
 		ServiceLocator.CurrentApp().AddExitHandler(WakeWorkers);
-		ServiceLocator.Resolve<SettingsStore>().AddSettingChangedHandler(OnSettingChanged);
+		ServiceLocator.Resolve<SettingsStore>().FieldUpdated += OnSettingChanged;
 		ServiceLocator.Resolve<SyncTransport>().AddQueueChangedHandler(OnQueueChanged);
 
 		//If synchronization is enabled then start it now.
-		if (ServiceLocator.Resolve<SettingsStore>().IsSyncEnabled())
+		if (ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled)
 			_queueWorker.Start();
 		// The download worker also starts when there is no account yet, while the queue worker
 		// needs sync enabled.
-		if (ServiceLocator.Resolve<SettingsStore>().IsSyncEnabled() || !ServiceLocator.Resolve<SettingsStore>().HasAccount())
+		if (ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled || !ServiceLocator.Resolve<SettingsStore>().HasAccount())
 			_downloadWorker.Start();
 	}
 
@@ -58,7 +58,7 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 		_queueBuilder.Unsubscribe();
 		_queueBuilder.Dispose();
 		ServiceLocator.CurrentApp().RemoveExitHandler(WakeWorkers);
-		ServiceLocator.Resolve<SettingsStore>().RemoveSettingChangedHandler(OnSettingChanged);
+		ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= OnSettingChanged;
 		ServiceLocator.Resolve<SyncTransport>().RemoveQueueChangedHandler(OnQueueChanged);
 		ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(_storageUpdater);
 
@@ -88,7 +88,7 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 	{
 		if (key == SettingKey.Sync_IsEnabled)
 		{
-			bool enabled = ServiceLocator.Resolve<SettingsStore>().IsSyncEnabled();
+			bool enabled = ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled;
 			if (enabled)
 			{
 				_queueWorker.Start();
@@ -109,7 +109,7 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 	{
 		// The queue worker is woken only when it runs and the first synchronization has happened,
 		// so queued changes wait otherwise.
-		if (ServiceLocator.Resolve<SettingsStore>().IsFirstSynchronizationOccured() && _queueWorker.IsRunning())
+		if (ServiceLocator.Resolve<SettingsStore>().SyncIsFirstSynchronizationOccured && _queueWorker.IsRunning())
 		{
 			_queueWorker.Wake();
 		}

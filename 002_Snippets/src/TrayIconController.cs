@@ -33,13 +33,13 @@ internal sealed class TrayIconController : TrayIconBase
 
         _MyLastHWND = IntPtr.Zero;
 
-        UpdateVisibility(ServiceLocator.Resolve<SettingsStore>().GetTaskbarTrayVisibility());
-        ServiceLocator.Resolve<SettingsStore>().TaskbarTrayVisibilityChanged += OnTaskbarTrayVisibilityChanged;
+        UpdateVisibility(ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility);
+        ServiceLocator.Resolve<SettingsStore>().FieldUpdated += OnTaskbarTrayVisibilityChanged;
     }
 
     public void Stop()
     {
-        ServiceLocator.Resolve<SettingsStore>().TaskbarTrayVisibilityChanged -= OnTaskbarTrayVisibilityChanged;
+        ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= OnTaskbarTrayVisibilityChanged;
         _MyTrayIcon.Visible = false;
     }
 
@@ -47,7 +47,7 @@ internal sealed class TrayIconController : TrayIconBase
     {
         if (option != SettingKey.UI_TaskbarTrayVisibility) return;
 
-        TaskbarTrayVisibilityEnum newVis = ServiceLocator.Resolve<SettingsStore>().GetTaskbarTrayVisibility();
+        TaskbarTrayVisibilityEnum newVis = ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility;
 
         UpdateVisibility(newVis);
     }
@@ -172,7 +172,7 @@ internal sealed class TrayIconController : TrayIconBase
         root.Header = StringConsts.MY_TRAY_RECENT_ITEMS;
         root.Icon = CreateImageForMenu(StringConsts.MY_TRAY_RECENT_ICON);
 
-        int maxCount = ServiceLocator.Resolve<SettingsStore>().GetMaxRecentlyUsedCount();
+        int maxCount = ServiceLocator.Resolve<SettingsStore>().UiAssistantMaxRecentItems;
 
         // Snippets never used (null date) are left out; the newest come first, capped at the
         // configured count, so a count of 0 gives a disabled menu.
@@ -195,7 +195,7 @@ internal sealed class TrayIconController : TrayIconBase
     /// </summary>
     private List<MenuItem> BuildMySidebar()
     {
-        string currKey = ServiceLocator.Resolve<SettingsStore>().GetMySidebarCurrentKey();
+        string currKey = ServiceLocator.Resolve<SettingsStore>().UiAssistantRootItemKey;
         if (currKey == string.Empty) currKey = null;
 
         SidebarItem groupModel = null;

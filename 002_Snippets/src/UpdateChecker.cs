@@ -79,7 +79,7 @@ internal sealed class UpdateChecker : IUpdateChecker
     {
         try
         {
-            DateTime lastCheckDate = ServiceLocator.Resolve<SettingsStore>().GetEmbeddedDistributorLastUpdateCheckDate();
+            DateTime lastCheckDate = ServiceLocator.Resolve<SettingsStore>().DistributingLastUpdatesCheck;
             if (lastCheckDate == DateTime.MinValue ||
                 (DateTime.Today - lastCheckDate.Date) >= DefaultSettings.NEW_DAY_TIMER_INTERVAL)
             {
@@ -87,7 +87,7 @@ internal sealed class UpdateChecker : IUpdateChecker
 
                 // The date is stored only after a check without exception, so a failed check is
                 // retried on the next tick.
-                ServiceLocator.Resolve<SettingsStore>().SetEmbeddedDistributorLastUpdateCheckDate(DateTime.Now);
+                ServiceLocator.Resolve<SettingsStore>().DistributingLastUpdatesCheck = DateTime.Now;
             }
         }
         catch (Exception ex)

@@ -129,6 +129,7 @@ namespace Snippets
             ServiceLocator.Register<IDataStore, DatabaseInstaller>();
             ServiceLocator.Register<IUpgradesProvider, UpgradesProvider>();
             ServiceLocator.Register<SettingsStore, SettingsStore2>();
+            ServiceLocator.Register<PasteSettings, PasteSettings>();
             ServiceLocator.Register<SyncTransport, SyncQueueManager>();
             ServiceLocator.Register<LinkRepository, LinkStore>();
             ServiceLocator.Register<IInstallerService, InstallerService>();
@@ -185,7 +186,7 @@ namespace Snippets
                     // all read from it.
                     dataStore.Run();
 
-                    ServiceLocator.Resolve<SettingsStore>().Load();
+                    ServiceLocator.Resolve<SettingsStore>().Initialize();
 
                     ServiceLocator.Resolve<SyncTransport>().Initialize();
 
@@ -271,7 +272,7 @@ namespace Snippets
             ServiceLocator.Resolve<UpdateSource>().Start();
             ServiceLocator.Resolve<IGlobalKeyEventService>().LoadSettingsAndAttachKeyEvents();
             ServiceLocator.Resolve<IGlobalClipboardService>().LoadSettingsAndAttachClipboards();
-            ServiceLocator.Resolve<SettingsStore>().SyncIsUserAskedAboutSynchronization(true);
+            ServiceLocator.Resolve<SettingsStore>().SyncIsUserAskedAboutSynchronization = true;
             // The user info and distributor start-ups may block, so they run off the UI thread and
             // are not awaited.
             Task.Factory.StartNew(() => ServiceLocator.Resolve<UserInfoProvider>().Start());
@@ -283,7 +284,7 @@ namespace Snippets
             if (e.Args.Length > 0)
                 HandleStartupFiles(e.Args);
 
-            if (!ServiceLocator.Resolve<SettingsStore>().IsStartupWindowDisabled())
+            if (!ServiceLocator.Resolve<SettingsStore>().InstallSuppressDefaultSnippetsGenerationWindow)
             {
                 StartUpWindow startUpWindow = new StartUpWindow
                                             {
@@ -312,7 +313,7 @@ namespace Snippets
             // Assumes OnStartup got far enough to set the view model; otherwise this is a null
             // reference.
             GetMainViewModel().Dispose();
-            ServiceLocator.Resolve<SettingsStore>().IsStartupWindowDisabled();
+            ServiceLocator.Resolve<SettingsStore>().Flush();
             ServiceLocator.Resolve<IDataStore>().Dispose();
 
             Logger.DebugText("\n\n");

@@ -55,12 +55,12 @@ namespace Snippets.UI.ViewModels
 			_copyCodeCommand = new CopyCodeAction(this);
 			_distributorLocalInstallCommand = new DistributorInstallationsCommand(this);
 
-            ServiceLocator.Resolve<SettingsStore>().MetaItemChanged += new Action<SettingKey>(Meta_MetaItemChanged);
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated += new Action<SettingKey>(Meta_MetaItemChanged);
 
 			// The stored integers are cast straight to the enums. A stored value outside either
 			// enum leaves both view fields unset, so SetSnippetsViews builds no view.
-			_detailedView = (DetailedViewEnum)ServiceLocator.Resolve<SettingsStore>().DetailedView;
-			_snippetsView = (SnippetsViewEnum)ServiceLocator.Resolve<SettingsStore>().AllSnippetsView;
+			_detailedView = (DetailedViewEnum)ServiceLocator.Resolve<SettingsStore>().UiInspectorViewMode;
+			_snippetsView = (SnippetsViewEnum)ServiceLocator.Resolve<SettingsStore>().UiSnippetsViewMode;
 
 			_groupedAndSortedHighlightsView = new ListCollectionView((IList)_domainViewModelsContainer.HighlightsContainer.Highlights);
 			// The view is grouped by IsAdded and sorted by IsAdded first, so each group's items
@@ -82,14 +82,14 @@ namespace Snippets.UI.ViewModels
 		{
 			// Current view choices are written back to settings before anything is torn down. The
 			// grid's column layout is saved while the grid is still active.
-			ServiceLocator.Resolve<SettingsStore>().DetailedView = (int)DetailedView;
-			ServiceLocator.Resolve<SettingsStore>().AllSnippetsView = (int)SnippetsView;
+			ServiceLocator.Resolve<SettingsStore>().UiInspectorViewMode = (int)DetailedView;
+			ServiceLocator.Resolve<SettingsStore>().UiSnippetsViewMode = (int)SnippetsView;
 			if (SnippetsView == SnippetsViewEnum.Grid)
 				ViewFeedback.SaveSnippetsGridColumnSettings();
             // Teardown runs roughly in the reverse order of construction. The storage updater is
             // unsubscribed and removed last, after the containers built on it are disposed.
             UnsubscribeFromSnippetsCollection();
-            ServiceLocator.Resolve<SettingsStore>().MetaItemChanged -= new Action<SettingKey>(Meta_MetaItemChanged);
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= new Action<SettingKey>(Meta_MetaItemChanged);
 			_sidebarViewModel.PropertyChanged -= SidebarViewModel_PropertyChanged;
 			_sidebarViewModel.Dispose();
 			_domainViewModelsContainer.Dispose();
@@ -105,7 +105,7 @@ namespace Snippets.UI.ViewModels
 			{
 				// A new FontFamily is built from the stored font name on each read, so a font
 				// change shows up after the CodeEditorFont notification.
-				return new FontFamily(ServiceLocator.Resolve<SettingsStore>().UI_CodeEditor_FontName);
+				return new FontFamily(ServiceLocator.Resolve<SettingsStore>().UiCodeEditorFontName);
 			}
 		}
 
@@ -113,7 +113,7 @@ namespace Snippets.UI.ViewModels
 		{
 			get
 			{
-				return ServiceLocator.Resolve<SettingsStore>().UI_CodeEditor_FontSize;
+				return ServiceLocator.Resolve<SettingsStore>().UiCodeEditorFontSize;
 			}
 		}
 
@@ -121,13 +121,13 @@ namespace Snippets.UI.ViewModels
 		{
 			get
 			{
-				return ServiceLocator.Resolve<SettingsStore>().UI_CodeEditor_WordWrap;
+				return ServiceLocator.Resolve<SettingsStore>().UiCodeEditorWordWrap;
 			}
 			set
 			{
 				// The value is written to the settings store. The store's own change event may
 				// also raise this notification, in addition to the explicit raise below.
-				ServiceLocator.Resolve<SettingsStore>().UI_CodeEditor_WordWrap = value;
+				ServiceLocator.Resolve<SettingsStore>().UiCodeEditorWordWrap = value;
 				RaisePropertyChanged("CodeEditorWordWrap");
 			}
 		}
@@ -136,7 +136,7 @@ namespace Snippets.UI.ViewModels
 		{
 			get
 			{
-				return ServiceLocator.Resolve<SettingsStore>().UI_CodeEditor_Theme;
+				return ServiceLocator.Resolve<SettingsStore>().UiCodeEditorTheme;
 			}
 		}
 

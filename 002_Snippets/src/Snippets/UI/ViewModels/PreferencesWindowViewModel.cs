@@ -58,16 +58,16 @@ namespace Snippets.UI.ViewModels
 
             _saveOptionsCommand = new SaveOptionsAction(this, uiUpdater);
 
-            _syncEnabled = meta.GetBoolean(SettingKey.Sync_Enabled);
-            _taskbarTrayVisibility = meta.GetEnum<TaskbarTrayVisibilityEnum>(SettingKey.UI_TaskTrayVisibility);
-            _maxRecentItems = meta.GetInt(SettingKey.UI_MaxRecentItems);
-            _newSnippetHotKey = meta.GetHotKey(SettingKey.GlobalHotKey_NewSnippet);
-            _popupSearchHotKey = meta.GetHotKey(SettingKey.GlobalHotKey_PopupSearch);
+            _syncEnabled = meta.SyncIsEnabled;
+            _taskbarTrayVisibility = meta.UiTaskbarTrayVisibility;
+            _maxRecentItems = meta.UiAssistantMaxRecentItems;
+            _newSnippetHotKey = meta.UiHotKeysNewSnippet;
+            _popupSearchHotKey = meta.UiHotKeysPopupSearch;
             // Without a stored sync time, LastSyncTime stays null and the dialog shows no text for
             // it.
-            if (meta.HasKey(SettingKey.Sync_LastSyncTime))
+            if (meta.IsExists(SettingKey.Sync_LastSyncTime))
             {
-                SetLastSyncTime(meta.GetLong(SettingKey.Sync_LastSyncTime));
+                SetLastSyncTime(meta.SyncLastSyncTime);
             }
 
             // This must run before anything reads AssistantSelectedItem. It sets both the
@@ -79,20 +79,19 @@ namespace Snippets.UI.ViewModels
                 .ToList();
 
             _selectedFont = FontFinder
-                .FindFontFamily(meta.GetString(SettingKey.Preferences_Editor_FontFamilyName));
-            _fontSize = meta.GetDouble(SettingKey.Preferences_Editor_FontSize);
-            _wordWrap = meta.GetBoolean(SettingKey.Preferences_Editor_WordWrap);
+                .FindFontFamily(meta.UiCodeEditorFontName);
+            _fontSize = meta.UiCodeEditorFontSize;
+            _wordWrap = meta.UiCodeEditorWordWrap;
             // First throws InvalidOperationException if no theme in the fixed Themes list matches
             // the stored base and colour names. An unknown or renamed stored theme therefore stops
             // the dialog from opening.
             _theme = Themes.First(
                 th =>
-                th.BaseName == meta.GetString(SettingKey.Preferences_Editor_BaseThemeName) &&
-                th.ColorName == meta.GetString(SettingKey.Preferences_Editor_ColorThemeName));
+                th.ColorName == meta.UiCodeEditorTheme);
 
-            _proxyUsing = meta.GetEnum<ProxyUsingEnum>(SettingKey.Sync_ProxyUsing);
-            _manualProxyAddress = meta.GetString(SettingKey.Sync_ManualProxyAddress);
-            _manualProxyPort = meta.GetInt(SettingKey.Sync_ManualProxyPort);
+            _proxyUsing = meta.SyncProxyUsing;
+            _manualProxyAddress = meta.SyncManualProxyAddress;
+            _manualProxyPort = meta.SyncManualProxyPort;
             
             // User details are fetched only when sync is on. Otherwise UserName, UserEmail,
             // IsPremium and UserAvatar keep their defaults.
@@ -103,7 +102,7 @@ namespace Snippets.UI.ViewModels
 
             // The store holds a reference to this handler after subscribing, and nothing here
             // unsubscribes. Each dialog instance stays reachable for as long as the store lives.
-            meta.MetaItemChanged += Meta_MetaItemChanged;
+            meta.FieldUpdated += Meta_MetaItemChanged;
         }
 
         /// <summary>
@@ -117,7 +116,7 @@ namespace Snippets.UI.ViewModels
                 return;
             }
 
-            SetLastSyncTime(ServiceLocator.Resolve<SettingsStore>().GetLong(SettingKey.Sync_LastSyncTime));
+            SetLastSyncTime(ServiceLocator.Resolve<SettingsStore>().SyncLastSyncTime);
         }
 
         /// <summary>
@@ -337,7 +336,7 @@ namespace Snippets.UI.ViewModels
         /// </summary>
         private void FillAssistantTree()
         {
-            var lastSelectedRootKey = ServiceLocator.Resolve<SettingsStore>().GetString(SettingKey.Assistant_RootParentKey);
+            var lastSelectedRootKey = ServiceLocator.Resolve<SettingsStore>().UiAssistantRootItemKey;
             var result = new List<AssistantSelectionItem>();
             var root = new AssistantSelectionItem(null, "[root]", 0);
             result.Add(root);

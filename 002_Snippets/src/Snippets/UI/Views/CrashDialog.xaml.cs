@@ -82,7 +82,7 @@ namespace Snippets.UI.Views
 
 			try
 			{
-				num = ServiceLocator.Resolve<SettingsStore>().GetUserID();
+				num = ServiceLocator.Resolve<SettingsStore>().SyncUserId;
 			}
 			catch
 			{

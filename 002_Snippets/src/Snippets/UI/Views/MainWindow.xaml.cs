@@ -57,8 +57,8 @@ namespace Snippets.UI.Views
             RestoreSettings();
             // This subscription is removed in OnWindowClosed, so the settings store does not keep
             // holding the closed window.
-            ServiceLocator.Resolve<SettingsStore>().SettingChanged += MainPropertyChanged;
-            this.ManageApplicationTaskbarPresence(ServiceLocator.Resolve<SettingsStore>().TaskbarTrayVisibility);
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated += MainPropertyChanged;
+            this.ManageApplicationTaskbarPresence(ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility);
         }
 
         private void OpenHomePageClick(object sender, RoutedEventArgs e)
@@ -77,7 +77,7 @@ namespace Snippets.UI.Views
             // after it and is only logged.
             try
             {
-                ServiceLocator.Resolve<SettingsStore>().SettingChanged -= MainPropertyChanged;
+                ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= MainPropertyChanged;
 
                 // Save runs before the behaviors are disposed, while the grid sizes can still be
                 // read.
@@ -141,30 +141,30 @@ namespace Snippets.UI.Views
 
             // Left and Top are checked together, so a window saved on a screen that is gone opens
             // at its default spot.
-            double left = ValidOrDefault(settings.MainWindowLeft, this.Left);
-            double top = ValidOrDefault(settings.MainWindowTop, this.Top);
+            double left = ValidOrDefault(settings.UiMainWindowLeft, this.Left);
+            double top = ValidOrDefault(settings.UiMainWindowTop, this.Top);
             if (IsValidPosition(left, top))
             {
                 this.Left = left;
                 this.Top = top;
             }
-            this.Width = ValidOrDefault(settings.MainWindowWidth, this.Width);
-            this.Height = ValidOrDefault(settings.MainWindowHeight, this.Height);
+            this.Width = ValidOrDefault(settings.UiMainWindowWidth, this.Width);
+            this.Height = ValidOrDefault(settings.UiMainWindowHeight, this.Height);
             // The stored integer is cast straight to WindowState. SaveSettings never stores
             // Minimized.
-            this.WindowState = (WindowState)settings.MainWindowState;
+            this.WindowState = (WindowState)settings.UiMainWindowState;
 
-            SidebarGrid.ColumnDefinitions[0].Width = new GridLength(ValidOrDefault(settings.MainWindowGridSidebarColWidth, SidebarGrid.ColumnDefinitions[0].Width.Value), GridUnitType.Pixel);
+            SidebarGrid.ColumnDefinitions[0].Width = new GridLength(ValidOrDefault(settings.UiSidebarWidth, SidebarGrid.ColumnDefinitions[0].Width.Value), GridUnitType.Pixel);
             // Only the view that is showing gets a fixed size and minimum. The other one stays
             // Auto, as the Prepare methods leave it.
             if (ViewModel.SnippetsView == SnippetsViewEnum.Table)
             {
-                DetailsLayoutGrid.RowDefinitions[0].Height = new GridLength(ValidOrDefault(settings.MainWindowGridSearchBarIconsRowHeight, SearchBarIconsRowHeightDefault), GridUnitType.Pixel);
+                DetailsLayoutGrid.RowDefinitions[0].Height = new GridLength(ValidOrDefault(settings.UiSnippetsTableHeight, SearchBarIconsRowHeightDefault), GridUnitType.Pixel);
                 DetailsLayoutGrid.RowDefinitions[0].MinHeight = SearchBarIconsRowHeightMin;
             }
             else if (ViewModel.SnippetsView == SnippetsViewEnum.List)
             {
-                SidebarGrid.ColumnDefinitions[2].Width = new GridLength(ValidOrDefault(settings.MainWindowGridSnippetDetailsColWidth, SnippetListColWidthDefault), GridUnitType.Pixel);
+                SidebarGrid.ColumnDefinitions[2].Width = new GridLength(ValidOrDefault(settings.UiSnippetsListWidth, SnippetListColWidthDefault), GridUnitType.Pixel);
                 SidebarGrid.ColumnDefinitions[2].MinWidth = SnippetListColWidthMin;
             }
         }
@@ -174,20 +174,20 @@ namespace Snippets.UI.Views
         {
             SettingsStore settings = ServiceLocator.Resolve<SettingsStore>();
             
-            settings.MainWindowLeft = this.Left;
-            settings.MainWindowTop = this.Top;
-            settings.MainWindowWidth = this.Width;
-            settings.MainWindowHeight = this.Height;
+            settings.UiMainWindowLeft = this.Left;
+            settings.UiMainWindowTop = this.Top;
+            settings.UiMainWindowWidth = this.Width;
+            settings.UiMainWindowHeight = this.Height;
             // A minimized state is not stored, so the next start never opens minimized.
             if (this.WindowState != WindowState.Minimized)
-                settings.MainWindowState = (int)this.WindowState;
-            settings.MainWindowGridSidebarColWidth = SidebarGrid.ColumnDefinitions[0].Width.Value;
+                settings.UiMainWindowState = (int)this.WindowState;
+            settings.UiSidebarWidth = SidebarGrid.ColumnDefinitions[0].Width.Value;
             // Each size is saved only while its view is shown; a hidden view's value was already
             // saved by the Prepare methods when it was hidden.
             if (ViewModel.SnippetsView == SnippetsViewEnum.Table)
-                settings.MainWindowGridSearchBarIconsRowHeight = DetailsLayoutGrid.RowDefinitions[0].Height.Value;
+                settings.UiSnippetsTableHeight = DetailsLayoutGrid.RowDefinitions[0].Height.Value;
             if (ViewModel.SnippetsView == SnippetsViewEnum.List)
-                settings.MainWindowGridSnippetDetailsColWidth = SidebarGrid.ColumnDefinitions[2].Width.Value;
+                settings.UiSnippetsListWidth = SidebarGrid.ColumnDefinitions[2].Width.Value;
         }
 
         /// <summary>
@@ -271,14 +271,14 @@ namespace Snippets.UI.Views
             if (this.ViewModel.SnippetsView == SnippetsViewEnum.Table)
             {                
                 // save search bar row height
-                settings.MainWindowGridSearchBarIconsRowHeight = DetailsLayoutGrid.RowDefinitions[0].Height.Value;
+                settings.UiSnippetsTableHeight = DetailsLayoutGrid.RowDefinitions[0].Height.Value;
                 // prepare for hide search bar row
                 DetailsLayoutGrid.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Auto);
                 // The minimum is cleared so the Auto row can shrink to fit its content.
                 DetailsLayoutGrid.RowDefinitions[0].MinHeight = 0;
                 
                 // prepare snippets list width
-                SidebarGrid.ColumnDefinitions[2].Width = new GridLength(ValidOrDefault(settings.MainWindowGridSnippetDetailsColWidth, SnippetListColWidthDefault), GridUnitType.Pixel);
+                SidebarGrid.ColumnDefinitions[2].Width = new GridLength(ValidOrDefault(settings.UiSnippetsListWidth, SnippetListColWidthDefault), GridUnitType.Pixel);
                 SidebarGrid.ColumnDefinitions[2].MinWidth = SnippetListColWidthMin;
             }
         }
@@ -293,13 +293,13 @@ namespace Snippets.UI.Views
             if (this.ViewModel.SnippetsView == SnippetsViewEnum.List)
             {
                 // save snippets list width
-                settings.MainWindowGridSnippetDetailsColWidth = SidebarGrid.ColumnDefinitions[2].Width.Value;
+                settings.UiSnippetsListWidth = SidebarGrid.ColumnDefinitions[2].Width.Value;
                 // prepare for hide snippets list
                 SidebarGrid.ColumnDefinitions[2].Width = new GridLength(1, GridUnitType.Auto);
                 SidebarGrid.ColumnDefinitions[2].MinWidth = 0;
                 
                 // prepare search bar row height
-                DetailsLayoutGrid.RowDefinitions[0].Height = new GridLength(ValidOrDefault(settings.MainWindowGridSearchBarIconsRowHeight, SearchBarIconsRowHeightDefault), GridUnitType.Pixel);
+                DetailsLayoutGrid.RowDefinitions[0].Height = new GridLength(ValidOrDefault(settings.UiSnippetsTableHeight, SearchBarIconsRowHeightDefault), GridUnitType.Pixel);
                 DetailsLayoutGrid.RowDefinitions[0].MinHeight = SearchBarIconsRowHeightMin;
             }
         }
@@ -332,7 +332,7 @@ namespace Snippets.UI.Views
         private void MainWindowStateChanged(object sender, EventArgs e)
         {
             // In TrayOnly mode, minimizing hides the window, so it stays off the taskbar.
-            if (WindowState == WindowState.Minimized && ServiceLocator.Resolve<SettingsStore>().TaskbarTrayVisibility == TaskbarTrayVisibilityEnum.TrayOnly)
+            if (WindowState == WindowState.Minimized && ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility == TaskbarTrayVisibilityEnum.TrayOnly)
             {
                 Hide();
             }
@@ -352,7 +352,7 @@ namespace Snippets.UI.Views
         {
             if (propName == SettingKey.UI_TaskbarTrayVisibility)
             {
-                TaskbarTrayVisibilityEnum viz = ServiceLocator.Resolve<SettingsStore>().TaskbarTrayVisibility;
+                TaskbarTrayVisibilityEnum viz = ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility;
                 this.ManageApplicationTaskbarPresence(viz);
             }
         }

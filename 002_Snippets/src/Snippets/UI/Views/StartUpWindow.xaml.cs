@@ -46,7 +46,7 @@ namespace Snippets.UI.Views
 
 			// Runs whether or not the option was checked and even if Initialize threw, so
 			// confirming always records acceptance.
-			ServiceLocator.Resolve<SettingsStore>().AcceptPopup(true);
+			ServiceLocator.Resolve<SettingsStore>().InstallSuppressDefaultSnippetsGenerationWindow = true;
 			Close();
 		}
 

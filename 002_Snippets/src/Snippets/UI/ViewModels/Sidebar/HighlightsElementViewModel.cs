@@ -68,10 +68,10 @@ namespace Snippets.UI.ViewModels.Sidebar
         /// </summary>
         public override bool IsExpanded
         {
-            get { return ServiceLocator.Resolve<SettingsStore>().GetBoolean(SettingKey.Sidebar_Highlights_IsExpanded); }
+            get { return ServiceLocator.Resolve<SettingsStore>().UiSidebarHighlightsExpanded; }
             set
             {
-                ServiceLocator.Resolve<SettingsStore>().SetValue(SettingKey.Sidebar_Highlights_IsExpanded, value);
+                ServiceLocator.Resolve<SettingsStore>().UiSidebarHighlightsExpanded = value;
                 RaisePropertyChanged("IsExpanded");
             }
         }

@@ -64,10 +64,10 @@ namespace Snippets.UI.ViewModels.Sidebar
         /// </summary>
         public override bool IsExpanded
         {
-            get { return ServiceLocator.Resolve<SettingsStore>().GetBoolean(SettingKey.Sidebar_Labels_IsExpanded); }
+            get { return ServiceLocator.Resolve<SettingsStore>().UiSidebarLabelsExpanded; }
             set
             {
-                ServiceLocator.Resolve<SettingsStore>().SetValue(SettingKey.Sidebar_Labels_IsExpanded, value);
+                ServiceLocator.Resolve<SettingsStore>().UiSidebarLabelsExpanded = value;
                 RaisePropertyChanged("IsExpanded");
             }
         }

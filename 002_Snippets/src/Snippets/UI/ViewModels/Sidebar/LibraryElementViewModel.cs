@@ -86,10 +86,10 @@ namespace Snippets.UI.ViewModels.Sidebar
 
         public override bool IsExpanded
         {
-            get { return ServiceLocator.Resolve<SettingsStore>().GetBoolean(SettingKey.Sidebar_Library_IsExpanded); }
+            get { return ServiceLocator.Resolve<SettingsStore>().UiSidebarLibraryExpanded; }
             set
             {
-                ServiceLocator.Resolve<SettingsStore>().SetValue(SettingKey.Sidebar_Library_IsExpanded, value);
+                ServiceLocator.Resolve<SettingsStore>().UiSidebarLibraryExpanded = value;
                 RaisePropertyChanged("IsExpanded");
             }
         }
