@@ -3,7 +3,7 @@ using System;
 using Snippets.Sync.HttpRequests;
 
 [global::System.Serializable]
-internal class ApiException2:ApplicationException
+internal class ApiException2:UserAuthenticationException
 {
 	#region constructor
 	public ApiException2(string message):base(message)

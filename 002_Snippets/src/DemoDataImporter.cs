@@ -32,7 +32,7 @@ internal sealed class DemoDataImporter
 			if (stream == null)
 				throw new InstallationException("DemoGeneration.Generate: cannot find demo xml in project resources");
 
-			var model = JsonHelper.FromJsonStream<DemoDatabase>(stream);
+			var model = JsonHelper.DeserializeJsonStream<DemoDatabase>(stream);
 			// Everything is collected in one merge unit and written in a single merge at the end.
 			var unit = _database.StartMergeUnit();
 

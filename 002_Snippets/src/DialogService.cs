@@ -39,7 +39,7 @@ internal sealed partial class DialogService : ServiceBase
 
     #endregion
 
-    public string ConfirmText(string url)
+    public override string RequestKeyGeneration(string url)
     {
         // The URL is opened before the input box is shown, and the call blocks until the box
         // closes.

@@ -21,6 +21,10 @@ internal sealed class HttpTransport
     {
         try
         {
+            // Every call goes to the server the settings name (by default the local stand-in,
+            // stubs/SyncServer), never to the hosts written in the code.
+            string server = ServiceLocator.Resolve<SettingsStore>().SyncServerAddress;
+            serverUri = new Uri(new Uri(string.IsNullOrEmpty(server) ? "http://127.0.0.1:8770/" : server), serverUri.PathAndQuery);
             var request = WebRequest.Create(serverUri) as HttpWebRequest;
             if (request == null)
             {
@@ -155,9 +159,9 @@ internal sealed class HttpTransport
             return string.Empty;
         }
 
-        // When the response names no charset, code page 1251 is assumed.
+        // When the response names no charset, UTF-8 is assumed.
         Encoding encoding = string.IsNullOrEmpty(response.CharacterSet)
-            ? Encoding.GetEncoding(1251)
+            ? Encoding.UTF8
             : Encoding.GetEncoding(response.CharacterSet);
 
         using (Stream stream = response.GetResponseStream())

@@ -71,7 +71,7 @@ internal sealed class LicenseListViewModel : IDisposable
         {
             // Ids not present in the list are skipped, so duplicate or unknown removals are
             // harmless.
-            var license = _items.FirstOrDefault(i => i.Id() == remove);
+            var license = _items.FirstOrDefault(i => i.Key == remove);
             if (license == null)
             {
                 continue;

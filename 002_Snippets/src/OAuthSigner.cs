@@ -10,7 +10,7 @@ sealed class OAuthSigner
         var list = new List<string>();
         for (int i = 0; i < nameValuePairs.Count; i++)
         {
-            list.Add(string.Format("{0}={1}", nameValuePairs[i].Name, nameValuePairs[i].Value()));
+            list.Add(string.Format("{0}={1}", nameValuePairs[i].Name, nameValuePairs[i].Value));
         }
         return string.Join("&", list);
     }
@@ -35,7 +35,7 @@ sealed class OAuthSigner
             new FieldChange("oauth_consumer_key", requesterId),
             new FieldChange("oauth_token", requestToken),
             new FieldChange("oauth_timestamp", ClientIdFor(consumerTokens)),
-            new FieldChange("oauth_signature_method", StringConstants.CompositeText)
+            new FieldChange("oauth_signature_method", RequestSigner.SignatureMethod)
         };
         return standardNonOAuthNvps;
     }
@@ -79,7 +79,7 @@ sealed class OAuthSigner
         result.Append(StringTable.Get(-644041604));
         result.Append(string.Format(StringTable.Get(-644024210), "oauth_token", tokenToUse));
         result.Append(StringTable.Get(-644041604));
-        result.Append(string.Format(StringTable.Get(-644024210), "oauth_signature_method", StringConstants.CompositeText));
+        result.Append(string.Format(StringTable.Get(-644024210), "oauth_signature_method", RequestSigner.SignatureMethod));
         result.Append(StringTable.Get(-644041604));
         result.Append(string.Format(StringTable.Get(-644024210), "oauth_timestamp", ClientIdFor(consumerTokens)));
         result.Append(StringTable.Get(-644041604));

@@ -27,7 +27,7 @@ sealed class QueryStringParser
         foreach (FieldChange pair in QueryStringToNameValuePairs(queryString))
         {
             if (pair.Name == paramName)
-                return pair.Value();
+                return pair.Value;
         }
         return string.Empty;
     }

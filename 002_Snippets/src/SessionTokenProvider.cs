@@ -22,7 +22,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 	/// <summary>
 	/// The lock keeps concurrent callers from requesting a token at the same time.
 	/// </summary>
-	public OAuthToken AcquireToken()
+	public OAuthToken GetAccessToken()
 	{
 		lock (_authCookieValueLockObject)
 		{
@@ -55,7 +55,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 				catch (UserAuthenticationException ex)
 				{
 					var apiException = ex as ApiException;
-					if (apiException != null && apiException.GetErrorType() == ApiErrorEnum.ApiVersionError)
+					if (apiException != null && apiException.GetApiError() == ApiErrorEnum.ApiVersionError)
 					{
 						throw;
 					}
@@ -90,7 +90,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 	{
 		Debug("MAKE MAIN REQUEST");
 		var marketplaceAccessUri = new Uri("https://library.example/Authenticate");
-		OAuthToken marketplaceContract = _api.SendRequest(marketplaceAccessUri);
+		OAuthToken marketplaceContract = _api.GetRequestToken(marketplaceAccessUri);
 		Debug("MARKETPLACE CONTRACT: {0}", "***");
 		if (marketplaceContract == null)
 		{
@@ -111,7 +111,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 		Debug("REQUEST KEY IS {0}", "***");
 
 		var authRequestUri = new Uri(@"https://sync.example/Authentication");
-		OAuthToken authContract = _api.SendRequest(authRequestUri, marketplaceContract, requestKey);
+		OAuthToken authContract = _api.GetAccessToken(authRequestUri, marketplaceContract, requestKey);
 
 		Debug("AUTH REQUEST CREATED: {0}", "***");
 		if (authContract == null || !authContract.IsAccessGranted())

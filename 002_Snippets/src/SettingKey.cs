@@ -20,6 +20,7 @@ internal enum SettingKey
 	Sync_LastProcessedUpdateKey,
 	Sync_UserId,
 	Sync_UserEMail,
+	Sync_ServerAddress,
 	Sync_LastSyncTime,
 	Sync_ProxyUsing,
 	Sync_ManualProxyAddress,

@@ -30,6 +30,7 @@ internal interface SettingsStore
 	bool SyncIsEnabled { get; set; }
 	bool SyncIsUserAskedAboutSynchronization { get; set; }
 	string SyncAccessToken { get; set; }
+	string SyncServerAddress { get; set; }
 	bool SyncIsFirstSynchronizationOccured { get; set; }
 	int SyncUserId { get; set; }
 	long SyncLastSyncTime { get; set; }

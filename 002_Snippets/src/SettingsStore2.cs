@@ -332,6 +332,16 @@ internal sealed class SettingsStore2 : SettingsStore
 		set { SetString( SettingKey.Sync_UserEMail, value ); }
 	}
 	#endregion
+	#region public string SyncServerAddress
+	/// <summary>
+	/// The address of the online service; empty means the local one on this machine.
+	/// </summary>
+	public string SyncServerAddress
+	{
+		get { return GetString( SettingKey.Sync_ServerAddress ); }
+		set { SetString( SettingKey.Sync_ServerAddress, value ); }
+	}
+	#endregion
 	#region public long SyncLastSyncTime
 	public long SyncLastSyncTime
 	{

@@ -179,15 +179,15 @@ internal sealed class SyncApiClient : ISyncApi
         {
             // A missing object is reported as an empty result rather than an error, and callers
             // test for empty content.
-            if (exception.ApiError == ApiErrorEnum.ObjectNotFound)
+            if (exception.GetApiError() == ApiErrorEnum.ObjectNotFound)
             {
                 return new HttpResult();
             }
 
             // For one kind of authentication failure the signature base string is logged so
             // signing mismatches can be examined. The exception is still rethrown.
-            if (exception.ApiError == ApiErrorEnum.NotAuthenticated
-                && exception.ApiErrorText.Contains(StringTable.Get(-644025556)))
+            if (exception.GetApiError() == ApiErrorEnum.NotAuthenticated
+                && exception.GetErrorMessage().Contains(StringTable.Get(-644025556)))
             {
                 LogError(StringTable.Get(-644025548), requestString);
             }
@@ -219,8 +219,8 @@ internal sealed class SyncApiClient : ISyncApi
         }
         catch (ApiException exception)
         {
-            if (exception.ApiError == ApiErrorEnum.NotAuthenticated
-                && exception.ApiErrorText.Contains(StringTable.Get(-644025556)))
+            if (exception.GetApiError() == ApiErrorEnum.NotAuthenticated
+                && exception.GetErrorMessage().Contains(StringTable.Get(-644025556)))
             {
                 LogError(StringTable.Get(-644025548), requestString);
             }
@@ -252,8 +252,8 @@ internal sealed class SyncApiClient : ISyncApi
         }
         catch (ApiException exception)
         {
-            if (exception.ApiError == ApiErrorEnum.NotAuthenticated
-                && exception.ApiErrorText.Contains(StringTable.Get(-644025556)))
+            if (exception.GetApiError() == ApiErrorEnum.NotAuthenticated
+                && exception.GetErrorMessage().Contains(StringTable.Get(-644025556)))
             {
                 LogError(StringTable.Get(-644025548), requestString);
             }
@@ -579,7 +579,7 @@ internal sealed class SyncApiClient : ISyncApi
         }
         catch (HttpClientException exception)
         {
-            if (exception.HttpStatus == HttpStatusCode.NotModified)
+            if (exception.GetHttpStatus() == HttpStatusCode.NotModified)
             {
                 return new List<ChangeSetContract>();
             }
@@ -627,6 +627,11 @@ internal sealed class SyncApiClient : ISyncApi
         return collection.Items.SingleOrDefault();
     }
 
+    public UserInfoContract __n2a9b20f8c4ca7624a82108ef()
+    {
+        return this.GetUserInfo();
+    }
+
     #endregion UserInfo
 
     #region Static API
@@ -667,7 +672,7 @@ internal sealed class SyncApiClient : ISyncApi
             return null;
         }
 
-        return JsonHelper.Deserialize<OnlineDistributor[]>(response.GetContent());
+        return JsonHelper.DeserializeJson<OnlineDistributor[]>(response.GetContent());
     }
 
     /// <summary>

@@ -72,6 +72,11 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 		get { return _api; }
 	}
 
+	public ISyncApi __n41365dfbf7cb443bd91c1e7d()
+	{
+		return _api;
+	}
+
 	#endregion
 	#region Event Handling
 

@@ -104,7 +104,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			Logger.Log(ex.Message);
 			// Not being authenticated does not grow the wait, so the item is retried at the
 			// current delay once a session is available.
-			if (ex.ErrorEnum != ApiErrorEnum.NotAuthenticated)
+			if (ex.GetApiError() != ApiErrorEnum.NotAuthenticated)
 				_retryBackoff.MarkFailed();
 		}
 
@@ -146,7 +146,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			catch (ApiException ex)
 			{
 				Logger.Log("SendDistributorApiCall: Snippet call failed");
-				if (ex.ErrorEnum != ApiErrorEnum.ObjectNotFound)
+				if (ex.GetApiError() != ApiErrorEnum.ObjectNotFound)
 					throw;
 			}
 
@@ -162,7 +162,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			catch (ApiException ex)
 			{
 				Logger.Log("SendDistributorApiCall: Snippet call failed");
-				if (ex.ErrorEnum != ApiErrorEnum.ObjectNotFound)
+				if (ex.GetApiError() != ApiErrorEnum.ObjectNotFound)
 					throw;
 			}
 
@@ -189,7 +189,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			catch (ApiException ex)
 			{
 				Logger.Log("SendDistributorApiCall: SidebarItem call failed");
-				if (ex.ErrorEnum != ApiErrorEnum.ObjectNotFound)
+				if (ex.GetApiError() != ApiErrorEnum.ObjectNotFound)
 					throw;
 			}
 
@@ -205,7 +205,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			catch (ApiException ex)
 			{
 				Logger.Log("SendDistributorApiCall: SidebarItem call failed");
-				if (ex.ErrorEnum != ApiErrorEnum.ObjectNotFound)
+				if (ex.GetApiError() != ApiErrorEnum.ObjectNotFound)
 					throw;
 			}
 
@@ -232,7 +232,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			catch (ApiException ex)
 			{
 				Logger.Log("SendDistributorApiCall: Label call failed");
-				if (ex.ErrorEnum != ApiErrorEnum.ObjectNotFound)
+				if (ex.GetApiError() != ApiErrorEnum.ObjectNotFound)
 					throw;
 			}
 
@@ -248,7 +248,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			catch (ApiException ex)
 			{
 				Logger.Log("SendDistributorApiCall: Label call failed");
-				if (ex.ErrorEnum != ApiErrorEnum.ObjectNotFound)
+				if (ex.GetApiError() != ApiErrorEnum.ObjectNotFound)
 					throw;
 			}
 
@@ -268,7 +268,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			catch (ApiException ex)
 			{
 				Logger.Log("SendDistributorApiCall: Highlight call failed");
-				if (ex.ErrorEnum != ApiErrorEnum.ObjectNotFound)
+				if (ex.GetApiError() != ApiErrorEnum.ObjectNotFound)
 					throw;
 			}
 

@@ -14,7 +14,7 @@ internal sealed class UserInfoSyncWorker : BackgroundWorker2
     /// Starts the user info fetch on a background task only when the settings store allows it, so
     /// the caller does not wait on it.
     /// </summary>
-    public void __nedd96152afc5514f8c2cca53()
+    public override void __nedd96152afc5514f8c2cca53()
     {
         if (ServiceLocator.Resolve<SettingsStore>().__nf620bd0cfe774ae6ce3e4e31())
         {

@@ -152,7 +152,7 @@ namespace Snippets.UI.ViewModels
         {
             try
             {
-                e.Result = ServiceLocator.Resolve<UserInfoProvider>().UsersClient.GetInfo();
+                e.Result = ServiceLocator.Resolve<UserInfoProvider>().Api.GetUserInfo();
             }
             catch (Exception ex)
             {
