@@ -16,6 +16,16 @@ internal abstract class AddSidebarItemCommand : CommandBase
         _storageUpdater = storageUpdater;
     }
 
+    /// <summary>
+    /// Name the new item is created with.
+    /// </summary>
+    protected abstract string DisplayName { get; }
+
+    /// <summary>
+    /// Whether the new item is a folder or a group.
+    /// </summary>
+    protected abstract SidebarItemTypeEnum ItemType { get; }
+
     public override bool CanExecute(object parameter)
     {
         return ViewModel is FolderViewModel || ViewModel is LibraryElementViewModel;
@@ -41,8 +51,8 @@ internal abstract class AddSidebarItemCommand : CommandBase
         }
 
         var sidebarElement = EntityFactory.CreateSidebarItem();
-        sidebarElement.Name = Resources.SidebarElement;
-        sidebarElement.Type = Resources.SidebarElement;
+        sidebarElement.Name = DisplayName;
+        sidebarElement.Type = ItemType;
         sidebarElement.IsExpanded = true;
         sidebarElement.ParentKey = parentKey;
 
@@ -67,7 +77,7 @@ internal abstract class AddSidebarItemCommand : CommandBase
 
         // The view model is looked up by key after the commit; if the tree has not produced it
         // yet, nothing gets selected.
-        var newElement = viewModel.ViewModelsContainer.GetSidebarViewModel().GetAllSidebarElements().FirstOrDefault(t => t.EntityKey == sidebarElement.Key);
+        var newElement = viewModel.ViewModelsContainer.GetSidebarViewModel().GetAllSidebarElements().FirstOrDefault(t => t.Key == sidebarElement.Key);
         if (newElement != null)
         {
             newElement.IsSelected = true;

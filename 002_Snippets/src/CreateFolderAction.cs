@@ -10,9 +10,9 @@ internal sealed class CreateFolderAction : AddSidebarItemCommand
     public CreateFolderAction(SidebarElementViewModelBase parent, StorageUpdater storage) : base(parent, storage) { }
 
     /// <summary>
-    /// Supplies the folder icon to the base command.
+    /// Supplies the new folder's name to the base command.
     /// </summary>
-    protected override string Icon => StringTable.GetString(-644034491);
+    protected override string DisplayName => StringTable.Get(-644034491);
 
     /// <summary>
     /// Makes the base command create the new item as a folder.

@@ -11,7 +11,7 @@ internal sealed class CreateGroupAction : AddSidebarItemCommand {
     /// <summary>
     /// Resolved from the string table on every read rather than stored.
     /// </summary>
-    protected override string              DisplayName { get { return StringTable.GetString(-644034474); } }
+    protected override string              DisplayName { get { return StringTable.Get(-644034474); } }
     /// <summary>
     /// Tells the base command the new item is a group.
     /// </summary>

@@ -40,7 +40,7 @@ internal sealed class DeleteSidebarItemCommand : CommandBase
 
     private static void DeleteRecursive(SidebarItem element, EntityContext unitOfWork)
     {
-        if (element.Type == SidebarElementType.Folder)
+        if (element.Type == SidebarItemTypeEnum.Folder)
         {
             // Only folders are searched for children; descendants are deleted before the folder
             // itself, depth first.

@@ -93,7 +93,7 @@ internal sealed class RemoveFromSidebarCommand : CommandBase2
 			}
 			else if (commandParameter.GetSelectedElement() is FavoritesElementViewModel)
 			{
-				transaction.SetParameterValue<Snippet>(snippet.Key, "IsFavorite", true);
+				transaction.SetParameterValue<Snippet>(snippet.Key, "IsStarred", true);
 			}
 		}
 		transaction.Commit();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Snippets.Storage;
-using Snippets.Storage.Entities.Filters;
 using Snippets.Storage.Entities.Models;
 using Snippets.UI.Commands;
 using Snippets.UI.ViewModels;
@@ -53,7 +52,7 @@ internal sealed class SidebarItemDropCommand : CommandBase2
                 {
                     // Putting an item into the parent it already has is refused, since nothing
                     // would change.
-                    return ((SidebarItemViewModelBase)popDroppedSidebarElement).Parent != popCurrentSeletedSidebarItemInDropping;
+                    return ((SidebarItemViewModelBase)popDroppedSidebarElement).Parent != (popCurrentSeletedSidebarItemInDropping as SidebarItemViewModelBase);
                 }
             }
             return false;

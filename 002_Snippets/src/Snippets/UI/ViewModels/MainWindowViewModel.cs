@@ -63,10 +63,10 @@ namespace Snippets.UI.ViewModels
 			_snippetsView = (SnippetsViewEnum)ServiceLocator.Resolve<SettingsStore>().UiSnippetsViewMode;
 
 			_groupedAndSortedHighlightsView = new ListCollectionView((IList)_domainViewModelsContainer.HighlightsContainer.Highlights);
-			// The view is grouped by IsAdded and sorted by IsAdded first, so each group's items
+			// The view is grouped by IsHidden and sorted by IsHidden first, so each group's items
 			// are contiguous. Within a group, items are sorted by Name.
-			_groupedAndSortedHighlightsView.GroupDescriptions.Add(new PropertyGroupDescription("IsAdded"));
-			_groupedAndSortedHighlightsView.SortDescriptions.Add(new SortDescription("IsAdded", ListSortDirection.Ascending));
+			_groupedAndSortedHighlightsView.GroupDescriptions.Add(new PropertyGroupDescription("IsHidden"));
+			_groupedAndSortedHighlightsView.SortDescriptions.Add(new SortDescription("IsHidden", ListSortDirection.Ascending));
 			_groupedAndSortedHighlightsView.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
 			
 			SubscribeOnSnippetsCollection();
