@@ -119,7 +119,7 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 	{
 		try
 		{
-			var appDomain = AppDomain.CreateDomain(Path.GetFileName(assemblyPath));
+			var appDomain = AppDomain.CreateDomain(Path.GetFileName(assemblyPath), null, AppDomain.CurrentDomain.SetupInformation);
 			var callbacks = new CallbacksRouter {LogCallback = Logger.Write};
 
 			var host = (Host) appDomain.CreateInstanceAndUnwrap(
@@ -143,6 +143,7 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 					e.Message,
 					e.InnerException);
 
+				AppDomain.Unload(appDomain);
 				return null;
 			}
 

@@ -44,8 +44,8 @@ internal sealed class DistributorOperations
 	{
 		var operation = new LocalInstallation(_distributors, _host, _settings, _locks, _cacheDirectory, path);
 		operation.AddCompletedListener(HandleFinish);
-		operation.Begin();
 		_operations.Add(operation);
+		operation.Begin();
 		return operation;
 	}
 
@@ -56,8 +56,8 @@ internal sealed class DistributorOperations
 	{
 		var operation = new OnlineDistributorOperation(_distributors, _host, _settings, _locks, _cacheDirectory, distributor);
 		operation.AddCompletedListener(HandleFinish);
-		operation.StartInstall();
 		_operations.Add(operation);
+		operation.StartInstall();
 		return operation;
 	}
 
@@ -80,8 +80,8 @@ internal sealed class DistributorOperations
 	{
 		var operation = new InstallStep(_distributors, _host, _settings, _locks, _cacheDirectory, distributor);
 		operation.AddCompletedListener(HandleInstallFinish);
-		operation.Start();
 		_operations.Add(operation);
+		operation.Start();
 	}
 
 	private void HandleInstallFinish(InstallStepBase operation, string error)

@@ -23,10 +23,10 @@ internal sealed class DistributorWatchCommand : CommandBase {
     public override void Execute(object parameter) {
         // Only starts watching when the key resolves to a distributor and no listed distributor
         // already has that name; otherwise nothing happens.
-        if (ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey) == null || ServiceLocator.Resolve<DistributingFeature>().GetDistributors().Any(this.Predicate)) {
+        if (ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey) == null || ServiceLocator.Resolve<DistributingFeature>().Operations.Any(this.Predicate)) {
             return;
         }
-        ((System.Collections.Specialized.INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().GetDistributors()).CollectionChanged += this.monitors_CollectionChanged;
+        ((System.Collections.Specialized.INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().Operations).CollectionChanged += this.monitors_CollectionChanged;
         // The distributor is kept so its Owner is still reachable after the list has emptied.
         this._monitorViewModel = ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey);
     }
@@ -34,7 +34,7 @@ internal sealed class DistributorWatchCommand : CommandBase {
     #endregion
 
     private void monitors_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) {
-        System.Collections.ObjectModel.ReadOnlyObservableCollection<InstallStepBase> distributors = ServiceLocator.Resolve<DistributingFeature>().GetDistributors();
+        System.Collections.ObjectModel.ReadOnlyObservableCollection<InstallStepBase> distributors = ServiceLocator.Resolve<DistributingFeature>().Operations;
         // Only an empty list counts as done; the handler unsubscribes itself so the screen opens
         // once per subscription.
         if (distributors.Count == 0) {

@@ -29,14 +29,14 @@ internal sealed class DistributorsCommand : CommandBase2
 		{
 			if ( w is DistributorsWindow )
 			{
-				WindowActivator.Activate();
+				WindowActivator.ShowMainWindow();
 				w.Activate();
 				SelectDistributorFromItemIfNecessary( (DistributorsWindowViewModel)w.DataContext, parameter );
 				return;
 			}
 		}
 
-		ServiceLocator.Resolve< DistributingFeature >().NotifyWindowOpened();
+		ServiceLocator.Resolve< DistributingFeature >().RefreshDistributors();
 
 		var dw = new DistributorsWindow();
 		var viewModel = new DistributorsWindowViewModel( dw.DistributorPanel, AppShell.ViewModelsContainer );

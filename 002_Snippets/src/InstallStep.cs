@@ -31,7 +31,7 @@ internal sealed class InstallStep : InstallStepBase
         _distributor = distributor;
         // The name comes from the distributor and also serves as the installation lock key in
         // Start.
-        this.Name(_distributor.Name());
+        this.Name(_distributor.DistributorId);
     }
 
     /// <inheritdoc />

@@ -90,7 +90,7 @@ internal sealed class MainWindowCoordinator
                 List<string> removeFiles = new List<string>();
                 foreach (string file in files)
                 {
-                    if (ServiceLocator.Resolve<DistributingFeature>().IsPackage(file))
+                    if (ServiceLocator.Resolve<DistributingFeature>().IsDistributorFile(file))
                     {
                         removeFiles.Add(file);
                     }

@@ -35,12 +35,12 @@ internal sealed class SettingsFileStore
 	/// </summary>
 	private RootContainer GetOrCreateCachedDistributorSettings(DistributorModel distributor)
 	{
-		if (!_cache.ContainsKey(distributor.AccountId))
+		if (!_cache.ContainsKey(distributor.DistributorId))
 		{
-			var newRootContainer = new RootContainer {Id = distributor.AccountId};
-			_cache[distributor.AccountId] = newRootContainer;
+			var newRootContainer = new RootContainer {Id = distributor.DistributorId};
+			_cache[distributor.DistributorId] = newRootContainer;
 		}
-		return _cache[distributor.AccountId];
+		return _cache[distributor.DistributorId];
 	}
 
 	#region Public Methods and Operators

@@ -21,7 +21,7 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
     {
         get
         {
-            return catalog.Distributors;
+            return catalog.Imports;
         }
     }
 
@@ -281,7 +281,7 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
         storageFiles.LoadAll();
         activeTracker = new ActiveSnippetTracker();
         catalog = new DistributorCatalog(settingsFolder);
-        catalog.Load();
+        catalog.Remount();
         preferenceSync = new PreferenceSync(catalog);
         preferenceSync.Start();
         snippetCache = new SnippetCache(storageUpdater);
@@ -416,7 +416,7 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
     /// </summary>
     private IEnumerable<DistributorModel> EnabledDistributors()
     {
-        return catalog.Distributors.Where(IsDistributorEnabled);
+        return catalog.Imports.Where(IsDistributorEnabled);
     }
 
     private bool IsDistributorEnabled(DistributorModel distributor)

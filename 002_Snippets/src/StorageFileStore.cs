@@ -21,19 +21,23 @@ internal sealed class StorageFileStore
 	private readonly XmlSerializer _serializer = new XmlSerializer(typeof(RootContainer));
 	private readonly object _directoryLockObject = new object();
 
+	/// <summary>
+	/// The files go to a subfolder: the settings files in <paramref name="directoryName"/> have the same
+	/// names and root element.
+	/// </summary>
 	public StorageFileStore(string directoryName)
 	{
-		_directoryName = directoryName;
+		_directoryName = Directory.CreateDirectory(Path.Combine(directoryName, "Storage")).FullName;
 	}
 
 	private RootContainer GetOrCreateCachedRoot(DistributorModel distributor)
 	{
-		if (!_cache.ContainsKey(distributor.AccountId))
+		if (!_cache.ContainsKey(distributor.DistributorId))
 		{
-			var newRootContainer = new RootContainer { Id = distributor.AccountId };
-			_cache[distributor.AccountId] = newRootContainer;
+			var newRootContainer = new RootContainer { Id = distributor.DistributorId };
+			_cache[distributor.DistributorId] = newRootContainer;
 		}
-		return _cache[distributor.AccountId];
+		return _cache[distributor.DistributorId];
 	}
 
 	#region Public Methods and Operators

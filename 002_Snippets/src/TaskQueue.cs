@@ -165,8 +165,8 @@ internal sealed class TaskQueue
             {
                 // Unexpected exceptions are always treated as critical: logged with the owner
                 // name, reported as an error, and the queue is emptied.
-                Logger.Info(StringTable.Get(-644046957), this.Owner().Name(), exception);
-                this.RaiseMessage(String.Format(StringTable.Get(-644047014), this.Owner().Name()), true);
+                Logger.Info(StringTable.Get(-644046957), this.Owner().DistributorId, exception);
+                this.RaiseMessage(String.Format(StringTable.Get(-644047014), this.Owner().DistributorId), true);
                 this.RaiseFinished();
                 QueueHelper.Clear<WorkItem>(_items);
                 break;

@@ -337,7 +337,7 @@ namespace Snippets
 
             if (files.Length > 0)
             {
-                var installerSnippetFiles = files.Where(x => ServiceLocator.Resolve<DistributingFeature>().CanInstall(x)).ToArray();
+                var installerSnippetFiles = files.Where(x => ServiceLocator.Resolve<DistributingFeature>().IsDistributorFile(x)).ToArray();
 
                 if (installerSnippetFiles.Length > 0)
                     GetMainViewModel().DistributorLocalInstallCommand.Execute(installerSnippetFiles);

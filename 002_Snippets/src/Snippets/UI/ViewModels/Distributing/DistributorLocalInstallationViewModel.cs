@@ -6,7 +6,7 @@ using Snippets.UI.ViewModels.Domain;
 namespace Snippets.UI.ViewModels.Distributing {
   public class DistributorLocalInstallationViewModel : ViewModelBase {
     public DistributorLocalInstallationViewModel() {
-      var installations = ServiceLocator.Resolve<DistributingFeature>().CurrentInstallations();
+      var installations = ServiceLocator.Resolve<DistributingFeature>().Operations;
 
       foreach (var installation in installations) {
         SubscribeOnInstallation(installation);
@@ -73,7 +73,7 @@ namespace Snippets.UI.ViewModels.Distributing {
     }
 
     LocalInstallation[] GetLocalInstallations() {
-      return ServiceLocator.Resolve<DistributingFeature>().CurrentInstallations().OfType<LocalInstallation>().ToArray();
+      return ServiceLocator.Resolve<DistributingFeature>().Operations.OfType<LocalInstallation>().ToArray();
     }
   }
 }

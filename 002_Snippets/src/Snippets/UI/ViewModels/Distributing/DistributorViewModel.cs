@@ -28,10 +28,10 @@ namespace Snippets.UI.ViewModels.Distributing
             _distributorCheckUpdatesCommand = new CheckUpdatesCommand(this);
             _distributorUninstallCommand = new ArchiveDistributionCommand(this);
 
-            ServiceLocator.Resolve<DistributingFeature>().DistributorStateChanged += this.OnDistributorStateChanged;
-            ServiceLocator.Resolve<DistributingFeature>().DistributorFilterChanged += this.OnDistributorFilterChanged;
-            ServiceLocator.Resolve<DistributingFeature>().DistributorWarningStateChanged += this.OnWarningStateChanged;
-            ((INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().GetAvailableUpdates()).CollectionChanged += UpdatesAvailable_CollectionChanged;
+            ServiceLocator.Resolve<DistributingFeature>().AddSnippetStateChanged(this.OnDistributorStateChanged);
+            ServiceLocator.Resolve<DistributingFeature>().AddSnippetFilterChanged(this.OnDistributorFilterChanged);
+            ServiceLocator.Resolve<DistributingFeature>().AddActivationHandler(this.OnWarningStateChanged);
+            ((INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().UpdatedDistributors).CollectionChanged += UpdatesAvailable_CollectionChanged;
         }
 
         public DistributorModel Model { get; private set; }
@@ -115,10 +115,10 @@ namespace Snippets.UI.ViewModels.Distributing
 
         public override void DerivedDispose()
         {
-            ServiceLocator.Resolve<DistributingFeature>().DistributorStateChanged -= this.OnDistributorStateChanged;
-            ServiceLocator.Resolve<DistributingFeature>().DistributorFilterChanged -= this.OnDistributorFilterChanged;
-            ServiceLocator.Resolve<DistributingFeature>().DistributorWarningStateChanged -= this.OnWarningStateChanged;
-            ((INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().GetAvailableUpdates()).CollectionChanged -= UpdatesAvailable_CollectionChanged;
+            ServiceLocator.Resolve<DistributingFeature>().RemoveSnippetStateChanged(this.OnDistributorStateChanged);
+            ServiceLocator.Resolve<DistributingFeature>().RemoveSnippetFilterChanged(this.OnDistributorFilterChanged);
+            ServiceLocator.Resolve<DistributingFeature>().RemoveActivationHandler(this.OnWarningStateChanged);
+            ((INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().UpdatedDistributors).CollectionChanged -= UpdatesAvailable_CollectionChanged;
         }
 
         #region Commands
@@ -181,17 +181,17 @@ namespace Snippets.UI.ViewModels.Distributing
         {
             get
             {
-                return ServiceLocator.Resolve<DistributingFeature>().IsEnabled(Model);
+                return ServiceLocator.Resolve<DistributingFeature>().IsSnippetEnabled(Model);
             }
             set
             {
                 if (Enabled)
                 {
-                    ServiceLocator.Resolve<DistributingFeature>().TurnOff(Model);
+                    ServiceLocator.Resolve<DistributingFeature>().DisableSnippet(Model);
                 }
                 else
                 {
-                    ServiceLocator.Resolve<DistributingFeature>().TurnOn(Model);
+                    ServiceLocator.Resolve<DistributingFeature>().EnableSnippet(Model);
                 }
 
                 RaisePropertyChanged("Enabled");
@@ -403,7 +403,7 @@ namespace Snippets.UI.ViewModels.Distributing
         {
             get
             {
-                return ServiceLocator.Resolve<DistributingFeature>().HasWarnings(Model);
+                return ServiceLocator.Resolve<DistributingFeature>().IsSnippetActivating(Model);
             }
         }
 
@@ -432,7 +432,7 @@ namespace Snippets.UI.ViewModels.Distributing
             get
             {
                 return IsUpdateAvailable
-                    && ServiceLocator.Resolve<DistributingFeature>().GetInstallSteps().All(i => i.Name != Model.DistributorId);
+                    && ServiceLocator.Resolve<DistributingFeature>().Operations.All(i => i.Name != Model.DistributorId);
             }
         }
 
@@ -464,7 +464,7 @@ namespace Snippets.UI.ViewModels.Distributing
 
         private OnlineDistributor GetUpdate()
         {
-            return ServiceLocator.Resolve<DistributingFeature>().GetUpdate(Model.DistributorId);
+            return ServiceLocator.Resolve<DistributingFeature>().FindOnlineDistributor(Model.DistributorId);
         }
 
         #endregion

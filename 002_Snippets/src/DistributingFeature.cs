@@ -1,0 +1,77 @@
+using System;
+using System.Collections.ObjectModel;
+using Snippets.Distributing.SettingsFiles;
+using Snippets.Distributing.Updates;
+
+/// <summary>
+/// The add-ins feature as the rest of the program sees it (registered as <see cref="SnippetManager"/>).
+/// </summary>
+internal interface DistributingFeature
+{
+	bool Enabled { get; }
+
+	/// <summary>
+	/// Mounts the add-ins and feeds the enabled ones; does nothing when already enabled.
+	/// </summary>
+	void Enable();
+
+	void Disable();
+
+	/// <summary>
+	/// Asks the online gallery again.
+	/// </summary>
+	void RefreshDistributors();
+
+	/// <summary>
+	/// Whether the file is an add-in package to install.
+	/// </summary>
+	bool IsDistributorFile(string path);
+
+	/// <summary>
+	/// The installs and updates under way.
+	/// </summary>
+	ReadOnlyObservableCollection<InstallStepBase> Operations { get; }
+
+	bool IsSnippetEnabled(DistributorModel distributor);
+
+	/// <summary>
+	/// Switches the add-in on.
+	/// </summary>
+	void EnableSnippet(DistributorModel distributor);
+
+	/// <summary>
+	/// Switches the add-in off.
+	/// </summary>
+	void DisableSnippet(DistributorModel distributor);
+
+	void AddSnippetStateChanged(Action<DistributorModel> handler);
+
+	void RemoveSnippetStateChanged(Action<DistributorModel> handler);
+
+	StandardFilter GetFilter(DistributorModel distributor);
+
+	void SetFilter(DistributorModel distributor, StandardFilter filter);
+
+	void AddSnippetFilterChanged(Action<DistributorModel> handler);
+
+	void RemoveSnippetFilterChanged(Action<DistributorModel> handler);
+
+	/// <summary>
+	/// True from switching the add-in on until it first reports back; shown as a warning.
+	/// </summary>
+	bool IsSnippetActivating(DistributorModel distributor);
+
+	void AddActivationHandler(Action<DistributorModel> handler);
+
+	void RemoveActivationHandler(Action<DistributorModel> handler);
+
+	/// <summary>
+	/// Gallery entries newer than the mounted add-in of the same id.
+	/// </summary>
+	ReadOnlyObservableCollection<OnlineDistributor> UpdatedDistributors { get; }
+
+	/// <summary>
+	/// The gallery entry with this id, or null.
+	/// </summary>
+	OnlineDistributor FindOnlineDistributor(string name);
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Snippets.Distributing;
+using Xunit;
+
+public class DistributorHostingTests
+{
+    [Fact]
+    public void AnAddInIsMountedInItsOwnAppDomainAndUnloadedWithTheCatalog()
+    {
+        string folder = new TempAppPaths().GetSettingsFolder();
+        string file = TestAddIn.CopyTo(folder);
+        var catalog = new DistributorCatalog(folder);
+
+        // The mount pattern is a hidden string: a remount of the folder stops there and finds nothing.
+        catalog.Remount();
+        Assert.Empty(catalog.Imports);
+
+        DistributorModel model = catalog.Get(file);
+        Assert.Equal("TestDistributor", model.DistributorId);
+        Assert.Equal(new Version(1, 2, 0, 0), model.Version);
+        Assert.Equal("Test Distributor", model.DisplayName);
+        Assert.Same(model, catalog.Imports.Single());
+        Assert.NotEqual(AppDomain.CurrentDomain.Id, model.AppDomain.Id);
+        Assert.DoesNotContain(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "TestDistributor");
+
+        catalog.ReloadAll();
+        Assert.Empty(catalog.Imports);
+        Assert.Throws<AppDomainUnloadedException>(() => model.AppDomain.FriendlyName);
+        Assert.Equal("TestDistributor", model.DistributorId);
+    }
+
+    [Fact]
+    public void AFileThatIsNoAddInIsNotMounted()
+    {
+        string folder = new TempAppPaths().GetSettingsFolder();
+        string file = Path.Combine(folder, "NotAnAddIn.dll");
+        File.WriteAllText(file, "not an assembly");
+
+        var catalog = new DistributorCatalog(folder);
+
+        Assert.Null(catalog.Get(file));
+        Assert.Empty(catalog.Imports);
+    }
+
+    [Fact]
+    public void AQueuedSnippetReachesTheAddInAndWhatItSavesComesBack()
+    {
+        string folder = new TempAppPaths().GetSettingsFolder();
+        var catalog = new DistributorCatalog(folder);
+        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        var sync = new PreferenceSync(catalog);
+        var saved = new BlockingCollection<Tuple<DistributorModel, Dictionary<string, string>>>();
+        sync.AddStorageChangedHandler((d, values) => saved.Add(Tuple.Create(d, values)));
+        sync.Start();
+
+        new TaskQueue(model).Enqueue(new WorkItem(() => model.Host.SnippetUpdated(new DistributedSnippet {Name = "first"})));
+
+        Tuple<DistributorModel, Dictionary<string, string>> report;
+        Assert.True(saved.TryTake(out report, 10000));
+        Assert.Same(model, report.Item1);
+        Assert.Equal("first", report.Item2["updated"]);
+        Assert.Equal(model.AppDomain.FriendlyName, report.Item2["domain"]);
+        catalog.ReloadAll();
+    }
+
+    [Fact]
+    public void AFailedCallIsReportedAndACriticalOneStopsTheQueue()
+    {
+        string folder = new TempAppPaths().GetSettingsFolder();
+        var catalog = new DistributorCatalog(folder);
+        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        var queue = new TaskQueue(model);
+        var messages = new BlockingCollection<Tuple<string, bool>>();
+        var finished = new ManualResetEventSlim();
+        queue.AddMessageHandler((d, message, isError) => messages.Add(Tuple.Create(message, isError)));
+        queue.AddFinishedHandler(d => finished.Set());
+        bool ranAfterCritical = false;
+
+        queue.Enqueue(new WorkItem(() => model.Host.SnippetUpdated(new DistributedSnippet {Name = "fail"})));
+        queue.Enqueue(new ProductWorkItem(() => model.Host.SnippetUpdated(new DistributedSnippet {Name = "fail"})));
+        queue.Enqueue(new WorkItem(() => model.Host.SnippetUpdated(new DistributedSnippet {Name = "critical"})));
+        queue.Enqueue(new WorkItem(() => ranAfterCritical = true));
+
+        Assert.True(finished.Wait(10000));
+        Assert.Equal(new[] {Tuple.Create("fail", true), Tuple.Create("fail", false), Tuple.Create("critical", true)}, messages.Take(3).ToArray());
+        Assert.False(ranAfterCritical);
+        catalog.ReloadAll();
+    }
+}

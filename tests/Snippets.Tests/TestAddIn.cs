@@ -1,0 +1,16 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// The test add-in built beside the tests, copied into a fresh settings folder.
+/// </summary>
+static class TestAddIn
+{
+    public static string CopyTo(string settingsFolder)
+    {
+        string source = Path.Combine(Path.GetDirectoryName(new Uri(typeof(TestAddIn).Assembly.CodeBase).LocalPath), "TestDistributor.dll");
+        string target = Path.Combine(settingsFolder, "TestDistributor.dll");
+        File.Copy(source, target, true);
+        return target;
+    }
+}
