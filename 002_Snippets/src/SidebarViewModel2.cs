@@ -71,7 +71,7 @@ internal sealed class SidebarViewModel2
         {
             // Removals whose id has no matching view model, including items of skipped types, are
             // ignored.
-            var vm = _items.FirstOrDefault(i => i.Id() == remove);
+            var vm = _items.FirstOrDefault(i => i.Key == remove);
             if (vm == null)
             {
                 continue;

@@ -51,7 +51,7 @@ internal sealed class SnippetListViewModel
 
 		foreach (var id in snapshot.Keywords())
 		{
-			var snippet = _snippets.FirstOrDefault(s => s.Id == id);
+			var snippet = _snippets.FirstOrDefault(s => s.Key == id);
 
 			if (snippet != null)
 				Remove(snippet);

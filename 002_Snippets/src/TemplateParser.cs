@@ -148,6 +148,7 @@ internal sealed class TemplateParser {
         }
 
         int bracketsBalance = 0;
+        startIndex = openDoubleBracketsIndex;
         do {
             indexStart = original.IndexOf(Texts.OpenFormattingCommandSyntax, startIndex, System.StringComparison.Ordinal);
             indexEnd = original.IndexOf(Texts.CloseFormattingCommandSyntax, startIndex, System.StringComparison.Ordinal);

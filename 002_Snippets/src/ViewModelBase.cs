@@ -12,7 +12,7 @@ public class ViewModelBase : INotifyPropertyChanged
     /// Notify the UI that a property changed
     /// </summary>
     /// <param name="propertyName">Property of interest</param>
-    protected void RaisePropertyChanged(string propertyName)
+    protected internal void RaisePropertyChanged(string propertyName)
     {
         // The local copy keeps an unsubscribe on another thread between the check and the call
         // from causing a null invocation.

@@ -195,7 +195,7 @@ namespace Snippets.UI.ViewModels
 				_snippetsListView = new ListCollectionView((IList)_domainViewModelsContainer.SnippetsContainer.Snippets);
 				_snippetsListView.Filter = SnippetsView_Filter;
 				// The list view shows newest snippets first. The grid view gets no sort here.
-				_snippetsListView.SortDescriptions.Add(new SortDescription("UtcCreatedOn", ListSortDirection.Descending));
+				_snippetsListView.SortDescriptions.Add(new SortDescription("DateAdded", ListSortDirection.Descending));
 				_snippetsGridView = null;
 			}
 			else if (SnippetsView == SnippetsViewEnum.Grid)
@@ -410,7 +410,7 @@ namespace Snippets.UI.ViewModels
 		{
             get
             {
-                return _domainViewModelsContainer.Licenses.GetMock();
+                return _domainViewModelsContainer.Licenses.ReadOnlyLicenses();
             }
 		}
 
@@ -439,7 +439,7 @@ namespace Snippets.UI.ViewModels
 			// Invoke is synchronous, so each UI update finishes before this handler returns. The
 			// highlights view is refreshed after its source list is updated so grouping and
 			// sorting are reapplied.
-			if (CollectionGuards.HasItems(changes.Comments))
+			if (CollectionGuards.HasItems(changes.Comments()))
 				ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
 				{
 					CollectionExtensions.Shuffle(_domainViewModelsContainer.HighlightsContainer.Highlights);
@@ -448,10 +448,10 @@ namespace Snippets.UI.ViewModels
 
 			// Each block runs only when its change set has items. A snapshot with neither produces
 			// no UI work.
-			if (CollectionGuards.HasItems(changes.Tags))
+			if (CollectionGuards.HasItems(changes.Tags()))
 				ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
 				{
-					CollectionExtensions.Shuffle(_domainViewModelsContainer.Licenses.GetMock());
+					CollectionExtensions.Shuffle(_domainViewModelsContainer.Licenses.ReadOnlyLicenses());
 				}));
 		}
 		#endregion Model events handling

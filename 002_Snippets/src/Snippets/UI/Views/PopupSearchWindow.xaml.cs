@@ -58,7 +58,7 @@ namespace Snippets.UI.Views
             // Snippets in the trash are never offered in the list.
             this.SearchBox.ItemsSource = this.AllSnippets.Where(s => !s.IsInTrash);
             this.SearchBox.FilterMode = AutoCompleteFilterMode.Custom;
-            this.SearchBox.ItemFilter = (string search, object item) => SnippetMatcher.IsMatch((SnippetViewModel)item, search);
+            this.SearchBox.ItemFilter = (string search, object item) => SnippetMatcher.Matches((SnippetViewModel)item, search);
 
             ((UIElement)SearchBox).KeyDown += OnAutoCompleteKeyDown;
 

@@ -38,7 +38,7 @@ namespace Snippets.UI.ViewModels.Domain
 		{
 			if (_snippets != null)
 			{
-				var existingSnippetKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "Snippet" && _snippets.Any(s => s.Key == (string)o.GetData()));
+				var existingSnippetKeysUpdated = changes.Attachments().Any(o => _snippets.Any(s => s.Key == o.GetName()));
 				// A change in links that name this group as second key may add or remove members.
 				var ourGroupUpdated = changes.ChildLinks().Any(pair => pair.Key2 == Key) || changes.SiblingLinks().Any(pair => pair.Key2 == Key);
 

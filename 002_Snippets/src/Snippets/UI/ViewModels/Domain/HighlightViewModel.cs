@@ -50,10 +50,10 @@ namespace Snippets.UI.ViewModels.Domain
 
 			if (_snippets != null)
 			{
-				var existingSnippetKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "Snippet" && _snippets.Any(s => s.Key == (string) o.GetData()));
+				var existingSnippetKeysUpdated = changes.Attachments().Any(o => _snippets.Any(s => s.Key == o.GetName()));
 				// Refilter when this highlight changes or a listed snippet's highlight changes,
 				// since a snippet can move out of the list.
-				var highlightKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "Highlight" && (((o.GetData() as string) == Key) || _snippets.Any(c => c.Key == (o.GetData() as string))));
+				var highlightKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "HighlightKey" && (((o.GetData() as string) == Key) || _snippets.Any(c => c.Key == o.GetName())));
 
 				if(existingSnippetKeysUpdated || highlightKeysUpdated)
 					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));

@@ -54,7 +54,7 @@ namespace Snippets.UI.ViewModels.Domain
 
 			if (_snippets != null)
 			{
-				var existingSnippetKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "Snippet" && _snippets.Any(s => s.Key == (string) o.GetData()));
+				var existingSnippetKeysUpdated = changes.Attachments().Any(o => _snippets.Any(s => s.Key == o.GetName()));
 				// Related or parent links naming this label as second key change which snippets
 				// belong to it.
 				var ourLabelUpdated = changes.RelatedLinks().Any(pair => pair.Key2 == Key) || changes.ParentLinks().Any(pair => pair.Key2 == Key);

@@ -13,7 +13,7 @@ namespace Snippets.UI.ViewModels.Domain
 	/// Common base for folders and groups: rename, expansion and deletion are written through
 	/// storage batches.
 	/// </summary>
-	public abstract class SidebarItemViewModelBase : SidebarElementViewModelBase, IDisposable
+	public abstract class SidebarItemViewModelBase : SidebarElementViewModelBase, IDisposable, IComparable<SidebarItemViewModelBase>
 	{
 		readonly SidebarItem _model;
 		readonly StorageUpdater _storageUpdater;
@@ -106,6 +106,14 @@ namespace Snippets.UI.ViewModels.Domain
 		public long Index
 		{
 			get { return _model.Index; }
+		}
+
+		/// <summary>
+		/// Sidebar items are ordered by their stored Index (filtered lists of them keep this order).
+		/// </summary>
+		public int CompareTo(SidebarItemViewModelBase other)
+		{
+			return Index.CompareTo(other.Index);
 		}
 
 		public SidebarItemViewModelBase Parent

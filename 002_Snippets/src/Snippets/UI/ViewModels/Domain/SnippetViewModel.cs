@@ -19,6 +19,13 @@ namespace Snippets.UI.ViewModels.Domain
         private FilteredCollection<SidebarItemViewModelBase> _groups;
         private int _popupWindowOrder;
 
+        // Bound properties computed from a stored field, by the name of that field.
+        private static readonly Dictionary<string, string> DependentProperties = new Dictionary<string, string>
+        {
+            { "HighlightKey", "Highlight" }, { "LicenseKey", "License" }, { "DateRemoved", "IsInTrash" },
+            { "SourceCode", "CodeLength" }, { "Name", "IsUnnamed" }, { "ExportFileName", "ExportFileNameIsAbsent" }
+        };
+
         internal SnippetViewModel(
 			Snippet model,
 			StorageUpdater storageUpdater,
@@ -52,7 +59,7 @@ namespace Snippets.UI.ViewModels.Domain
             // Invoke is synchronous, so the storage thread waits until the UI has been notified.
             // Bound views must be touched on the dispatcher thread.
             ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(
-                new Action(() => { foreach (var name in updatedEntities.Select(o => o.PropertyName)) RaisePropertyChanged(name); }));
+                new Action(() => { foreach (var name in updatedEntities.Select(o => o.GetValue())) { RaisePropertyChanged(name); if (DependentProperties.ContainsKey(name)) RaisePropertyChanged(DependentProperties[name]); } }));
             
             // Related or parent link changes for this key can change which labels are linked. The
             // filter is built lazily, so there is nothing to refresh until Labels has been read.
@@ -292,7 +299,7 @@ namespace Snippets.UI.ViewModels.Domain
                 var key = _model.LicenseKey;
                 return key == null
                     ? LicenseViewModel.NoLicense
-                    : _rootContainer.LicenseContainer().Licenses().Single(h => h.Key == key);
+                    : _rootContainer.LicenseContainer().ReadOnlyLicenses().Single(h => h.Key == key);
             }
             set
             {

@@ -1,0 +1,44 @@
+using System.Linq;
+using Snippets.Storage.Entities.Models;
+using Snippets.UI.ViewModels;
+
+/// <summary>
+/// Deletes the selected snippets for good. Only snippets already in the trash are deleted.
+/// </summary>
+internal sealed class DeleteSnippetAction : CommandBase2
+{
+	public DeleteSnippetAction(MainWindowViewModel viewModel) : base(viewModel)
+	{
+	}
+
+	/// <summary>
+	/// True when at least one snippet is selected and every selected snippet is in the trash.
+	/// </summary>
+	public override bool CanExecute(object parameter)
+	{
+		var selected = AppShell.SelectedSnippets;
+		return selected != null && selected.Count > 0 && selected.All(s => s.IsInTrash);
+	}
+
+	/// <summary>
+	/// Deletes every selected snippet in the trash, in one transaction, then moves the selection
+	/// on to the next snippet.
+	/// </summary>
+	public override void Execute(object parameter)
+	{
+		var selected = AppShell.SelectedSnippets;
+		if (selected == null)
+			return;
+		var snippets = selected.Where(s => s.IsInTrash).ToArray();
+		if (snippets.Length == 0)
+			return;
+
+		var context = AppShell.UIStorageUpdater.BeginTransaction();
+		foreach (var snippet in snippets)
+			context.Delete<Snippet>(snippet.Key);
+		context.Commit();
+
+		AppShell.RefreshActiveSnippetsView();
+		AppShell.ViewFeedback.MoveSelectionToNextSnippet();
+	}
+}

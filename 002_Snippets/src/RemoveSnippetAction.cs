@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using Snippets.Storage.Entities.Models;
+using Snippets.UI.ViewModels;
+
+/// <summary>
+/// Moves the selected snippets to the trash.
+/// </summary>
+internal sealed class RemoveSnippetAction : CommandBase2
+{
+	public RemoveSnippetAction(MainWindowViewModel viewModel) : base(viewModel)
+	{
+	}
+
+	/// <summary>
+	/// True when at least one selected snippet is not in the trash.
+	/// </summary>
+	public override bool CanExecute(object parameter)
+	{
+		var selected = AppShell.SelectedSnippets;
+		return selected != null && selected.Any(s => !s.IsInTrash);
+	}
+
+	/// <summary>
+	/// Stamps the removal date on every selected snippet outside the trash, in one transaction,
+	/// then moves the selection on to the next snippet.
+	/// </summary>
+	public override void Execute(object parameter)
+	{
+		var selected = AppShell.SelectedSnippets;
+		if (selected == null)
+			return;
+		var snippets = selected.Where(s => !s.IsInTrash).ToArray();
+		if (snippets.Length == 0)
+			return;
+
+		var context = AppShell.UIStorageUpdater.BeginTransaction();
+		foreach (var snippet in snippets)
+			context.Update<Snippet>(snippet.Key, "DateRemoved", DateTime.Now);
+		context.Commit();
+
+		AppShell.RefreshActiveSnippetsView();
+		AppShell.ViewFeedback.MoveSelectionToNextSnippet();
+	}
+}

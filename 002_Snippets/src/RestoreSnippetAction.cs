@@ -1,0 +1,44 @@
+using System.Linq;
+using Snippets.Storage.Entities.Models;
+using Snippets.UI.ViewModels;
+
+/// <summary>
+/// Takes the selected snippets out of the trash.
+/// </summary>
+internal sealed class RestoreSnippetAction : CommandBase2
+{
+	public RestoreSnippetAction(MainWindowViewModel viewModel) : base(viewModel)
+	{
+	}
+
+	/// <summary>
+	/// True when at least one selected snippet is in the trash.
+	/// </summary>
+	public override bool CanExecute(object parameter)
+	{
+		var selected = AppShell.SelectedSnippets;
+		return selected != null && selected.Any(s => s.IsInTrash);
+	}
+
+	/// <summary>
+	/// Clears the removal date of every selected snippet in the trash, in one transaction, then
+	/// moves the selection on to the next snippet.
+	/// </summary>
+	public override void Execute(object parameter)
+	{
+		var selected = AppShell.SelectedSnippets;
+		if (selected == null)
+			return;
+		var snippets = selected.Where(s => s.IsInTrash).ToArray();
+		if (snippets.Length == 0)
+			return;
+
+		var context = AppShell.UIStorageUpdater.BeginTransaction();
+		foreach (var snippet in snippets)
+			context.Update<Snippet>(snippet.Key, "DateRemoved", null);
+		context.Commit();
+
+		AppShell.RefreshActiveSnippetsView();
+		AppShell.ViewFeedback.MoveSelectionToNextSnippet();
+	}
+}

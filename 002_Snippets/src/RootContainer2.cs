@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Snippets.Storage.Entities.Models;
+using Snippets.UI.ViewModels.Domain;
+
+/// <summary>
+/// Holds the view models of every stored entity for the main window: one live collection per
+/// entity type, kept in step with the store through the given storage updater. Callers reach each
+/// collection under several accessor names; the accessors of one collection all return the same
+/// object (for highlights, labels and sidebar items that object is this container).
+/// </summary>
+public sealed class RootContainer2 : IDisposable
+{
+	private readonly StorageUpdater _storageUpdater;
+	private readonly SnippetListViewModel _snippets;
+	private readonly SidebarViewModel2 _sidebarItems;
+	private readonly LicenseListViewModel _licenses;
+	private readonly ObservableCollection<HighlightViewModel> _highlights;
+	private readonly ObservableCollection<LabelViewModel> _labels;
+	private readonly ReadOnlyObservableCollection<LabelViewModel> _readOnlyLabels;
+
+	internal RootContainer2(StorageUpdater storageUpdater)
+	{
+		_storageUpdater = storageUpdater;
+
+		_highlights = new ObservableCollection<HighlightViewModel>(
+			ServiceLocator.Resolve<LinkRepository>().GetAll<Highlight>().Select(h => new HighlightViewModel(h, _storageUpdater, this)));
+		_labels = new ObservableCollection<LabelViewModel>(
+			ServiceLocator.Resolve<LinkRepository>().GetAll<Label>().Select(l => new LabelViewModel(l, _storageUpdater, this)));
+		_readOnlyLabels = new ReadOnlyObservableCollection<LabelViewModel>(_labels);
+		_storageUpdater.Subscribe(StorageUpdatedHandler);
+
+		_licenses = new LicenseListViewModel(_storageUpdater);
+		_snippets = new SnippetListViewModel(_storageUpdater, this);
+		_sidebarItems = new SidebarViewModel2(_storageUpdater, this);
+	}
+
+	public void Dispose()
+	{
+		_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+		_sidebarItems.Release();
+		_snippets.Shutdown();
+		_licenses.Dispose();
+		foreach (var label in _labels)
+			label.Dispose();
+		foreach (var highlight in _highlights)
+			highlight.Dispose();
+	}
+
+	/// <summary>
+	/// Adds the view models of added highlights and labels and drops those of removed ones, on the
+	/// UI thread.
+	/// </summary>
+	private void StorageUpdatedHandler(DataSnapshot changes)
+	{
+		foreach (var highlight in changes.Highlights())
+		{
+			var vm = new HighlightViewModel(highlight, _storageUpdater, this);
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _highlights.Add(vm)));
+		}
+		foreach (var key in changes.Languages())
+		{
+			var vm = _highlights.FirstOrDefault(h => h.Key == key);
+			if (vm == null)
+				continue;
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _highlights.Remove(vm)));
+			vm.Dispose();
+		}
+
+		foreach (var label in changes.Labels())
+		{
+			var vm = new LabelViewModel(label, _storageUpdater, this);
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _labels.Add(vm)));
+		}
+		foreach (var key in changes.Categories())
+		{
+			var vm = _labels.FirstOrDefault(l => l.Key == key);
+			if (vm == null)
+				continue;
+			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _labels.Remove(vm)));
+			vm.Dispose();
+		}
+	}
+
+	#region Snippets
+
+	internal SnippetListViewModel SnippetsContainer
+	{
+		get { return _snippets; }
+	}
+
+	internal SnippetListViewModel GetSnippetModels()
+	{
+		return _snippets;
+	}
+
+	internal SnippetListViewModel GetRoot()
+	{
+		return _snippets;
+	}
+
+	internal SnippetListViewModel GetMainViewModel()
+	{
+		return _snippets;
+	}
+
+	internal SnippetListViewModel GetSnippetsRoot()
+	{
+		return _snippets;
+	}
+
+	internal SnippetListViewModel Get()
+	{
+		return _snippets;
+	}
+
+	#endregion
+
+	#region Highlights
+
+	/// <summary>
+	/// The highlight view models. The list is writable so that it can be told to show its items
+	/// again (see CollectionExtensions.Shuffle); only this container adds and removes items.
+	/// </summary>
+	internal IList<HighlightViewModel> Highlights
+	{
+		get { return _highlights; }
+	}
+
+	internal RootContainer2 HighlightsContainer
+	{
+		get { return this; }
+	}
+
+	internal RootContainer2 GetHighlightModels()
+	{
+		return this;
+	}
+
+	internal RootContainer2 VariantsContainer()
+	{
+		return this;
+	}
+
+	internal RootContainer2 GetHighlightsViewModel()
+	{
+		return this;
+	}
+
+	#endregion
+
+	#region Labels
+
+	internal ReadOnlyObservableCollection<LabelViewModel> Labels
+	{
+		get { return _readOnlyLabels; }
+	}
+
+	internal RootContainer2 LabelsContainer()
+	{
+		return this;
+	}
+
+	internal RootContainer2 GetLabelModels()
+	{
+		return this;
+	}
+
+	internal RootContainer2 GetLabelsViewModel()
+	{
+		return this;
+	}
+
+	#endregion
+
+	#region Sidebar items
+
+	internal RootContainer2 GetSidebar()
+	{
+		return this;
+	}
+
+	internal RootContainer2 GetSidebarModels()
+	{
+		return this;
+	}
+
+	internal RootContainer2 GroupingContainer()
+	{
+		return this;
+	}
+
+	internal RootContainer2 GetSidebarViewModel()
+	{
+		return this;
+	}
+
+	/// <summary>
+	/// The folder and group view models (filtered lists of them order them by Index).
+	/// </summary>
+	internal ReadOnlyObservableCollection<SidebarItemViewModelBase> GetAllItemsOrdered()
+	{
+		return _sidebarItems.ReadOnlyItems();
+	}
+
+	internal ReadOnlyObservableCollection<SidebarItemViewModelBase> GetSidebarItems()
+	{
+		return _sidebarItems.ReadOnlyItems();
+	}
+
+	internal ReadOnlyObservableCollection<SidebarItemViewModelBase> Groups()
+	{
+		return _sidebarItems.ReadOnlyItems();
+	}
+
+	internal ReadOnlyObservableCollection<SidebarItemViewModelBase> GetAllSidebarElements()
+	{
+		return _sidebarItems.ReadOnlyItems();
+	}
+
+	internal ReadOnlyObservableCollection<SidebarItemViewModelBase> GetRootSidebarItems()
+	{
+		return _sidebarItems.ReadOnlyItems();
+	}
+
+	#endregion
+
+	#region Licenses
+
+	internal LicenseListViewModel Licenses
+	{
+		get { return _licenses; }
+	}
+
+	internal LicenseListViewModel LicenseContainer()
+	{
+		return _licenses;
+	}
+
+	#endregion
+}

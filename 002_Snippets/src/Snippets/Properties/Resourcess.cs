@@ -1,0 +1,16 @@
+namespace Snippets.Properties
+{
+	/// <summary>
+	/// Display texts of the program.
+	/// </summary>
+	internal static class Resourcess
+	{
+		/// <summary>
+		/// Shown in place of the name of a snippet that has none.
+		/// </summary>
+		internal static string AceView_Nameless_Snippet
+		{
+			get { return "Unnamed snippet"; }
+		}
+	}
+}
