@@ -61,6 +61,15 @@ namespace Snippets.CodeEditor
             this.SetValue(SnippetProperty, value);
         }
 
+        /// <summary>
+        /// Accessor under the registered name, so XAML can bind the snippet.
+        /// </summary>
+        public SnippetViewModel SnippetModel
+        {
+            get { return GetSnippet(); }
+            set { SetSnippet(value); }
+        }
+
         private static void OnReadOnlyPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var ace = d as AceView;
@@ -351,6 +360,12 @@ namespace Snippets.CodeEditor
             // disposed separately, but the stream is closed by using.
             using (Stream stream = ServiceLocator.Resolve<EmbeddedResources>().GetResourceStream("Snippets.CodeEditor.Ace.Index.html")) 
             {
+                // Without the page the editor stays empty; the control itself must still load.
+                if (stream == null)
+                {
+                    Logger.Error("Code editor page Snippets.CodeEditor.Ace.Index.html is missing.");
+                    return;
+                }
                 StreamReader reader = new StreamReader(stream);
                 templateContents = reader.ReadToEnd();
             }
@@ -532,9 +547,9 @@ namespace Snippets.CodeEditor
 
         private string GetModelAssignmentString()
         {
-            // Only the source code is JSON-escaped. The key and the mode are inserted raw, so the
-            // mode name appears unquoted in the script.
-            return string.Format("contentEditingColibri.createEditorPerSnippetKeyWithSnippetValue({0}, {1}, {2});", viewModel.Key, JsonStringSerializer.ToJsonString(viewModel.SourceCode), languages[viewModel.Highlight.Key]);
+            // Only the source code is JSON-escaped; ToJsonString strips the quotes, so all three
+            // arguments are quoted here to form JavaScript string literals.
+            return string.Format("contentEditingColibri.createEditorPerSnippetKeyWithSnippetValue(\"{0}\", \"{1}\", \"{2}\");", viewModel.Key, JsonStringSerializer.ToJsonString(viewModel.SourceCode), languages[viewModel.Highlight.Key]);
         }
 
         private void ApplySnippetModelToEditor()
@@ -581,6 +596,8 @@ namespace Snippets.CodeEditor
 
         private void LoadEditorPage()
         {
+            if (tempFile == null)
+                return;
             webView.Load(tempFile);
         }
     }

@@ -44,7 +44,7 @@ namespace Snippets.UI.Views
             // The coordinator gets this window and attaches its handlers right away;
             // OnWindowClosed detaches them.
             _viewModelFeedbackHandler = new MainWindowCoordinator(this);
-            _viewModelFeedbackHandler.AttachHandlers();
+            _viewModelFeedbackHandler.AttachDragHandlers();
         }
 
 
@@ -85,7 +85,7 @@ namespace Snippets.UI.Views
 
                 _inactiveSelectionBehavior.Dispose();
                 _dragDrop.Dispose();
-                _viewModelFeedbackHandler.DetachHandlers();
+                _viewModelFeedbackHandler.DetachDragHandlers();
                 _listLinkedSelectionBehavior.Dispose();
             }
             catch (Exception e)
@@ -157,7 +157,7 @@ namespace Snippets.UI.Views
             SidebarGrid.ColumnDefinitions[0].Width = new GridLength(ValidOrDefault(settings.UiSidebarWidth, SidebarGrid.ColumnDefinitions[0].Width.Value), GridUnitType.Pixel);
             // Only the view that is showing gets a fixed size and minimum. The other one stays
             // Auto, as the Prepare methods leave it.
-            if (ViewModel.SnippetsView == SnippetsViewEnum.Table)
+            if (ViewModel.SnippetsView == SnippetsViewEnum.Grid)
             {
                 DetailsLayoutGrid.RowDefinitions[0].Height = new GridLength(ValidOrDefault(settings.UiSnippetsTableHeight, SearchBarIconsRowHeightDefault), GridUnitType.Pixel);
                 DetailsLayoutGrid.RowDefinitions[0].MinHeight = SearchBarIconsRowHeightMin;
@@ -184,7 +184,7 @@ namespace Snippets.UI.Views
             settings.UiSidebarWidth = SidebarGrid.ColumnDefinitions[0].Width.Value;
             // Each size is saved only while its view is shown; a hidden view's value was already
             // saved by the Prepare methods when it was hidden.
-            if (ViewModel.SnippetsView == SnippetsViewEnum.Table)
+            if (ViewModel.SnippetsView == SnippetsViewEnum.Grid)
                 settings.UiSnippetsTableHeight = DetailsLayoutGrid.RowDefinitions[0].Height.Value;
             if (ViewModel.SnippetsView == SnippetsViewEnum.List)
                 settings.UiSnippetsListWidth = SidebarGrid.ColumnDefinitions[2].Width.Value;
@@ -245,7 +245,7 @@ namespace Snippets.UI.Views
 
         public void FocusSnippetTitle()
         {
-            SnippetDetails.headerView.titleField.Focus();
+            SnippetDetails.headerView.titleTextBox.Focus();
         }
 
 
@@ -268,7 +268,7 @@ namespace Snippets.UI.Views
         {
             SettingsStore settings = ServiceLocator.Resolve<SettingsStore>();
             
-            if (this.ViewModel.SnippetsView == SnippetsViewEnum.Table)
+            if (this.ViewModel.SnippetsView == SnippetsViewEnum.Grid)
             {                
                 // save search bar row height
                 settings.UiSnippetsTableHeight = DetailsLayoutGrid.RowDefinitions[0].Height.Value;
@@ -306,10 +306,10 @@ namespace Snippets.UI.Views
 
         public void ActivateSearchControl()
         {
-            if (this.ViewModel.SnippetsView == SnippetsViewEnum.Table)
-                GridSearchView.Focus();
+            if (this.ViewModel.SnippetsView == SnippetsViewEnum.Grid)
+                GridSearchView.searchTextBox.Focus();
             else
-                SidebarSearchView.Focus();
+                SidebarSearchView.searchTextBox.Focus();
         }
 
 

@@ -42,6 +42,15 @@ namespace Snippets.UI.Views.Controls
 			SetValue(EditEnabledProperty, value);
 		}
 
+		/// <summary>
+		/// Accessor under the registered name, so XAML can bind it.
+		/// </summary>
+		public bool IsEditable
+		{
+			get => IsEditEnabled();
+			set => SetEditEnabled(value);
+		}
+
 		public bool InEditState
 		{
 			// Reads as false whenever editing is disabled, even if the stored value is true.

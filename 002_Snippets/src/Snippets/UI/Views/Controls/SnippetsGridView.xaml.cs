@@ -28,12 +28,12 @@ namespace Snippets.UI.Views.Controls
                 var cm = new ContextMenu();
                 // Indexes must match the column order in the grid, because each item toggles
                 // Columns[index].
-                cm.Items.Add(CreateColumnHeaderContextMenuItem(0, "Title"));
-                cm.Items.Add(CreateColumnHeaderContextMenuItem(1, "Content Preview"));
-                cm.Items.Add(CreateColumnHeaderContextMenuItem(2, "[Highlight]"));
-                cm.Items.Add(CreateColumnHeaderContextMenuItem(3, "Language"));
-                cm.Items.Add(CreateColumnHeaderContextMenuItem(4, "Creator"));
-                cm.Items.Add(CreateColumnHeaderContextMenuItem(5, "Created on"));
+                cm.Items.Add(CreateColumnHeaderContextMenuItem(0, "Starred"));
+                cm.Items.Add(CreateColumnHeaderContextMenuItem(1, "Locked"));
+                cm.Items.Add(CreateColumnHeaderContextMenuItem(2, "Title"));
+                cm.Items.Add(CreateColumnHeaderContextMenuItem(3, "[Highlight]"));
+                cm.Items.Add(CreateColumnHeaderContextMenuItem(4, "Created on"));
+                cm.Items.Add(CreateColumnHeaderContextMenuItem(5, "Size"));
                 cm.IsOpen = true;
             }
         }
