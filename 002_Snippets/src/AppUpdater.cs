@@ -13,6 +13,15 @@ internal sealed class AppUpdater
 	}
 
 	/// <summary>
+	/// Called once at start, after the main window is shown and before the update source starts.
+	/// Nothing in the program shows what it prepares for the self-update (the update source reads
+	/// the appcast on its own), so it does nothing.
+	/// </summary>
+	public static void BootstrapUpdater()
+	{
+	}
+
+	/// <summary>
 	/// Tries to upgrade database to appropriate versions
 	/// </summary>
 	public void CheckForUpdates()

@@ -19,7 +19,7 @@ using SendKeys = System.Windows.Forms.SendKeys;
 /// Tray icon whose context menu pastes snippets into the window that was in the foreground before
 /// the menu was used.
 /// </summary>
-internal sealed class TrayIconController : TrayIconBase
+internal sealed class TrayIconController : INotificationCenter
 {
     private System.Windows.Forms.NotifyIcon _MyTrayIcon;
     private IntPtr _MyLastHWND;
@@ -81,7 +81,7 @@ internal sealed class TrayIconController : TrayIconBase
     {
         try
         {
-            IntPtr hwnd = NativeWindowHelper.GetForegroundWindowHWND();
+            IntPtr hwnd = NativeWindowHelper.GetForegroundWindow();
             string title = NativeWindowHelper.GetWindowTitle(hwnd);
             if (!String.IsNullOrEmpty(title))
             {
@@ -330,7 +330,7 @@ internal sealed class TrayIconController : TrayIconBase
             SendKeys.SendWait("%{TAB}");
         }
         TextPaster.PasteTemplate(model.SourceCode);
-        ServiceLocator.Resolve<SnippetUsageTracker>().IncrementUsageCount(model.Key);
+        ServiceLocator.Resolve<SnippetUsageTracker>().RegisterUse(model.Key);
     }
 
     private Snippet GetTargetSnippetFromLink(Link link)

@@ -2,6 +2,8 @@ using System.Windows;
 
 internal sealed class WindowActivator
 {
+    private const int ASFW_ANY = -1;
+
     private static Window MyWindow
     {
         get { return ServiceLocator.CurrentApp().MainWindow; }
@@ -28,5 +30,14 @@ internal sealed class WindowActivator
         }
         MyWindow.Activate();
         MyWindow.Focus();
+    }
+
+    /// <summary>
+    /// Lets any process set the foreground window, so a window that another process asks for
+    /// can come to the front.
+    /// </summary>
+    public static void AllowSetForegroundWindow()
+    {
+        NativeWindowHelper.AllowSetForegroundWindow(ASFW_ANY);
     }
 }

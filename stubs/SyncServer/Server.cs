@@ -2,7 +2,8 @@
 // calls, which cannot be had: a small working replacement on 127.0.0.1 for tests and local runs.
 // It answers the sign-in token requests (/Authenticate, /Authentication), the user's details,
 // licences, labels, snippets, sidebar items, highlights, the change sets to download and any other
-// POST (crash reports), storing what clients send and serving it back. The program's requests reach
+// POST (crash reports), storing what clients send and serving it back, and the program's update
+// appcast (/appcast.xml, for UpdateSourceService). The program's requests reach
 // it through the sync server-address setting (HttpTransport). Several field and header names of the
 // client are hidden strings, so the server is lenient: it checks no header or signature, takes the
 // first pair of a full-object body as the change time and the first pair of a field edit as the id,
@@ -66,6 +67,7 @@ namespace SyncServer
                 { "is_premium", "false" }, { "email", "user@localhost" }, { "avatar_url", "" }
             };
             Reports = new List<string>();
+            Appcast = AppcastOf(null);
             listener.Prefixes.Add(Address.ToString());
             listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
@@ -84,6 +86,19 @@ namespace SyncServer
 
         /// <summary>Bodies of POSTs to other addresses (crash reports).</summary>
         public List<string> Reports { get; private set; }
+
+        /// <summary>The update feed served at /appcast.xml; by default it lists no version.</summary>
+        public string Appcast { get; set; }
+
+        /// <summary>A Sparkle appcast listing the version with its download address, or no version for null.</summary>
+        public string AppcastOf(Version version)
+        {
+            string item = version == null ? string.Empty : string.Format(
+                "<item><title>Snippets {0}</title><enclosure url=\"{1}Snippets-{0}.msi\" sparkle:version=\"{0}\" length=\"0\" type=\"application/octet-stream\" /></item>",
+                version, Address);
+            return "<?xml version=\"1.0\" encoding=\"utf-8\"?><rss version=\"2.0\" xmlns:sparkle=\"http://www.andymatuschak.org/xml-namespaces/sparkle\">"
+                + "<channel><title>Snippets</title>" + item + "</channel></rss>";
+        }
 
         public static void Main(string[] args)
         {
@@ -176,6 +191,12 @@ namespace SyncServer
                 }
 
                 return string.Format("oauth_token={0}&oauth_token_secret={1}", token, NewToken());
+            }
+
+            if (method == "GET" && path == "/appcast.xml")
+            {
+                contentType = "application/rss+xml";
+                return Appcast;
             }
 
             if (method == "GET" && path.StartsWith("/s.distr/"))

@@ -135,7 +135,7 @@ namespace Snippets
             ServiceLocator.Register<IInstallerService, InstallerService>();
             ServiceLocator.Register<UserInfoProvider, SyncBootstrapper>();
             ServiceLocator.Register<DistributingFeature, SnippetManager>();
-            ServiceLocator.Register<INotificationCenter, NotificationCenter>();
+            ServiceLocator.Register<INotificationCenter, TrayIconController>();
             ServiceLocator.Register<UpdateSource, UpdateSourceService>();
             ServiceLocator.Register<IGlobalKeyEventService, GlobalKeyEventService>();
             ServiceLocator.Register<IGlobalClipboardService, GlobalClipboardService>();

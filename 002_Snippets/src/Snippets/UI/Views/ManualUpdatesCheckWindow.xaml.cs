@@ -24,34 +24,12 @@ namespace Snippets.UI.Views {
     /// <summary>
     /// ManualUpdatesCheckWindow
     /// </summary>
-    public sealed class ManualUpdatesCheckWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public sealed partial class ManualUpdatesCheckWindow : System.Windows.Window {
         
         private BackgroundWorker _updateWorker;
         
         private bool _cancelled;
         
-        
-        #line 30 "..\..\..\UI\Views\ManualUpdatesCheckWindow.xaml"
-        internal System.Windows.Forms.PictureBox _snippetIcon;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 31 "..\..\..\UI\Views\ManualUpdatesCheckWindow.xaml"
-        internal System.Windows.Controls.TextBlock StatusTextBlock;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 33 "..\..\..\UI\Views\ManualUpdatesCheckWindow.xaml"
-        internal System.Windows.Controls.Button ActionButton;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
         
         /// <summary>
         /// ManualUpdatesCheckWindow Constructor
@@ -129,64 +107,6 @@ namespace Snippets.UI.Views {
                 _cancelled = true;
                 _updateWorker.Dispose();
             }
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/Snippets;component/ui/views/manualupdatescheckwindow.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\UI\Views\ManualUpdatesCheckWindow.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.Loaded += new System.Windows.RoutedEventHandler(this.ManualUpdatesCheckWindow_OnLoaded);
-            
-            #line 28 "..\..\..\UI\Views\ManualUpdatesCheckWindow.xaml"
-            this.Closed += new System.EventHandler(this.ManualUpdatesCheckWindow_OnClosed);
-            
-            #line default
-            #line hidden
-            return;
-            case 2:
-            
-            #line 30 "..\..\..\UI\Views\ManualUpdatesCheckWindow.xaml"
-            this._snippetIcon = ((System.Windows.Forms.PictureBox)(target));
-            
-            #line default
-            #line hidden
-            return;
-            case 3:
-            this.StatusTextBlock = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 4:
-            this.ActionButton = ((System.Windows.Controls.Button)(target));
-            
-            #line 33 "..\..\..\UI\Views\ManualUpdatesCheckWindow.xaml"
-            this.ActionButton.Click += new System.Windows.RoutedEventHandler(this.BtnClose_OnClick);
-            
-            #line default
-            #line hidden
-            return;
-            }
-            this._contentLoaded = true;
         }
         
         private sealed class UpdateCheckResult {
