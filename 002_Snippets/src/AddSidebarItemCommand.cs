@@ -56,7 +56,7 @@ internal abstract class AddSidebarItemCommand : CommandBase
         sidebarElement.IsExpanded = true;
         sidebarElement.ParentKey = parentKey;
 
-        var unitOfWork = _storageUpdater.GetUnitOfWork();
+        var unitOfWork = _storageUpdater.BeginTransaction();
         ((SidebarItemDropCommand)viewModel.MoveSidebarItemCommand).PersistChildOrder(parentKey, unitOfWork);
         
         // The index is read after the sibling order is persisted, so the new entry lands after the
@@ -67,12 +67,12 @@ internal abstract class AddSidebarItemCommand : CommandBase
         {
             // Expanding the parent folder in storage lets the new entry show up in the tree so it
             // can be selected below.
-            unitOfWork.SetCustomProperty<SidebarItem>(parentKey, nameof(SidebarItem.IsExpanded), true);
+            unitOfWork.SetProperty<SidebarItem>(parentKey, nameof(SidebarItem.IsExpanded), true);
         }
 
         // The entry is staged first and the whole unit of work, parent expansion included, is
         // saved by the parameterless commit.
-        unitOfWork.Commit<SidebarItem>(sidebarElement);
+        unitOfWork.Insert<SidebarItem>(sidebarElement);
         unitOfWork.Commit();
 
         // The view model is looked up by key after the commit; if the tree has not produced it

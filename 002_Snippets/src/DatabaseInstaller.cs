@@ -174,10 +174,10 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 	{
 		var traceSource = ScopeState.Enter();
 		// The current setting is kept so it can be restored after the demo import.
-		var connectedTables = ServiceLocator.Resolve<LinkRepository>().UseDatabase(false);
+		var connectedTables = ServiceLocator.Resolve<LinkRepository>().CreateUpdater(false);
 		var demoDataImporter = new DemoDataImporter(ServiceLocator.Resolve<EmbeddedResources>(), connectedTables);
 		demoDataImporter.Import();
-		ServiceLocator.Resolve<LinkRepository>().UseDatabase(connectedTables);
+		ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(connectedTables);
 		ScopeState.Exit(traceSource, "DEBUG_FOREIGNKEYS");
 	}
 

@@ -28,7 +28,7 @@ internal sealed class DeleteLabelCommand : CommandBase {
         // A null label would reach this line, because CanExecute is not rechecked here.
         EntityContext repositoryTransaction = _repository.BeginTransaction();
         // The label is deleted by key inside one transaction and takes effect only on Commit.
-        repositoryTransaction.Delete<Label>(_viewModel.Key);
+        repositoryTransaction.Remove<Label>(_viewModel.Key);
         repositoryTransaction.Commit();
     }
 

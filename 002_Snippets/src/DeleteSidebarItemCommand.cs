@@ -27,13 +27,13 @@ internal sealed class DeleteSidebarItemCommand : CommandBase
         // afterwards.
         var parentKey = model.ParentKey;
 
-        var unitOfWork = _storageUpdater.GetUnitOfWork();
+        var unitOfWork = _storageUpdater.BeginTransaction();
         DeleteRecursive(model, unitOfWork);
         unitOfWork.Commit();
 
         // A fresh unit of work renumbers the remaining siblings only after the deletion has been
         // committed.
-        unitOfWork = _storageUpdater.GetUnitOfWork();
+        unitOfWork = _storageUpdater.BeginTransaction();
         ((SidebarItemDropCommand)viewModel.MoveSidebarItemCommand).PersistChildOrder(parentKey, unitOfWork);
         unitOfWork.Commit();
     }
@@ -52,6 +52,6 @@ internal sealed class DeleteSidebarItemCommand : CommandBase
             }
         }
 
-        unitOfWork.Delete<SidebarItem>(element.Key);
+        unitOfWork.Remove<SidebarItem>(element.Key);
     }
 }

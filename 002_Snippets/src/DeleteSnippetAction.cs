@@ -35,7 +35,7 @@ internal sealed class DeleteSnippetAction : CommandBase2
 
 		var context = AppShell.UIStorageUpdater.BeginTransaction();
 		foreach (var snippet in snippets)
-			context.Delete<Snippet>(snippet.Key);
+			context.Remove<Snippet>(snippet.Key);
 		context.Commit();
 
 		AppShell.RefreshActiveSnippetsView();

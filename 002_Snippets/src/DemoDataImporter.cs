@@ -34,7 +34,7 @@ internal sealed class DemoDataImporter
 
 			var model = JsonHelper.DeserializeJsonStream<DemoDatabase>(stream);
 			// Everything is collected in one merge unit and written in a single merge at the end.
-			var unit = _database.StartMergeUnit();
+			var unit = _database.BeginTransaction();
 
 			var dictionaryLabels = new Dictionary<string, Snippets.Storage.Entities.Models.Label>();
 			var dictionarySidebarItems = new Dictionary<string, Snippets.Storage.Entities.Models.SidebarItem>();
@@ -50,7 +50,7 @@ internal sealed class DemoDataImporter
 			foreach (var snippet in model.Snippets)
 				CreateSnippet(snippet, dictionaryLabels, dictionarySidebarItems, unit);
 
-			unit.MergeChanges();
+			unit.Commit();
 		}
 	}
 
@@ -92,7 +92,7 @@ internal sealed class DemoDataImporter
 					// The dictionary only holds labels created in this run. A label that already
 					// existed in the database is missing here, so the indexer throws.
 					var lKey = labels[label].Key;
-					unit.AddReference<Snippets.Storage.Entities.Models.Snippet, Snippets.Storage.Entities.Models.Label>(mSnippet.Key, lKey);
+					unit.LinkWith<Snippets.Storage.Entities.Models.Snippet, Snippets.Storage.Entities.Models.Label>(mSnippet.Key, lKey);
 				}
 			}
 
@@ -103,11 +103,11 @@ internal sealed class DemoDataImporter
 					// The same applies to groups: only sidebar items created in this run can be
 					// looked up here.
 					var gKey = sidebarItems[group].Key;
-					unit.AddReference<Snippets.Storage.Entities.Models.Snippet, Snippets.Storage.Entities.Models.SidebarItem>(mSnippet.Key, gKey);
+					unit.LinkWith<Snippets.Storage.Entities.Models.Snippet, Snippets.Storage.Entities.Models.SidebarItem>(mSnippet.Key, gKey);
 				}
 			}
 
-			unit.Add(mSnippet);
+			unit.Insert(mSnippet);
 		}
 	}
 
@@ -124,7 +124,7 @@ internal sealed class DemoDataImporter
 		{
 			mLabel = EntityFactory.CreateLabel();
 			mLabel.Name = label;
-			unit.Add(mLabel);
+			unit.Insert(mLabel);
 			// The dictionary is filled only when a label is created, so labels that already exist
 			// are never added to it.
 			dictionary.Add(mLabel.Name, mLabel);
@@ -155,7 +155,7 @@ internal sealed class DemoDataImporter
 				mGroup.ParentKey = dictionary[sidebarItem.Parent].Key;
 			}
 
-			unit.Add(mGroup);
+			unit.Insert(mGroup);
 			dictionary.Add(mGroup.Name, mGroup);
 		}
 	}

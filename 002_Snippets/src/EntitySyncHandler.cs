@@ -74,9 +74,9 @@ internal sealed class EntitySyncHandler
     /// </summary>
     public void UpdateLicense(LicenseContract dto)
     {
-        this.data.Set<License>(dto.Key, "Name", dto.Name);
+        this.data.SetProperty<License>(dto.Key, "Name", dto.Name);
 
-        this.data.Set<License>(dto.Key, "Text", dto.Text);
+        this.data.SetProperty<License>(dto.Key, "Text", dto.Text);
     }
 
     /// <summary>
@@ -121,10 +121,10 @@ internal sealed class EntitySyncHandler
         }
 
         // Finds objects that contain referecnes to the license with the above key.
-        foreach (var snippet in this.repository.FindAll<Snippet>().Where(x => x.LicenseKey == key))
+        foreach (var snippet in this.repository.GetAll<Snippet>().Where(x => x.LicenseKey == key))
         {
             // Sets the license reference to null.
-            this.data.Set<Snippet>(snippet.Key, "LicenseKey", null);
+            this.data.SetProperty<Snippet>(snippet.Key, "LicenseKey", null);
         }
 
         // Removes the object.
@@ -168,13 +168,13 @@ internal sealed class EntitySyncHandler
 
     public void UpdateHighlight(HighlightContract dto)
     {
-        this.data.Set<Highlight>(dto.Key, "Name", dto.Name);
+        this.data.SetProperty<Highlight>(dto.Key, "Name", dto.Name);
 
-        this.data.Set<Highlight>(dto.Key, "Config", dto.Config);
+        this.data.SetProperty<Highlight>(dto.Key, "Config", dto.Config);
 
-        this.data.Set<Highlight>(dto.Key, "IsDefault", dto.IsDefault);
+        this.data.SetProperty<Highlight>(dto.Key, "IsDefault", dto.IsDefault);
 
-        this.data.Set<Highlight>(dto.Key, "IsHidden", dto.IsHidden);
+        this.data.SetProperty<Highlight>(dto.Key, "IsHidden", dto.IsHidden);
     }
 
     /// <summary>
@@ -237,13 +237,13 @@ internal sealed class EntitySyncHandler
         }
 
         // Removing the default highlight?
-        var fallback = item.IsDefault ? this.repository.FindAll<Highlight>().First(x => x.Key != key) : item;
+        var fallback = item.IsDefault ? this.repository.GetAll<Highlight>().First(x => x.Key != key) : item;
 
         // Search for snippets with highlight keys equal to the above object.
-        foreach (var snippet in this.repository.FindAll<Snippet>().Where(x => x.HighlightKey == key))
+        foreach (var snippet in this.repository.GetAll<Snippet>().Where(x => x.HighlightKey == key))
         {
             // Sets the snippets highlight to the fallback.
-            this.data.Set<Snippet>(snippet.Key, "HighlightKey", fallback);
+            this.data.SetProperty<Snippet>(snippet.Key, "HighlightKey", fallback);
         }
 
         // Removes the object.
@@ -322,7 +322,7 @@ internal sealed class EntitySyncHandler
         }
 
         // Mark snippets that contains this label
-        foreach (var link in this.repository.FindLink<Snippet, Label>().Where(x => x.Key2 == key))
+        foreach (var link in this.repository.GetLinks<Snippet, Label>().Where(x => x.Key2 == key))
         {
             // Removes the link between the snippet and the label.
             this.data.UnlinkWith<Snippet, Label>(link.Key1, link.Key2);
@@ -349,7 +349,7 @@ internal sealed class EntitySyncHandler
 
         // Mark parent as expanded.
         if (dto.ParentKey != null)
-            this.data.Set<SidebarItem>(dto.ParentKey, "IsExpanded", true);
+            this.data.SetProperty<SidebarItem>(dto.ParentKey, "IsExpanded", true);
 
         // Populate
         var model = EntityMapper.ToModel(dto);
@@ -415,7 +415,7 @@ internal sealed class EntitySyncHandler
         if (item.Type == SidebarItemTypeEnum.Group)
         {
             // Mark snippets that contains this sidebar item.
-            foreach (var link in this.repository.FindLink<Snippet, SidebarItem>().Where(x => x.Key2 == key))
+            foreach (var link in this.repository.GetLinks<Snippet, SidebarItem>().Where(x => x.Key2 == key))
             {
                 // Removes the link between the snippet and this sidebar item.
                 this.data.UnlinkWith<Snippet, SidebarItem>(link.Key1, link.Key2);
@@ -427,10 +427,10 @@ internal sealed class EntitySyncHandler
         if (item.Type == SidebarItemTypeEnum.Root)
         {
             // Search for children.
-            foreach (var child in this.repository.FindAll<SidebarItem>().Where(x => x.ParentKey == key))
+            foreach (var child in this.repository.GetAll<SidebarItem>().Where(x => x.ParentKey == key))
             {
                 // Clears the parent key of the child sidebar items.
-                this.data.Set<SidebarItem>(child.Key, "ParentKey", null);
+                this.data.SetProperty<SidebarItem>(child.Key, "ParentKey", null);
             }
         }
 

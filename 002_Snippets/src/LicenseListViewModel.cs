@@ -22,14 +22,14 @@ internal sealed class LicenseListViewModel : IDisposable
         // The read-only wrapper tracks _items live, so it is created once and never replaced.
         this.SetItems(new ReadOnlyObservableCollection<LicenseViewModel>(_items));
 
-        foreach (var license in ServiceLocator.Resolve<LinkRepository>().LoadMany<License>())
+        foreach (var license in ServiceLocator.Resolve<LinkRepository>().GetAll<License>())
         {
             this.Append(license);
         }
 
         // Subscribed after the initial load, so changes raised during loading are not delivered to
         // this collection.
-        _dataAccess.OnChanged(this.DispatchChanges);
+        _dataAccess.AddSnapshotHandler(this.DispatchChanges);
     }
 
     /// <inheritdoc />
@@ -37,7 +37,7 @@ internal sealed class LicenseListViewModel : IDisposable
     {
         // Unsubscribing first stops change callbacks from adding items while they are being
         // disposed.
-        _dataAccess.OffChanged(this.DispatchChanges);
+        _dataAccess.RemoveSnapshotHandler(this.DispatchChanges);
 
         foreach (var license in _items)
         {

@@ -63,12 +63,12 @@ internal sealed class OpenHighlightCommand : CommandBase2
 		snippet.SourceCode = sourceCode;
 
 
-		var updater = AppShell.UIStorageUpdater.BeginUpdate();
+		var updater = AppShell.UIStorageUpdater.BeginTransaction();
 		updater.Insert( snippet );
 		if ( sidebarItem != null )
-			updater.Set< Snippet, SidebarItem >( snippet.Key, sidebarItem.Key );
+			updater.LinkWith< Snippet, SidebarItem >( snippet.Key, sidebarItem.Key );
 		if ( label != null )
-			updater.Set< Snippet, Label >( snippet.Key, label.Key );
+			updater.LinkWith< Snippet, Label >( snippet.Key, label.Key );
 
 		// Insert and the group or label link are committed together in one update.
 		updater.Commit();

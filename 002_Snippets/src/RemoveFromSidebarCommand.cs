@@ -79,21 +79,21 @@ internal sealed class RemoveFromSidebarCommand : CommandBase2
 		{
 			if (commandParameter.GetSelectedElement() is GroupViewModel)
 			{
-				transaction.SetSidebarAssociation<Snippet, SidebarItem>(snippet.Key, ((GroupViewModel)commandParameter.GetSelectedElement()).Key);
+				transaction.LinkWith<Snippet, SidebarItem>(snippet.Key, ((GroupViewModel)commandParameter.GetSelectedElement()).Key);
 			}
 			else if (commandParameter.GetSelectedElement() is LabelViewModel)
 			{
-				transaction.SetSidebarAssociation<Snippet, Label>(snippet.Key, ((LabelViewModel)commandParameter.GetSelectedElement()).Key);
+				transaction.LinkWith<Snippet, Label>(snippet.Key, ((LabelViewModel)commandParameter.GetSelectedElement()).Key);
 			}
 			else if (commandParameter.GetSelectedElement() is HighlightViewModel)
 			{
 				// A snippet has a single highlight, so this replaces any highlight it had rather
 				// than adding one.
-				transaction.SetParameterValue<Snippet>(snippet.Key, "HighlightKey", ((HighlightViewModel)commandParameter.GetSelectedElement()).Key);
+				transaction.SetProperty<Snippet>(snippet.Key, "HighlightKey", ((HighlightViewModel)commandParameter.GetSelectedElement()).Key);
 			}
 			else if (commandParameter.GetSelectedElement() is FavoritesElementViewModel)
 			{
-				transaction.SetParameterValue<Snippet>(snippet.Key, "IsStarred", true);
+				transaction.SetProperty<Snippet>(snippet.Key, "IsStarred", true);
 			}
 		}
 		transaction.Commit();

@@ -36,7 +36,7 @@ internal sealed class RemoveSnippetAction : CommandBase2
 
 		var context = AppShell.UIStorageUpdater.BeginTransaction();
 		foreach (var snippet in snippets)
-			context.Update<Snippet>(snippet.Key, "DateRemoved", DateTime.Now);
+			context.SetProperty<Snippet>(snippet.Key, "DateRemoved", DateTime.Now);
 		context.Commit();
 
 		AppShell.RefreshActiveSnippetsView();

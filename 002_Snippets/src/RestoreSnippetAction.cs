@@ -35,7 +35,7 @@ internal sealed class RestoreSnippetAction : CommandBase2
 
 		var context = AppShell.UIStorageUpdater.BeginTransaction();
 		foreach (var snippet in snippets)
-			context.Update<Snippet>(snippet.Key, "DateRemoved", null);
+			context.SetProperty<Snippet>(snippet.Key, "DateRemoved", null);
 		context.Commit();
 
 		AppShell.RefreshActiveSnippetsView();

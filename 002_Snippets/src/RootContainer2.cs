@@ -30,7 +30,7 @@ public sealed class RootContainer2 : IDisposable
 		_labels = new ObservableCollection<LabelViewModel>(
 			ServiceLocator.Resolve<LinkRepository>().GetAll<Label>().Select(l => new LabelViewModel(l, _storageUpdater, this)));
 		_readOnlyLabels = new ReadOnlyObservableCollection<LabelViewModel>(_labels);
-		_storageUpdater.Subscribe(StorageUpdatedHandler);
+		_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 
 		_licenses = new LicenseListViewModel(_storageUpdater);
 		_snippets = new SnippetListViewModel(_storageUpdater, this);
@@ -39,7 +39,7 @@ public sealed class RootContainer2 : IDisposable
 
 	public void Dispose()
 	{
-		_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+		_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
 		_sidebarItems.Release();
 		_snippets.Shutdown();
 		_licenses.Dispose();

@@ -146,18 +146,18 @@ internal sealed class SidebarItemDropCommand : CommandBase2
 
         var srcParentKey = dragItem.ParentKey;
 
-        var updater = AppShell.UIStorageUpdater.CreateOneUpdateItemTransaction();
+        var updater = AppShell.UIStorageUpdater.BeginTransaction();
 
         // Moving between parents rewrites both child lists; a move within one parent only reorders
         // that list.
         if (destParentKey != srcParentKey)
         {
-            updater.UpdateItem<SidebarItem>(dragItem.Key, StringTable.wd(-644054765), destParentKey);
+            updater.SetProperty<SidebarItem>(dragItem.Key, StringTable.wd(-644054765), destParentKey);
 
             if (destParentKey != null)
             {
                 // The destination folder gets a flag set to true, named by a StringTable entry.
-                updater.UpdateItem<SidebarItem>(destParentKey, StringTable.wd(-644027000), true);
+                updater.SetProperty<SidebarItem>(destParentKey, StringTable.wd(-644027000), true);
             }
 
             // The source parent's order is rewritten from storage, where the dragged item still
@@ -190,7 +190,7 @@ internal sealed class SidebarItemDropCommand : CommandBase2
         }
 
         // Nothing is written until this call commits the collected updates.
-        updater.FinishAllUpdating();
+        updater.Commit();
     }
 
     /// <summary>
@@ -261,7 +261,7 @@ internal sealed class SidebarItemDropCommand : CommandBase2
         for (int index = 0; index < sortings.Count; index++)
         {
             string key = sortings[index];
-            updater.UpdateItem<SidebarItem>(key, StringTable.wd(-644033720), index);
+            updater.SetProperty<SidebarItem>(key, StringTable.wd(-644033720), index);
         }
     }
 
@@ -276,7 +276,7 @@ internal sealed class SidebarItemDropCommand : CommandBase2
     /// </summary>
     private List<string> GetSortsFromSidebarElement(string parentKey)
     {
-        return (from s in ServiceLocator.Resolve<LinkRepository>().GetItems<SidebarItem>()
+        return (from s in ServiceLocator.Resolve<LinkRepository>().GetAll<SidebarItem>()
                 where s.ParentKey == parentKey
                 orderby s.Index
                 select s.Key).ToList<string>();
@@ -299,7 +299,7 @@ internal sealed class SidebarItemDropCommand : CommandBase2
 
         if (CollectionGuards.HasItems<string>(sortings))
         {
-            return (from a in sortings select ServiceLocator.Resolve<LinkRepository>().GetItemByKey<SidebarItem>(a)).Max<SidebarItem>(ConvertSidebarItemModelIndexProp) + 1;
+            return (from a in sortings select ServiceLocator.Resolve<LinkRepository>().Find<SidebarItem>(a)).Max<SidebarItem>(ConvertSidebarItemModelIndexProp) + 1;
         }
 
         return 0;

@@ -23,13 +23,13 @@ internal sealed class SidebarViewModel2
         // The read-only view is a live wrapper over _items and is set once here.
         this.SetItems(new ReadOnlyObservableCollection<SidebarItemViewModelBase>(_items));
 
-        foreach (var sidebarItem in ServiceLocator.Resolve<LinkRepository>().LoadMany<SidebarItem>())
+        foreach (var sidebarItem in ServiceLocator.Resolve<LinkRepository>().GetAll<SidebarItem>())
         {
              this.Append(sidebarItem);
         }
 
         // Subscribed only after the existing items are loaded from the repository.
-        _dataAccess.OnChanged(this.DispatchChanges);
+        _dataAccess.AddSnapshotHandler(this.DispatchChanges);
     }
 
     /// <summary>Releases the collection.</summary>
@@ -37,7 +37,7 @@ internal sealed class SidebarViewModel2
     {
         // Unsubscribe before disposal so storage changes cannot add items to a collection being
         // torn down.
-        _dataAccess.OffChanged(this.DispatchChanges);
+        _dataAccess.RemoveSnapshotHandler(this.DispatchChanges);
 
         foreach (var item in _items)
         {

@@ -113,7 +113,7 @@ internal sealed class SnippetCache : IDisposable
 		{
 			_trashedSnippets.Add(snippet.Key);
 		}
-		_storage.AddPostCommitObserver(QueueChanges);
+		_storage.AddSnapshotHandler(QueueChanges);
 	}
 
 	/// <summary>
@@ -121,7 +121,7 @@ internal sealed class SnippetCache : IDisposable
 	/// </summary>
 	public void Stop()
 	{
-		_storage.RemovePostCommitObserver(QueueChanges);
+		_storage.RemoveSnapshotHandler(QueueChanges);
 		_trashedSnippets.Clear();
 	}
 
@@ -158,7 +158,7 @@ internal sealed class SnippetCache : IDisposable
 
 		foreach (NameValuePair modifiedField in delta.Attachments())
 		{
-			var snippet = _helper.GetByKey<Snippet>(modifiedField.GetName());
+			var snippet = _helper.Find<Snippet>(modifiedField.GetName());
 			if (null == snippet) continue;
 			// A snippet newly found in the trash raises OnDeleted once; later edits while still
 			// trashed raise OnChanged.
@@ -197,7 +197,7 @@ internal sealed class SnippetCache : IDisposable
 
 		foreach (string sidebarKey in sidebars)
 		{
-			Snippet snippet = _helper.GetByKey<Snippet>(sidebarKey);
+			Snippet snippet = _helper.Find<Snippet>(sidebarKey);
 			if (null != snippet) OnChanged(snippet);
 		}
 	}

@@ -22,15 +22,15 @@ internal sealed class SnippetListViewModel
 		_snippets = new ObservableCollection<SnippetViewModel>();
 		Snippets = new ReadOnlyObservableCollection<SnippetViewModel>(_snippets);
 
-		foreach (var snippet in ServiceLocator.Resolve<LinkRepository>().Get<Snippet>())
+		foreach (var snippet in ServiceLocator.Resolve<LinkRepository>().GetAll<Snippet>())
 			Put(snippet);
 
-		_storage.SynchronizationPerformed(Handle);
+		_storage.AddSnapshotHandler(Handle);
 	}
 
 	public void Shutdown()
 	{
-		_storage.UnsubscribeFromSynchronization(Handle);
+		_storage.RemoveSnapshotHandler(Handle);
 		foreach (var snippet in _snippets)
 			snippet.Dispose();
 	}

@@ -274,7 +274,7 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
     {
         string settingsFolder = ServiceLocator.Resolve<IAppPaths>().GetSettingsFolder();
         storageUpdater = ServiceLocator.CurrentApp().GetMainViewModel().UIStorageUpdater;
-        storageUpdater.AddDataChangedHandler(OnDataChanged);
+        storageUpdater.AddSnapshotHandler(OnDataChanged);
         settingsFiles = new SettingsFileStore(settingsFolder);
         settingsFiles.LoadAll();
         storageFiles = new StorageFileStore(settingsFolder);
@@ -320,7 +320,7 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
         snippetCache.Stop();
         snippetCache.Dispose();
         preferenceSync.Stop();
-        storageUpdater.RemoveDataChangedHandler(OnDataChanged);
+        storageUpdater.RemoveSnapshotHandler(OnDataChanged);
         // Reloading the catalog here leaves the Distributors collection populated after the
         // feature is turned off.
         catalog.ReloadAll();

@@ -201,7 +201,7 @@ internal sealed class TrayIconController : INotificationCenter
         SidebarItem groupModel = null;
         if (currKey != null)
         {
-            groupModel = _MyStorage.Get<SidebarItem>(currKey);
+            groupModel = _MyStorage.Find<SidebarItem>(currKey);
         }
 
         return groupModel != null && groupModel.Type == SidebarItemTypeEnum.Group
@@ -335,7 +335,7 @@ internal sealed class TrayIconController : INotificationCenter
 
     private Snippet GetTargetSnippetFromLink(Link link)
     {
-        Snippet result = _MyStorage.Get<Snippet>(link.Key1);
+        Snippet result = _MyStorage.Find<Snippet>(link.Key1);
         return result;
     }
 }

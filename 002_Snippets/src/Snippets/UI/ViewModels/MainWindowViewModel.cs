@@ -21,8 +21,8 @@ namespace Snippets.UI.ViewModels
 									
 			// This view model's storage updater is created here and removed again in Dispose. The
 			// containers and the sidebar receive it, so they see the same storage notifications.
-			_storageUpdater = ServiceLocator.Resolve<LinkRepository>().CreateUIStorageUpdater(true);
-			_storageUpdater.AddSubscriber(StorageUpdatedHandler);
+			_storageUpdater = ServiceLocator.Resolve<LinkRepository>().CreateUpdater(true);
+			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 			_domainViewModelsContainer = new RootContainer2(_storageUpdater);
 
 			_sidebarViewModel = new SidebarViewModel(_storageUpdater, _domainViewModelsContainer);
@@ -93,8 +93,8 @@ namespace Snippets.UI.ViewModels
 			_sidebarViewModel.PropertyChanged -= SidebarViewModel_PropertyChanged;
 			_sidebarViewModel.Dispose();
 			_domainViewModelsContainer.Dispose();
-			_storageUpdater.RemoveSubscriber(StorageUpdatedHandler);
-			ServiceLocator.Resolve<LinkRepository>().RemoveUIStorageUpdater(_storageUpdater);
+			_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
+			ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(_storageUpdater);
 		}
 
 		#region CodeEditor

@@ -365,7 +365,7 @@ namespace Snippets.UI.ViewModels
             // Every call reloads all sidebar items from the repository. A tree of n folders
             // therefore does n+1 full loads.
             var folders = ServiceLocator.Resolve<LinkRepository>().GetAll<SidebarItem>()
-                .Where(o => o.Parent == (parent == null ? null : parent.Key))
+                .Where(o => o.ParentKey == (parent == null ? null : parent.Key))
                 .OrderBy(o => o.Index);
             foreach (var folder in folders)
             {

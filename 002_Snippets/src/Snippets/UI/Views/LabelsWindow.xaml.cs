@@ -37,9 +37,9 @@ namespace Snippets.UI.Views {
                 // SelectedItems during the loop.
                 var selectedViewModels =  LabelsGrid.SelectedItems.Cast<LabelViewModel>().ToList();
 
-                EntityContext uiStorageUpdateSession =  storageUpdater.BeginEditSession();
+                EntityContext uiStorageUpdateSession =  storageUpdater.BeginTransaction();
                 foreach(var viewModel in selectedViewModels ) {
-                    uiStorageUpdateSession.MarkAsDeleted<Snippets.Storage.Entities.Models.Label>( viewModel.Key );
+                    uiStorageUpdateSession.Remove<Snippets.Storage.Entities.Models.Label>( viewModel.Key );
                 }
                 // All deletions go through one session, committed together. Errors are logged,
                 // never shown.

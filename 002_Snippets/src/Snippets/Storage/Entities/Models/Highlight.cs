@@ -20,6 +20,11 @@ namespace Snippets.Storage.Entities.Models
         public bool IsDefault { get; set; }
         public bool IsHidden { get; set; }
 
+        /// <summary>
+        /// Name of the field that hides (disables) a highlight.
+        /// </summary>
+        public const string IsDisabledKey = nameof(IsHidden);
+
         private string _mainFileType;
         public string MainFileType
         {

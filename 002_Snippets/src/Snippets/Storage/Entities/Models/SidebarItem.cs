@@ -12,6 +12,10 @@ namespace Snippets.Storage.Entities.Models
         public int Type_Int { get; set; }
         public bool IsExpanded { get; set; }
         /// <summary>
+        /// Name of the field that only records how the sidebar shows the item.
+        /// </summary>
+        public const string IsVisualSectionKey = nameof(IsExpanded);
+        /// <summary>
         /// Filter text for smart groups.
         /// </summary>
         public string SmartGroupFilter { get; set; }

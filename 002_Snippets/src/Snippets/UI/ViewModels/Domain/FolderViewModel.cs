@@ -32,13 +32,13 @@ namespace Snippets.UI.ViewModels.Domain
 
 			// Subscribed in addition to the base class handler; DisposeDerived removes this
 			// subscription again.
-			_storageUpdater.Subscribe(StorageUpdatedHandler);
+			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 		}
 
 
 		protected override void DisposeDerived()
 		{
-			_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+			_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
 
 			if (_snippets != null) 				
 				_snippets.Dispose();

@@ -23,12 +23,12 @@ namespace Snippets.UI.ViewModels.Domain
 			_rootContainer = rootContainer;
 			_storage = ServiceLocator.Resolve<LinkRepository>();
 
-			_storageUpdater.Subscribe(StorageUpdatedHandler);
+			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 		}
 
 		protected override void DisposeDerived()
 		{
-			_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+			_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
 
 			if (_snippets != null)
 				_snippets.Dispose();
@@ -59,7 +59,7 @@ namespace Snippets.UI.ViewModels.Domain
 			{
 				return _snippets ?? (_snippets = new FilteredCollection<SnippetViewModel>(
 					_rootContainer.GetMainViewModel().Snippets,
-					s => !s.IsInTrash && _storage.BelongsTo<Snippet, SidebarItem>(s.Key, Key)));
+					s => !s.IsInTrash && _storage.LinkExists<Snippet, SidebarItem>(s.Key, Key)));
 			}
 		}
 	}

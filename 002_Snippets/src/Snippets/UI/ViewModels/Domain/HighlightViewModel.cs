@@ -28,13 +28,13 @@ namespace Snippets.UI.ViewModels.Domain
 			_storageUpdater = storageUpdater;
 			_rootContainer = rootContainer;
 
-			_storageUpdater.Subscribe(StorageUpdatedHandler);
+			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 			_hideCommand = new HideHighlightCommand(this);
 		}
 
 		public void Dispose()
 		{
-			_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+			_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
 
 			if (_snippets != null)
 				_snippets.Dispose();
@@ -84,9 +84,9 @@ namespace Snippets.UI.ViewModels.Domain
 			{
 				// The getter reads the model, so the new value only shows after storage applies
 				// the batch and the model is updated.
-				var batch = _storageUpdater.StartBatch();
+				var batch = _storageUpdater.BeginTransaction();
 				batch.SetProperty<Highlight>(Key, "IsHidden", value);
-				batch.Finish();
+				batch.Commit();
 			}
 		}
 
@@ -95,9 +95,9 @@ namespace Snippets.UI.ViewModels.Domain
 			get { return _model.IsDefault; }
 			set
 			{
-				var batch = _storageUpdater.StartBatch();
+				var batch = _storageUpdater.BeginTransaction();
 				batch.SetProperty<Highlight>(Key, "IsDefault", value);
-				batch.Finish();
+				batch.Commit();
 			}
 		}
 

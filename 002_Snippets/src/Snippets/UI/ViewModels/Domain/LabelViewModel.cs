@@ -31,14 +31,14 @@ namespace Snippets.UI.ViewModels.Domain
 			_rootContainer = rootContainer;
 			_storage = ServiceLocator.Resolve<LinkRepository>();
 
-			_storageUpdater.Subscribe(StorageUpdatedHandler);
+			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 			_renameCommand = new BeginLabelEditCommand(this);
 			_deleteCommand = new DeleteLabelCommand(this, _storageUpdater);
 		}
 
 		public void Dispose()
 		{
-			_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+			_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
 
 			if(_snippets != null)
 				_snippets.Dispose();
@@ -86,9 +86,9 @@ namespace Snippets.UI.ViewModels.Domain
 
 				if(!string.IsNullOrEmpty(value) && value != Name)
 				{
-					var batch = _storageUpdater.StartBatch();
+					var batch = _storageUpdater.BeginTransaction();
 					batch.SetProperty<Label>(Key, "Name", value);
-					batch.Finish();
+					batch.Commit();
 				}
 			}
 		}
@@ -104,7 +104,7 @@ namespace Snippets.UI.ViewModels.Domain
 			{
 				return _snippets ?? (_snippets = new FilteredCollection<SnippetViewModel>(
 					_rootContainer.GetMainViewModel().Snippets,
-					s => !s.IsInTrash && _storage.BelongsTo<Snippet, Label>(s.Key, Key)));
+					s => !s.IsInTrash && _storage.LinkExists<Snippet, Label>(s.Key, Key)));
 			}
 		}
 

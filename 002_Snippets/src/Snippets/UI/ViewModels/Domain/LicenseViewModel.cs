@@ -28,7 +28,7 @@ namespace Snippets.UI.ViewModels.Domain
 			// Without a model there is nothing to watch, and the updater may be null as well.
 			if (_model == null) return;
 
-			_storageUpdater.Subscribe(StorageUpdatedHandler);
+			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 		}
 
 		public void Dispose()
@@ -36,7 +36,7 @@ namespace Snippets.UI.ViewModels.Domain
 			// Mirrors the constructor: only instances that subscribed unsubscribe.
 			if (_model == null) return;
 
-			_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+			_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
 		}
 
 		void StorageUpdatedHandler(DataSnapshot changes)

@@ -29,12 +29,12 @@ namespace Snippets.UI.ViewModels.Domain
 			_renameCommand = new RenameSidebarItemAction(this);
 			_deleteCommand = new DeleteSidebarItemCommand(this, _storageUpdater);
 
-			_storageUpdater.Subscribe(StorageUpdatedHandler);
+			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 		}
 
 		public void Dispose()
 		{
-			_storageUpdater.Unsubscribe(StorageUpdatedHandler);
+			_storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
 
 			// Base subscription is removed first, then the subclass releases its own subscriptions
 			// and collections.
@@ -76,9 +76,9 @@ namespace Snippets.UI.ViewModels.Domain
 				// not already "Docs".
 				if(!string.IsNullOrEmpty(value) && value != Name)
 				{
-					var batch = _storageUpdater.StartBatch();
+					var batch = _storageUpdater.BeginTransaction();
 					batch.SetProperty<SidebarItem>(Key, "Name", value);
-					batch.Finish();
+					batch.Commit();
 				}
 			}
 		}
@@ -90,9 +90,9 @@ namespace Snippets.UI.ViewModels.Domain
 			{
 				// No local state changes here; the UI updates once the snapshot with "IsExpanded"
 				// arrives and raises PropertyChanged.
-				var batch = _storageUpdater.StartBatch();
+				var batch = _storageUpdater.BeginTransaction();
 				batch.SetProperty<SidebarItem>(Key, "IsExpanded", value);
-				batch.Finish();
+				batch.Commit();
 			}
 		}
 

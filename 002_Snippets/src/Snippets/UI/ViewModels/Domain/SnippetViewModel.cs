@@ -39,12 +39,12 @@ namespace Snippets.UI.ViewModels.Domain
 
             // The updater keeps this handler registered until Dispose runs, so every instance must
             // be disposed or it stays subscribed.
-            _storageUpdater.AddEntityChangedHandler(StorageUpdatedHandler);
+            _storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
         }
 
         public void Dispose()
         {
-            _storageUpdater.RemoveEntityChangedHandler(StorageUpdatedHandler);
+            _storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
             if (_labels != null)
                 _labels.Dispose();
             if (_groups != null)
@@ -99,8 +99,8 @@ namespace Snippets.UI.ViewModels.Domain
                 // new value through StorageUpdatedHandler.
                 var context = _storageUpdater.BeginTransaction();
                 // A name is trimmed before it is stored; null stays null.
-                context.Update<Snippet>(Key, "Name", value == null ? null : value.Trim());
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "Name", value == null ? null : value.Trim());
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -116,8 +116,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "Author", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "Author", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -128,8 +128,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "Comment", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "Comment", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -140,8 +140,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "SourceCode", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "SourceCode", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -186,8 +186,8 @@ namespace Snippets.UI.ViewModels.Domain
                 CheckTriggerOnAnotherSnippets(value);
 
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "ExpanderTrigger", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "ExpanderTrigger", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -202,7 +202,7 @@ namespace Snippets.UI.ViewModels.Domain
             if (string.IsNullOrEmpty(trigger))
                 return;
             var snippet =
-                ServiceLocator.Resolve<LinkRepository>().GetEntities<Snippet>()
+                ServiceLocator.Resolve<LinkRepository>().GetAll<Snippet>()
                     .FirstOrDefault(s => s.ExpanderTrigger == trigger);
             if (snippet == null)
                 return;
@@ -228,8 +228,8 @@ namespace Snippets.UI.ViewModels.Domain
                 var name = string.IsNullOrEmpty((value ?? string.Empty).Trim()) ? null : value;
                 name = FileNameBuilder.ProcessExportFileName(name);
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "ExportFileName", name);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "ExportFileName", name);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -248,8 +248,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "IsLocked", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "IsLocked", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -260,8 +260,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "IsStarred", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "IsStarred", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -272,8 +272,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "RelatedUrl", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "RelatedUrl", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -284,8 +284,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "CopyWithLicense", value);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "CopyWithLicense", value);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -306,8 +306,8 @@ namespace Snippets.UI.ViewModels.Domain
                 var context = _storageUpdater.BeginTransaction();
                 // The NoLicense sentinel is stored as a null key, which is the reverse of the
                 // getter.
-                context.Update<Snippet>(Key, "LicenseKey", value == LicenseViewModel.NoLicense ? null : value.Model.Key);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "LicenseKey", value == LicenseViewModel.NoLicense ? null : value.Model.Key);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }
@@ -319,8 +319,8 @@ namespace Snippets.UI.ViewModels.Domain
             set
             {
                 var context = _storageUpdater.BeginTransaction();
-                context.Update<Snippet>(Key, "HighlightKey", value.Model.Key);
-                context.Update<Snippet>(Key, "DateModified", DateTime.Now);
+                context.SetProperty<Snippet>(Key, "HighlightKey", value.Model.Key);
+                context.SetProperty<Snippet>(Key, "DateModified", DateTime.Now);
                 context.Commit();
             }
         }

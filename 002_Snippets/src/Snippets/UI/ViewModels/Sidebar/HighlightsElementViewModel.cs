@@ -22,14 +22,14 @@ namespace Snippets.UI.ViewModels.Sidebar
             _storageUpdater = storageUpdater;
             // Subscribing gives the storage updater a reference to this node. Dispose must
             // unsubscribe, or the node is never collected.
-            _storageUpdater.StorageUpdated += StorageUpdatedHandler;
+            _storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 
             _highlights = new FilteredCollection<HighlightViewModel>(rootContainer.GetHighlightModels().Highlights, h => !h.IsHidden);
         }
 
         public void Dispose()
         {
-            _storageUpdater.StorageUpdated -= StorageUpdatedHandler;
+            _storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
             _highlights.Dispose();
         }
 

@@ -20,14 +20,14 @@ namespace Snippets.UI.ViewModels.Sidebar
         internal LabelsElementViewModel(StorageUpdater storageUpdater, RootContainer2 rootContainer)
         {
             _storageUpdater = storageUpdater;
-            _storageUpdater.StorageUpdated += StorageUpdatedHandler;
+            _storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
 
             _labels = new FilteredCollection<LabelViewModel>(rootContainer.GetLabelModels().Labels, h => true);
         }
 
         public void Dispose()
         {
-            _storageUpdater.StorageUpdated -= StorageUpdatedHandler;
+            _storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
             _labels.Dispose();
         }
 

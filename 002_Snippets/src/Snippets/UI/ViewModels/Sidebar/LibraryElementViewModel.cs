@@ -44,14 +44,14 @@ namespace Snippets.UI.ViewModels.Sidebar
             _children = new CompositeList<SidebarElementViewModelBase>(new IList[] { standardElements, _userSidebarItems });
             // The subscription is made last, once _children exists, so the handler never sees a
             // null list.
-            _storageUpdater.StorageUpdated += StorageUpdatedHandler;
+            _storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
         }
 
         public void Dispose()
         {
             // Unsubscribe first, so no update reaches the composite during or after disposal. Then
             // dispose the composite before the filtered list it wraps.
-            _storageUpdater.StorageUpdated -= StorageUpdatedHandler;
+            _storageUpdater.RemoveSnapshotHandler(StorageUpdatedHandler);
             _children.Dispose();
             _userSidebarItems.Dispose();
         }

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Snippets.Storage.Entities.Models;
+using Xunit;
+
+/// <summary>
+/// The entity store as the program joins it: LinkStore registered as LinkRepository, reading and
+/// writing the database through IDataStore.
+/// </summary>
+public class EntityStoreTests
+{
+    /// <summary>
+    /// ServiceLocator takes one registration per type, so a store another test class registered
+    /// (and loaded) first is used as it is.
+    /// </summary>
+    static LinkRepository Store()
+    {
+        lock (typeof(ServiceLocator))
+        {
+            try
+            {
+                ServiceLocator.Register<EmbeddedResources, EmbeddedResourceProvider>();
+            }
+            catch (ArgumentException)
+            {
+            }
+            try
+            {
+                ServiceLocator.Register<IDataStore, TestDataStore>();
+                ServiceLocator.Register<LinkRepository, LinkStore>();
+                ServiceLocator.Resolve<LinkRepository>().Load();
+            }
+            catch (ArgumentException)
+            {
+            }
+        }
+        return ServiceLocator.Resolve<LinkRepository>();
+    }
+
+    [Fact]
+    public void ACommitIsInTheDatabaseAndReachesEachSubscriberAsOneSnapshot()
+    {
+        var store = Store();
+        var ui = store.CreateUpdater(true);
+        var sync = store.CreateUpdater(false);
+        var toUi = new List<DataSnapshot>();
+        var toSync = new List<DataSnapshot>();
+        ui.AddSnapshotHandler(s => { lock (toUi) toUi.Add(s); });
+        sync.AddSnapshotHandler(s => { lock (toSync) toSync.Add(s); });
+
+        var label = EntityFactory.CreateLabel();
+        var snippet = EntityFactory.CreateSnippet("sql");
+        var context = ui.BeginTransaction();
+        context.Insert(label);
+        context.Insert(snippet);
+        context.LinkWith<Label, Snippet>(label.Key, snippet.Key);
+        context.Commit();
+
+        // Other test classes commit to the same store meanwhile: only this commit's snapshots count.
+        var snapshot = Assert.Single(toUi.ToArray(), s => s.Snippets().Contains(snippet));
+        Assert.Same(snapshot, Assert.Single(toSync.ToArray(), s => s.Snippets().Contains(snippet)));
+        Assert.Equal(new Link(snippet.Key, label.Key), Assert.Single(snapshot.RelatedLinks()));
+
+        // The sync updater does not hear of its own commits.
+        context = sync.BeginTransaction();
+        context.SetProperty<Snippet>(snippet.Key, "Name", "renamed");
+        context.Commit();
+        Assert.Single(toUi.ToArray(), s => s.Attachments().Any(e => e.GetName() == snippet.Key));
+        Assert.DoesNotContain(toSync.ToArray(), s => s.Attachments().Any(e => e.GetName() == snippet.Key));
+
+        var reloaded = new LinkStore();
+        reloaded.Load();
+        var stored = reloaded.Find<Snippet>(snippet.Key);
+        Assert.Equal("renamed", stored.Name);
+        Assert.Equal(snippet.DateAdded, stored.DateAdded);
+        Assert.True(reloaded.LinkExists<Snippet, Label>(snippet.Key, label.Key));
+        store.ReleaseUpdater(ui);
+        store.ReleaseUpdater(sync);
+    }
+
+    [Fact]
+    public void SnippetCacheReportsASnippetMovedToTheTrashOnce()
+    {
+        var store = Store();
+        var ui = store.CreateUpdater(true);
+        var snippet = EntityFactory.CreateSnippet("sql");
+        var context = ui.BeginTransaction();
+        context.Insert(snippet);
+        context.Commit();
+
+        var trashed = 0;
+        var changed = 0;
+        var cache = new SnippetCache(ui);
+        cache.AddSnippetTrashedHandler(s => { if (s.Key == snippet.Key) trashed++; });
+        cache.AddSnippetUpdatedHandler(s => { if (s.Key == snippet.Key) changed++; });
+        cache.Start();
+        context.SetProperty<Snippet>(snippet.Key, "DateRemoved", DateTime.Now);
+        context.Commit();
+        context.SetProperty<Snippet>(snippet.Key, "Name", "still in the trash");
+        context.Commit();
+        cache.Dispose();
+        cache.Stop();
+
+        Assert.Equal(1, trashed);
+        Assert.Equal(1, changed);
+        store.ReleaseUpdater(ui);
+    }
+
+    [Fact]
+    public void TheDemoImportAddsItsDataOnce()
+    {
+        var store = Store();
+
+        new DatabaseInstaller().CompactDatabase();
+
+        var web = store.GetAll<SidebarItem>().Single(i => i.Name == "Web");
+        Assert.Equal(store.GetAll<SidebarItem>().Single(i => i.Name == "Demo snippets").Key, web.ParentKey);
+        var debounce = store.GetAll<Snippet>().Single(s => s.Name == "Debounce a function");
+        Assert.Equal("javascript", debounce.HighlightKey);
+        Assert.True(store.LinkExists<Snippet, SidebarItem>(debounce.Key, web.Key));
+        Assert.True(store.LinkExists<Snippet, Label>(debounce.Key, store.GetAll<Label>().Single(l => l.Name == "Useful").Key));
+
+        new DatabaseInstaller().CompactDatabase();
+
+        Assert.Single(store.GetAll<SidebarItem>(), i => i.Name == "Web");
+        Assert.Single(store.GetAll<Snippet>(), s => s.Name == "Debounce a function");
+        Assert.Single(store.GetAll<Label>(), l => l.Name == "Useful");
+    }
+}

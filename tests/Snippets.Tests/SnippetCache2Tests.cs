@@ -1,0 +1,67 @@
+using System.Linq;
+using Snippets.Storage.Entities.Models;
+using Xunit;
+
+public class SnippetCache2Tests
+{
+    static SnippetCache2 NewCache(Snippet[] snippets, SidebarItem[] sidebarItems, Label[] labels, Highlight[] highlights, Link[] sidebarLinks, Link[] labelLinks)
+    {
+        return new SnippetCache2(snippets, sidebarItems, labels, highlights, new License[0], sidebarLinks, labelLinks);
+    }
+
+    [Fact]
+    public void RemovingALabelDropsItsLinks()
+    {
+        var cache = NewCache(new[] { new Snippet { Key = "s" } }, new SidebarItem[0],
+                             new[] { new Label { Key = "l1" }, new Label { Key = "l2" } }, new Highlight[0],
+                             new Link[0], new[] { new Link("s", "l1"), new Link("s", "l2") });
+        var changes = new ChangeSet();
+        changes.RemovedLabels().Add("l1");
+
+        var snapshot = cache.Apply(changes);
+
+        Assert.Equal(new[] { "l1" }, snapshot.Categories());
+        Assert.Equal(new[] { new Link("s", "l1") }, snapshot.ParentLinks());
+        Assert.False(cache.AreLinked<Snippet, Label>("s", "l1"));
+        Assert.True(cache.AreLinked<Snippet, Label>("s", "l2"));
+    }
+
+    [Fact]
+    public void RemovingASidebarItemReleasesItsChildrenAndDropsItsLinks()
+    {
+        var child = new SidebarItem { Key = "child", ParentKey = "folder" };
+        var cache = NewCache(new[] { new Snippet { Key = "s" } },
+                             new[] { new SidebarItem { Key = "folder" }, child }, new Label[0], new Highlight[0],
+                             new[] { new Link("s", "folder") }, new Link[0]);
+        var changes = new ChangeSet();
+        changes.RemovedSidebarItems().Add("folder");
+
+        var snapshot = cache.Apply(changes);
+
+        Assert.Null(child.ParentKey);
+        var edit = Assert.Single(snapshot.Bookmarks());
+        Assert.Equal("child", edit.GetName());
+        Assert.Equal("ParentKey", edit.GetValue());
+        Assert.Equal(new[] { new Link("s", "folder") }, snapshot.SiblingLinks());
+        Assert.Empty(cache.GetLinks<Snippet, SidebarItem>());
+    }
+
+    [Fact]
+    public void RemovingAHighlightMovesItsSnippetsToTheDefaultOne()
+    {
+        var snippet = new Snippet { Key = "s", HighlightKey = "old" };
+        var cache = NewCache(new[] { snippet, new Snippet { Key = "t", HighlightKey = "other" } }, new SidebarItem[0], new Label[0],
+                             new[] { new Highlight { Key = "old" }, new Highlight { Key = "other" }, new Highlight { Key = "default", IsDefault = true } },
+                             new Link[0], new Link[0]);
+        var changes = new ChangeSet();
+        changes.RemovedHighlights().Add("old");
+
+        var snapshot = cache.Apply(changes);
+
+        Assert.Equal("default", snippet.HighlightKey);
+        var edit = Assert.Single(snapshot.Attachments());
+        Assert.Equal("s", edit.GetName());
+        Assert.Equal("default", edit.GetData());
+        Assert.Equal(new[] { "old" }, snapshot.Languages());
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using Dapper;
+
+/// <summary>
+/// The user database for tests: a fresh SQLite file with the entity tables LinkStore reads and
+/// writes, and the highlights the demo data names. Statements run as the program's
+/// SqliteDatabase runs them: one transaction per batch, Dapper parameters.
+/// </summary>
+sealed class TestDataStore : IDataStore
+{
+    static readonly string[] Schema =
+    {
+        "CREATE TABLE Highlights (Key TEXT PRIMARY KEY, Name TEXT, Config TEXT, IsDefault BOOLEAN NOT NULL DEFAULT 0, IsHidden BOOLEAN NOT NULL DEFAULT 0)",
+        "CREATE TABLE Licenses (Key TEXT PRIMARY KEY, Name TEXT, Text TEXT)",
+        "CREATE TABLE Labels (Key TEXT PRIMARY KEY, Name TEXT)",
+        "CREATE TABLE SidebarItems (Key TEXT PRIMARY KEY, ParentKey TEXT NULL, \"Index\" INTEGER NOT NULL DEFAULT 0, Name TEXT, Type_Int INTEGER NOT NULL DEFAULT 0, IsExpanded BOOLEAN NOT NULL DEFAULT 0, SmartGroupFilter TEXT)",
+        "CREATE TABLE Snippets (Key TEXT PRIMARY KEY, Name TEXT, Comment TEXT, Author TEXT, SourceCode TEXT, DateAdded_Utc DATETIME NOT NULL, DateModified_Utc DATETIME NOT NULL, DateLastUsed_Utc DATETIME NULL, DateRemoved_Utc DATETIME NULL, ExpanderTrigger TEXT, ExpandExecOutput BOOLEAN NOT NULL DEFAULT 0, ExportFileName TEXT, IsLocked BOOLEAN NOT NULL DEFAULT 0, IsStarred BOOLEAN NOT NULL DEFAULT 0, RelatedUrl TEXT, CopyWithLicense BOOLEAN NOT NULL DEFAULT 0, HighlightKey TEXT NULL REFERENCES Highlights(Key), LicenseKey TEXT NULL REFERENCES Licenses(Key))",
+        "CREATE TABLE SnippetSidebarItems (SnippetKey TEXT NOT NULL REFERENCES Snippets(Key), SidebarItemKey TEXT NOT NULL REFERENCES SidebarItems(Key), PRIMARY KEY (SnippetKey, SidebarItemKey))",
+        "CREATE TABLE SnippetLabels (SnippetKey TEXT NOT NULL REFERENCES Snippets(Key), LabelKey TEXT NOT NULL REFERENCES Labels(Key), PRIMARY KEY (SnippetKey, LabelKey))",
+        "INSERT INTO Highlights (Key, Name, IsDefault) VALUES ('c#', 'C#', 0), ('javascript', 'JavaScript', 0), ('sql', 'SQL', 0), ('text', 'Text', 1)"
+    };
+
+    readonly SQLiteConnection _connection;
+
+    public TestDataStore()
+    {
+        string path = Path.Combine(new TempAppPaths().Root, "Snippets.db");
+        _connection = new SQLiteConnection(string.Format("Data Source={0};Foreign Keys=True;", path));
+        _connection.Open();
+        ExecuteCommands(Schema);
+    }
+
+    public void Run() { }
+
+    public void CompactDatabase() { throw new NotSupportedException(); }
+
+    public IEnumerable<TEntity> QueryCommand<TEntity>(string command)
+    {
+        return _connection.Query<TEntity>(command);
+    }
+
+    public void ExecuteCommands(params string[] commands)
+    {
+        using (var transaction = _connection.BeginTransaction())
+        {
+            foreach (var command in commands)
+                _connection.Execute(command, null, transaction);
+            transaction.Commit();
+        }
+    }
+
+    public void ExecuteCommands(params ApiCall[] scripts)
+    {
+        using (var transaction = _connection.BeginTransaction())
+        {
+            foreach (var script in scripts)
+                _connection.Execute(script.GetMethodName(), script.GetArgument(), transaction);
+            transaction.Commit();
+        }
+    }
+
+    public void Dispose()
+    {
+        _connection.Dispose();
+    }
+}
