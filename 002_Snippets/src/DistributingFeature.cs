@@ -32,6 +32,21 @@ internal interface DistributingFeature
 	/// </summary>
 	ReadOnlyObservableCollection<InstallStepBase> Operations { get; }
 
+	/// <summary>
+	/// The operation under way with this name, or null.
+	/// </summary>
+	InstallStepBase GetDistributor(string key);
+
+	/// <summary>
+	/// Starts installing the add-in package file.
+	/// </summary>
+	LocalInstallation CreateSnippetOperation(string path);
+
+	/// <summary>
+	/// Starts installing the gallery's version of the add-in with this id; null when the gallery has none.
+	/// </summary>
+	OnlineDistributorOperation CreateOnlineUpdate(string name);
+
 	bool IsSnippetEnabled(DistributorModel distributor);
 
 	/// <summary>

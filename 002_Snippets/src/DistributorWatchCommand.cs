@@ -21,9 +21,9 @@ internal sealed class DistributorWatchCommand : CommandBase {
     }
 
     public override void Execute(object parameter) {
-        // Only starts watching when the key resolves to a distributor and no listed distributor
-        // already has that name; otherwise nothing happens.
-        if (ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey) == null || ServiceLocator.Resolve<DistributingFeature>().Operations.Any(this.Predicate)) {
+        // Only starts watching when the key resolves to an operation under way with that name;
+        // otherwise nothing happens.
+        if (ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey) == null || !ServiceLocator.Resolve<DistributingFeature>().Operations.Any(this.Predicate)) {
             return;
         }
         ((System.Collections.Specialized.INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().Operations).CollectionChanged += this.monitors_CollectionChanged;
@@ -40,7 +40,8 @@ internal sealed class DistributorWatchCommand : CommandBase {
         if (distributors.Count == 0) {
             ((System.Collections.Specialized.INotifyCollectionChanged)distributors).CollectionChanged -= this.monitors_CollectionChanged;
             if (this._monitorViewModel != null && this._monitorViewModel.Owner != null) {
-                ServiceLocator.CurrentApp().GetMainViewModel().OpenDistributorsWindowCommand.Execute(this._monitorViewModel.Owner);
+                // The list empties on the installing thread; the window opens on the UI thread.
+                ServiceLocator.CurrentApp().GetUiDispatcher().BeginInvoke(new Action(() => ServiceLocator.CurrentApp().GetMainViewModel().OpenDistributorsWindowCommand.Execute(this._monitorViewModel.Owner)));
             }
         }
     }

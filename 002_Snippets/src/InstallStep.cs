@@ -31,53 +31,36 @@ internal sealed class InstallStep : InstallStepBase
         _distributor = distributor;
         // The name comes from the distributor and also serves as the installation lock key in
         // Start.
-        this.Name(_distributor.DistributorId);
+        this.Name = _distributor.DistributorId;
     }
 
     /// <inheritdoc />
-    public sealed override string Name()
+    public sealed override string Name
     {
-        return _name;
+        get { return _name; }
+        protected set { _name = value; }
     }
 
     /// <inheritdoc />
-    protected sealed override void Name(string value)
+    public override string Description
     {
-        _name = value;
+        get { return _description; }
+        protected set { _description = value; }
     }
 
     /// <inheritdoc />
-    public override string Description()
+    public sealed override Version Version
     {
-        return _description;
+        get { return _version; }
+        protected set { _version = value; }
     }
 
     /// <inheritdoc />
-    protected override void Description(
-        string value)
-    {
-        _description = value;
-    }
-
-    /// <inheritdoc />
-    public sealed override Version Version()
-    {
-        return _version;
-    }
-
-    /// <inheritdoc />
-    protected sealed override void Version(
-        Version value)
-    {
-        _version = value;
-    }
-
-    /// <inheritdoc />
-    public override int Count()
+    public override int Priority
     {
         // One distributor is a single step, so OverallProgress equals the sub-progress of that
         // step.
-        return 1;
+        get { return 1; }
     }
 
     /// <summary>Starts the installation unless one is already running for this name.</summary>
@@ -85,7 +68,7 @@ internal sealed class InstallStep : InstallStepBase
     {
         // One installation per name: if the key is already held, only the start message is
         // reported and no runner is created.
-        var acquired = this.installer.TryAcquire(this.Name());
+        var acquired = this.installer.TryAcquire(this.Name);
 
         if (!acquired)
         {
@@ -94,8 +77,8 @@ internal sealed class InstallStep : InstallStepBase
         }
 
         _runner = new ProgressRunner(_distributor, this.context, this.services, this.configuration);
-        _runner.OnProgress(this.ReportSubProgress);
-        _runner.OnCompleted(this.RunnerOnCompleted);
+        _runner.Subscribe(new Action<int>(this.ReportSubProgress));
+        _runner.Subscribe(new Action<string>(this.RunnerOnCompleted));
 
         // Step 1 with empty sub-progress is published before the runner starts, so listeners see
         // the install begin at 0%.
@@ -111,7 +94,7 @@ internal sealed class InstallStep : InstallStepBase
         // The lock is released on both success and failure, so the same name can be installed
         // again afterwards.
         _runner.Dispose();
-        this.installer.Release(this.Name());
+        this.installer.Release(this.Name);
 
         // A non-empty error is reported as the progress message; success reports null.
         if (!String.IsNullOrEmpty(error))

@@ -35,20 +35,15 @@ internal abstract class InstallStepBase
         this.SubProgress(null);
     }
 
-    /// <summary>Gets the owning distributor.</summary>
-    public DistributorModel Owner()
+    /// <summary>Gets or sets the owning distributor.</summary>
+    public DistributorModel Owner
     {
-        return _owner;
+        get { return _owner; }
+        protected set { _owner = value; }
     }
 
-    /// <summary>Sets the owning distributor.</summary>
-    protected void Owner(DistributorModel value)
-    {
-        _owner = value;
-    }
-
-    /// <summary>Adds handler which is called with a progress message.</summary>
-    public void AddProgressListener(Action<InstallStepBase, string> handler)
+    /// <summary>Adds handler which is called with the final message: null on success, else the error.</summary>
+    public void AddCompletedListener(Action<InstallStepBase, string> handler)
     {
         // Lock-free add: retry the compare-exchange until the delegate read is still the current
         // one, so concurrent subscriptions are kept.
@@ -63,8 +58,8 @@ internal abstract class InstallStepBase
         while (handlerPrevious != handlerNew);
     }
 
-    /// <summary>Removes handler which is called with a progress message.</summary>
-    public void RemoveProgressListener(Action<InstallStepBase, string> handler)
+    /// <summary>Removes handler which is called with the final message.</summary>
+    public void RemoveCompletedListener(Action<InstallStepBase, string> handler)
     {
         Action<InstallStepBase, string> handlerPrevious = _progress;
         Action<InstallStepBase, string> handlerNew;
@@ -98,7 +93,7 @@ internal abstract class InstallStepBase
     /// <summary>Reports the item currently processed.</summary>
     protected void ReportCurrentItem()
     {
-        this.RaiseProgress(String.Format(StringTable.Get(-644047636), this.Description()));
+        this.RaiseProgress(String.Format(StringTable.Get(-644047636), this.Description));
     }
 
     /// <summary>Gets the progress step.</summary>
@@ -126,7 +121,7 @@ internal abstract class InstallStepBase
     }
 
     /// <summary>Adds handler which is called when the progress state is raised.</summary>
-    public void AddCompletedListener(Action handler)
+    public void AddProgressListener(Action handler)
     {
         Action statedChangedPrevious = _completed;
         Action statedChangedNew;
@@ -141,7 +136,7 @@ internal abstract class InstallStepBase
     }
 
     /// <summary>Removes handler which is called when the progress state is raised.</summary>
-    public void RemoveCompletedListener(Action handler)
+    public void RemoveProgressListener(Action handler)
     {
         Action statedChangedPrevious = _completed;
         Action statedChangedNew;
@@ -181,33 +176,24 @@ internal abstract class InstallStepBase
         this.RaiseCompleted();
     }
 
-    /// <summary>Gets the name.</summary>
-    public abstract String Name();
+    /// <summary>Gets or sets the name.</summary>
+    public abstract String Name { get; protected set; }
 
-    /// <summary>Sets the name.</summary>
-    protected abstract void Name(string value);
+    /// <summary>Gets or sets the description.</summary>
+    public abstract string Description { get; protected set; }
 
-    /// <summary>Gets the description.</summary>
-    public abstract string Description();
-
-    /// <summary>Sets the description.</summary>
-    protected abstract void Description(string value);
-
-    /// <summary>Gets the version.</summary>
-    public abstract Version Version();
-
-    /// <summary>Sets the version.</summary>
-    protected abstract void Version(Version value);
+    /// <summary>Gets or sets the version.</summary>
+    public abstract Version Version { get; protected set; }
 
     /// <summary>Gets the number of installation steps.</summary>
-    public abstract int Count();
+    public abstract int Priority { get; }
 
     /// <summary>Gets overall progress of current installation</summary>
     public Double OverallProgress
     {
         get
         {
-            var installationCount = this.Count();
+            var installationCount = this.Priority;
             var installationNumber = this.ProgressStep();
             var distributorProgress = this.SubProgress();
             // Missing sub-progress counts as 0 within the current step.

@@ -146,7 +146,7 @@ internal sealed class OnlineDistributorOperation : InstallStepBase
 			return;
 		}
 
-		Owner(distributor);
+		Owner = distributor;
 		RaiseProgress(null);
 	}
 }

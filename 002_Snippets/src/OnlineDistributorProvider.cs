@@ -4,7 +4,7 @@ using Snippets.Distributing.Updates;
 /// <summary>
 /// Provides the distributors that are available online.
 /// </summary>
-internal sealed class OnlineDistributorProvider : GenericClient
+internal sealed class OnlineDistributorProvider : IOnlineDistributorSource
 {
 	#region Release Methods
 

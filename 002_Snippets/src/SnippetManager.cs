@@ -265,6 +265,11 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
         }
     }
 
+    public InstallStepBase GetDistributor(string key)
+    {
+        return operations.Operations.FirstOrDefault(operation => operation.Name == key);
+    }
+
     /// <summary>
     /// Order matters here: settings, storage files and the catalog are loaded before the operation
     /// host is built from them, and the host is started before the enabled distributors are loaded

@@ -7,12 +7,15 @@
 // it through the sync server-address setting (HttpTransport). Several field and header names of the
 // client are hidden strings, so the server is lenient: it checks no header or signature, takes the
 // first pair of a full-object body as the change time and the first pair of a field edit as the id,
-// and reads an id or a change-set number from the first query value.
+// and reads an id or a change-set number from the first query value. It also serves the add-in
+// gallery: the list of published add-ins (/s.distr/{version}) and their zip packages.
 //
-//   SyncServer.exe [port]     (default 8770, the program's default server address)
+//   SyncServer.exe [port] [add-in.dll ...]     (default 8770, the program's default server address;
+//                                               each add-in is published under its file name)
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -48,6 +51,8 @@ namespace SyncServer
         private readonly HttpListener listener = new HttpListener();
         private readonly Dictionary<int, Dictionary<string, Dictionary<string, List<string>>>> objects = new Dictionary<int, Dictionary<string, Dictionary<string, List<string>>>>();
         private readonly List<KeyValuePair<int, string>> changeSets = new List<KeyValuePair<int, string>>();
+        private readonly List<string> gallery = new List<string>();
+        private readonly Dictionary<string, byte[]> packages = new Dictionary<string, byte[]>();
 
         /// <summary>Starts the server; port 0 picks a free one.</summary>
         public Server(int port = 0)
@@ -104,6 +109,12 @@ namespace SyncServer
         {
             using (var server = new Server(args.Length > 0 ? int.Parse(args[0]) : 8770))
             {
+                foreach (string file in args.Skip(1))
+                {
+                    string id = Path.GetFileNameWithoutExtension(file);
+                    server.PublishAddIn(id, System.Reflection.AssemblyName.GetAssemblyName(file).Version.ToString(), id, Zip(file));
+                }
+
                 Console.WriteLine("Sync server on {0}", server.Address);
                 Thread.Sleep(Timeout.Infinite);
             }
@@ -118,6 +129,40 @@ namespace SyncServer
                 string key = values["key"].First();
                 Store(kind)[key] = values;
                 AddChangeSet(kind, key, ActionAdd, values);
+            }
+        }
+
+        /// <summary>
+        /// Lists an add-in in the gallery; its package (a zip, the add-in its first entry) is served at
+        /// /addins/{id}.zip on this server.
+        /// </summary>
+        public void PublishAddIn(string id, string version, string displayName, byte[] package)
+        {
+            lock (sync)
+            {
+                string path = "/addins/" + Uri.EscapeDataString(id) + ".zip";
+                packages[path] = package;
+                gallery.Add(string.Format(
+                    "{{\"DownloadURL\":{0},\"Identifier\":{1},\"Version\":{2},\"VersionNumber\":{3},\"DisplayName\":{4},\"IconImageURL\":\"\"}}",
+                    Quote(new Uri(Address, path).ToString()), Quote(id), Quote(version), gallery.Count + 1, Quote(displayName)));
+            }
+        }
+
+        /// <summary>
+        /// A zip package holding just the file.
+        /// </summary>
+        public static byte[] Zip(string file)
+        {
+            using (var data = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(data, ZipArchiveMode.Create))
+                using (var entry = archive.CreateEntry(Path.GetFileName(file)).Open())
+                {
+                    byte[] bytes = File.ReadAllBytes(file);
+                    entry.Write(bytes, 0, bytes.Length);
+                }
+
+                return data.ToArray();
             }
         }
 
@@ -159,17 +204,24 @@ namespace SyncServer
                 body = reader.ReadToEnd();
             }
 
-            int status;
+            int status = 200;
             string contentType = "application/json";
-            string reply;
+            byte[] bytes;
             lock (sync)
             {
-                reply = Answer(context.Request.HttpMethod, context.Request.Url.AbsolutePath, Pairs(context.Request.Url.Query.TrimStart('?')), body, out status, ref contentType);
+                if (!packages.TryGetValue(context.Request.Url.AbsolutePath, out bytes))
+                {
+                    bytes = Encoding.UTF8.GetBytes(Answer(context.Request.HttpMethod, context.Request.Url.AbsolutePath, Pairs(context.Request.Url.Query.TrimStart('?')), body, out status, ref contentType));
+                    contentType += "; charset=utf-8";
+                }
+                else
+                {
+                    contentType = "application/zip";
+                }
             }
 
-            byte[] bytes = Encoding.UTF8.GetBytes(reply);
             context.Response.StatusCode = status;
-            context.Response.ContentType = contentType + "; charset=utf-8";
+            context.Response.ContentType = contentType;
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
@@ -201,7 +253,7 @@ namespace SyncServer
 
             if (method == "GET" && path.StartsWith("/s.distr/"))
             {
-                return "[]";
+                return "[" + string.Join(",", gallery) + "]";
             }
 
             Tuple<int, bool> route;

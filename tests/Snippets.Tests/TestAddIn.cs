@@ -6,11 +6,12 @@ using System.IO;
 /// </summary>
 static class TestAddIn
 {
+    public static readonly string Source = Path.Combine(Path.GetDirectoryName(new Uri(typeof(TestAddIn).Assembly.CodeBase).LocalPath), "TestDistributor.dll");
+
     public static string CopyTo(string settingsFolder)
     {
-        string source = Path.Combine(Path.GetDirectoryName(new Uri(typeof(TestAddIn).Assembly.CodeBase).LocalPath), "TestDistributor.dll");
         string target = Path.Combine(settingsFolder, "TestDistributor.dll");
-        File.Copy(source, target, true);
+        File.Copy(Source, target, true);
         return target;
     }
 }

@@ -276,13 +276,14 @@ namespace Snippets
             // The user info and distributor start-ups may block, so they run off the UI thread and
             // are not awaited.
             Task.Factory.StartNew(() => ServiceLocator.Resolve<UserInfoProvider>().Start());
-            Task.Factory.StartNew(() => ServiceLocator.Resolve<DistributingFeature>().Enable());
+            Task enableDistributing = Task.Factory.StartNew(() => ServiceLocator.Resolve<DistributingFeature>().Enable());
             ServiceLocator.Resolve<INotificationCenter>().Start();
             ServiceLocator.Resolve<BackgroundWorker2>().Start();
 
-            // Command-line arguments are treated as package files to install.
+            // Command-line arguments are treated as package files to install, once the add-ins are
+            // mounted; on the UI thread.
             if (e.Args.Length > 0)
-                HandleStartupFiles(e.Args);
+                enableDistributing.ContinueWith(t => HandleStartupFiles(e.Args), TaskScheduler.FromCurrentSynchronizationContext());
 
             if (!ServiceLocator.Resolve<SettingsStore>().InstallSuppressDefaultSnippetsGenerationWindow)
             {

@@ -16,11 +16,11 @@ namespace Snippets.UI.ViewModels.Distributing {
     }
 
     void SubscribeOnInstallation(InstallStepBase installation) {
-      installation.AddCompletedListener(Installation_ProgressChanged);
+      installation.AddProgressListener(Installation_ProgressChanged);
     }
 
     void UnsubscribeFromInstallation(InstallStepBase installation) {
-      installation.RemoveCompletedListener(Installation_ProgressChanged);
+      installation.RemoveProgressListener(Installation_ProgressChanged);
     }
 
     void Installation_ProgressChanged() {
