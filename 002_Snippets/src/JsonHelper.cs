@@ -12,9 +12,13 @@ internal static class JsonHelper
 {
     private static readonly ConcurrentDictionary<Type, DataContractJsonSerializer> Map = new ConcurrentDictionary<Type, DataContractJsonSerializer>();
 
+    /// <summary>
+    /// A dictionary is read from a JSON object (name -> value), as the change sets send their
+    /// changes.
+    /// </summary>
     private static DataContractJsonSerializer GetSerializer(Type type)
     {
-        return Map.GetOrAdd(type, new DataContractJsonSerializer(type));
+        return Map.GetOrAdd(type, new DataContractJsonSerializer(type, new DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true }));
     }
 
     /// <summary>

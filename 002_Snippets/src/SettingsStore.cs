@@ -32,6 +32,7 @@ internal interface SettingsStore
 	string SyncAccessToken { get; set; }
 	string SyncServerAddress { get; set; }
 	bool SyncIsFirstSynchronizationOccured { get; set; }
+	int SyncLastProcessedUpdateKey { get; set; }
 	int SyncUserId { get; set; }
 	long SyncLastSyncTime { get; set; }
 	ProxyUsingEnum SyncProxyUsing { get; set; }

@@ -76,7 +76,7 @@ internal static class SidebarItemSorter
         {
             var t = (item as ChangeSetContract).Changes.ToTable();
 
-            var r = t.FirstOrDefault(x => x.Key == "ParentKey");
+            var r = t.FirstOrDefault(x => x.Key == "parent");
 
             // A default KeyValuePair has a null Key, which marks the entry as absent.
             if (r.Key != null)

@@ -41,7 +41,7 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 		//Setup event handlers
 		ServiceLocator.CurrentApp().AddExitHandler(WakeWorkers);
 		ServiceLocator.Resolve<SettingsStore>().FieldUpdated += OnSettingChanged;
-		ServiceLocator.Resolve<SyncTransport>().AddQueueChangedHandler(OnQueueChanged);
+		ServiceLocator.Resolve<SyncTransport>().ItemAdded += OnQueueChanged;
 
 		//If synchronization is enabled then start it now.
 		if (ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled)
@@ -59,7 +59,7 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 		_queueBuilder.Dispose();
 		ServiceLocator.CurrentApp().RemoveExitHandler(WakeWorkers);
 		ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= OnSettingChanged;
-		ServiceLocator.Resolve<SyncTransport>().RemoveQueueChangedHandler(OnQueueChanged);
+		ServiceLocator.Resolve<SyncTransport>().ItemAdded -= OnQueueChanged;
 		ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(_storageUpdater);
 
 		//Destroy the backend queue

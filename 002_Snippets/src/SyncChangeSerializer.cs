@@ -44,9 +44,8 @@ internal sealed class SyncChangeSerializer
 
         using (var stream = new MemoryStream())
         {
-            // The string is written as UTF-16 so that the XML reader finds an encoding that
-            // matches any declaration in the text.
-            var bytes = Encoding.Unicode.GetBytes(xml);
+            // The string is written as UTF-8, the encoding its declaration names.
+            var bytes = Encoding.UTF8.GetBytes(xml);
             stream.Write(bytes, 0, bytes.Length);
             stream.Position = 0L;
             return ((ChangesContainer) serializer.Deserialize(stream)).Data;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Snippets.Background;
 using Snippets.Storage;
 using Snippets.Storage.Entities.Models;
 using Snippets.Storage.SyncQueue;
 using Snippets.Sync.SyncQueueSerialization;
-using Utility.Helpers;
 
 sealed class SyncQueueBuilder: IDisposable
 {
@@ -80,7 +78,7 @@ sealed class SyncQueueBuilder: IDisposable
 
             if (snippetsOnQueue.Any())
             {
-                _syncQueueAccessor.UnionInSync(snippetsOnQueue.ToArray());
+                _syncQueueAccessor.Enqueue(snippetsOnQueue.ToArray());
             }
         }
     }

@@ -50,7 +50,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 		SyncQueueLease syncQueueItem = null;
 		try
 		{
-			syncQueueItem = _syncQueueDatabase.Dequeue();
+			syncQueueItem = _syncQueueDatabase.NextOrNull();
 
 			if (null == syncQueueItem)
 			{
@@ -272,6 +272,14 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 					throw;
 			}
 
+			item.Commit();
+		}
+
+		// Licences, new highlights and highlight deletes have no upload call: dropped, so the queue
+		// goes on.
+		else
+		{
+			Logger.Log("SendDistributorApiCall: no call for {0} {1}, dropped", item.GetItem().Action, item.GetItem().ObjectType);
 			item.Commit();
 		}
 	}

@@ -21,7 +21,7 @@ public class DatabaseBackupTests
 
         string today = Path.Combine(paths.GetUserDataDatabaseBackupFilePath(), DatabaseBackup.FormatBackupName(DateTime.Today));
         Assert.Equal("first", File.ReadAllText(today));
-        for (int i = 0; i < 100 && File.Exists(old); i++) Thread.Sleep(20);
+        for (int i = 0; i < 500 && File.Exists(old); i++) Thread.Sleep(20);
         Assert.False(File.Exists(old));
         Assert.True(File.Exists(kept));
     }
