@@ -5,6 +5,11 @@ namespace Snippets
     /// </summary>
     internal static class Resources
     {
+        /// <summary>
+        /// A hidden text; like the StringTable stand-in it is not decoded and stands for its own name.
+        /// </summary>
+        public const string String_391 = "String_391";
+
         public const string DiagnosticsDatabaseUpdateEntryMessage = "Upgrading the database to version {0}";
         public const string DiagnosticsDatabaseUpdateLeaveMessage = "Upgraded the database to version {0}";
         public const string DiagnosticsDatabaseUpdateExceptionMessage = "Upgrading the database to version {0} failed: {1}";

@@ -35,5 +35,6 @@ namespace Snippets.Base
         public const string MY_TRAY_NEW_SNIPPET_ICON = "pack://application:,,,/Snippets;component/UI/Assets/Images/Tray/newsnippet.png";
         public const string MENU_ITEM_EXIT = "Exit";
         public const string TRAY_ICON_MOUSE_HOVER_ERROR = "Could not record the foreground window under the tray icon: ";
+        public const string ERROR_READ_FILE = "Could not read a dropped file.";
     }
 }

@@ -87,7 +87,7 @@ namespace Snippets.UI.ViewModels
             // the dialog from opening.
             _theme = Themes.First(
                 th =>
-                th.ColorName == meta.UiCodeEditorTheme);
+                th.Name == meta.UiCodeEditorTheme);
 
             _proxyUsing = meta.SyncProxyUsing;
             _manualProxyAddress = meta.SyncManualProxyAddress;
