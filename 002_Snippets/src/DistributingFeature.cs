@@ -47,6 +47,11 @@ internal interface DistributingFeature
 	/// </summary>
 	OnlineDistributorOperation CreateOnlineUpdate(string name);
 
+	/// <summary>
+	/// The mounted add-ins.
+	/// </summary>
+	ReadOnlyObservableCollection<DistributorModel> Distributors { get; }
+
 	bool IsSnippetEnabled(DistributorModel distributor);
 
 	/// <summary>
@@ -58,6 +63,11 @@ internal interface DistributingFeature
 	/// Switches the add-in off.
 	/// </summary>
 	void DisableSnippet(DistributorModel distributor);
+
+	/// <summary>
+	/// Switches the add-in off, unmounts it and deletes its file; its settings file stays.
+	/// </summary>
+	void UninstallSnippet(DistributorModel distributor);
 
 	void AddSnippetStateChanged(Action<DistributorModel> handler);
 
@@ -79,6 +89,11 @@ internal interface DistributingFeature
 	void AddActivationHandler(Action<DistributorModel> handler);
 
 	void RemoveActivationHandler(Action<DistributorModel> handler);
+
+	/// <summary>
+	/// Gallery entries of add-ins not installed.
+	/// </summary>
+	ReadOnlyObservableCollection<OnlineDistributor> AvailableDistributors { get; }
 
 	/// <summary>
 	/// Gallery entries newer than the mounted add-in of the same id.

@@ -108,6 +108,14 @@ internal sealed class OperationHost
 	}
 
 	/// <summary>
+	/// Takes the add-in out of the catalog (unloading its AppDomain) after the calls queued for it.
+	/// </summary>
+	public void Unmount(DistributorModel distributor)
+	{
+		Enqueue(distributor, new WorkItem(() => _catalog.Replace(distributor)));
+	}
+
+	/// <summary>
 	/// Sends the saved preferences, then the snippets again, since the filter may have changed with them.
 	/// </summary>
 	public void ApplyPreferences(DistributorModel distributor)

@@ -92,6 +92,18 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
         }
     }
 
+    /// <summary>
+    /// The add-in is unmounted once the calls queued for it (its uninstall from the target among
+    /// them) have run; the uninstall service deletes the file when the unloaded AppDomain lets go
+    /// of it.
+    /// </summary>
+    public void UninstallSnippet(DistributorModel distributor)
+    {
+        DisableSnippet(distributor);
+        operationHost.Unmount(distributor);
+        ((DistributorUninstallService)ServiceLocator.Resolve<IDistributorInstallerService>()).ScheduleUninstall(distributor.AssemblyPath);
+    }
+
     public bool IsSnippetEnabled(DistributorModel distributor)
     {
         return (settingsFiles.IsEnabled(distributor));

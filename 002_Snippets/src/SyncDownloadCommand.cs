@@ -35,7 +35,7 @@ internal sealed class ArchiveDistributionCommand : CommandBase
     public ArchiveDistributionCommand(DistributorViewModel dvm) { this.dvm = dvm; }
     public override bool CanExecute(object parameter) { return ServiceLocator.Resolve<DistributingFeature>().Operations.All(c => c.Version != this.dvm.GetVersion()); }
     /// <summary>
-    /// This executes the Windows client install on the view model's model.
+    /// This uninstalls the view model's add-in.
     /// </summary>
-    public override void Execute(object parameter) { ServiceLocator.Resolve<DistributingFeature>().InstallWinClient(this.dvm.Model); }
+    public override void Execute(object parameter) { ServiceLocator.Resolve<DistributingFeature>().UninstallSnippet(this.dvm.Model); }
 }

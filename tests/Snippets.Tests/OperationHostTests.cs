@@ -44,4 +44,32 @@ public class OperationHostTests
         host.Stop();
         catalog.ReloadAll();
     }
+
+    [Fact]
+    public void TheNextExportSendsOnlyWhatTheEditedFilterLetsThrough()
+    {
+        string folder = new TempAppPaths().GetSettingsFolder();
+        var catalog = new DistributorCatalog(folder);
+        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        var settings = new SettingsFileStore(folder);
+        var filter = settings.GetFilter(model);
+        filter.HighlightsFilterType = Snippets.Distributing.DistributorFilterSelectionTypeEnum.Include;
+        filter.FilteredHighlights = new[] {"cs"};
+        settings.SetFilter(model, filter);
+        var host = new OperationHost(catalog, settings, new StorageFileStore(folder));
+        var sync = new PreferenceSync(catalog);
+        var saved = new BlockingCollection<Dictionary<string, string>>();
+        sync.AddStorageChangedHandler((d, values) => saved.Add(values));
+        sync.Start();
+        host.Start();
+
+        host.HandleSnippetUpdated(new[] {model}, new Snippet {Key = "1", Name = "js", ExpanderTrigger = "j", HighlightKey = "js"});
+        host.HandleSnippetUpdated(new[] {model}, new Snippet {Key = "2", Name = "cs", ExpanderTrigger = "c", HighlightKey = "cs"});
+        Dictionary<string, string> report;
+        Assert.True(saved.TryTake(out report, 10000));
+        Assert.Equal("cs", report["updated"]);
+
+        host.Stop();
+        catalog.ReloadAll();
+    }
 }

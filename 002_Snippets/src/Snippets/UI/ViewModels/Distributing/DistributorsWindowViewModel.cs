@@ -173,10 +173,9 @@ namespace Snippets.UI.ViewModels.Distributing
                 // filter.
                 if (SelectedLocalDistributor != null)
                 {
-                    // Raising this first makes the highlights handler write the current checklist
-                    // state into the newly selected add-in before the Fill calls below reload the
-                    // ticks from it.
-                    _callbackInterface.OnUserChangedHighlightsList();
+                    // The panel shows its first tab again; the Fill calls below reload the ticks
+                    // from the newly selected add-in.
+                    _callbackInterface.SelectFirstTab();
 
                     // Always true here, since SelectedLocalDistributor is non-null only when the
                     // field is set.

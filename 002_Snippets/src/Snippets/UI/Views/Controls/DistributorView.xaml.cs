@@ -24,6 +24,27 @@ namespace Snippets.UI.Views.Controls
 		}
 
 		/// <summary>
+		/// The tree holds the groups, the first list the highlights, the second the labels.
+		/// </summary>
+		public event Action UserChangedGroupsList
+		{
+			add { AddTreeClicked(value); }
+			remove { RemoveTreeClicked(value); }
+		}
+
+		public event Action UserChangedHighlightsList
+		{
+			add { AddFirstListClicked(value); }
+			remove { RemoveFirstListClicked(value); }
+		}
+
+		public event Action UserChangedLabelsList
+		{
+			add { AddSecondListClicked(value); }
+			remove { RemoveSecondListClicked(value); }
+		}
+
+		/// <summary>
 		/// Selecting the tab that holds the tree switches the control back to that tab, whichever
 		/// tab is currently shown.
 		/// </summary>
