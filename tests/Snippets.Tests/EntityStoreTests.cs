@@ -10,31 +10,9 @@ using Xunit;
 /// </summary>
 public class EntityStoreTests
 {
-    /// <summary>
-    /// ServiceLocator takes one registration per type, so a store another test class registered
-    /// (and loaded) first is used as it is.
-    /// </summary>
     static LinkRepository Store()
     {
-        lock (typeof(ServiceLocator))
-        {
-            try
-            {
-                ServiceLocator.Register<EmbeddedResources, EmbeddedResourceProvider>();
-            }
-            catch (ArgumentException)
-            {
-            }
-            try
-            {
-                ServiceLocator.Register<IDataStore, TestDataStore>();
-                ServiceLocator.Register<LinkRepository, LinkStore>();
-                ServiceLocator.Resolve<LinkRepository>().Load();
-            }
-            catch (ArgumentException)
-            {
-            }
-        }
+        TestServices.Register();
         return ServiceLocator.Resolve<LinkRepository>();
     }
 

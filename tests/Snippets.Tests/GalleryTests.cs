@@ -17,15 +17,7 @@ public class GalleryTests
 {
     static GalleryTests()
     {
-        // ServiceLocator rejects a second registration; a test class registered first keeps its own.
-        try { ServiceLocator.Register<IDataStore, RecordingDataStore>(); } catch (ArgumentException) { }
-        try { ServiceLocator.Register<AppInfo, AppInfoProvider>(); } catch (ArgumentException) { }
-        try
-        {
-            ServiceLocator.Register<SettingsStore, SettingsStore2>();
-            ((SettingsStore2)ServiceLocator.Resolve<SettingsStore>()).Initialize();
-        }
-        catch (ArgumentException) { }
+        TestServices.Register();
     }
 
     [Fact]

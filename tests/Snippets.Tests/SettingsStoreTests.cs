@@ -10,8 +10,7 @@ public class SettingsStoreTests : IDisposable
 
     static SettingsStoreTests()
     {
-        // ServiceLocator rejects a second registration; a test class registered first keeps its own.
-        try { ServiceLocator.Register<IDataStore, RecordingDataStore>(); } catch (ArgumentException) { }
+        TestServices.Register();
     }
 
     private SettingsStore2 NewStore()
@@ -98,7 +97,7 @@ public class SettingsStoreTests : IDisposable
     [Fact]
     public void FlushWritesEveryQueuedSettingBeforeItReturns()
     {
-        var dataStore = (RecordingDataStore)ServiceLocator.Resolve<IDataStore>();
+        var dataStore = (TestDataStore)ServiceLocator.Resolve<IDataStore>();
         SettingsStore store = NewStore();
         int before;
         lock (dataStore.Statements) before = dataStore.Statements.Count;

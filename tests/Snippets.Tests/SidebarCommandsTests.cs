@@ -88,23 +88,11 @@ public class SidebarCommandsTests : IDisposable
     }
 
     /// <summary>
-    /// The entity store as App registers it. ServiceLocator takes one registration per type, so
-    /// a store another test class registered first is used as it is.
+    /// The entity store as App registers it.
     /// </summary>
     static LinkRepository Store()
     {
-        lock (typeof(ServiceLocator))
-        {
-            try
-            {
-                ServiceLocator.Register<IDataStore, TestDataStore>();
-                ServiceLocator.Register<LinkRepository, LinkStore>();
-                ServiceLocator.Resolve<LinkRepository>().Load();
-            }
-            catch (ArgumentException)
-            {
-            }
-        }
+        TestServices.Register();
         return ServiceLocator.Resolve<LinkRepository>();
     }
 

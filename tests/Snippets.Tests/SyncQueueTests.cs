@@ -21,12 +21,7 @@ public class SyncQueueTests
     {
         lock (typeof(ServiceLocator))
         {
-            Use<IDataStore, SyncTestDataStore>(null);
-            ServiceLocator.Resolve<IDataStore>().ExecuteCommands(SyncTestDataStore.SyncQueueTable);
-            Use<AppInfo, AppInfoProvider>(null);
-            Use<SettingsStore, SettingsStore2>(settings => settings.Initialize());
-            Use<LinkRepository, LinkStore>(store => store.Load());
-            Use<SyncTransport, SyncQueueManager>(queue => queue.Initialize());
+            TestServices.Register();
             Use<BackgroundWorker2, UserInfoSyncWorker>(null);
             Settings = ServiceLocator.Resolve<SettingsStore>();
         }

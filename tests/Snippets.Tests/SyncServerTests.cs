@@ -95,14 +95,10 @@ public class SyncServerTests
 
     private static SettingsStore2 Setup()
     {
-        Use<IDataStore, NoDataStore>();
-        Use<SettingsStore, SettingsStore2>();
-        Use<AppInfo, AppInfoProvider>();
+        TestServices.Register();
         Use<BackgroundWorker2, UserInfoSyncWorker>();
         Use<UserInfoProvider, FixedProvider>();
-        var settings = (SettingsStore2)ServiceLocator.Resolve<SettingsStore>();
-        settings.Initialize();
-        return settings;
+        return (SettingsStore2)ServiceLocator.Resolve<SettingsStore>();
     }
 
     private static void Use<TInterface, TClass>() where TInterface : class where TClass : class, TInterface, new()
@@ -159,18 +155,4 @@ public class SyncServerTests
     }
 
     /// <summary>A database without rows; writes are dropped.</summary>
-    private sealed class NoDataStore : IDataStore
-    {
-        public void Run() { }
-
-        public void CompactDatabase() { }
-
-        public IEnumerable<TEntity> QueryCommand<TEntity>(string command) { return Enumerable.Empty<TEntity>(); }
-
-        public void ExecuteCommands(params string[] commands) { }
-
-        public void ExecuteCommands(params ApiCall[] scripts) { }
-
-        public void Dispose() { }
-    }
 }

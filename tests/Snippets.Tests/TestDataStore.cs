@@ -5,9 +5,12 @@ using System.IO;
 using Dapper;
 
 /// <summary>
-/// The user database for tests: a fresh SQLite file with the entity tables LinkStore reads and
-/// writes, and the highlights the demo data names. Statements run as the program's
-/// SqliteDatabase runs them: one transaction per batch, Dapper parameters.
+/// The user database for tests: a fresh SQLite file with the tables LinkStore and the sync queue
+/// read and write, and the highlights the demo data names. Statements run as the program's
+/// SqliteDatabase runs them: one transaction per batch, Dapper parameters, one batch at a time.
+/// Every statement is kept in Statements. The settings are read and written with statements the
+/// program hides: a query that cannot run gives no rows, and a plain batch that cannot run is
+/// rolled back and dropped.
 /// </summary>
 sealed class TestDataStore : IDataStore
 {
@@ -20,8 +23,11 @@ sealed class TestDataStore : IDataStore
         "CREATE TABLE Snippets (Key TEXT PRIMARY KEY, Name TEXT, Comment TEXT, Author TEXT, SourceCode TEXT, DateAdded_Utc DATETIME NOT NULL, DateModified_Utc DATETIME NOT NULL, DateLastUsed_Utc DATETIME NULL, DateRemoved_Utc DATETIME NULL, ExpanderTrigger TEXT, ExpandExecOutput BOOLEAN NOT NULL DEFAULT 0, ExportFileName TEXT, IsLocked BOOLEAN NOT NULL DEFAULT 0, IsStarred BOOLEAN NOT NULL DEFAULT 0, RelatedUrl TEXT, CopyWithLicense BOOLEAN NOT NULL DEFAULT 0, HighlightKey TEXT NULL REFERENCES Highlights(Key), LicenseKey TEXT NULL REFERENCES Licenses(Key))",
         "CREATE TABLE SnippetSidebarItems (SnippetKey TEXT NOT NULL REFERENCES Snippets(Key), SidebarItemKey TEXT NOT NULL REFERENCES SidebarItems(Key), PRIMARY KEY (SnippetKey, SidebarItemKey))",
         "CREATE TABLE SnippetLabels (SnippetKey TEXT NOT NULL REFERENCES Snippets(Key), LabelKey TEXT NOT NULL REFERENCES Labels(Key), PRIMARY KEY (SnippetKey, LabelKey))",
+        "CREATE TABLE SyncQueue (ID INTEGER PRIMARY KEY AUTOINCREMENT, ObjectKey TEXT, ObjectType_Int INTEGER, Action_Int INTEGER, Timestamp_Utc DATETIME, Data TEXT)",
         "INSERT INTO Highlights (Key, Name, IsDefault) VALUES ('c#', 'C#', 0), ('javascript', 'JavaScript', 0), ('sql', 'SQL', 0), ('text', 'Text', 1)"
     };
+
+    public readonly List<string> Statements = new List<string>();
 
     readonly SQLiteConnection _connection;
 
@@ -39,26 +45,52 @@ sealed class TestDataStore : IDataStore
 
     public IEnumerable<TEntity> QueryCommand<TEntity>(string command)
     {
-        return _connection.Query<TEntity>(command);
+        lock (Statements)
+        {
+            try
+            {
+                return _connection.Query<TEntity>(command);
+            }
+            catch (SQLiteException)
+            {
+                return new TEntity[0];
+            }
+        }
     }
 
     public void ExecuteCommands(params string[] commands)
     {
-        using (var transaction = _connection.BeginTransaction())
+        lock (Statements)
         {
-            foreach (var command in commands)
-                _connection.Execute(command, null, transaction);
-            transaction.Commit();
+            Statements.AddRange(commands);
+            using (var transaction = _connection.BeginTransaction())
+            {
+                try
+                {
+                    foreach (var command in commands)
+                        _connection.Execute(command, null, transaction);
+                    transaction.Commit();
+                }
+                catch (SQLiteException)
+                {
+                    transaction.Rollback();
+                }
+            }
         }
     }
 
     public void ExecuteCommands(params ApiCall[] scripts)
     {
-        using (var transaction = _connection.BeginTransaction())
+        lock (Statements)
         {
             foreach (var script in scripts)
-                _connection.Execute(script.GetMethodName(), script.GetArgument(), transaction);
-            transaction.Commit();
+                Statements.Add(script.GetMethodName());
+            using (var transaction = _connection.BeginTransaction())
+            {
+                foreach (var script in scripts)
+                    _connection.Execute(script.GetMethodName(), script.GetArgument(), transaction);
+                transaction.Commit();
+            }
         }
     }
 
