@@ -72,6 +72,10 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			// already left the queue.
 			SendDistributorApiCall(syncQueueItem);
 			_retryBackoff.MarkSucceeded();
+			// The next item goes at once: one Enqueue adds several items and wakes during a pass
+			// merge into one, so waiting SyncInterval here held queued items back. An empty queue
+			// then waits for a wake-up.
+			Wake();
 		}
 
 		//Server unavailable issue

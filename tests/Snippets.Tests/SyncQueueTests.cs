@@ -50,12 +50,13 @@ public class SyncQueueTests
             context.Commit();
             context.SetProperty<Label>(key, "Name", "Home");
             context.Commit();
+            // Both edits are queued before the wait: until then the queue can be empty between them.
+            builder.Unsubscribe();
+            builder.Dispose();
 
             Wait(() => queue.QueueEmpty && api.GetLabels().Any(label => label.Key == key && label.Name == "Home"));
             worker.Stop();
             queue.ItemAdded -= worker.Wake;
-            builder.Unsubscribe();
-            builder.Dispose();
             store.ReleaseUpdater(ui);
             store.ReleaseUpdater(sync);
         }
