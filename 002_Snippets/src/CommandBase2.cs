@@ -1,4 +1,7 @@
+using System;
+using System.Linq;
 using Snippets.UI.ViewModels;
+using Snippets.UI.ViewModels.Domain;
 
 /// <summary>
 /// Base of the main window's commands: a command that acts on the main view model, reached
@@ -19,5 +22,27 @@ internal abstract class CommandBase2 : CommandBase
 	protected MainWindowViewModel AppShell
 	{
 		get { return _appShell; }
+	}
+
+	/// <summary>
+	/// Edits the selected snippets that <paramref name="which"/> picks, by key, in one
+	/// transaction, then refreshes the list and moves the selection on to the next snippet.
+	/// </summary>
+	protected void EditSelectedSnippets(Func<SnippetViewModel, bool> which, Action<EntityContext, string> edit)
+	{
+		var selected = AppShell.SelectedSnippets;
+		if (selected == null)
+			return;
+		var snippets = selected.Where(which).ToArray();
+		if (snippets.Length == 0)
+			return;
+
+		var context = AppShell.UIStorageUpdater.BeginTransaction();
+		foreach (var snippet in snippets)
+			edit(context, snippet.Key);
+		context.Commit();
+
+		AppShell.RefreshActiveSnippetsView();
+		AppShell.ViewFeedback.MoveSelectionToNextSnippet();
 	}
 }

@@ -26,19 +26,6 @@ internal sealed class DeleteSnippetAction : CommandBase2
 	/// </summary>
 	public override void Execute(object parameter)
 	{
-		var selected = AppShell.SelectedSnippets;
-		if (selected == null)
-			return;
-		var snippets = selected.Where(s => s.IsInTrash).ToArray();
-		if (snippets.Length == 0)
-			return;
-
-		var context = AppShell.UIStorageUpdater.BeginTransaction();
-		foreach (var snippet in snippets)
-			context.Remove<Snippet>(snippet.Key);
-		context.Commit();
-
-		AppShell.RefreshActiveSnippetsView();
-		AppShell.ViewFeedback.MoveSelectionToNextSnippet();
+		EditSelectedSnippets(s => s.IsInTrash, (context, key) => context.Remove<Snippet>(key));
 	}
 }

@@ -27,19 +27,6 @@ internal sealed class RemoveSnippetAction : CommandBase2
 	/// </summary>
 	public override void Execute(object parameter)
 	{
-		var selected = AppShell.SelectedSnippets;
-		if (selected == null)
-			return;
-		var snippets = selected.Where(s => !s.IsInTrash).ToArray();
-		if (snippets.Length == 0)
-			return;
-
-		var context = AppShell.UIStorageUpdater.BeginTransaction();
-		foreach (var snippet in snippets)
-			context.SetProperty<Snippet>(snippet.Key, "DateRemoved", DateTime.Now);
-		context.Commit();
-
-		AppShell.RefreshActiveSnippetsView();
-		AppShell.ViewFeedback.MoveSelectionToNextSnippet();
+		EditSelectedSnippets(s => !s.IsInTrash, (context, key) => context.SetProperty<Snippet>(key, "DateRemoved", DateTime.Now));
 	}
 }
