@@ -79,9 +79,8 @@ internal sealed class DemoDataImporter
 			}
 			mSnippet = EntityFactory.CreateSnippet(highlightKey);
 			mSnippet.Name = snippet.Name;
-			// Source code and comment are stored as base64 text.
-			mSnippet.SourceCode = ObjectIdConverter.ToBase64(snippet.Code);
-			mSnippet.Comment = ObjectIdConverter.ToBase64(snippet.Comment);
+			mSnippet.SourceCode = snippet.Code;
+			mSnippet.Comment = snippet.Comment;
 			mSnippet.RelatedUrl = snippet.RelatedUrl;
 			mSnippet.ExpanderTrigger = snippet.ExpanderTrigger;
 
@@ -89,8 +88,7 @@ internal sealed class DemoDataImporter
 			{
 				foreach (var label in snippet.Labels)
 				{
-					// The dictionary only holds labels created in this run. A label that already
-					// existed in the database is missing here, so the indexer throws.
+					// The dictionary holds every demo label, found or created in this run.
 					var lKey = labels[label].Key;
 					unit.LinkWith<Snippets.Storage.Entities.Models.Snippet, Snippets.Storage.Entities.Models.Label>(mSnippet.Key, lKey);
 				}
@@ -100,8 +98,7 @@ internal sealed class DemoDataImporter
 			{
 				foreach (var group in snippet.Groups)
 				{
-					// The same applies to groups: only sidebar items created in this run can be
-					// looked up here.
+					// The same applies to groups.
 					var gKey = sidebarItems[group].Key;
 					unit.LinkWith<Snippets.Storage.Entities.Models.Snippet, Snippets.Storage.Entities.Models.SidebarItem>(mSnippet.Key, gKey);
 				}
@@ -125,10 +122,8 @@ internal sealed class DemoDataImporter
 			mLabel = EntityFactory.CreateLabel();
 			mLabel.Name = label;
 			unit.Insert(mLabel);
-			// The dictionary is filled only when a label is created, so labels that already exist
-			// are never added to it.
-			dictionary.Add(mLabel.Name, mLabel);
 		}
+		dictionary.Add(mLabel.Name, mLabel);
 	}
 
 	/// <summary>
@@ -148,15 +143,15 @@ internal sealed class DemoDataImporter
 			mGroup.Type = (Snippets.Storage.Entities.Models.SidebarItemTypeEnum) sidebarItem.ItemType;
 			mGroup.IsExpanded = true;
 
-			// A parent can be linked only if it was created earlier in this run, so parents must
-			// come before their children in the demo data.
+			// A parent can be linked only if it was found or created earlier in this run, so parents
+			// must come before their children in the demo data.
 			if (!string.IsNullOrEmpty(sidebarItem.Parent) && dictionary.ContainsKey(sidebarItem.Parent))
 			{
 				mGroup.ParentKey = dictionary[sidebarItem.Parent].Key;
 			}
 
 			unit.Insert(mGroup);
-			dictionary.Add(mGroup.Name, mGroup);
 		}
+		dictionary.Add(mGroup.Name, mGroup);
 	}
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Dapper;
 
 /// <summary>
@@ -47,6 +49,13 @@ internal sealed class SqliteDatabase
 	{
 		try
 		{
+			// A two-column row fills Key and Value in column order, whatever the columns are named.
+			if (typeof(TEntity) == typeof(KeyValuePair<string, string>))
+				return (IEnumerable<TEntity>) _UserDataDatabaseConnection.Query(command).Cast<IDictionary<string, object>>()
+					.Select(row => row.Values.Select(value => value == null ? null : value.ToString()).ToArray())
+					.Select(values => new KeyValuePair<string, string>(values[0], values[1]))
+					.ToList();
+
 			// Dapper buffers the results by default, so the rows are read before returning. This
 			// call does not take the lock.
 			return _UserDataDatabaseConnection.Query<TEntity>(command);
@@ -103,8 +112,10 @@ internal sealed class SqliteDatabase
 				{
 					foreach (var command in scripts)
 					{
-						// Each call supplies the SQL text and its parameter object for Dapper.
-						SqlMapper.Execute(_UserDataDatabaseConnection, command.GetMethodName(), command.GetArgument(), transaction, null, null);
+						// Each call supplies the SQL text and its parameter object for Dapper. A $member$
+						// placeholder, quoted or not, is bound as the parameter of that member.
+						var sql = Regex.Replace(command.GetMethodName(), @"'\$(\w+)\$'|\$(\w+)\$", "@$1$2");
+						SqlMapper.Execute(_UserDataDatabaseConnection, sql, command.GetArgument(), transaction, null, null);
 					}
 					transaction.Commit();
 				}

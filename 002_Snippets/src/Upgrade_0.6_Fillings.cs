@@ -19,8 +19,8 @@ public sealed class Version060Migration : IUpgrade
 	private const string DeleteLabelSql = "UPDATE SyncQueue SET ObjectKey = $key$ WHERE ID = $queueID$";
 	private const string DeleteSnippetSql = "UPDATE Snippets SET Deleted = 1, NameHash = -1 WHERE Key = $oldKey$";
 	/// <summary>
-	/// The data value is put inside quotes in the statement text, so the serialized item has to fit
-	/// inside a single-quoted SQL literal.
+	/// The quoted placeholder is bound as a parameter like the others, so the serialized item needs
+	/// no escaping.
 	/// </summary>
 	private const string UpdateQueueItemSql = "UPDATE SyncQueue SET Data = '$item$' WHERE ID = $queueID$";
 

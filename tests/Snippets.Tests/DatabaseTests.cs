@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Data.SQLite;
 using System.IO;
+using Snippets.Database.SnippetsDatabase;
+using Snippets.Storage.SyncQueue;
+using Snippets.Sync.DataContracts;
 using Xunit;
 
 /// <summary>
@@ -11,6 +16,8 @@ public class DatabaseTests
     static DatabaseTests()
     {
         TestServices.Register();
+        // The test user database (TestDataStore) stays open; the installer works on a file of its own.
+        ((TempAppPaths) ServiceLocator.Resolve<IAppPaths>()).DatabaseName = "Installer.db";
     }
 
     [Fact]
@@ -54,5 +61,32 @@ public class DatabaseTests
             database.Close2();
             File.Delete(ServiceLocator.Resolve<IAppPaths>().GetUserDataDatabaseFilePath());
         }
+    }
+
+    [Fact]
+    public void TheUpgradeTo060RewritesQueuedKeysAndMarksTheOldSnippetDeleted()
+    {
+        const string OldKey = "I_060", MappedKey = "T_cd9260ad-f3f3-4264-9438-bedb3a137ee0";
+        var data = ServiceLocator.Resolve<IDataStore>();
+        // A database from before 0.6: snippets have Deleted and NameHash, and an old-style snippet
+        // shares its name with one whose key the upgrade maps.
+        data.ExecuteCommands("ALTER TABLE Snippets ADD COLUMN Deleted INTEGER NOT NULL DEFAULT 0", "ALTER TABLE Snippets ADD COLUMN NameHash INTEGER");
+        const string Insert = "INSERT INTO Snippets (Key, Name, DateAdded_Utc, DateModified_Utc) VALUES (@Key, 'Upgraded', @Now, @Now)";
+        data.ExecuteCommands(new ApiCall(Insert, new { Key = OldKey, DateTime.Now }), new ApiCall(Insert, new { Key = "T_f7ef6b71-d8ec-405f-952b-56ceda4a91b2", DateTime.Now }));
+        string snippetKey = Guid.NewGuid().ToString("N");
+        ServiceLocator.Resolve<SyncTransport>().Enqueue(
+            new SyncQueueItem(OldKey, ItemKind.Label, QueueOperation.Delete, null),
+            new SyncQueueItem(snippetKey, ItemKind.Snippet, QueueOperation.Create,
+                SyncChangeSerializer.SerializeChanges(new SnippetContract { Key = snippetKey, Name = "it's <new>", HighlightKey = OldKey })));
+
+        new Version060Migration().Apply();
+
+        var queued = data.QueryCommand<SyncQueueItem>(UpdateCommands.GetAllSyncQueueItems).ToList();
+        Assert.Single(queued, item => item.ObjectType == ItemKind.Label && item.ObjectKey == MappedKey);
+        var snippet = (SnippetContract) SyncChangeSerializer.DeserializeChanges(queued.Single(item => item.ObjectKey == snippetKey).Data);
+        Assert.Equal(MappedKey, snippet.HighlightKey);
+        Assert.Equal("it's <new>", snippet.Name);
+        Assert.Equal(new KeyValuePair<string, string>(OldKey, "-1"), Assert.Single(data.QueryCommand<KeyValuePair<string, string>>("SELECT Key, NameHash FROM Snippets WHERE Deleted = 1")));
+        data.ExecuteCommands(new ApiCall("DELETE FROM SyncQueue WHERE ObjectKey = @MappedKey OR ObjectKey = @snippetKey", new { MappedKey, snippetKey }));
     }
 }

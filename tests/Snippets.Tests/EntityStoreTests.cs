@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Snippets.Storage.Entities.Models;
 using Xunit;
@@ -86,7 +87,7 @@ public class EntityStoreTests
     }
 
     [Fact]
-    public void TheDemoImportAddsItsDataOnce()
+    public void TheDemoImportAddsItsDataOnceAndRecreatesADeletedDemoSnippet()
     {
         var store = Store();
 
@@ -97,12 +98,23 @@ public class EntityStoreTests
         var debounce = store.GetAll<Snippet>().Single(s => s.Name == "Debounce a function");
         Assert.Equal("javascript", debounce.HighlightKey);
         Assert.True(store.LinkExists<Snippet, SidebarItem>(debounce.Key, web.Key));
-        Assert.True(store.LinkExists<Snippet, Label>(debounce.Key, store.GetAll<Label>().Single(l => l.Name == "Useful").Key));
+        var useful = store.GetAll<Label>().Single(l => l.Name == "Useful");
+        Assert.True(store.LinkExists<Snippet, Label>(debounce.Key, useful.Key));
+        string export = Path.GetTempFileName();
+        FilesService.ExportToFile(store.GetAll<Snippet>().Single(s => s.Name == "Hello world in C#"), export);
+        Assert.StartsWith("using System;\n\nclass Program", File.ReadAllText(export));
 
+        var updater = store.CreateUpdater(false);
+        var context = updater.BeginTransaction();
+        context.Remove<Snippet>(debounce.Key);
+        context.Commit();
+        store.ReleaseUpdater(updater);
         new DatabaseInstaller().CompactDatabase();
 
         Assert.Single(store.GetAll<SidebarItem>(), i => i.Name == "Web");
-        Assert.Single(store.GetAll<Snippet>(), s => s.Name == "Debounce a function");
         Assert.Single(store.GetAll<Label>(), l => l.Name == "Useful");
+        debounce = store.GetAll<Snippet>().Single(s => s.Name == "Debounce a function");
+        Assert.True(store.LinkExists<Snippet, SidebarItem>(debounce.Key, web.Key));
+        Assert.True(store.LinkExists<Snippet, Label>(debounce.Key, useful.Key));
     }
 }

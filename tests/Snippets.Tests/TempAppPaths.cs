@@ -7,7 +7,9 @@ sealed class TempAppPaths : IAppPaths
 {
     public readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
-    public string GetUserDataDatabaseFilePath() { return Path.Combine(Root, "Snippets.db"); }
+    public string DatabaseName = "Snippets.db";
+
+    public string GetUserDataDatabaseFilePath() { return Path.Combine(Root, DatabaseName); }
     public string GetUserDataDatabaseBackupFilePath() { return Directory.CreateDirectory(Path.Combine(Root, "Backup")).FullName; }
     public string GetSettingsFolder() { return Directory.CreateDirectory(Path.Combine(Root, "Settings")).FullName; }
     public string GetUserRedistJavaScriptFolder() { return Directory.CreateDirectory(Path.Combine(Root, "JavaScript")).FullName; }

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.IO;
-using Dapper;
 
 /// <summary>
-/// The user database for tests: a fresh SQLite file with the tables LinkStore and the sync queue
-/// read and write, and the highlights the demo data names. Statements run as the program's
-/// SqliteDatabase runs them: one transaction per batch, Dapper parameters, one batch at a time.
+/// The user database for tests: a fresh SQLite file, opened by the program's SqliteDatabase, with the
+/// tables LinkStore and the sync queue read and write, and the highlights the demo data names.
 /// Every statement is kept in Statements. The settings are read and written with statements the
-/// program hides: a query that cannot run gives no rows, and a plain batch that cannot run is
-/// rolled back and dropped.
+/// program hides: a query that SQLite cannot parse gives no rows, and a plain batch that it cannot
+/// parse is rolled back and dropped.
 /// </summary>
 sealed class TestDataStore : IDataStore
 {
@@ -29,13 +26,11 @@ sealed class TestDataStore : IDataStore
 
     public readonly List<string> Statements = new List<string>();
 
-    readonly SQLiteConnection _connection;
+    readonly SqliteDatabase _database = new SqliteDatabase();
 
     public TestDataStore()
     {
-        string path = Path.Combine(new TempAppPaths().Root, "Snippets.db");
-        _connection = new SQLiteConnection(string.Format("Data Source={0};Foreign Keys=True;", path));
-        _connection.Open();
+        _database.Open2();
         ExecuteCommands(Schema);
     }
 
@@ -49,9 +44,9 @@ sealed class TestDataStore : IDataStore
         {
             try
             {
-                return _connection.Query<TEntity>(command);
+                return _database.Query<TEntity>(command);
             }
-            catch (SQLiteException)
+            catch (SQLiteException e) when (e.ResultCode == SQLiteErrorCode.Error)
             {
                 return new TEntity[0];
             }
@@ -63,18 +58,12 @@ sealed class TestDataStore : IDataStore
         lock (Statements)
         {
             Statements.AddRange(commands);
-            using (var transaction = _connection.BeginTransaction())
+            try
             {
-                try
-                {
-                    foreach (var command in commands)
-                        _connection.Execute(command, null, transaction);
-                    transaction.Commit();
-                }
-                catch (SQLiteException)
-                {
-                    transaction.Rollback();
-                }
+                _database.ExecuteScripts(commands);
+            }
+            catch (SQLiteException e) when (e.ResultCode == SQLiteErrorCode.Error)
+            {
             }
         }
     }
@@ -85,17 +74,12 @@ sealed class TestDataStore : IDataStore
         {
             foreach (var script in scripts)
                 Statements.Add(script.GetMethodName());
-            using (var transaction = _connection.BeginTransaction())
-            {
-                foreach (var script in scripts)
-                    _connection.Execute(script.GetMethodName(), script.GetArgument(), transaction);
-                transaction.Commit();
-            }
+            _database.ExecuteStatements(scripts);
         }
     }
 
     public void Dispose()
     {
-        _connection.Dispose();
+        _database.Close2();
     }
 }
