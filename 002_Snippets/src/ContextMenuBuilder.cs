@@ -105,11 +105,16 @@ internal sealed class ContextMenuBuilder {
     }
 
     /// <summary>
-    /// Icons are fixed at 16 by 16; the path must be an absolute URI or the Uri constructor throws.
+    /// Icons are fixed at 16 by 16; a path that is not an absolute URI gives no icon (null), so the
+    /// entry is shown without one.
     /// </summary>
     private static Image CreateIcon(string path) {
+        Uri uri;
+        if (!Uri.TryCreate(path, UriKind.Absolute, out uri))
+            return null;
+
         Image img = new Image() {
-            Source = new BitmapImage(new Uri(path)),
+            Source = new BitmapImage(uri),
             Width = 16,
             Height = 16,
         };

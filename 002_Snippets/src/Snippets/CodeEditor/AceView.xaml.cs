@@ -442,7 +442,10 @@ namespace Snippets.CodeEditor
             updatingSourceCode = true;
             // The flag is not reset if GetSourceCode throws, which would leave later SourceCode
             // changes ignored.
-            viewModel.SourceCode = GetSourceCode();
+            var sourceCode = GetSourceCode();
+            // No code from the editor (the page gave no string) leaves the snippet's own code.
+            if (sourceCode != null)
+                viewModel.SourceCode = sourceCode;
             updatingSourceCode = false;
         }
 
