@@ -236,14 +236,14 @@ internal sealed class EntitySyncHandler
             return;
         }
 
-        // Removing the default highlight?
-        var fallback = item.IsDefault ? this.repository.GetAll<Highlight>().First(x => x.Key != key) : item;
+        // The snippets move to the default highlight, or to another one when the default is removed.
+        var fallback = this.repository.GetAll<Highlight>().First(x => item.IsDefault ? x.Key != key : x.IsDefault);
 
         // Search for snippets with highlight keys equal to the above object.
         foreach (var snippet in this.repository.GetAll<Snippet>().Where(x => x.HighlightKey == key))
         {
             // Sets the snippets highlight to the fallback.
-            this.data.SetProperty<Snippet>(snippet.Key, "HighlightKey", fallback);
+            this.data.SetProperty<Snippet>(snippet.Key, "HighlightKey", fallback.Key);
         }
 
         // Removes the object.

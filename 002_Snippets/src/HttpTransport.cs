@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
+using Snippets.Sync;
 using Snippets.Sync.HttpRequests;
 
 /// <summary>
@@ -23,12 +24,24 @@ internal sealed class HttpTransport
         {
             // Every call goes to the server the settings name (by default the local stand-in,
             // stubs/SyncServer), never to the hosts written in the code.
-            string server = ServiceLocator.Resolve<SettingsStore>().SyncServerAddress;
+            var settings = ServiceLocator.Resolve<SettingsStore>();
+            string server = settings.SyncServerAddress;
             serverUri = new Uri(new Uri(string.IsNullOrEmpty(server) ? "http://127.0.0.1:8770/" : server), serverUri.PathAndQuery);
             var request = WebRequest.Create(serverUri) as HttpWebRequest;
             if (request == null)
             {
                 throw new HttpClientException(StringTable.Get(-644022435), null, null);
+            }
+
+            // The proxy preference: None sends directly, Manual through the stored address and
+            // port, System keeps the default proxy.
+            if (settings.SyncProxyUsing == ProxyUsingEnum.None)
+            {
+                request.Proxy = null;
+            }
+            else if (settings.SyncProxyUsing == ProxyUsingEnum.Manual)
+            {
+                request.Proxy = new WebProxy(settings.SyncManualProxyAddress, settings.SyncManualProxyPort);
             }
 
             var appInfo = ServiceLocator.Resolve<AppInfo>();

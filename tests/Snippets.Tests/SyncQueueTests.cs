@@ -116,6 +116,29 @@ public class SyncQueueTests
         }
     }
 
+    [Fact]
+    public void ADownloadedHighlightDeleteMovesItsSnippetsToTheDefaultHighlight()
+    {
+        var store = ServiceLocator.Resolve<LinkRepository>();
+        var sync = store.CreateUpdater(false);
+        var highlight = new Highlight { Key = Guid.NewGuid().ToString("N"), Name = "Gone" };
+        var snippet = EntityFactory.CreateSnippet(highlight.Key);
+        var context = sync.BeginTransaction();
+        context.Insert(highlight);
+        context.Insert(snippet);
+        context.Commit();
+
+        // As SyncDownloadWorker applies a downloaded delete: a handler over the sync updater's unit of work.
+        new EntitySyncHandler(context).DeleteHighlight(highlight.Key);
+        context.Commit();
+        store.ReleaseUpdater(sync);
+
+        var reloaded = new LinkStore();
+        reloaded.Load();
+        Assert.Null(reloaded.Find<Highlight>(highlight.Key));
+        Assert.Equal(reloaded.GetAll<Highlight>().Single(h => h.IsDefault).Key, reloaded.Find<Snippet>(snippet.Key).HighlightKey);
+    }
+
     static ISyncApi Connect(Server server)
     {
         Settings.SyncServerAddress = server.Address.ToString();

@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using Snippets.Sync;
 using SyncServer;
 using Xunit;
 
@@ -81,6 +86,45 @@ public class SyncServerTests
             Assert.Equal("no such address", error.Message);
             Assert.Equal(HttpStatusCode.NotFound, error.GetHttpStatus());
         }
+    }
+
+    [Fact]
+    public async Task ASyncRequestGoesThroughTheManualProxy()
+    {
+        var proxy = new TcpListener(IPAddress.Loopback, 0);
+        proxy.Start();
+        var received = Task.Run(() =>
+        {
+            using (var client = proxy.AcceptTcpClient())
+            {
+                string line = new StreamReader(client.GetStream()).ReadLine();
+                byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                client.GetStream().Write(reply, 0, reply.Length);
+                return line;
+            }
+        });
+        var api = new SyncApiClient(ClientSettings.Default);
+        api.SetRequestFactory(new SessionTokenProvider(api, new TypingUser("verifier")));
+        // A proxy is never used for loopback addresses, so the server has a name only the proxy
+        // sees (.invalid names never resolve).
+        Settings.SyncServerAddress = "http://sync.invalid/";
+        Settings.SyncAccessToken = "oauth_token=t&oauth_token_secret=s";
+        Settings.SyncProxyUsing = ProxyUsingEnum.Manual;
+        Settings.SyncManualProxyAddress = "127.0.0.1";
+        Settings.SyncManualProxyPort = ((IPEndPoint)proxy.LocalEndpoint).Port;
+        try
+        {
+            // The proxy's empty answer is no user info.
+            Assert.Null(api.GetUserInfo());
+        }
+        finally
+        {
+            Settings.Delete(SettingKey.Sync_ProxyUsing);
+            Settings.Delete(SettingKey.Sync_ServerAddress);
+            proxy.Stop();
+        }
+
+        Assert.StartsWith("GET http://sync.invalid/", await received);
     }
 
     private static SessionTokenProvider Connect(Server server, ServiceBase user)
