@@ -29,8 +29,7 @@ internal abstract class InstallStepBase
         this.installer = installer;
         this.itemName = itemName;
 
-        // Step 0 means nothing has started yet; see OverallProgress for how this yields a negative
-        // value.
+        // Step 0 means nothing has started yet; OverallProgress reads 0 then.
         this.ProgressStep(0);
         this.SubProgress(null);
     }
@@ -199,9 +198,9 @@ internal abstract class InstallStepBase
             // Missing sub-progress counts as 0 within the current step.
             var currentDistributorProgress = distributorProgress.HasValue ? distributorProgress.Value : 0;
             // Steps are 1-based: with Count 4, step 3 and sub-progress 50 give (200 + 50) / 4 =
-            // 62.5. Step 0 gives a negative result, e.g. -25 for Count 4.
+            // 62.5. Step 0 counts as step 1, so the progress runs from 0 to 100.
             return
-              ((100d * (installationNumber - 1)) + currentDistributorProgress) / installationCount;
+              ((100d * Math.Max(installationNumber - 1, 0)) + currentDistributorProgress) / installationCount;
         }
     }
 }

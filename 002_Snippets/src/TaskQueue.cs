@@ -136,12 +136,23 @@ internal sealed class TaskQueue
         return _items.Count == 0 && !_isRunning;
     }
 
-    /// <summary>Executes queued work items until the queue is empty or a critical failure occurs.</summary>
+    /// <summary>Executes queued work items until the queue is empty; a critical failure empties it.</summary>
     private void ProcessQueue()
     {
         WorkItem item;
-        while (_items.TryDequeue(out item))
+        while (true)
         {
+            // The worker ends under the lock Enqueue takes, so an item queued meanwhile is either
+            // dequeued here or finds the flag cleared and starts a new worker.
+            lock (_syncRoot)
+            {
+                if (!_items.TryDequeue(out item))
+                {
+                    _isRunning = false;
+                    return;
+                }
+            }
+
             try
             {
                 item.Execute();
@@ -152,13 +163,12 @@ internal sealed class TaskQueue
                 // errors.
                 var isError = !(item is ProductWorkItem);
                 this.RaiseMessage(exception.Message, isError);
-                // A critical failure stops processing: listeners are told it finished, and the
-                // remaining items are dropped rather than run.
+                // A critical failure stops processing: the remaining items are dropped rather than
+                // run, then listeners are told it finished; what they queue then still runs.
                 if (exception.IsCritical)
                 {
-                    this.RaiseFinished();
                     QueueHelper.Clear<WorkItem>(_items);
-                    break;
+                    this.RaiseFinished();
                 }
             }
             catch (Exception exception)
@@ -167,14 +177,9 @@ internal sealed class TaskQueue
                 // name, reported as an error, and the queue is emptied.
                 Logger.Info(StringTable.Get(-644046957), this.Owner().DistributorId, exception);
                 this.RaiseMessage(String.Format(StringTable.Get(-644047014), this.Owner().DistributorId), true);
-                this.RaiseFinished();
                 QueueHelper.Clear<WorkItem>(_items);
-                break;
+                this.RaiseFinished();
             }
         }
-
-        // Cleared outside the lock; an Enqueue between the last failed TryDequeue and this line
-        // sees the flag still set and starts no worker, leaving that item queued.
-        _isRunning = false;
     }
 }

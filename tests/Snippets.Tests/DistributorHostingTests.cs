@@ -91,4 +91,22 @@ public class DistributorHostingTests
         Assert.False(ranAfterCritical);
         catalog.ReloadAll();
     }
+
+    [Fact]
+    public void ACallQueuedAsTheWorkerEndsIsDelivered()
+    {
+        var queue = new TaskQueue(null);
+        int started = 0, delivered = 0;
+        var time = System.Diagnostics.Stopwatch.StartNew();
+        // The first call says it runs, then ends a little later: the second is queued as the
+        // worker ends, at a moment that moves from round to round.
+        for (int i = 1; i <= 20000; i++)
+        {
+            int round = i, spin = i % 64;
+            queue.Enqueue(new WorkItem(() => { Volatile.Write(ref started, round); Thread.SpinWait(spin); }));
+            while (Volatile.Read(ref started) < round) Assert.True(time.ElapsedMilliseconds < 60000);
+            queue.Enqueue(new WorkItem(() => Interlocked.Increment(ref delivered)));
+            while (Volatile.Read(ref delivered) < round) Assert.True(time.ElapsedMilliseconds < 60000, "call " + round);
+        }
+    }
 }

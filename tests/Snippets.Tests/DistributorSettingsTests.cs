@@ -21,10 +21,11 @@ public class DistributorSettingsTests
         settings.SetFilter(model, filter);
 
         StandardFilter read = null;
+        SettingsFileStore reloaded = null;
         for (int i = 0; i < 100 && (read == null || read.FilteredHighlights.Length == 0); i++)
         {
             Thread.Sleep(50);
-            var reloaded = new SettingsFileStore(folder);
+            reloaded = new SettingsFileStore(folder);
             reloaded.LoadAll();
             read = reloaded.GetFilter(model);
         }
@@ -32,5 +33,10 @@ public class DistributorSettingsTests
         Assert.Equal(new[] {"cs"}, read.FilteredHighlights);
         Assert.Contains("<HighlightsFilterType>Include</HighlightsFilterType>", File.ReadAllText(Path.Combine(folder, "TestDistributor.xml")));
         catalog.ReloadAll();
+
+        // The file holds no preferences; the next filter change of a switched-on add-in sends them
+        // (SnippetManager.SetFilter). The add-in is unloaded first, so no queued call is under way in it then.
+        Assert.Empty(reloaded.GetCustomPreferences(model).Pairs);
+        new OperationHost(catalog, reloaded, new StorageFileStore(folder)).ApplyPreferences(model);
     }
 }

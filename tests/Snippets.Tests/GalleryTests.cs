@@ -49,15 +49,17 @@ public class GalleryTests
         using (var server = new Server())
         {
             server.PublishAddIn("TestDistributor", "1.2.0.0", "Test Distributor", Server.Zip(TestAddIn.Source));
-            var entry = new OnlineDistributor
-            {
-                DownloadUrl = new Uri(server.Address, "addins/TestDistributor.zip").ToString(),
-                DistributorId = "TestDistributor",
-                VersionString = "1.2.0.0",
-                DisplayName = "Test Distributor"
-            };
+            ServiceLocator.Resolve<SettingsStore>().SyncServerAddress = server.Address.ToString();
             string folder = new TempAppPaths().GetSettingsFolder();
             var catalog = new DistributorCatalog(folder);
+            var loader = new OnlineDistributorLoader(new Mounted(catalog));
+            loader.Start();
+            Assert.True(SpinWait.SpinUntil(() => loader.AvailableDistributors.Count == 1, 10000));
+            loader.Stop();
+
+            // What the online add-in's Install button (CheckUpdatesCommand, WPF-bound) runs through
+            // SnippetManager.CreateOnlineUpdate: the operation for the gallery's entry of that id.
+            OnlineDistributor entry = loader.AvailableDistributors.Single(d => d.DistributorId == "TestDistributor");
             var settings = new SettingsFileStore(folder);
             var operation = new OnlineDistributorOperation(catalog, new OperationHost(catalog, settings, new StorageFileStore(folder)), settings, new LockedKeySet(), folder, entry);
 
@@ -85,9 +87,13 @@ public class GalleryTests
         var installation = new LocalInstallation(catalog, new OperationHost(catalog, settings, new StorageFileStore(folder)), settings, new LockedKeySet(), folder, package);
 
         // The package suffix is a hidden string: the program does not offer this file for install,
-        // so the test starts the installation itself.
+        // so the test starts the installation itself. The progress the window averages
+        // (DistributorLocalInstallationViewModel, WPF-bound) stays within 0 to 100 from the start.
         Assert.False(DistributorOperations.IsDistributorFile(package));
-        Assert.Equal("end:", Run(installation, installation.Begin).Last());
+        Assert.Equal(0d, installation.OverallProgress);
+        List<object> events = Run(installation, installation.Begin);
+        Assert.Equal("end:", events.Last());
+        Assert.All(events.OfType<double>(), p => Assert.InRange(p, 0d, 100d));
 
         Assert.Equal("Test Distributor", installation.TitleString());
         Assert.Equal(Path.Combine(folder, "TestDistributor.dll"), catalog.Imports.Single().AssemblyPath);

@@ -21,6 +21,8 @@ public class OperationHostTests
         sync.AddStorageChangedHandler((d, values) => saved.Add(values));
         host.AddOperationMessageHandler((d, text, succeeded) => messages.Add(Tuple.Create(d, text, succeeded)));
         host.AddDistributorFailedHandler(failed.Add);
+        // As SnippetManager.OnDistributorFailed switches the add-in off.
+        host.AddDistributorFailedHandler(host.Uninstall);
         sync.Start();
         host.Start();
 
@@ -40,6 +42,8 @@ public class OperationHostTests
         DistributorModel off;
         Assert.True(failed.TryTake(out off, 10000));
         Assert.Same(model, off);
+        Assert.True(saved.TryTake(out report, 10000));
+        Assert.True(report.ContainsKey("uninstalled"));
 
         host.Stop();
         catalog.ReloadAll();

@@ -6,6 +6,7 @@ using Snippets.Distributing;
 /// <summary>
 /// Saves what it receives as its storage, so the program hears of it. A snippet named "fail" fails
 /// the call, "critical" fails it critically, "crash" throws an unexpected exception.
+/// Its uninstall is saved too.
 /// </summary>
 public sealed class TestDistributor : Distributor
 {
@@ -28,6 +29,11 @@ public sealed class TestDistributor : Distributor
 		if (snippet.Name == "crash")
 			throw new InvalidOperationException("crash");
 		SaveStorage(new Dictionary<string, string> {{"updated", snippet.Name}, {"domain", AppDomain.CurrentDomain.FriendlyName}});
+	}
+
+	public override void Uninstall()
+	{
+		SaveStorage(new Dictionary<string, string> {{"uninstalled", DisplayName}});
 	}
 
 	public override void SnippetTrashed(DistributedSnippet snippet)

@@ -8,8 +8,13 @@ namespace Snippets.Distributing.StorageFiles
     /// </summary>
     public class DistributorStorage
     {
+        private StoragePair[] _pairs;
+
+        /// <summary>
+        /// Reading a file with no Pair elements sets null, which is kept as an empty array.
+        /// </summary>
         [XmlElement("Pair")]
-        public StoragePair[] Pairs { get; set; }
+        public StoragePair[] Pairs { get { return _pairs; } set { _pairs = value ?? new StoragePair[] {}; } }
 
         public DistributorStorage() 
         {

@@ -1,18 +1,34 @@
 using System;
+using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Snippets.Distributing.Updates;
 
 namespace Snippets.UI.ViewModels.Distributing
 {
     /// <summary>
-    /// View model for an add-in offered online. It has no filter, no commands and never a warning.
+    /// View model for an add-in offered online. It has no filter and never a warning; its one command
+    /// installs it from the gallery.
     /// </summary>
     public class OnlineDistributorViewModel : DistributorBaseViewModel
     {
         public OnlineDistributorViewModel(OnlineDistributor model) : base(model.DistributorId, model.DisplayName, model.Version)
         {
             Model = model;
+            _distributorInstallCommand = new CheckUpdatesCommand(this);
         }
+
+        /// <summary>
+        /// Installs the add-in through the command an installed add-in's update uses.
+        /// </summary>
+        public ICommand DistributorInstallCommand
+        {
+            get
+            {
+                return _distributorInstallCommand;
+            }
+        }
+
+        private readonly ICommand _distributorInstallCommand;
 
         #region Model Properties
 
