@@ -107,7 +107,10 @@ internal static class ClipboardHelper {
             Array.Copy(data, data_, data.Length - 2);
             data = data_;
         }
-        return Encoding.Unicode.GetString(data);
+        // The block can be larger than the text, so the text ends at its first terminator.
+        string text = Encoding.Unicode.GetString(data);
+        int end = text.IndexOf('\0');
+        return end < 0 ? text : text.Substring(0, end);
     }
 
 

@@ -122,7 +122,7 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 				stream.Dispose();
 			}
 		}
-		catch (System.Data.SQLite.SQLiteException exception)
+		catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
 		{
 			throw new InstallationException(String.Format(StringTable.Get(-644049123), exception.Message), exception);
 		}
@@ -175,10 +175,17 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 		var traceSource = ScopeState.Enter();
 		// The current setting is kept so it can be restored after the demo import.
 		var connectedTables = ServiceLocator.Resolve<LinkRepository>().CreateUpdater(false);
-		var demoDataImporter = new DemoDataImporter(ServiceLocator.Resolve<EmbeddedResources>(), connectedTables);
-		demoDataImporter.Import();
-		ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(connectedTables);
-		ScopeState.Exit(traceSource, "DEBUG_FOREIGNKEYS");
+		try
+		{
+			var demoDataImporter = new DemoDataImporter(ServiceLocator.Resolve<EmbeddedResources>(), connectedTables);
+			demoDataImporter.Import();
+		}
+		finally
+		{
+			// Restored even when the import fails.
+			ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(connectedTables);
+			ScopeState.Exit(traceSource, "DEBUG_FOREIGNKEYS");
+		}
 	}
 
 	/// <summary>

@@ -206,12 +206,15 @@ internal sealed partial class DialogService : ServiceBase
     private WaitingPopup waitingPopup;
 
     /// <summary>
-    /// BeginInvoke queues the popup and returns at once; a second call replaces the reference
-    /// without closing the first popup.
+    /// BeginInvoke queues the popup and returns at once; a second call closes the first popup
+    /// before it shows its own.
     /// </summary>
     public void ShowAsyncDialog(string screenMessage)
     {
         Dispatcher.BeginInvoke((Action) (() => {
+            if (waitingPopup != null) {
+                waitingPopup.Close();
+            }
             waitingPopup = new WaitingPopup();
             waitingPopup.MessageLabel.Content = screenMessage;
             waitingPopup.Show();

@@ -117,9 +117,10 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 
 	private static DistributorModel LoadDistributor(string assemblyPath)
 	{
+		AppDomain appDomain = null;
 		try
 		{
-			var appDomain = AppDomain.CreateDomain(Path.GetFileName(assemblyPath), null, AppDomain.CurrentDomain.SetupInformation);
+			appDomain = AppDomain.CreateDomain(Path.GetFileName(assemblyPath), null, AppDomain.CurrentDomain.SetupInformation);
 			var callbacks = new CallbacksRouter {LogCallback = Logger.Write};
 
 			var host = (Host) appDomain.CreateInstanceAndUnwrap(
@@ -152,6 +153,16 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 		catch (Exception e)
 		{
 			Logger.Write(StringTable.Get(-644053494), e);
+			// The domain made for the file goes with it, whichever step failed.
+			try
+			{
+				if (appDomain != null)
+					AppDomain.Unload(appDomain);
+			}
+			catch (Exception unloadError)
+			{
+				Logger.Write("Could not unload distributor: {0}.", unloadError);
+			}
 			return null;
 		}
 	}

@@ -33,7 +33,7 @@ internal sealed class HiddenWindowScope {
 
     /// <summary>
     /// Fallback for when Release is never called; Release is safe to call twice because it nulls
-    /// the form and resets the handle.
+    /// the form and resets the handle, and a released scope is not finalized.
     /// </summary>
     ~HiddenWindowScope() {
         Release();
@@ -55,6 +55,7 @@ internal sealed class HiddenWindowScope {
             this._backup_hWnd = null;
         }
         this._hWndNextViewer = IntPtr.Zero;
+        GC.SuppressFinalize(this);
     }
 
 

@@ -31,10 +31,10 @@ sealed class OAuthSigner
     {
         var standardNonOAuthNvps = new List<FieldChange>
         {
-            new FieldChange("oauth_nonce", "kllo9940pd9333jh"),
-            new FieldChange("oauth_consumer_key", requesterId),
+            new FieldChange("oauth_nonce", requesterId),
+            new FieldChange("oauth_consumer_key", ClientIdFor(consumerTokens)),
             new FieldChange("oauth_token", requestToken),
-            new FieldChange("oauth_timestamp", ClientIdFor(consumerTokens)),
+            new FieldChange("oauth_timestamp", requestToken),
             new FieldChange("oauth_signature_method", RequestSigner.SignatureMethod)
         };
         return standardNonOAuthNvps;
@@ -75,15 +75,15 @@ sealed class OAuthSigner
     public static string BuildAuthorizationHeader(string idToUse, string tokenToUse, ClientSettings consumerTokens, OAuthToken token, string signature)
     {
         var result = new StringBuilder(StringTable.Get(-644024249));
-        result.Append(string.Format(StringTable.Get(-644024210), "oauth_consumer_key", idToUse));
+        result.Append(string.Format(StringTable.Get(-644024210), "oauth_consumer_key", ClientIdFor(consumerTokens)));
         result.Append(StringTable.Get(-644041604));
         result.Append(string.Format(StringTable.Get(-644024210), "oauth_token", tokenToUse));
         result.Append(StringTable.Get(-644041604));
         result.Append(string.Format(StringTable.Get(-644024210), "oauth_signature_method", RequestSigner.SignatureMethod));
         result.Append(StringTable.Get(-644041604));
-        result.Append(string.Format(StringTable.Get(-644024210), "oauth_timestamp", ClientIdFor(consumerTokens)));
+        result.Append(string.Format(StringTable.Get(-644024210), "oauth_timestamp", tokenToUse));
         result.Append(StringTable.Get(-644041604));
-        result.Append(string.Format(StringTable.Get(-644024210), "oauth_nonce", "kllo9940pd9333jh"));
+        result.Append(string.Format(StringTable.Get(-644024210), "oauth_nonce", idToUse));
         result.Append(StringTable.Get(-644041604));
         result.Append(string.Format(StringTable.Get(-644024210), KeyNames.Authenticated.RequestTokenKey, token.GetToken()));
         result.Append(StringTable.Get(-644041604));

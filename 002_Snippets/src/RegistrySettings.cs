@@ -23,10 +23,12 @@ internal static class RegistrySettings
     private static RegistryKey GetRunKey()
     {
         RegistryKey root = Registry.CurrentUser;
-        RegistryKey microsoft = root.OpenSubKey("SOFTWARE");
-        if (microsoft == null) return null;
+        using (RegistryKey microsoft = root.OpenSubKey("SOFTWARE"))
+        {
+            if (microsoft == null) return null;
 
-        return microsoft.OpenSubKey("Microsoft\\Windows\\CurrentVersion\\Run", true);
+            return microsoft.OpenSubKey("Microsoft\\Windows\\CurrentVersion\\Run", true);
+        }
     }
 
     /// <summary>
@@ -36,8 +38,10 @@ internal static class RegistrySettings
     {
         try
         {
-            RegistryKey key = GetRunKey();
-            return key.GetValue(name) as string;
+            using (RegistryKey key = GetRunKey())
+            {
+                return key.GetValue(name) as string;
+            }
         }
         catch (Exception ex)
         {
@@ -54,14 +58,16 @@ internal static class RegistrySettings
     {
         try
         {
-            RegistryKey key = GetRunKey();
-            if (value == null)
+            using (RegistryKey key = GetRunKey())
             {
-                key.DeleteValue(name, false);
-            }
-            else
-            {
-                key.SetValue(name, value);
+                if (value == null)
+                {
+                    key.DeleteValue(name, false);
+                }
+                else
+                {
+                    key.SetValue(name, value);
+                }
             }
         }
         catch (Exception ex)

@@ -35,12 +35,15 @@ internal sealed class SettingsFileStore
 	/// </summary>
 	private RootContainer GetOrCreateCachedDistributorSettings(DistributorModel distributor)
 	{
-		if (!_cache.ContainsKey(distributor.DistributorId))
+		lock (_cacheLockObject)
 		{
-			var newRootContainer = new RootContainer {Id = distributor.DistributorId};
-			_cache[distributor.DistributorId] = newRootContainer;
+			if (!_cache.ContainsKey(distributor.DistributorId))
+			{
+				var newRootContainer = new RootContainer {Id = distributor.DistributorId};
+				_cache[distributor.DistributorId] = newRootContainer;
+			}
+			return _cache[distributor.DistributorId];
 		}
-		return _cache[distributor.DistributorId];
 	}
 
 	#region Public Methods and Operators
@@ -70,7 +73,7 @@ internal sealed class SettingsFileStore
 				catch (Exception ex)
 				{
 					// One unreadable file is skipped so the others still load.
-					Logger.Log("Settings for file {0} could not be restored", ex);
+					Logger.Log("Settings for file {0} could not be restored: {1}", file, ex);
 				}
 			}
 		}

@@ -160,10 +160,9 @@ internal sealed class SidebarItemDropCommand : CommandBase2
                 updater.SetProperty<SidebarItem>(destParentKey, StringTable.wd(-644027000), true);
             }
 
-            // The source parent's order is rewritten from storage, where the dragged item still
-            // has its old parent, so this index list may still include it and leave a gap that
-            // remains until the next rewrite.
-            PersistChildOrder(srcParentKey, updater);
+            // The source parent's order is rewritten without the dragged item, which storage still
+            // lists under its old parent, so no gap is left there.
+            UpdatingDBByShufflingListContent(UpdatingOrderingAfterMovingItemFromSidebarElement(srcParentKey, dragItem.Key), updater);
 
             // The dragged item is removed first so its old position cannot leave a duplicate key
             // in the list.

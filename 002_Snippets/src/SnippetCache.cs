@@ -148,10 +148,13 @@ internal sealed class SnippetCache : IDisposable
 	{
 		foreach (Snippet snippet in delta.Snippets())
 		{
-			// Trashed snippets seen as whole entities are only recorded here; OnDeleted fires only
-			// from the field-change pass below.
+			// A snippet added already in the trash is recorded and reported as trashed once here;
+			// the field-change pass below then sees it as known.
 			if (snippet.IsInTrash)
+			{
 				_trashedSnippets.Add(snippet.Key);
+				OnDeleted(snippet);
+			}
 			else
 				OnChanged(snippet);
 		}
@@ -208,6 +211,8 @@ internal sealed class SnippetCache : IDisposable
 
 	public void Dispose()
 	{
+		// No commit is queued into the stopped writer, even when Stop was not called first.
+		_storage.RemoveSnapshotHandler(QueueChanges);
 		_processChangesSafeThrottle.Stop();
 	}
 

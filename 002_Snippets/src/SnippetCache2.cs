@@ -54,22 +54,22 @@ internal sealed class SnippetCache2
     /// </summary>
     public IEnumerable<T> GetAll<T>() where T : class
     {
-        // The lock only covers building the view. The returned sequence wraps the live dictionary,
-        // so enumerating it after a later Apply can throw because the collection was modified.
+        // The entities are copied under the lock, so a later Apply does not change or break the
+        // returned sequence.
         this.rwAccess.EnterReadLock();
 
         try
         {
             if (typeof(T) == typeof(Snippet))
-                return this.snippets.Values.Cast<T>();
+                return this.snippets.Values.Cast<T>().ToList();
             if (typeof(T) == typeof(SidebarItem))
-                return this.sidebarItems.Values.Cast<T>();
+                return this.sidebarItems.Values.Cast<T>().ToList();
             if (typeof(T) == typeof(Label))
-                return this.labels.Values.Cast<T>();
+                return this.labels.Values.Cast<T>().ToList();
             if (typeof(T) == typeof(Highlight))
-                return this.highlights.Values.Cast<T>();
+                return this.highlights.Values.Cast<T>().ToList();
             if (typeof(T) == typeof(License))
-                return this.licenses.Values.Cast<T>();
+                return this.licenses.Values.Cast<T>().ToList();
 
             throw new NotSupportedException(string.Format(@"Tried to get objects of TYPE: {0}, but this type o' object ain't supposed to be cachahable.", typeof(T)));
         }
@@ -166,19 +166,19 @@ internal sealed class SnippetCache2
 
         try
         {
-            // The same-order cases return the live LinkCollection itself, not a copy. The reversed
-            // cases build swapped Link pairs lazily, after the lock is released.
+            // Every case returns a copy made under the lock; the reversed cases hold swapped Link
+            // pairs.
             if (typeof(T1) == typeof(Snippet) && typeof(T2) == typeof(SidebarItem))
-                return this.linksBetweenSnippetsAndSidebarItems;
+                return this.linksBetweenSnippetsAndSidebarItems.ToList();
 
             if (typeof(T1) == typeof(SidebarItem) && typeof(T2) == typeof(Snippet))
-                return this.linksBetweenSnippetsAndSidebarItems.Select(c => new Link(c.Key2, c.Key1));
+                return this.linksBetweenSnippetsAndSidebarItems.Select(c => new Link(c.Key2, c.Key1)).ToList();
 
             if (typeof(T1) == typeof(Snippet) && typeof(T2) == typeof(Label))
-                return this.linksBetweenSnippetsAndLabels;
+                return this.linksBetweenSnippetsAndLabels.ToList();
 
             if (typeof(T1) == typeof(Label) && typeof(T2) == typeof(Snippet))
-                return this.linksBetweenSnippetsAndLabels.Select(c => new Link(c.Key2, c.Key1));
+                return this.linksBetweenSnippetsAndLabels.Select(c => new Link(c.Key2, c.Key1)).ToList();
 
             throw new NotSupportedException(string.Format(@"Tried to check whether there is a link between: {0} and {1}, but are not linkable!", typeof(T1), typeof(T2)));
         }
@@ -404,10 +404,9 @@ internal sealed class SnippetCache2
                 if (this.highlights.Remove(daKey))
                     retVal.Languages().Add(daKey);
 
-                // Snippets pointing at a removed highlight are moved to the default highlight. If
-                // no highlight is marked IsDefault, Single() needs exactly one highlight left, or
-                // it throws. An exception here leaves the earlier steps applied, because nothing
-                // is rolled back.
+                // Snippets pointing at a removed highlight are moved to the default highlight, or,
+                // when none is marked IsDefault, to the first one left. With no highlight left,
+                // First() throws and the earlier steps stay applied, because nothing is rolled back.
                 foreach (var snipz in this.snippets.Values.Where(c => c.HighlightKey == daKey))
                 {
                     if (!retVal.Attachments().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"HighlightKey"))
@@ -417,7 +416,7 @@ internal sealed class SnippetCache2
                         var zsimchas = this.highlights.Values.FirstOrDefault(c => c.IsDefault);
 
                         if (zsimchas == null)
-                            zsimchas = this.highlights.Values.Single();
+                            zsimchas = this.highlights.Values.First();
 
                         snipz.HighlightKey = zsimchas.Key;
                         retVal.Attachments().Add(new NameValuePair(snipz.Key, @"HighlightKey", zsimchas.Key));

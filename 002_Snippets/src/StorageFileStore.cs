@@ -20,6 +20,7 @@ internal sealed class StorageFileStore
 	private readonly Dictionary<string, RootContainer> _cache = new Dictionary<string, RootContainer>();
 	private readonly XmlSerializer _serializer = new XmlSerializer(typeof(RootContainer));
 	private readonly object _directoryLockObject = new object();
+	private readonly object _cacheLockObject = new object();
 
 	/// <summary>
 	/// The files go to a subfolder: the settings files in <paramref name="directoryName"/> have the same
@@ -32,12 +33,15 @@ internal sealed class StorageFileStore
 
 	private RootContainer GetOrCreateCachedRoot(DistributorModel distributor)
 	{
-		if (!_cache.ContainsKey(distributor.DistributorId))
+		lock (_cacheLockObject)
 		{
-			var newRootContainer = new RootContainer { Id = distributor.DistributorId };
-			_cache[distributor.DistributorId] = newRootContainer;
+			if (!_cache.ContainsKey(distributor.DistributorId))
+			{
+				var newRootContainer = new RootContainer { Id = distributor.DistributorId };
+				_cache[distributor.DistributorId] = newRootContainer;
+			}
+			return _cache[distributor.DistributorId];
 		}
-		return _cache[distributor.DistributorId];
 	}
 
 	#region Public Methods and Operators
@@ -65,7 +69,7 @@ internal sealed class StorageFileStore
 				}
 				catch (Exception ex)
 				{
-					Logger.Log("Distributor storage for file {0} could not be restored", ex);
+					Logger.Log("Distributor storage for file {0} could not be restored: {1}", file, ex);
 				}
 			}
 		}

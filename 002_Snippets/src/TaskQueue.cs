@@ -59,11 +59,11 @@ internal sealed class TaskQueue
     /// <param name="isError">Whether the message describes an error.</param>
     public void RaiseMessage(string message, bool isError)
     {
-        // Reading the field twice can race with a concurrent remove; the delegate may become null
-        // between the check and the call.
-        if (_message != null)
+        // The field is read once, so a concurrent remove cannot leave a null delegate to call.
+        Action<DistributorModel, string, bool> handler = _message;
+        if (handler != null)
         {
-            _message(_owner, message, isError);
+            handler(_owner, message, isError);
         }
     }
 
@@ -98,9 +98,10 @@ internal sealed class TaskQueue
     /// <summary>Calls handlers when processing is finished.</summary>
     public void RaiseFinished()
     {
-        if (_finished != null)
+        Action<DistributorModel> handler = _finished;
+        if (handler != null)
         {
-            _finished(_owner);
+            handler(_owner);
         }
     }
 

@@ -6,7 +6,10 @@ using System.Threading;
 using System.Windows.Forms;
 
 internal sealed class TextPaster {
-    public static void PasteTemplate(string template) {
+    /// <summary>
+    /// False when the template could not be expanded or pasted; the failure is logged.
+    /// </summary>
+    public static bool PasteTemplate(string template) {
         try {
             template = ExpandTemplate(template);
             PasteSettings settings = ServiceLocator.Resolve<PasteSettings>();
@@ -22,8 +25,10 @@ internal sealed class TextPaster {
             } else {
                 PasteText(template, settings.UseAlternatePaste());
             }
+            return true;
         } catch(Exception ex) {
             Logger.Error(StringTable.Get(-644039257), ex);
+            return false;
         }
     }
 
@@ -63,14 +68,17 @@ internal sealed class TextPaster {
         // Keeps the hidden viewer window registered while the clipboard is swapped.
         HiddenWindowScope scope = new HiddenWindowScope();
         string previousText = ClipboardHelper.GetClipboardText();
-        ClipboardHelper.SetClipboardText(text);
-        SendKeys.SendWait(useAlternatePaste ? StringTable.Get(-644039319) : StringTable.Get(-644039340));
-        // Gives the target application time to read the clipboard before the earlier text is put
-        // back.
-        Thread.Sleep(100);
-        // Only text is restored; if the clipboard held nothing readable as text, it is left
-        // holding an empty string.
-        ClipboardHelper.SetClipboardText(previousText);
-        scope.Release();
+        try {
+            ClipboardHelper.SetClipboardText(text);
+            SendKeys.SendWait(useAlternatePaste ? StringTable.Get(-644039319) : StringTable.Get(-644039340));
+            // Gives the target application time to read the clipboard before the earlier text is
+            // put back.
+            Thread.Sleep(100);
+        } finally {
+            // Only text is restored, even when the paste failed; if the clipboard held nothing
+            // readable as text, it is left holding an empty string.
+            ClipboardHelper.SetClipboardText(previousText);
+            scope.Release();
+        }
     }
 }

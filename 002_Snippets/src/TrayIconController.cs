@@ -314,7 +314,7 @@ internal sealed class TrayIconController : INotificationCenter
 
     /// <summary>
     /// The remembered window is focused first so the paste lands there; with none recorded, Alt+Tab
-    /// switches to the previous window. Usage is counted after the paste.
+    /// switches to the previous window. Usage is counted after a paste that did not fail.
     /// </summary>
     private void OnTrayIconMenuItemClick(object sender, RoutedEventArgs e)
     {
@@ -329,8 +329,8 @@ internal sealed class TrayIconController : INotificationCenter
         {
             SendKeys.SendWait("%{TAB}");
         }
-        TextPaster.PasteTemplate(model.SourceCode);
-        ServiceLocator.Resolve<SnippetUsageTracker>().RegisterUse(model.Key);
+        if (TextPaster.PasteTemplate(model.SourceCode))
+            ServiceLocator.Resolve<SnippetUsageTracker>().RegisterUse(model.Key);
     }
 
     private Snippet GetTargetSnippetFromLink(Link link)

@@ -11,7 +11,7 @@ internal sealed class UpdateChecker : IUpdateChecker
 {
     private readonly IOnlineDistributorSource _source;
     private Timer _timer;
-    private bool _checkingForUpdates;
+    private int _checkingForUpdates;
 
     private event Action<OnlineDistributor[]> Updated;
 
@@ -112,12 +112,12 @@ internal sealed class UpdateChecker : IUpdateChecker
     /// </summary>
     private void CheckForUpdates()
     {
-        if (_checkingForUpdates)
+        // Checked and set in one step, so a tick and a background check cannot both start one.
+        if (Interlocked.Exchange(ref _checkingForUpdates, 1) == 1)
         {
             return;
         }
 
-        _checkingForUpdates = true;
         try
         {
             Logger.Error("*** Check for updates ***");
@@ -126,7 +126,7 @@ internal sealed class UpdateChecker : IUpdateChecker
         }
         finally
         {
-            _checkingForUpdates = false;
+            Interlocked.Exchange(ref _checkingForUpdates, 0);
         }
     }
 

@@ -20,6 +20,7 @@ internal sealed class OpenPreferencesCommand : CommandBase2
 		var vm = new PreferencesWindowViewModel(AppShell.UIStorageUpdater, AppShell.ViewModelsContainer);
 		var view = new PreferencesWindow() {DataContext = vm};
 		view.ShowDialog();
+		vm.Unsubscribe();
 	}
 }
 

@@ -33,4 +33,26 @@ public class DistributorFilesTests
         Assert.Equal("v", stored);
         catalog.ReloadAll();
     }
+
+    [Fact]
+    public void AddInsOnTwoThreadsShareOneStorageOfAnAddIn()
+    {
+        string folder = new TempAppPaths().GetSettingsFolder();
+        var catalog = new DistributorCatalog(folder);
+        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+
+        for (int round = 0; round < 2000; round++)
+        {
+            var store = new StorageFileStore(folder);
+            DistributorStorage other = null;
+            var start = new Barrier(2);
+            var thread = new Thread(() => { start.SignalAndWait(); other = store.GetDistributorStorage(model); });
+            thread.Start();
+            start.SignalAndWait();
+            DistributorStorage mine = store.GetDistributorStorage(model);
+            thread.Join();
+            Assert.Same(mine, other);
+        }
+        catalog.ReloadAll();
+    }
 }

@@ -70,19 +70,26 @@ public class EntityStoreTests
 
         var trashed = 0;
         var changed = 0;
+        var addedTrashed = 0;
         var cache = new SnippetCache(ui);
-        cache.AddSnippetTrashedHandler(s => { if (s.Key == snippet.Key) trashed++; });
+        var inTrash = EntityFactory.CreateSnippet("sql");
+        inTrash.DateRemoved = DateTime.Now;
+        cache.AddSnippetTrashedHandler(s => { if (s.Key == snippet.Key) trashed++; if (s.Key == inTrash.Key) addedTrashed++; });
         cache.AddSnippetUpdatedHandler(s => { if (s.Key == snippet.Key) changed++; });
         cache.Start();
         context.SetProperty<Snippet>(snippet.Key, "DateRemoved", DateTime.Now);
         context.Commit();
         context.SetProperty<Snippet>(snippet.Key, "Name", "still in the trash");
         context.Commit();
+        // A snippet that arrives already in the trash (as a download may bring it) is reported too.
+        context.Insert(inTrash);
+        context.Commit();
         cache.Dispose();
         cache.Stop();
 
         Assert.Equal(1, trashed);
         Assert.Equal(1, changed);
+        Assert.Equal(1, addedTrashed);
         store.ReleaseUpdater(ui);
     }
 

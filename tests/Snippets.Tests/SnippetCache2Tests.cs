@@ -63,5 +63,38 @@ public class SnippetCache2Tests
         Assert.Equal("s", edit.GetName());
         Assert.Equal("default", edit.GetData());
         Assert.Equal(new[] { "old" }, snapshot.Languages());
+
+        // With no default highlight, they go to one of those left.
+        cache = NewCache(new[] { snippet }, new SidebarItem[0], new Label[0],
+                         new[] { new Highlight { Key = "a" }, new Highlight { Key = "b" }, new Highlight { Key = "c" } },
+                         new Link[0], new Link[0]);
+        snippet.HighlightKey = "a";
+        changes = new ChangeSet();
+        changes.RemovedHighlights().Add("a");
+
+        cache.Apply(changes);
+
+        Assert.Contains(snippet.HighlightKey, new[] { "b", "c" });
+    }
+
+    [Fact]
+    public void WhatAReadReturnsIsNotChangedByALaterApply()
+    {
+        var cache = NewCache(new[] { new Snippet { Key = "s1" }, new Snippet { Key = "s2" } }, new SidebarItem[0],
+                             new[] { new Label { Key = "l" } }, new Highlight[0], new Link[0], new[] { new Link("s1", "l"), new Link("s2", "l") });
+        var snippets = cache.GetAll<Snippet>().GetEnumerator();
+        var links = cache.GetLinks<Label, Snippet>().GetEnumerator();
+        Assert.True(snippets.MoveNext());
+        Assert.True(links.MoveNext());
+
+        var changes = new ChangeSet();
+        changes.AddedSnippets().Add(new Snippet { Key = "s3" });
+        changes.AddedLinksBetweenSnippetsAndLabels().Add(new Link("s3", "l"));
+        cache.Apply(changes);
+
+        Assert.True(snippets.MoveNext());
+        Assert.False(snippets.MoveNext());
+        Assert.True(links.MoveNext());
+        Assert.False(links.MoveNext());
     }
 }

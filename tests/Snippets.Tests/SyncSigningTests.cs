@@ -16,9 +16,10 @@ public class SyncSigningTests
         string baseString = OAuthSigner.BuildRequestString("http://127.0.0.1:8770/s.reset", HttpMethod.GET, ClientSettings.Default, "1700000000", "1234567", token, fields);
         string header = OAuthSigner.BuildAuthorizationHeader("1234567", "1700000000", ClientSettings.Default, token, RequestSigner.Sign(baseString, ClientSettings.Default, token.Secret));
 
-        // Parameters sorted by name; the consumer id (oauth_timestamp) is a hidden string.
-        Assert.Equal("GET&http%3A%2F%2F127.0.0.1%3A8770%2Fs.reset&" + Sanitizer.Encode("oauth_consumer_key=1234567&oauth_nonce=kllo9940pd9333jh"
-            + "&oauth_signature_method=HMAC-SHA1&oauth_timestamp=-644024194&oauth_token=1700000000&oauth_token=tok&q=a%20b"), baseString);
+        // Parameters sorted by name; the caller's nonce and timestamp are signed, and the consumer
+        // id is a hidden string.
+        Assert.Equal("GET&http%3A%2F%2F127.0.0.1%3A8770%2Fs.reset&" + Sanitizer.Encode("oauth_consumer_key=-644024194&oauth_nonce=1234567"
+            + "&oauth_signature_method=HMAC-SHA1&oauth_timestamp=1700000000&oauth_token=1700000000&oauth_token=tok&q=a%20b"), baseString);
         // The header's prefix, parameter format and separator are hidden strings: the stand-in's
         // texts carry none of the seven parameters, so the job stops here.
         Assert.Equal("-644024249" + string.Join("-644041604", Enumerable.Repeat("-644024210", 7)), header);

@@ -96,11 +96,11 @@ namespace Snippets
 
         public void RaiseExitHandlers()
         {
-            // The field is read twice here, so a concurrent removal between the check and the call
-            // could leave a null delegate being invoked.
-            if (mExitHandlers != null)
+            // The field is read once, so a concurrent removal cannot leave a null delegate to call.
+            Action exitHandlers = mExitHandlers;
+            if (exitHandlers != null)
             {
-                mExitHandlers();
+                exitHandlers();
             }
         }
 

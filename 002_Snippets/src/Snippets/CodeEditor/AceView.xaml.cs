@@ -5,6 +5,7 @@ using Snippets.UI.ViewModels.Domain;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -331,9 +332,11 @@ namespace Snippets.CodeEditor
 
                 // bring on the hightlight mode
                 Thread.Sleep(50);
-                // A null Highlight or an unmapped key throws here. That is caught below, and the
-                // remaining steps are skipped.
-                SetHighlightTo(languages[viewModel.Highlight.Key]);
+                // With no snippet bound yet there is no mode to set; the lock state and font size
+                // below are still applied. An unmapped key throws here. That is caught below, and
+                // the remaining steps are skipped.
+                if (viewModel != null)
+                    SetHighlightTo(languages[viewModel.Highlight.Key]);
 
                 // and here we need to sleep as well...
                 Thread.Sleep(50);
@@ -440,13 +443,19 @@ namespace Snippets.CodeEditor
 
             // update model to share changes with other labels as well
             updatingSourceCode = true;
-            // The flag is not reset if GetSourceCode throws, which would leave later SourceCode
-            // changes ignored.
-            var sourceCode = GetSourceCode();
-            // No code from the editor (the page gave no string) leaves the snippet's own code.
-            if (sourceCode != null)
-                viewModel.SourceCode = sourceCode;
-            updatingSourceCode = false;
+            // The flag is reset even if GetSourceCode throws, so later SourceCode changes still
+            // reach the editor.
+            try
+            {
+                var sourceCode = GetSourceCode();
+                // No code from the editor (the page gave no string) leaves the snippet's own code.
+                if (sourceCode != null)
+                    viewModel.SourceCode = sourceCode;
+            }
+            finally
+            {
+                updatingSourceCode = false;
+            }
         }
 
         private void UpdateContextMenuEntries()
@@ -492,9 +501,9 @@ namespace Snippets.CodeEditor
         private String GetFontSizeApplicationToEditorAssignmentString(double setFontSizeTo)
         {
             // Font size is multiplied by the vertical scale to undo the view's layout shrink. For
-            // example, 12 at 1.25 scale becomes 15. The result is formatted with the current
-            // culture.
-            return String.Format("editor.setFontSize({0});", setFontSizeTo * _defaultZoom);
+            // example, 12 at 1.25 scale becomes 15. The result is formatted with the invariant
+            // culture, so the script always gets a decimal point.
+            return String.Format(CultureInfo.InvariantCulture, "editor.setFontSize({0});", setFontSizeTo * _defaultZoom);
         }
 
         private void SetFontSizeInEditorTo(double fontSize)
@@ -575,6 +584,7 @@ namespace Snippets.CodeEditor
 
         public void Dispose()
         {
+            UnregisterFromOldSnippetModel();
             this.webView.Dispose();
 
             try

@@ -100,9 +100,17 @@ namespace Snippets.UI.ViewModels
                 FillUserInfoAsync();
             }
 
-            // The store holds a reference to this handler after subscribing, and nothing here
-            // unsubscribes. Each dialog instance stays reachable for as long as the store lives.
+            // The store holds a reference to this handler until Unsubscribe, which the command
+            // that opens the dialog calls once it is closed.
             meta.FieldUpdated += Meta_MetaItemChanged;
+        }
+
+        /// <summary>
+        /// Drops the store's reference to this dialog's handler.
+        /// </summary>
+        internal void Unsubscribe()
+        {
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= Meta_MetaItemChanged;
         }
 
         /// <summary>

@@ -156,8 +156,8 @@ namespace Snippets.UI.Views
             if (_selectedSnippet != null)
             {
                 // Pasting waits until the window has closed.
-                TextPaster.PasteTemplate(_selectedSnippet.SourceCode);
-                ServiceLocator.Resolve<SnippetUsageTracker>().RegisterUse(_selectedSnippet.Key);
+                if (TextPaster.PasteTemplate(_selectedSnippet.SourceCode))
+                    ServiceLocator.Resolve<SnippetUsageTracker>().RegisterUse(_selectedSnippet.Key);
             }
         }
 

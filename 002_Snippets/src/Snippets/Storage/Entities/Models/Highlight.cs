@@ -16,7 +16,20 @@ namespace Snippets.Storage.Entities.Models
     {
         public string Key { get; set; }
         public string Name { get; set; }
-        public string Config { get; set; }
+        private string _config;
+        /// <summary>
+        /// A new config drops the values read from the old one.
+        /// </summary>
+        public string Config
+        {
+            get { return _config; }
+            set
+            {
+                _config = value;
+                _mainFileType = null;
+                _scopeName = null;
+            }
+        }
         public bool IsDefault { get; set; }
         public bool IsHidden { get; set; }
 

@@ -193,9 +193,8 @@ namespace Snippets.UI.ViewModels.Domain
         }
 
         /// <summary>
-        /// Empty or null triggers are never checked, so any number of snippets may lack one. The
-        /// scan covers all snippets, including this one, so setting a snippet's own current trigger
-        /// again also throws.
+        /// Empty or null triggers are never checked, so any number of snippets may lack one. This
+        /// snippet is left out of the scan, so setting its own current trigger again is allowed.
         /// </summary>
         private void CheckTriggerOnAnotherSnippets(string trigger)
         {
@@ -203,7 +202,7 @@ namespace Snippets.UI.ViewModels.Domain
                 return;
             var snippet =
                 ServiceLocator.Resolve<LinkRepository>().GetAll<Snippet>()
-                    .FirstOrDefault(s => s.ExpanderTrigger == trigger);
+                    .FirstOrDefault(s => s.ExpanderTrigger == trigger && s.Key != Key);
             if (snippet == null)
                 return;
             throw new ArgumentException(
