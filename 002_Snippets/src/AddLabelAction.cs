@@ -5,7 +5,7 @@ using Snippets.UI.ViewModels;
 /// Links the selected snippet to the label named by the typed text; a label of that name is
 /// created when none exists.
 /// </summary>
-internal sealed class AddLabelAction : CommandBase2
+internal sealed class AddLabelAction : MainWindowCommandBase
 {
     public AddLabelAction(MainWindowViewModel viewModel) : base(viewModel)
     {

@@ -5,7 +5,7 @@ using Snippets.Sync;
 using Snippets.Sync.HttpRequests;
 
 [global::System.Serializable]
-internal sealed class ApiException:ApiException2
+internal sealed class ApiException:ApiExceptionBase
 {
 	#region private
 	private HttpStatusCode restHttpStatusCodeToSet;

@@ -3,7 +3,7 @@ using Snippets.UI.ViewModels;
 /// <summary>
 /// Ends the program (the application's exit handling stops the services and saves the views).
 /// </summary>
-internal sealed class ApplicationExitAction : CommandBase2
+internal sealed class ApplicationExitAction : MainWindowCommandBase
 {
 	public ApplicationExitAction(MainWindowViewModel viewModel) : base(viewModel)
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Snippets.Storage.Entities.Models;
 
 /// <summary>
-/// The changes of one unit of work (EntityContext), as SnippetCache2.Apply reads them: added
+/// The changes of one unit of work (EntityContext), as EntityCache.Apply reads them: added
 /// entities, field edits (name = entity key, value = property name, data = new value), removed
 /// keys, and added and removed links (Key1 = snippet key).
 /// </summary>

@@ -4,7 +4,7 @@ using Snippets.UI.Views;
 /// <summary>
 /// Checks for a new version of the program on the user's request.
 /// </summary>
-internal sealed class CheckForUpdatesAction : CommandBase2
+internal sealed class CheckForUpdatesAction : MainWindowCommandBase
 {
 	public CheckForUpdatesAction(MainWindowViewModel viewModel) : base(viewModel)
 	{

@@ -4,7 +4,7 @@ using Snippets.UI.ViewModels;
 /// <summary>
 /// Copies the selected snippet's code to the clipboard.
 /// </summary>
-internal sealed class CopyCodeAction : CommandBase2
+internal sealed class CopyCodeAction : MainWindowCommandBase
 {
 	public CopyCodeAction(MainWindowViewModel viewModel) : base(viewModel)
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Snippets.Storage.Entities.Models;
 
 /// <summary>
-/// What one commit really changed (filled by SnippetCache2.Apply), handed to every subscriber of
+/// What one commit really changed (filled by EntityCache.Apply), handed to every subscriber of
 /// every StorageUpdater. Field edits are pairs of entity key (name), property name (value) and
 /// new value (data); links have the snippet key as Key1.
 /// </summary>

@@ -5,7 +5,7 @@ using Snippets.UI.ViewModels;
 /// <summary>
 /// Deletes the selected snippets for good. Only snippets already in the trash are deleted.
 /// </summary>
-internal sealed class DeleteSnippetAction : CommandBase2
+internal sealed class DeleteSnippetAction : MainWindowCommandBase
 {
 	public DeleteSnippetAction(MainWindowViewModel viewModel) : base(viewModel)
 	{

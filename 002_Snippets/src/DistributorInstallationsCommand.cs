@@ -11,7 +11,7 @@ using Snippets.UI.Views;
 /// installation per file, their progress in a window that closes when they have ended, then the
 /// Distributors window on the installed add-in.
 /// </summary>
-internal sealed class DistributorInstallationsCommand : CommandBase2
+internal sealed class DistributorInstallationsCommand : MainWindowCommandBase
 {
 	public DistributorInstallationsCommand( MainWindowViewModel viewModel ) : base( viewModel )
 	{

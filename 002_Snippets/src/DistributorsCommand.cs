@@ -3,7 +3,7 @@ using Snippets.UI.ViewModels;
 using Snippets.UI.ViewModels.Distributing;
 using Snippets.UI.Views;
 
-internal sealed class DistributorsCommand : CommandBase2
+internal sealed class DistributorsCommand : MainWindowCommandBase
 {
 	public DistributorsCommand( MainWindowViewModel viewModel ) : base( viewModel )
 	{

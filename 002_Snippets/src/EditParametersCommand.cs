@@ -1,6 +1,6 @@
 using Snippets.UI.ViewModels;
 
-internal sealed class EditParametersCommand : CommandBase2
+internal sealed class EditParametersCommand : MainWindowCommandBase
 {
 	public EditParametersCommand( MainWindowViewModel viewModel ) : base( viewModel )
 	{

@@ -7,7 +7,7 @@ using Snippets.UI.ViewModels;
 /// A command to export the selected card|snippet
 ///
 
-internal sealed class ExportSnippetCommand : CommandBase2 {
+internal sealed class ExportSnippetCommand : MainWindowCommandBase {
     public ExportSnippetCommand(MainWindowViewModel viewModel) : base(viewModel) {
 
     }

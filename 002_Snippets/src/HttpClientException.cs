@@ -4,7 +4,7 @@ using System.Net;
 using Snippets.Sync.HttpRequests;
 
 [global::System.Serializable]
-internal sealed class HttpClientException:ApiException2
+internal sealed class HttpClientException:ApiExceptionBase
 {
 	#region private
 	private HttpStatusCode? restHttpStatusCodeToSet;

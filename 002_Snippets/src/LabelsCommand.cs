@@ -1,7 +1,7 @@
 using Snippets.UI.ViewModels;
 using Snippets.UI.Views;
 
-internal sealed class LabelsCommand : CommandBase2
+internal sealed class LabelsCommand : MainWindowCommandBase
 {
 	public LabelsCommand( MainWindowViewModel viewModel ) : base( viewModel )
 	{

@@ -3,7 +3,7 @@ using System.Linq;
 using Snippets.Storage.Entities.Models;
 
 /// <summary>
-/// The entity store over the user database: Load reads every entity and link into SnippetCache2;
+/// The entity store over the user database: Load reads every entity and link into EntityCache;
 /// a commit applies a ChangeSet to the cache, writes what really changed (repairs included) to
 /// the database in one batch and hands the DataSnapshot to the subscribers of the updaters.
 /// </summary>
@@ -46,12 +46,12 @@ internal sealed class LinkStore : LinkRepository
 	private readonly object _commitLock = new object();
 	private readonly List<StorageUpdater> _updaters = new List<StorageUpdater>();
 	private IDataStore _dataStore;
-	private SnippetCache2 _cache;
+	private EntityCache _cache;
 
 	public void Load()
 	{
 		_dataStore = ServiceLocator.Resolve<IDataStore>();
-		_cache = new SnippetCache2(_dataStore.QueryCommand<Snippet>(SelectSnippets),
+		_cache = new EntityCache(_dataStore.QueryCommand<Snippet>(SelectSnippets),
 		                           _dataStore.QueryCommand<SidebarItem>(SelectSidebarItems),
 		                           _dataStore.QueryCommand<Label>(SelectLabels),
 		                           _dataStore.QueryCommand<Highlight>(SelectHighlights),

@@ -5,7 +5,7 @@ using Snippets.UI.Views;
 
 #region SearchCommand
 
-internal sealed class SearchCommand : CommandBase2
+internal sealed class SearchCommand : MainWindowCommandBase
 {
 	#region Constructors
 	
@@ -38,7 +38,7 @@ internal sealed class SearchCommand : CommandBase2
 
 #region ShareCommand
 
-internal sealed class ShareCommand : CommandBase2
+internal sealed class ShareCommand : MainWindowCommandBase
 {
 	#region Constructors
 
@@ -80,7 +80,7 @@ internal sealed class ShareCommand : CommandBase2
 
 #region AboutCommand
 
-internal sealed class AboutCommand : CommandBase2
+internal sealed class AboutCommand : MainWindowCommandBase
 {
 	#region Constructors
 	

@@ -6,7 +6,7 @@ using Snippets.UI.ViewModels;
 /// Merges labels: every snippet of a source label is linked to the target label and the source
 /// labels are deleted, all in one transaction.
 /// </summary>
-internal sealed class MergeLabelsAction : CommandBase2
+internal sealed class MergeLabelsAction : MainWindowCommandBase
 {
     public MergeLabelsAction(MainWindowViewModel viewModel) : base(viewModel)
     {

@@ -1,6 +1,6 @@
 using Snippets.UI.ViewModels;
 
-internal sealed class OnlyCodeCommand : CommandBase2
+internal sealed class OnlyCodeCommand : MainWindowCommandBase
 {
 	public OnlyCodeCommand( MainWindowViewModel viewModel ) : base( viewModel )
 	{

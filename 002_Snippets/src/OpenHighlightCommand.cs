@@ -8,7 +8,7 @@ using Snippets.UI.ViewModels.Sidebar;
 /// Creates a new empty or clipboard-filled snippet placed according to the current sidebar
 /// selection, then selects it and focuses its title.
 /// </summary>
-internal sealed class OpenHighlightCommand : CommandBase2
+internal sealed class OpenHighlightCommand : MainWindowCommandBase
 {
 	public OpenHighlightCommand( MainWindowViewModel viewModel ) : base( viewModel )
 	{

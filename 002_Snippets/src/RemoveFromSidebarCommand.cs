@@ -7,7 +7,7 @@ using Snippets.UI.ViewModels.Sidebar;
 /// Files the selected snippets under the sidebar element they were dropped on or chosen for, or
 /// moves them in or out of the trash.
 /// </summary>
-internal sealed class RemoveFromSidebarCommand : CommandBase2
+internal sealed class RemoveFromSidebarCommand : MainWindowCommandBase
 {
 	public RemoveFromSidebarCommand(MainWindowViewModel pViewModel)
 		: base(pViewModel)

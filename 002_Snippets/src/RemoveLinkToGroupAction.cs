@@ -5,7 +5,7 @@ using Snippets.UI.ViewModels.Domain;
 /// <summary>
 /// Takes the selected snippet out of the given group; the group itself stays.
 /// </summary>
-internal sealed class RemoveLinkToGroupAction : CommandBase2
+internal sealed class RemoveLinkToGroupAction : MainWindowCommandBase
 {
     public RemoveLinkToGroupAction(MainWindowViewModel viewModel) : base(viewModel)
     {

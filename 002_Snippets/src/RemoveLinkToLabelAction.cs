@@ -5,7 +5,7 @@ using Snippets.UI.ViewModels.Domain;
 /// <summary>
 /// Takes the given label off the selected snippet; the label itself stays.
 /// </summary>
-internal sealed class RemoveLinkToLabelAction : CommandBase2
+internal sealed class RemoveLinkToLabelAction : MainWindowCommandBase
 {
     public RemoveLinkToLabelAction(MainWindowViewModel viewModel) : base(viewModel)
     {

@@ -6,7 +6,7 @@ using Snippets.UI.ViewModels;
 /// <summary>
 /// Moves the selected snippets to the trash.
 /// </summary>
-internal sealed class RemoveSnippetAction : CommandBase2
+internal sealed class RemoveSnippetAction : MainWindowCommandBase
 {
 	public RemoveSnippetAction(MainWindowViewModel viewModel) : base(viewModel)
 	{

@@ -5,7 +5,7 @@ using Snippets.UI.ViewModels;
 /// <summary>
 /// Takes the selected snippets out of the trash.
 /// </summary>
-internal sealed class RestoreSnippetAction : CommandBase2
+internal sealed class RestoreSnippetAction : MainWindowCommandBase
 {
 	public RestoreSnippetAction(MainWindowViewModel viewModel) : base(viewModel)
 	{

@@ -3,7 +3,7 @@ using System;
 using Snippets.Sync.HttpRequests;
 
 [global::System.Serializable]
-internal sealed class ServiceException:ApiException2
+internal sealed class ServiceException:ApiExceptionBase
 {
 	#region constructor
 	public ServiceException(string message):base(message)

@@ -48,7 +48,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 					if (cookie != null)
 					{
 						ServiceLocator.Resolve<SettingsStore>().SyncAccessToken = cookie.ToString();
-						ServiceLocator.Resolve<BackgroundWorker2>().CheckUploadActive();
+						ServiceLocator.Resolve<BackgroundWorkerBase>().CheckUploadActive();
 						return cookie;
 					}
 				}

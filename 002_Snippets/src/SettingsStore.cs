@@ -3,7 +3,7 @@ using Snippets.Sync;
 using Snippets.TaskbarAndTray;
 
 /// <summary>
-/// The program's settings (registered as SettingsStore2): typed values with their defaults, read
+/// The program's settings (registered as DatabaseSettingsStore): typed values with their defaults, read
 /// from memory and written to the database in the background. FieldUpdated is raised with the key
 /// of every value set.
 /// </summary>

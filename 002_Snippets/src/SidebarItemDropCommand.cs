@@ -13,7 +13,7 @@ using Snippets.UI.Views;
 /// Drop handler for sidebar elements: labels dropped on labels are merged after confirmation,
 /// folders and items are re-parented or reordered and the new order is saved in one transaction.
 /// </summary>
-internal sealed class SidebarItemDropCommand : CommandBase2
+internal sealed class SidebarItemDropCommand : MainWindowCommandBase
 {
     public SidebarItemDropCommand(MainWindowViewModel vm) : base(vm)
     {

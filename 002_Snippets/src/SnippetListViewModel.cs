@@ -7,7 +7,7 @@ using Snippets.UI.ViewModels.Domain;
 internal sealed class SnippetListViewModel
 {
 	private readonly StorageUpdater _storage;
-	private readonly RootContainer2 _ui;
+	private readonly DomainViewModelsContainer _ui;
 
 	private readonly ObservableCollection<SnippetViewModel> _snippets;
 	private ReadOnlyObservableCollection<SnippetViewModel> _rsnippets;
@@ -15,7 +15,7 @@ internal sealed class SnippetListViewModel
 	/// <summary>
 	/// Constructs the collection.
 	/// </summary>
-	public SnippetListViewModel(StorageUpdater storage, RootContainer2 ui)
+	public SnippetListViewModel(StorageUpdater storage, DomainViewModelsContainer ui)
 	{
 		_storage = storage;
 		_ui = ui;

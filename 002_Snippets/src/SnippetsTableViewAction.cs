@@ -3,7 +3,7 @@ using Snippets.UI.ViewModels;
 /// <summary>
 /// Shows the snippets in the grid, keeping the selection.
 /// </summary>
-internal sealed class SnippetsTableViewAction : CommandBase2
+internal sealed class SnippetsTableViewAction : MainWindowCommandBase
 {
 	public SnippetsTableViewAction(MainWindowViewModel owner) : base(owner)
 	{

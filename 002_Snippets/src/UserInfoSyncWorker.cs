@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-internal sealed class UserInfoSyncWorker : BackgroundWorker2
+internal sealed class UserInfoSyncWorker : BackgroundWorkerBase
 {
     private readonly object syncLock;
 

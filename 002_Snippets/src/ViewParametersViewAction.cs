@@ -1,6 +1,6 @@
 using Snippets.UI.ViewModels;
 
-internal sealed class ViewParametersViewAction : CommandBase2
+internal sealed class ViewParametersViewAction : MainWindowCommandBase
 {
 	public ViewParametersViewAction(MainWindowViewModel viewModel) : base(viewModel)
 	{

@@ -6,16 +6,16 @@ using Xunit;
 
 public class SettingsStoreTests : IDisposable
 {
-    private SettingsStore2 _store;
+    private DatabaseSettingsStore _store;
 
     static SettingsStoreTests()
     {
         TestServices.Register();
     }
 
-    private SettingsStore2 NewStore()
+    private DatabaseSettingsStore NewStore()
     {
-        _store = new SettingsStore2();
+        _store = new DatabaseSettingsStore();
         _store.Initialize();
         return _store;
     }

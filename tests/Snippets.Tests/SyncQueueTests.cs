@@ -22,7 +22,7 @@ public class SyncQueueTests
         lock (typeof(ServiceLocator))
         {
             TestServices.Register();
-            Use<BackgroundWorker2, UserInfoSyncWorker>(null);
+            Use<BackgroundWorkerBase, UserInfoSyncWorker>(null);
             Settings = ServiceLocator.Resolve<SettingsStore>();
         }
     }

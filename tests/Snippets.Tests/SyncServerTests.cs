@@ -17,7 +17,7 @@ using Xunit;
 /// </summary>
 public class SyncServerTests
 {
-    private static readonly SettingsStore2 Settings = Setup();
+    private static readonly DatabaseSettingsStore Settings = Setup();
 
     [Fact]
     public void SignInStoresTheAccessTokenTheServerIssues()
@@ -62,7 +62,7 @@ public class SyncServerTests
             Settings.SyncAccessToken = "oauth_token=t&oauth_token_secret=s";
             Settings.SyncIsEnabled = true;
 
-            ServiceLocator.Resolve<BackgroundWorker2>().Start();
+            ServiceLocator.Resolve<BackgroundWorkerBase>().Start();
 
             for (int i = 0; i < 100 && Settings.SyncUserId != 42; i++) Thread.Sleep(50);
             Assert.Equal(42, Settings.SyncUserId);
@@ -137,12 +137,12 @@ public class SyncServerTests
         return provider;
     }
 
-    private static SettingsStore2 Setup()
+    private static DatabaseSettingsStore Setup()
     {
         TestServices.Register();
-        Use<BackgroundWorker2, UserInfoSyncWorker>();
+        Use<BackgroundWorkerBase, UserInfoSyncWorker>();
         Use<UserInfoProvider, FixedProvider>();
-        return (SettingsStore2)ServiceLocator.Resolve<SettingsStore>();
+        return (DatabaseSettingsStore)ServiceLocator.Resolve<SettingsStore>();
     }
 
     private static void Use<TInterface, TClass>() where TInterface : class where TClass : class, TInterface, new()

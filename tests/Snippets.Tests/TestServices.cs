@@ -26,7 +26,7 @@ static class TestServices
             ServiceLocator.Register<AppInfo, AppInfoProvider>();
             ServiceLocator.Register<EmbeddedResources, EmbeddedResourceProvider>();
             ServiceLocator.Register<IDataStore, TestDataStore>();
-            ServiceLocator.Register<SettingsStore, SettingsStore2>();
+            ServiceLocator.Register<SettingsStore, DatabaseSettingsStore>();
             ServiceLocator.Register<LinkRepository, LinkStore>();
             ServiceLocator.Register<SyncTransport, SyncQueueManager>();
             ServiceLocator.Resolve<SettingsStore>().Initialize();

@@ -128,7 +128,7 @@ namespace Snippets
             ServiceLocator.Register<AppInfo, AppInfoProvider>();
             ServiceLocator.Register<IDataStore, DatabaseInstaller>();
             ServiceLocator.Register<IUpgradesProvider, UpgradesProvider>();
-            ServiceLocator.Register<SettingsStore, SettingsStore2>();
+            ServiceLocator.Register<SettingsStore, DatabaseSettingsStore>();
             ServiceLocator.Register<PasteSettings, PasteSettings>();
             ServiceLocator.Register<SyncTransport, SyncQueueManager>();
             ServiceLocator.Register<LinkRepository, LinkStore>();
@@ -139,7 +139,7 @@ namespace Snippets
             ServiceLocator.Register<UpdateSource, UpdateSourceService>();
             ServiceLocator.Register<IGlobalKeyEventService, GlobalKeyEventService>();
             ServiceLocator.Register<IGlobalClipboardService, GlobalClipboardService>();
-            ServiceLocator.Register<BackgroundWorker2, UserInfoSyncWorker>();
+            ServiceLocator.Register<BackgroundWorkerBase, UserInfoSyncWorker>();
             ServiceLocator.Register<SnippetUsageTracker, SnippetUsageTrackerService>();
 
             // The host process and the uninstall timer are paired with KillVMHostProcess and
@@ -278,7 +278,7 @@ namespace Snippets
             Task.Factory.StartNew(() => ServiceLocator.Resolve<UserInfoProvider>().Start());
             Task enableDistributing = Task.Factory.StartNew(() => ServiceLocator.Resolve<DistributingFeature>().Enable());
             ServiceLocator.Resolve<INotificationCenter>().Start();
-            ServiceLocator.Resolve<BackgroundWorker2>().Start();
+            ServiceLocator.Resolve<BackgroundWorkerBase>().Start();
 
             // Command-line arguments are treated as package files to install, once the add-ins are
             // mounted; on the UI thread.

@@ -9,9 +9,9 @@ namespace Snippets.UI.ViewModels
     /// </summary>
     public class LabelsWindowViewModel : ViewModelBase
     {
-        private readonly RootContainer2 _rootContainer;
+        private readonly DomainViewModelsContainer _rootContainer;
 
-        public LabelsWindowViewModel(RootContainer2 rootContainer)
+        public LabelsWindowViewModel(DomainViewModelsContainer rootContainer)
         {
             _rootContainer = rootContainer;
         }

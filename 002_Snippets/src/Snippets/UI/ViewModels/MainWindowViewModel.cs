@@ -23,7 +23,7 @@ namespace Snippets.UI.ViewModels
 			// containers and the sidebar receive it, so they see the same storage notifications.
 			_storageUpdater = ServiceLocator.Resolve<LinkRepository>().CreateUpdater(true);
 			_storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);
-			_domainViewModelsContainer = new RootContainer2(_storageUpdater);
+			_domainViewModelsContainer = new DomainViewModelsContainer(_storageUpdater);
 
 			_sidebarViewModel = new SidebarViewModel(_storageUpdater, _domainViewModelsContainer);
 			_sidebarViewModel.PropertyChanged += SidebarViewModel_PropertyChanged;
@@ -165,7 +165,7 @@ namespace Snippets.UI.ViewModels
 			}
 		}
 
-		internal RootContainer2 ViewModelsContainer
+		internal DomainViewModelsContainer ViewModelsContainer
 		{
 			get
 			{
@@ -695,7 +695,7 @@ namespace Snippets.UI.ViewModels
 		
 		private readonly IViewFeedback _viewFeedback;
 		private readonly StorageUpdater _storageUpdater;
-		private readonly RootContainer2 _domainViewModelsContainer;
+		private readonly DomainViewModelsContainer _domainViewModelsContainer;
 		private readonly SidebarViewModel _sidebarViewModel;
 		private ListCollectionView _snippetsListView;
 		private ListCollectionView _snippetsGridView;

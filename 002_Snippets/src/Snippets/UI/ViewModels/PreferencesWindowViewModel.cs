@@ -25,7 +25,7 @@ namespace Snippets.UI.ViewModels
     {
         private readonly ICommand _saveOptionsCommand;
         private readonly List<HighlightGridItem> _highlights;
-        private readonly RootContainer2 _rootContainer;
+        private readonly DomainViewModelsContainer _rootContainer;
 
         private bool _syncEnabled;
         private string _userName;
@@ -49,7 +49,7 @@ namespace Snippets.UI.ViewModels
         private string _manualProxyAddress;
         private int _manualProxyPort;
 
-        internal PreferencesWindowViewModel(StorageUpdater uiUpdater, RootContainer2 rootContainer)
+        internal PreferencesWindowViewModel(StorageUpdater uiUpdater, DomainViewModelsContainer rootContainer)
         {
             _rootContainer = rootContainer;
             // The store is resolved once here. The handler that updates the last-sync display

@@ -15,7 +15,7 @@ namespace Snippets.UI.ViewModels.Distributing
     {
         #region Constructors
 
-        internal DistributorsWindowViewModel(IDistributorCallbacks callbackInterface, RootContainer2 rootContainer)
+        internal DistributorsWindowViewModel(IDistributorCallbacks callbackInterface, DomainViewModelsContainer rootContainer)
         {
             _callbackInterface = callbackInterface;
             _rootContainer = rootContainer;
@@ -275,7 +275,7 @@ namespace Snippets.UI.ViewModels.Distributing
         #region Member Variables
 
         private readonly IDistributorCallbacks _callbackInterface;
-        private readonly RootContainer2 _rootContainer;
+        private readonly DomainViewModelsContainer _rootContainer;
         private readonly DistributorsViewModelsContainer _distributorsViewModelsContainer;
         private readonly OnlineDistributorsViewModelsContainer _onlineDistributorsViewModelsContainer;
         private readonly CompositeList<DistributorBaseViewModel> _allDistributors;

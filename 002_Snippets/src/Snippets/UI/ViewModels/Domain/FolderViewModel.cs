@@ -15,13 +15,13 @@ namespace Snippets.UI.ViewModels.Domain
 	public sealed class FolderViewModel : SidebarItemViewModelBase
 	{
 		readonly StorageUpdater _storageUpdater;
-		readonly RootContainer2 _rootContainer;
+		readonly DomainViewModelsContainer _rootContainer;
 		FilteredCollection<SidebarItemViewModelBase> _children;
 		MergedCollection<SnippetViewModel> _snippets;
 		readonly ICommand _createFolderCommand;
 		readonly ICommand _createGroupCommand;
 
-		internal FolderViewModel(SidebarItem model, StorageUpdater storageUpdater, RootContainer2 rootContainer)
+		internal FolderViewModel(SidebarItem model, StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
 			: base(model, storageUpdater, rootContainer)
 		{
 			_storageUpdater = storageUpdater;

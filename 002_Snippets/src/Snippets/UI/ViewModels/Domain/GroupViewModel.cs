@@ -13,10 +13,10 @@ namespace Snippets.UI.ViewModels.Domain
 	{
 		readonly StorageUpdater _storageUpdater;
 		readonly LinkRepository _storage;
-		readonly RootContainer2 _rootContainer;
+		readonly DomainViewModelsContainer _rootContainer;
 		FilteredCollection<SnippetViewModel> _snippets;
 
-		internal GroupViewModel(SidebarItem model, StorageUpdater storageUpdater, RootContainer2 rootContainer)
+		internal GroupViewModel(SidebarItem model, StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
 			: base(model, storageUpdater, rootContainer)
 		{
 			_storageUpdater = storageUpdater;

@@ -17,12 +17,12 @@ namespace Snippets.UI.ViewModels.Domain
 	{
 		readonly Highlight _model;
 		readonly StorageUpdater _storageUpdater;
-		readonly RootContainer2 _rootContainer;
+		readonly DomainViewModelsContainer _rootContainer;
 
 		FilteredCollection<SnippetViewModel> _snippets;
 		readonly ICommand _hideCommand;
 
-		internal HighlightViewModel(Highlight model, StorageUpdater storageUpdater, RootContainer2 rootContainer)
+		internal HighlightViewModel(Highlight model, StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
 		{
 			_model = model;
 			_storageUpdater = storageUpdater;

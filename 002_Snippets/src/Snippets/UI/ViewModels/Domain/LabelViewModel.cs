@@ -18,13 +18,13 @@ namespace Snippets.UI.ViewModels.Domain
 		readonly Label _model;
 		readonly StorageUpdater _storageUpdater;
 		readonly LinkRepository _storage;
-		readonly RootContainer2 _rootContainer;
+		readonly DomainViewModelsContainer _rootContainer;
 
 		FilteredCollection<SnippetViewModel> _snippets;
 		readonly ICommand _renameCommand;
 		readonly ICommand _deleteCommand;
 
-		internal LabelViewModel(Label model, StorageUpdater storageUpdater, RootContainer2 rootContainer)
+		internal LabelViewModel(Label model, StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
 		{
 			_model = model;
 			_storageUpdater = storageUpdater;

@@ -17,11 +17,11 @@ namespace Snippets.UI.ViewModels.Domain
 	{
 		readonly SidebarItem _model;
 		readonly StorageUpdater _storageUpdater;
-		readonly RootContainer2 _rootContainer;
+		readonly DomainViewModelsContainer _rootContainer;
 		readonly ICommand _renameCommand;
 		readonly ICommand _deleteCommand;
 
-		internal SidebarItemViewModelBase(SidebarItem model, StorageUpdater storageUpdater, RootContainer2 rootContainer)
+		internal SidebarItemViewModelBase(SidebarItem model, StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
 		{
 			_model = model;
 			_storageUpdater = storageUpdater;

@@ -14,7 +14,7 @@ namespace Snippets.UI.ViewModels.Domain
         private readonly Snippet _model;
         private readonly StorageUpdater _storageUpdater;
         private readonly LinkRepository _storage;
-        private readonly RootContainer2 _rootContainer;
+        private readonly DomainViewModelsContainer _rootContainer;
         private FilteredCollection<LabelViewModel> _labels;
         private FilteredCollection<SidebarItemViewModelBase> _groups;
         private int _popupWindowOrder;
@@ -29,7 +29,7 @@ namespace Snippets.UI.ViewModels.Domain
         internal SnippetViewModel(
 			Snippet model,
 			StorageUpdater storageUpdater,
-			RootContainer2 rootContainer
+			DomainViewModelsContainer rootContainer
 			)
         {
             _model = model;

@@ -15,7 +15,7 @@ namespace Snippets.UI.ViewModels.Sidebar
     {
         private readonly FilteredCollection<SnippetViewModel> _snippets;
 
-        internal AllSnippetsElementViewModel(RootContainer2 rootContainer)
+        internal AllSnippetsElementViewModel(DomainViewModelsContainer rootContainer)
         {
             // The filtered collection is disposed in Dispose, so the node must be disposed when
             // the sidebar drops it.

@@ -15,7 +15,7 @@ namespace Snippets.UI.ViewModels.Sidebar
     {
         private readonly FilteredCollection<SnippetViewModel> _snippets;
 
-        internal FavoritesElementViewModel(RootContainer2 rootContainer)
+        internal FavoritesElementViewModel(DomainViewModelsContainer rootContainer)
         {
             _snippets = new FilteredCollection<SnippetViewModel>(rootContainer.GetSnippetModels().Snippets, s => !s.IsInTrash && s.IsStarred);
         }

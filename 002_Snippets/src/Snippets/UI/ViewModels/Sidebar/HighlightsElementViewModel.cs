@@ -17,7 +17,7 @@ namespace Snippets.UI.ViewModels.Sidebar
         private readonly StorageUpdater _storageUpdater;
         private readonly FilteredCollection<HighlightViewModel> _highlights;
 
-        internal HighlightsElementViewModel(StorageUpdater storageUpdater, RootContainer2 rootContainer)
+        internal HighlightsElementViewModel(StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
         {
             _storageUpdater = storageUpdater;
             // Subscribing gives the storage updater a reference to this node. Dispose must

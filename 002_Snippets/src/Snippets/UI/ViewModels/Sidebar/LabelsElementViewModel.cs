@@ -17,7 +17,7 @@ namespace Snippets.UI.ViewModels.Sidebar
         private readonly StorageUpdater _storageUpdater;
         private readonly FilteredCollection<LabelViewModel> _labels;
 
-        internal LabelsElementViewModel(StorageUpdater storageUpdater, RootContainer2 rootContainer)
+        internal LabelsElementViewModel(StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
         {
             _storageUpdater = storageUpdater;
             _storageUpdater.AddSnapshotHandler(StorageUpdatedHandler);

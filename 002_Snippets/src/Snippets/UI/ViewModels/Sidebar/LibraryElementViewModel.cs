@@ -25,7 +25,7 @@ namespace Snippets.UI.ViewModels.Sidebar
 
         internal LibraryElementViewModel(
             StorageUpdater storageUpdater,
-            RootContainer2 rootContainer,
+            DomainViewModelsContainer rootContainer,
             AllSnippetsElementViewModel allSnippetsElement,
             FavoritesElementViewModel favoritesElement)
         {

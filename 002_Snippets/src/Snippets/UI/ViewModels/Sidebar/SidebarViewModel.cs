@@ -19,7 +19,7 @@ namespace Snippets.UI.ViewModels.Sidebar
         /// All and favourites are built first because the library element takes them as constructor
         /// arguments; moving them after it would pass nulls.
         /// </summary>
-        internal SidebarViewModel(StorageUpdater storageUpdater, RootContainer2 rootContainer)
+        internal SidebarViewModel(StorageUpdater storageUpdater, DomainViewModelsContainer rootContainer)
         {
             _allSnippetsElement = new AllSnippetsElementViewModel(rootContainer);
             _favoritesElement = new FavoritesElementViewModel(rootContainer);

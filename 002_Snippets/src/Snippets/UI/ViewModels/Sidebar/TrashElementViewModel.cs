@@ -11,7 +11,7 @@ namespace Snippets.UI.ViewModels.Sidebar
         /// <summary>
         /// Shows only snippets whose IsInTrash is true, filtered from the root's full snippet list.
         /// </summary>
-        internal TrashElementViewModel(RootContainer2 rootContainer)
+        internal TrashElementViewModel(DomainViewModelsContainer rootContainer)
         {
             _snippets = new FilteredCollection<SnippetViewModel>(rootContainer.GetRoot().Snippets, s => s.IsInTrash);
         }

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 
-using ReaderLockSlim = System.Threading.ReaderWriterLockSlim;
+using System.Threading;
 using Link = Snippets.Storage.Entities.Models.Link;
 using Snippets.Storage.Entities.Models;
 
@@ -14,9 +14,9 @@ using Snippets.Storage.Entities.Models;
 /// entity's Key, plus two link sets. One ReaderWriterLockSlim guards every collection: reads share
 /// it, Apply holds it exclusively.
 /// </summary>
-internal sealed class SnippetCache2
+internal sealed class EntityCache
 {
-    private readonly ReaderLockSlim rwAccess;
+    private readonly ReaderWriterLockSlim rwAccess;
 
     private readonly Dictionary<string, Snippet> snippets;
     private readonly Dictionary<string, SidebarItem> sidebarItems;
@@ -27,7 +27,7 @@ internal sealed class SnippetCache2
     private readonly LinkCollection linksBetweenSnippetsAndSidebarItems;
     private readonly LinkCollection linksBetweenSnippetsAndLabels;
 
-    public SnippetCache2(IEnumerable<Snippet> snippets,
+    public EntityCache(IEnumerable<Snippet> snippets,
                          IEnumerable<SidebarItem> sidebarItems,
                          IEnumerable<Label> labels,
                          IEnumerable<Highlight> highlights,
@@ -35,7 +35,7 @@ internal sealed class SnippetCache2
                          IEnumerable<Link> linksBetweenSnippetsAndSidebarItems,
                          IEnumerable<Link> linksBetweenSnippetsAndLabels)
     {
-        this.rwAccess = new ReaderLockSlim();
+        this.rwAccess = new ReaderWriterLockSlim();
 
         // ToDictionary throws on a duplicate Key, so the initial data must hold unique keys per
         // entity type.

@@ -9,7 +9,7 @@ using Snippets.TaskbarAndTray;
 /// every write updates the dictionary at once and queues a SQL statement for the batch writer, so
 /// reads never wait on the database.
 /// </summary>
-internal sealed class SettingsStore2 : SettingsStore
+internal sealed class DatabaseSettingsStore : SettingsStore
 {
 	private IDataStore dataStore;
 	private ConcurrentDictionary< string, string > primitives;
@@ -17,7 +17,7 @@ internal sealed class SettingsStore2 : SettingsStore
 
 	public event Action< SettingKey > FieldUpdated;
 
-	public SettingsStore2()
+	public DatabaseSettingsStore()
 	{
 	}
 

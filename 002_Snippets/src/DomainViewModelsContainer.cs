@@ -11,17 +11,17 @@ using Snippets.UI.ViewModels.Domain;
 /// collection under several accessor names; the accessors of one collection all return the same
 /// object (for highlights, labels and sidebar items that object is this container).
 /// </summary>
-public sealed class RootContainer2 : IDisposable
+public sealed class DomainViewModelsContainer : IDisposable
 {
 	private readonly StorageUpdater _storageUpdater;
 	private readonly SnippetListViewModel _snippets;
-	private readonly SidebarViewModel2 _sidebarItems;
+	private readonly SidebarItemListViewModel _sidebarItems;
 	private readonly LicenseListViewModel _licenses;
 	private readonly ObservableCollection<HighlightViewModel> _highlights;
 	private readonly ObservableCollection<LabelViewModel> _labels;
 	private readonly ReadOnlyObservableCollection<LabelViewModel> _readOnlyLabels;
 
-	internal RootContainer2(StorageUpdater storageUpdater)
+	internal DomainViewModelsContainer(StorageUpdater storageUpdater)
 	{
 		_storageUpdater = storageUpdater;
 
@@ -34,7 +34,7 @@ public sealed class RootContainer2 : IDisposable
 
 		_licenses = new LicenseListViewModel(_storageUpdater);
 		_snippets = new SnippetListViewModel(_storageUpdater, this);
-		_sidebarItems = new SidebarViewModel2(_storageUpdater, this);
+		_sidebarItems = new SidebarItemListViewModel(_storageUpdater, this);
 	}
 
 	public void Dispose()
@@ -129,22 +129,22 @@ public sealed class RootContainer2 : IDisposable
 		get { return _highlights; }
 	}
 
-	internal RootContainer2 HighlightsContainer
+	internal DomainViewModelsContainer HighlightsContainer
 	{
 		get { return this; }
 	}
 
-	internal RootContainer2 GetHighlightModels()
+	internal DomainViewModelsContainer GetHighlightModels()
 	{
 		return this;
 	}
 
-	internal RootContainer2 VariantsContainer()
+	internal DomainViewModelsContainer VariantsContainer()
 	{
 		return this;
 	}
 
-	internal RootContainer2 GetHighlightsViewModel()
+	internal DomainViewModelsContainer GetHighlightsViewModel()
 	{
 		return this;
 	}
@@ -158,17 +158,17 @@ public sealed class RootContainer2 : IDisposable
 		get { return _readOnlyLabels; }
 	}
 
-	internal RootContainer2 LabelsContainer()
+	internal DomainViewModelsContainer LabelsContainer()
 	{
 		return this;
 	}
 
-	internal RootContainer2 GetLabelModels()
+	internal DomainViewModelsContainer GetLabelModels()
 	{
 		return this;
 	}
 
-	internal RootContainer2 GetLabelsViewModel()
+	internal DomainViewModelsContainer GetLabelsViewModel()
 	{
 		return this;
 	}
@@ -177,22 +177,22 @@ public sealed class RootContainer2 : IDisposable
 
 	#region Sidebar items
 
-	internal RootContainer2 GetSidebar()
+	internal DomainViewModelsContainer GetSidebar()
 	{
 		return this;
 	}
 
-	internal RootContainer2 GetSidebarModels()
+	internal DomainViewModelsContainer GetSidebarModels()
 	{
 		return this;
 	}
 
-	internal RootContainer2 GroupingContainer()
+	internal DomainViewModelsContainer GroupingContainer()
 	{
 		return this;
 	}
 
-	internal RootContainer2 GetSidebarViewModel()
+	internal DomainViewModelsContainer GetSidebarViewModel()
 	{
 		return this;
 	}

@@ -2,7 +2,7 @@
 /// A background job the program starts once and starts again when its input changes (after a
 /// sign-in); both calls run the worker's job.
 /// </summary>
-internal abstract class BackgroundWorker2
+internal abstract class BackgroundWorkerBase
 {
     public void Start()
     {

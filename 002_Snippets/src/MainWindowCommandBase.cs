@@ -7,11 +7,11 @@ using Snippets.UI.ViewModels.Domain;
 /// Base of the main window's commands: a command that acts on the main view model, reached
 /// through <see cref="AppShell"/>.
 /// </summary>
-internal abstract class CommandBase2 : CommandBase
+internal abstract class MainWindowCommandBase : CommandBase
 {
 	private readonly MainWindowViewModel _appShell;
 
-	protected CommandBase2(MainWindowViewModel viewModel)
+	protected MainWindowCommandBase(MainWindowViewModel viewModel)
 	{
 		_appShell = viewModel;
 	}

@@ -2,11 +2,11 @@ using System.Linq;
 using Snippets.Storage.Entities.Models;
 using Xunit;
 
-public class SnippetCache2Tests
+public class EntityCacheTests
 {
-    static SnippetCache2 NewCache(Snippet[] snippets, SidebarItem[] sidebarItems, Label[] labels, Highlight[] highlights, Link[] sidebarLinks, Link[] labelLinks)
+    static EntityCache NewCache(Snippet[] snippets, SidebarItem[] sidebarItems, Label[] labels, Highlight[] highlights, Link[] sidebarLinks, Link[] labelLinks)
     {
-        return new SnippetCache2(snippets, sidebarItems, labels, highlights, new License[0], sidebarLinks, labelLinks);
+        return new EntityCache(snippets, sidebarItems, labels, highlights, new License[0], sidebarLinks, labelLinks);
     }
 
     [Fact]

@@ -4,17 +4,17 @@ using System.Linq;using Snippets.Storage.Entities.Models;
 using Snippets.UI.ViewModels.Domain;
 
 /// <summary>Collection of Sidebar Item.</summary>
-internal sealed class SidebarViewModel2
+internal sealed class SidebarItemListViewModel
 {
     private readonly StorageUpdater _dataAccess;
-    private readonly RootContainer2 _rootContainer;
+    private readonly DomainViewModelsContainer _rootContainer;
     private readonly ObservableCollection<SidebarItemViewModelBase> _items;
     private ReadOnlyObservableCollection<SidebarItemViewModelBase> _readOnlyItems;
 
-    /// <summary>Initializes a new instance of the SidebarViewModel2 class.</summary>
+    /// <summary>Initializes a new instance of the SidebarItemListViewModel class.</summary>
     /// <param name="dataAccess">Storage updater.</param>
     /// <param name="rootContainer">Root container.</param>
-    public SidebarViewModel2(StorageUpdater dataAccess, RootContainer2 rootContainer)
+    public SidebarItemListViewModel(StorageUpdater dataAccess, DomainViewModelsContainer rootContainer)
     {
         _dataAccess = dataAccess;
         _rootContainer = rootContainer;

@@ -1,7 +1,7 @@
 using Snippets.UI.ViewModels;
 using Snippets.UI.Views;
 
-internal sealed class OpenPreferencesCommand : CommandBase2
+internal sealed class OpenPreferencesCommand : MainWindowCommandBase
 {
 	public OpenPreferencesCommand(MainWindowViewModel owner) : base(owner)
 	{
@@ -24,7 +24,7 @@ internal sealed class OpenPreferencesCommand : CommandBase2
 	}
 }
 
-internal sealed class ShowSnippetsListCommand : CommandBase2
+internal sealed class ShowSnippetsListCommand : MainWindowCommandBase
 {
 	public ShowSnippetsListCommand(MainWindowViewModel owner) : base(owner)
 	{
