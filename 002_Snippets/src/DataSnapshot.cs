@@ -14,22 +14,22 @@ internal sealed class DataSnapshot
 	private readonly List<Highlight> _highlights = new List<Highlight>();
 	private readonly List<License> _licenses = new List<License>();
 
-	private readonly List<NameValuePair> _attachments = new List<NameValuePair>();
-	private readonly List<NameValuePair> _bookmarks = new List<NameValuePair>();
-	private readonly List<NameValuePair> _notes = new List<NameValuePair>();
-	private readonly List<NameValuePair> _comments = new List<NameValuePair>();
-	private readonly List<NameValuePair> _tags = new List<NameValuePair>();
+	private readonly List<NameValuePair> _updateSnippets = new List<NameValuePair>();
+	private readonly List<NameValuePair> _updateSidebarItems = new List<NameValuePair>();
+	private readonly List<NameValuePair> _updateLabels = new List<NameValuePair>();
+	private readonly List<NameValuePair> _updateHighlights = new List<NameValuePair>();
+	private readonly List<NameValuePair> _updateLicenses = new List<NameValuePair>();
 
-	private readonly List<string> _keywords = new List<string>();
-	private readonly List<string> _aliases = new List<string>();
-	private readonly List<string> _categories = new List<string>();
-	private readonly List<string> _languages = new List<string>();
-	private readonly List<string> _names = new List<string>();
+	private readonly List<string> _removedSnippets = new List<string>();
+	private readonly List<string> _removedSidebarItems = new List<string>();
+	private readonly List<string> _removedLabels = new List<string>();
+	private readonly List<string> _removedHighlights = new List<string>();
+	private readonly List<string> _removedLicenses = new List<string>();
 
-	private readonly List<Link> _childLinks = new List<Link>();
-	private readonly List<Link> _siblingLinks = new List<Link>();
-	private readonly List<Link> _relatedLinks = new List<Link>();
-	private readonly List<Link> _parentLinks = new List<Link>();
+	private readonly List<Link> _addedLinksBetweenSnippetsAndSidebarItems = new List<Link>();
+	private readonly List<Link> _removedLinksBetweenSnippetsAndSidebarItems = new List<Link>();
+	private readonly List<Link> _addedLinksBetweenSnippetsAndLabels = new List<Link>();
+	private readonly List<Link> _removedLinksBetweenSnippetsAndLabels = new List<Link>();
 
 	/// <summary>Added snippets.</summary>
 	public List<Snippet> Snippets() { return _snippets; }
@@ -43,33 +43,33 @@ internal sealed class DataSnapshot
 	public List<License> Licenses() { return _licenses; }
 
 	/// <summary>Field edits of snippets.</summary>
-	public List<NameValuePair> Attachments() { return _attachments; }
+	public List<NameValuePair> UpdateSnippets() { return _updateSnippets; }
 	/// <summary>Field edits of sidebar items.</summary>
-	public List<NameValuePair> Bookmarks() { return _bookmarks; }
+	public List<NameValuePair> UpdateSidebarItems() { return _updateSidebarItems; }
 	/// <summary>Field edits of labels.</summary>
-	public List<NameValuePair> Notes() { return _notes; }
+	public List<NameValuePair> UpdateLabels() { return _updateLabels; }
 	/// <summary>Field edits of highlights.</summary>
-	public List<NameValuePair> Comments() { return _comments; }
+	public List<NameValuePair> UpdateHighlights() { return _updateHighlights; }
 	/// <summary>Field edits of licences.</summary>
-	public List<NameValuePair> Tags() { return _tags; }
+	public List<NameValuePair> UpdateLicenses() { return _updateLicenses; }
 
 	/// <summary>Keys of removed snippets.</summary>
-	public List<string> Keywords() { return _keywords; }
+	public List<string> RemovedSnippets() { return _removedSnippets; }
 	/// <summary>Keys of removed sidebar items.</summary>
-	public List<string> Aliases() { return _aliases; }
+	public List<string> RemovedSidebarItems() { return _removedSidebarItems; }
 	/// <summary>Keys of removed labels.</summary>
-	public List<string> Categories() { return _categories; }
+	public List<string> RemovedLabels() { return _removedLabels; }
 	/// <summary>Keys of removed highlights.</summary>
-	public List<string> Languages() { return _languages; }
+	public List<string> RemovedHighlights() { return _removedHighlights; }
 	/// <summary>Keys of removed licences.</summary>
-	public List<string> Names() { return _names; }
+	public List<string> RemovedLicenses() { return _removedLicenses; }
 
 	/// <summary>Added links between snippets and sidebar items.</summary>
-	public List<Link> ChildLinks() { return _childLinks; }
+	public List<Link> AddedLinksBetweenSnippetsAndSidebarItems() { return _addedLinksBetweenSnippetsAndSidebarItems; }
 	/// <summary>Removed links between snippets and sidebar items.</summary>
-	public List<Link> SiblingLinks() { return _siblingLinks; }
+	public List<Link> RemovedLinksBetweenSnippetsAndSidebarItems() { return _removedLinksBetweenSnippetsAndSidebarItems; }
 	/// <summary>Added links between snippets and labels.</summary>
-	public List<Link> RelatedLinks() { return _relatedLinks; }
+	public List<Link> AddedLinksBetweenSnippetsAndLabels() { return _addedLinksBetweenSnippetsAndLabels; }
 	/// <summary>Removed links between snippets and labels.</summary>
-	public List<Link> ParentLinks() { return _parentLinks; }
+	public List<Link> RemovedLinksBetweenSnippetsAndLabels() { return _removedLinksBetweenSnippetsAndLabels; }
 }

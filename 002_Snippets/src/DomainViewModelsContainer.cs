@@ -60,7 +60,7 @@ public sealed class DomainViewModelsContainer : IDisposable
 			var vm = new HighlightViewModel(highlight, _storageUpdater, this);
 			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _highlights.Add(vm)));
 		}
-		foreach (var key in changes.Languages())
+		foreach (var key in changes.RemovedHighlights())
 		{
 			var vm = _highlights.FirstOrDefault(h => h.Key == key);
 			if (vm == null)
@@ -74,7 +74,7 @@ public sealed class DomainViewModelsContainer : IDisposable
 			var vm = new LabelViewModel(label, _storageUpdater, this);
 			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _labels.Add(vm)));
 		}
-		foreach (var key in changes.Categories())
+		foreach (var key in changes.RemovedLabels())
 		{
 			var vm = _labels.FirstOrDefault(l => l.Key == key);
 			if (vm == null)

@@ -285,7 +285,7 @@ internal sealed class EntityCache
                     if (!UpdateObjectCache(daSnippet, update.GetValue(), update.GetData()))
                         continue;
 
-                    retVal.Attachments().Add(update);
+                    retVal.UpdateSnippets().Add(update);
                 }
             }
 
@@ -297,7 +297,7 @@ internal sealed class EntityCache
                     if (!UpdateObjectCache(daSidebarItem, update.GetValue(), update.GetData()))
                         continue;
 
-                    retVal.Bookmarks().Add(update);
+                    retVal.UpdateSidebarItems().Add(update);
                 }
             }
 
@@ -309,7 +309,7 @@ internal sealed class EntityCache
                     if (!UpdateObjectCache(daLabel, update.GetValue(), update.GetData()))
                         continue;
 
-                    retVal.Notes().Add(update);
+                    retVal.UpdateLabels().Add(update);
                 }
             }
 
@@ -321,7 +321,7 @@ internal sealed class EntityCache
                     if (!UpdateObjectCache(daHighlight, update.GetValue(), update.GetData()))
                         continue;
 
-                    retVal.Comments().Add(update);
+                    retVal.UpdateHighlights().Add(update);
                 }
             }
 
@@ -333,7 +333,7 @@ internal sealed class EntityCache
                     if (!UpdateObjectCache(daLicense, update.GetValue(), update.GetData()))
                         continue;
 
-                    retVal.Tags().Add(update);
+                    retVal.UpdateLicenses().Add(update);
                 }
             }
 
@@ -343,7 +343,7 @@ internal sealed class EntityCache
             {
                 // Remove the actual object itself.
                 if (this.snippets.Remove(daKey))
-                    retVal.Keywords().Add(daKey);
+                    retVal.RemovedSnippets().Add(daKey);
 
                 // Get related links
                 foreach(var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key1.Equals(daKey)).ToArray())
@@ -351,7 +351,7 @@ internal sealed class EntityCache
                     // If for some reason we hadn't removed the links, 
                     // when the relational object was removed... then we'll attempt to do so now.
                     if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
-                        retVal.SiblingLinks().Add(linkToRemove);
+                        retVal.RemovedLinksBetweenSnippetsAndSidebarItems().Add(linkToRemove);
                 }
 
                 foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key1.Equals(daKey)).ToArray())
@@ -359,19 +359,19 @@ internal sealed class EntityCache
                     // If for some reason we hadn't removed the links, 
                     // when the relational object was removed... then we'll attempt to do so now.
                     if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
-                        retVal.ParentLinks().Add(linkToRemove);
+                        retVal.RemovedLinksBetweenSnippetsAndLabels().Add(linkToRemove);
                 }
             }
 
             foreach (var daKey in daUpdateBuffer.RemovedSidebarItems())
             {
                 if (this.sidebarItems.Remove(daKey))
-                    retVal.Aliases().Add(daKey);
+                    retVal.RemovedSidebarItems().Add(daKey);
 
                 foreach (var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key2.Equals(daKey)).ToArray())
                 {
                     if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
-                        retVal.SiblingLinks().Add(linkToRemove);
+                        retVal.RemovedLinksBetweenSnippetsAndSidebarItems().Add(linkToRemove);
                 }
 
                 // Children of a removed sidebar item are detached by setting ParentKey to null. If
@@ -379,10 +379,10 @@ internal sealed class EntityCache
                 // skipped and the edit is kept.
                 foreach (var descendent in this.sidebarItems.Values.Where(c => c.ParentKey == daKey))
                 {
-                    if (!retVal.Bookmarks().Any(c => c.GetName() == descendent.Key && c.GetValue() == @"ParentKey"))
+                    if (!retVal.UpdateSidebarItems().Any(c => c.GetName() == descendent.Key && c.GetValue() == @"ParentKey"))
                     {
                         descendent.ParentKey = null;
-                        retVal.Bookmarks().Add(new NameValuePair(descendent.Key, @"ParentKey", null));
+                        retVal.UpdateSidebarItems().Add(new NameValuePair(descendent.Key, @"ParentKey", null));
                     }
                 }
             }
@@ -390,26 +390,26 @@ internal sealed class EntityCache
             foreach (var daKey in daUpdateBuffer.RemovedLabels())
             {
                 if (this.labels.Remove(daKey))
-                    retVal.Categories().Add(daKey);
+                    retVal.RemovedLabels().Add(daKey);
 
                 foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key2.Equals(daKey)).ToArray())
                 {
                     if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
-                        retVal.ParentLinks().Add(linkToRemove);
+                        retVal.RemovedLinksBetweenSnippetsAndLabels().Add(linkToRemove);
                 }
             }
 
             foreach (var daKey in daUpdateBuffer.RemovedHighlights())
             {
                 if (this.highlights.Remove(daKey))
-                    retVal.Languages().Add(daKey);
+                    retVal.RemovedHighlights().Add(daKey);
 
                 // Snippets pointing at a removed highlight are moved to the default highlight, or,
                 // when none is marked IsDefault, to the first one left. With no highlight left,
                 // First() throws and the earlier steps stay applied, because nothing is rolled back.
                 foreach (var snipz in this.snippets.Values.Where(c => c.HighlightKey == daKey))
                 {
-                    if (!retVal.Attachments().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"HighlightKey"))
+                    if (!retVal.UpdateSnippets().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"HighlightKey"))
                     {
                         // This lookup runs after the removal above, so the removed highlight can
                         // never be picked as the replacement.
@@ -419,7 +419,7 @@ internal sealed class EntityCache
                             zsimchas = this.highlights.Values.First();
 
                         snipz.HighlightKey = zsimchas.Key;
-                        retVal.Attachments().Add(new NameValuePair(snipz.Key, @"HighlightKey", zsimchas.Key));
+                        retVal.UpdateSnippets().Add(new NameValuePair(snipz.Key, @"HighlightKey", zsimchas.Key));
                     }
                 }
             }
@@ -427,16 +427,16 @@ internal sealed class EntityCache
             foreach (var daKey in daUpdateBuffer.RemovedLicenses())
             {
                 if (this.licenses.Remove(daKey))
-                    retVal.Names().Add(daKey);
+                    retVal.RemovedLicenses().Add(daKey);
 
                 // License references are cleared rather than reassigned, so LicenseKey may be
                 // null.
                 foreach (var snipz in this.snippets.Values.Where(c => c.LicenseKey == daKey))
                 {
-                    if (!retVal.Attachments().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"LicenseKey"))
+                    if (!retVal.UpdateSnippets().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"LicenseKey"))
                     {
                         snipz.LicenseKey = null;
-                        retVal.Attachments().Add(new NameValuePair(snipz.Key, @"LicenseKey", null));
+                        retVal.UpdateSnippets().Add(new NameValuePair(snipz.Key, @"LicenseKey", null));
                     }
                 }
             }
@@ -446,7 +446,7 @@ internal sealed class EntityCache
             foreach (var linkToAdd in daUpdateBuffer.AddedLinksBetweenSnippetsAndSidebarItems())
             {
                 if (this.linksBetweenSnippetsAndSidebarItems.Add(linkToAdd))
-                    retVal.ChildLinks().Add(linkToAdd);
+                    retVal.AddedLinksBetweenSnippetsAndSidebarItems().Add(linkToAdd);
             }
 
             // A link both added and removed in the same batch ends up absent, because the removal
@@ -454,19 +454,19 @@ internal sealed class EntityCache
             foreach (var linkToRemove in daUpdateBuffer.RemovedLinksBetweenSnippetsAndSidebarItems())
             {
                 if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
-                    retVal.SiblingLinks().Add(linkToRemove);
+                    retVal.RemovedLinksBetweenSnippetsAndSidebarItems().Add(linkToRemove);
             }
 
             foreach (var linkToAdd in daUpdateBuffer.AddedLinksBetweenSnippetsAndLabels())
             {
                 if (this.linksBetweenSnippetsAndLabels.Add(linkToAdd))
-                    retVal.RelatedLinks().Add(linkToAdd);
+                    retVal.AddedLinksBetweenSnippetsAndLabels().Add(linkToAdd);
             }
 
             foreach (var linkToRemove in daUpdateBuffer.RemovedLinksBetweenSnippetsAndLabels())
             {
                 if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
-                    retVal.ParentLinks().Add(linkToRemove);
+                    retVal.RemovedLinksBetweenSnippetsAndLabels().Add(linkToRemove);
             }
         }
         finally

@@ -20,13 +20,13 @@ internal sealed class InstallStep : InstallStepBase
 
     /// <summary>Initializes a new instance of the InstallStep class.</summary>
     public InstallStep(
-        DistributorCatalog context,
-        OperationHost configuration,
-        SettingsFileStore services,
-        LockedKeySet installer,
-        string itemName,
+        DistributorCatalog catalog,
+        OperationHost host,
+        SettingsFileStore settings,
+        LockedKeySet locks,
+        string cacheDirectory,
         DistributorModel distributor)
-        : base(context, configuration, services, installer, itemName)
+        : base(catalog, host, settings, locks, cacheDirectory)
     {
         _distributor = distributor;
         // The name comes from the distributor and also serves as the installation lock key in
@@ -56,7 +56,7 @@ internal sealed class InstallStep : InstallStepBase
     }
 
     /// <inheritdoc />
-    public override int Priority
+    public override int StepCount
     {
         // One distributor is a single step, so OverallProgress equals the sub-progress of that
         // step.
@@ -68,7 +68,7 @@ internal sealed class InstallStep : InstallStepBase
     {
         // One installation per name: if the key is already held, only the start message is
         // reported and no runner is created.
-        var acquired = this.installer.TryAcquire(this.Name);
+        var acquired = this.locks.TryAcquire(this.Name);
 
         if (!acquired)
         {
@@ -76,7 +76,7 @@ internal sealed class InstallStep : InstallStepBase
             return;
         }
 
-        _runner = new ProgressRunner(_distributor, this.context, this.services, this.configuration);
+        _runner = new ProgressRunner(_distributor, this.catalog, this.settings, this.host);
         _runner.Subscribe(new Action<int>(this.ReportSubProgress));
         _runner.Subscribe(new Action<string>(this.RunnerOnCompleted));
 
@@ -94,7 +94,7 @@ internal sealed class InstallStep : InstallStepBase
         // The lock is released on both success and failure, so the same name can be installed
         // again afterwards.
         _runner.Dispose();
-        this.installer.Release(this.Name);
+        this.locks.Release(this.Name);
 
         // A non-empty error is reported as the progress message; success reports null.
         if (!String.IsNullOrEmpty(error))

@@ -4,11 +4,11 @@ using System.Threading;
 /// <summary>Base of installation steps.</summary>
 internal abstract class InstallStepBase
 {
-    protected readonly DistributorCatalog context;
-    protected readonly OperationHost configuration;
-    protected readonly SettingsFileStore services;
-    protected readonly LockedKeySet installer;
-    protected readonly string itemName;
+    protected readonly DistributorCatalog catalog;
+    protected readonly OperationHost host;
+    protected readonly SettingsFileStore settings;
+    protected readonly LockedKeySet locks;
+    protected readonly string cacheDirectory;
     private Action<InstallStepBase, string> _progress;
     private Action _completed;
     private DistributorModel _owner;
@@ -17,17 +17,17 @@ internal abstract class InstallStepBase
 
     /// <summary>Initializes a new instance of the InstallStepBase class.</summary>
     protected InstallStepBase(
-        DistributorCatalog context,
-        OperationHost configuration,
-        SettingsFileStore services,
-        LockedKeySet installer,
-        string itemName)
+        DistributorCatalog catalog,
+        OperationHost host,
+        SettingsFileStore settings,
+        LockedKeySet locks,
+        string cacheDirectory)
     {
-        this.context = context;
-        this.configuration = configuration;
-        this.services = services;
-        this.installer = installer;
-        this.itemName = itemName;
+        this.catalog = catalog;
+        this.host = host;
+        this.settings = settings;
+        this.locks = locks;
+        this.cacheDirectory = cacheDirectory;
 
         // Step 0 means nothing has started yet; OverallProgress reads 0 then.
         this.ProgressStep(0);
@@ -185,14 +185,14 @@ internal abstract class InstallStepBase
     public abstract Version Version { get; protected set; }
 
     /// <summary>Gets the number of installation steps.</summary>
-    public abstract int Priority { get; }
+    public abstract int StepCount { get; }
 
     /// <summary>Gets overall progress of current installation</summary>
     public Double OverallProgress
     {
         get
         {
-            var installationCount = this.Priority;
+            var installationCount = this.StepCount;
             var installationNumber = this.ProgressStep();
             var distributorProgress = this.SubProgress();
             // Missing sub-progress counts as 0 within the current step.

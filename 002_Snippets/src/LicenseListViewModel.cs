@@ -67,7 +67,7 @@ internal sealed class LicenseListViewModel : IDisposable
             this.Append(insert);
         }
 
-        foreach (var remove in changes.Names())
+        foreach (var remove in changes.RemovedLicenses())
         {
             // Ids not present in the list are skipped, so duplicate or unknown removals are
             // harmless.

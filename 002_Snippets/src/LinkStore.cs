@@ -148,23 +148,23 @@ internal sealed class LinkStore : LinkRepository
 		statements.AddRange(snapshot.SidebarItems().Select(entity => new ApiCall(InsertSidebarItem, entity)));
 		statements.AddRange(snapshot.Snippets().Select(entity => new ApiCall(InsertSnippet, entity)));
 
-		AddUpdates<License>(statements, snapshot.Tags(), UpdateLicense);
-		AddUpdates<Highlight>(statements, snapshot.Comments(), UpdateHighlight);
-		AddUpdates<Label>(statements, snapshot.Notes(), UpdateLabel);
-		AddUpdates<SidebarItem>(statements, snapshot.Bookmarks(), UpdateSidebarItem);
-		AddUpdates<Snippet>(statements, snapshot.Attachments(), UpdateSnippet);
+		AddUpdates<License>(statements, snapshot.UpdateLicenses(), UpdateLicense);
+		AddUpdates<Highlight>(statements, snapshot.UpdateHighlights(), UpdateHighlight);
+		AddUpdates<Label>(statements, snapshot.UpdateLabels(), UpdateLabel);
+		AddUpdates<SidebarItem>(statements, snapshot.UpdateSidebarItems(), UpdateSidebarItem);
+		AddUpdates<Snippet>(statements, snapshot.UpdateSnippets(), UpdateSnippet);
 
 		// The links of a removed row go first; the cache lists them with the link changes.
-		AddRemovals(statements, snapshot.Keywords(), DeleteSidebarItemLinksOfSnippet, DeleteLabelLinksOfSnippet, DeleteSnippet);
-		AddRemovals(statements, snapshot.Aliases(), DeleteSidebarItemLinksOfSidebarItem, DeleteSidebarItem);
-		AddRemovals(statements, snapshot.Categories(), DeleteLabelLinksOfLabel, DeleteLabel);
-		AddRemovals(statements, snapshot.Languages(), DeleteHighlight);
-		AddRemovals(statements, snapshot.Names(), DeleteLicense);
+		AddRemovals(statements, snapshot.RemovedSnippets(), DeleteSidebarItemLinksOfSnippet, DeleteLabelLinksOfSnippet, DeleteSnippet);
+		AddRemovals(statements, snapshot.RemovedSidebarItems(), DeleteSidebarItemLinksOfSidebarItem, DeleteSidebarItem);
+		AddRemovals(statements, snapshot.RemovedLabels(), DeleteLabelLinksOfLabel, DeleteLabel);
+		AddRemovals(statements, snapshot.RemovedHighlights(), DeleteHighlight);
+		AddRemovals(statements, snapshot.RemovedLicenses(), DeleteLicense);
 
-		statements.AddRange(snapshot.ChildLinks().Select(link => new ApiCall(InsertSidebarItemLink, link)));
-		statements.AddRange(snapshot.SiblingLinks().Select(link => new ApiCall(DeleteSidebarItemLink, link)));
-		statements.AddRange(snapshot.RelatedLinks().Select(link => new ApiCall(InsertLabelLink, link)));
-		statements.AddRange(snapshot.ParentLinks().Select(link => new ApiCall(DeleteLabelLink, link)));
+		statements.AddRange(snapshot.AddedLinksBetweenSnippetsAndSidebarItems().Select(link => new ApiCall(InsertSidebarItemLink, link)));
+		statements.AddRange(snapshot.RemovedLinksBetweenSnippetsAndSidebarItems().Select(link => new ApiCall(DeleteSidebarItemLink, link)));
+		statements.AddRange(snapshot.AddedLinksBetweenSnippetsAndLabels().Select(link => new ApiCall(InsertLabelLink, link)));
+		statements.AddRange(snapshot.RemovedLinksBetweenSnippetsAndLabels().Select(link => new ApiCall(DeleteLabelLink, link)));
 
 		return statements;
 	}

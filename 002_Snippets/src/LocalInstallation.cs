@@ -52,7 +52,7 @@ internal sealed class LocalInstallation : InstallStepBase
 		protected set { _version = value; }
 	}
 
-	public override int Priority
+	public override int StepCount
 	{
 		get { return 3; }
 	}
@@ -97,7 +97,7 @@ internal sealed class LocalInstallation : InstallStepBase
 			return;
 		}
 
-		var probe = context.ProbeDistributor(_distributorPath);
+		var probe = catalog.ProbeDistributor(_distributorPath);
 		if (probe == null)
 		{
 			RaiseProgress(string.Format("\"{0}\" holds no distributor.", _path));
@@ -108,16 +108,16 @@ internal sealed class LocalInstallation : InstallStepBase
 		Version = probe.Version;
 		Description = probe.DisplayName;
 
-		if (!installer.TryAcquire(_distributorId))
+		if (!locks.TryAcquire(_distributorId))
 		{
 			ReportStart();
 			return;
 		}
 
-		var existing = context.Imports.FirstOrDefault(d => d.DistributorId == _distributorId);
-		_wasEnabled = existing != null && services.IsEnabled(existing);
+		var existing = catalog.Imports.FirstOrDefault(d => d.DistributorId == _distributorId);
+		_wasEnabled = existing != null && settings.IsEnabled(existing);
 
-		_runner = new ProgressRunner(existing, context, services, configuration);
+		_runner = new ProgressRunner(existing, catalog, settings, host);
 		_runner.Subscribe(new Action<int>(ReportSubProgress));
 		_runner.Subscribe(new Action<string>(RunnerOnFinish));
 		ProgressStep(2);
@@ -132,12 +132,12 @@ internal sealed class LocalInstallation : InstallStepBase
 
 		if (!string.IsNullOrEmpty(error))
 		{
-			installer.Release(_distributorId);
+			locks.Release(_distributorId);
 			RaiseProgress(error);
 			return;
 		}
 
-		_installer = new DistributorInstaller(_distributorPath, itemName, _distributorId, Version, _wasEnabled, context, configuration);
+		_installer = new DistributorInstaller(_distributorPath, cacheDirectory, _distributorId, Version, _wasEnabled, catalog, host);
 		_installer.Subscribe(new Action<int>(ReportSubProgress));
 		_installer.Subscribe(new Action<string>(InstallerOnFinish));
 		ProgressStep(3);
@@ -150,7 +150,7 @@ internal sealed class LocalInstallation : InstallStepBase
 	{
 		var distributor = _installer.GetInstalledDistributor();
 		_installer.Dispose();
-		installer.Release(_distributorId);
+		locks.Release(_distributorId);
 
 		if (!string.IsNullOrEmpty(error))
 		{

@@ -45,14 +45,14 @@ internal sealed class OnlineDistributorOperation : InstallStepBase
 		protected set { _version = value; }
 	}
 
-	public override int Priority
+	public override int StepCount
 	{
 		get { return 4; }
 	}
 
 	public void StartInstall()
 	{
-		var acquired = installer.TryAcquire(Name);
+		var acquired = locks.TryAcquire(Name);
 
 		if (!acquired)
 		{
@@ -76,7 +76,7 @@ internal sealed class OnlineDistributorOperation : InstallStepBase
 
 		if (!string.IsNullOrEmpty(error))
 		{
-			installer.Release(Name);
+			locks.Release(Name);
 			RaiseProgress(error);
 			return;
 		}
@@ -97,15 +97,15 @@ internal sealed class OnlineDistributorOperation : InstallStepBase
 
 		if (!string.IsNullOrEmpty(error))
 		{
-			installer.Release(Name);
+			locks.Release(Name);
 			RaiseProgress(error);
 			return;
 		}
 
-		var existing = context.Imports.FirstOrDefault(d => d.DistributorId == Name);
-		_wasEnabled = existing != null && services.IsEnabled(existing);
+		var existing = catalog.Imports.FirstOrDefault(d => d.DistributorId == Name);
+		_wasEnabled = existing != null && settings.IsEnabled(existing);
 
-		_runner = new ProgressRunner(existing, context, services, configuration);
+		_runner = new ProgressRunner(existing, catalog, settings, host);
 		_runner.Subscribe(new Action<int>(ReportSubProgress));
 		_runner.Subscribe(new Action<string>(RunnerOnFinish));
 		ProgressStep(3);
@@ -120,12 +120,12 @@ internal sealed class OnlineDistributorOperation : InstallStepBase
 
 		if (!string.IsNullOrEmpty(error))
 		{
-			installer.Release(Name);
+			locks.Release(Name);
 			RaiseProgress(error);
 			return;
 		}
 
-		_installer = new DistributorInstaller(_distributorPath, itemName, Name, Version, _wasEnabled, context, configuration);
+		_installer = new DistributorInstaller(_distributorPath, cacheDirectory, Name, Version, _wasEnabled, catalog, host);
 		_installer.Subscribe(new Action<int>(ReportSubProgress));
 		_installer.Subscribe(new Action<string>(InstallerOnFinish));
 		ProgressStep(4);
@@ -138,7 +138,7 @@ internal sealed class OnlineDistributorOperation : InstallStepBase
 	{
 		var distributor = _installer.GetInstalledDistributor();
 		_installer.Dispose();
-		installer.Release(Name);
+		locks.Release(Name);
 
 		if (!string.IsNullOrEmpty(error))
 		{

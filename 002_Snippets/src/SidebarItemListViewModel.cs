@@ -67,7 +67,7 @@ internal sealed class SidebarItemListViewModel
             this.Append(insert);
         }
 
-        foreach (var remove in changes.Aliases())
+        foreach (var remove in changes.RemovedSidebarItems())
         {
             // Removals whose id has no matching view model, including items of skipped types, are
             // ignored.

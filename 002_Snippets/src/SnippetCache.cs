@@ -159,7 +159,7 @@ internal sealed class SnippetCache : IDisposable
 				OnChanged(snippet);
 		}
 
-		foreach (NameValuePair modifiedField in delta.Attachments())
+		foreach (NameValuePair modifiedField in delta.UpdateSnippets())
 		{
 			var snippet = _helper.Find<Snippet>(modifiedField.GetName());
 			if (null == snippet) continue;
@@ -184,7 +184,7 @@ internal sealed class SnippetCache : IDisposable
 			OnChanged(snippet);
 		}
 
-		foreach (string entityKey in delta.Keywords())
+		foreach (string entityKey in delta.RemovedSnippets())
 		{
 			// Keys in this list are dropped from the trash set, so a later trash move is reported
 			// again.
@@ -193,10 +193,10 @@ internal sealed class SnippetCache : IDisposable
 
 		//Multiple post commit operations can act on the sidebar
 		var sidebars = new HashSet<string>();
-		foreach (Link link in delta.ChildLinks()) sidebars.Add(link.Key1);
-		foreach (Link link in delta.SiblingLinks()) sidebars.Add(link.Key1);
-		foreach (Link link in delta.RelatedLinks()) sidebars.Add(link.Key1);
-		foreach (Link link in delta.ParentLinks()) sidebars.Add(link.Key1);
+		foreach (Link link in delta.AddedLinksBetweenSnippetsAndSidebarItems()) sidebars.Add(link.Key1);
+		foreach (Link link in delta.RemovedLinksBetweenSnippetsAndSidebarItems()) sidebars.Add(link.Key1);
+		foreach (Link link in delta.AddedLinksBetweenSnippetsAndLabels()) sidebars.Add(link.Key1);
+		foreach (Link link in delta.RemovedLinksBetweenSnippetsAndLabels()) sidebars.Add(link.Key1);
 
 		foreach (string sidebarKey in sidebars)
 		{

@@ -49,7 +49,7 @@ internal sealed class SnippetListViewModel
 		foreach (var snippet in snapshot.Snippets())
 			Put(snippet);
 
-		foreach (var id in snapshot.Keywords())
+		foreach (var id in snapshot.RemovedSnippets())
 		{
 			var snippet = _snippets.FirstOrDefault(s => s.Key == id);
 

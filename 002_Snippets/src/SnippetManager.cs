@@ -417,11 +417,11 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
     /// </summary>
     private void OnDataChanged(DataSnapshot snapshot)
     {
-        foreach (string category in snapshot.Categories())
+        foreach (string category in snapshot.RemovedLabels())
         {
             settingsFiles.FilterOutLabel(category);
         }
-        foreach (string alias in snapshot.Aliases())
+        foreach (string alias in snapshot.RemovedSidebarItems())
         {
             settingsFiles.FilterOutGroup(alias);
         }

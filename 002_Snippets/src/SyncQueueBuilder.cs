@@ -34,16 +34,16 @@ sealed class SyncQueueBuilder: IDisposable
     void QueueRunnableHandler(DataSnapshot accessor)
     {
         var snippetsOnQueue = new List<SyncQueueItem>();
-        snippetsOnQueue.AddRange(accessor.Names().Select(LicenseToQueueable));
-        snippetsOnQueue.AddRange(accessor.Languages().Select(HighlightToQueueable));
-        snippetsOnQueue.AddRange(accessor.Categories().Select(LabelToQueueable));
-        snippetsOnQueue.AddRange(accessor.Aliases().Select(SidebarItemToQueueable));
-        snippetsOnQueue.AddRange(accessor.Keywords().Select(SnippetToQueueable));
-        snippetsOnQueue.AddRange(accessor.Tags().Select(LicenseToQueueable));
-        snippetsOnQueue.AddRange(accessor.Comments().Select(HighlightToQueueable));
-        snippetsOnQueue.AddRange(accessor.Notes().Select(LabelToQueueable));
-        snippetsOnQueue.AddRange(accessor.Bookmarks().Select(SidebarItemToQueueable));
-        snippetsOnQueue.AddRange(accessor.Attachments().Select(SnippetToQueueable));
+        snippetsOnQueue.AddRange(accessor.RemovedLicenses().Select(LicenseToQueueable));
+        snippetsOnQueue.AddRange(accessor.RemovedHighlights().Select(HighlightToQueueable));
+        snippetsOnQueue.AddRange(accessor.RemovedLabels().Select(LabelToQueueable));
+        snippetsOnQueue.AddRange(accessor.RemovedSidebarItems().Select(SidebarItemToQueueable));
+        snippetsOnQueue.AddRange(accessor.RemovedSnippets().Select(SnippetToQueueable));
+        snippetsOnQueue.AddRange(accessor.UpdateLicenses().Select(LicenseToQueueable));
+        snippetsOnQueue.AddRange(accessor.UpdateHighlights().Select(HighlightToQueueable));
+        snippetsOnQueue.AddRange(accessor.UpdateLabels().Select(LabelToQueueable));
+        snippetsOnQueue.AddRange(accessor.UpdateSidebarItems().Select(SidebarItemToQueueable));
+        snippetsOnQueue.AddRange(accessor.UpdateSnippets().Select(SnippetToQueueable));
         snippetsOnQueue.AddRange(accessor.Licenses().Select(LicenseToQueueable));
         snippetsOnQueue.AddRange(accessor.Highlights().Select(HighlightToQueueable));
         snippetsOnQueue.AddRange(accessor.Labels().Select(LabelToQueueable));
@@ -53,21 +53,21 @@ sealed class SyncQueueBuilder: IDisposable
         snippetsOnQueue.AddRange(accessor.Snippets().Select(SnippetToQueueable));
 
         var multiSnippetDependendants = new HashSet<string>();
-        foreach (var link in accessor.ChildLinks())
+        foreach (var link in accessor.AddedLinksBetweenSnippetsAndSidebarItems())
         {
             multiSnippetDependendants.Add(link.Key1);
         }
-        foreach (var link in accessor.SiblingLinks())
+        foreach (var link in accessor.RemovedLinksBetweenSnippetsAndSidebarItems())
         {
             multiSnippetDependendants.Add(link.Key1);
         }
         {
             var multiLabelDependendants = new HashSet<string>();
-            foreach (var link in accessor.RelatedLinks())
+            foreach (var link in accessor.AddedLinksBetweenSnippetsAndLabels())
             {
                 multiLabelDependendants.Add(link.Key1);
             }
-            foreach (var link in accessor.ParentLinks())
+            foreach (var link in accessor.RemovedLinksBetweenSnippetsAndLabels())
             {
                 multiLabelDependendants.Add(link.Key1);
             }

@@ -20,8 +20,8 @@ public class EntityCacheTests
 
         var snapshot = cache.Apply(changes);
 
-        Assert.Equal(new[] { "l1" }, snapshot.Categories());
-        Assert.Equal(new[] { new Link("s", "l1") }, snapshot.ParentLinks());
+        Assert.Equal(new[] { "l1" }, snapshot.RemovedLabels());
+        Assert.Equal(new[] { new Link("s", "l1") }, snapshot.RemovedLinksBetweenSnippetsAndLabels());
         Assert.False(cache.AreLinked<Snippet, Label>("s", "l1"));
         Assert.True(cache.AreLinked<Snippet, Label>("s", "l2"));
     }
@@ -39,10 +39,10 @@ public class EntityCacheTests
         var snapshot = cache.Apply(changes);
 
         Assert.Null(child.ParentKey);
-        var edit = Assert.Single(snapshot.Bookmarks());
+        var edit = Assert.Single(snapshot.UpdateSidebarItems());
         Assert.Equal("child", edit.GetName());
         Assert.Equal("ParentKey", edit.GetValue());
-        Assert.Equal(new[] { new Link("s", "folder") }, snapshot.SiblingLinks());
+        Assert.Equal(new[] { new Link("s", "folder") }, snapshot.RemovedLinksBetweenSnippetsAndSidebarItems());
         Assert.Empty(cache.GetLinks<Snippet, SidebarItem>());
     }
 
@@ -59,10 +59,10 @@ public class EntityCacheTests
         var snapshot = cache.Apply(changes);
 
         Assert.Equal("default", snippet.HighlightKey);
-        var edit = Assert.Single(snapshot.Attachments());
+        var edit = Assert.Single(snapshot.UpdateSnippets());
         Assert.Equal("s", edit.GetName());
         Assert.Equal("default", edit.GetData());
-        Assert.Equal(new[] { "old" }, snapshot.Languages());
+        Assert.Equal(new[] { "old" }, snapshot.RemovedHighlights());
 
         // With no default highlight, they go to one of those left.
         cache = NewCache(new[] { snippet }, new SidebarItem[0], new Label[0],

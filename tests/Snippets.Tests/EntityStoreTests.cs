@@ -39,14 +39,14 @@ public class EntityStoreTests
         // Other test classes commit to the same store meanwhile: only this commit's snapshots count.
         var snapshot = Assert.Single(toUi.ToArray(), s => s.Snippets().Contains(snippet));
         Assert.Same(snapshot, Assert.Single(toSync.ToArray(), s => s.Snippets().Contains(snippet)));
-        Assert.Equal(new Link(snippet.Key, label.Key), Assert.Single(snapshot.RelatedLinks()));
+        Assert.Equal(new Link(snippet.Key, label.Key), Assert.Single(snapshot.AddedLinksBetweenSnippetsAndLabels()));
 
         // The sync updater does not hear of its own commits.
         context = sync.BeginTransaction();
         context.SetProperty<Snippet>(snippet.Key, "Name", "renamed");
         context.Commit();
-        Assert.Single(toUi.ToArray(), s => s.Attachments().Any(e => e.GetName() == snippet.Key));
-        Assert.DoesNotContain(toSync.ToArray(), s => s.Attachments().Any(e => e.GetName() == snippet.Key));
+        Assert.Single(toUi.ToArray(), s => s.UpdateSnippets().Any(e => e.GetName() == snippet.Key));
+        Assert.DoesNotContain(toSync.ToArray(), s => s.UpdateSnippets().Any(e => e.GetName() == snippet.Key));
 
         var reloaded = new LinkStore();
         reloaded.Load();

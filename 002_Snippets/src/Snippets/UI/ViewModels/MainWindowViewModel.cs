@@ -439,7 +439,7 @@ namespace Snippets.UI.ViewModels
 			// Invoke is synchronous, so each UI update finishes before this handler returns. The
 			// highlights view is refreshed after its source list is updated so grouping and
 			// sorting are reapplied.
-			if (CollectionGuards.HasItems(changes.Comments()))
+			if (CollectionGuards.HasItems(changes.UpdateHighlights()))
 				ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
 				{
 					CollectionExtensions.Shuffle(_domainViewModelsContainer.HighlightsContainer.Highlights);
@@ -448,7 +448,7 @@ namespace Snippets.UI.ViewModels
 
 			// Each block runs only when its change set has items. A snapshot with neither produces
 			// no UI work.
-			if (CollectionGuards.HasItems(changes.Tags()))
+			if (CollectionGuards.HasItems(changes.UpdateLicenses()))
 				ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() =>
 				{
 					CollectionExtensions.Shuffle(_domainViewModelsContainer.Licenses.ReadOnlyLicenses());

@@ -58,11 +58,11 @@ namespace Snippets.UI.ViewModels.Domain
 			{
 				// Refilter when this folder or one of its children changes expansion state, on the
 				// dispatcher because the filtered list is bound to the UI.
-				if (changes.Bookmarks().Any(o => o.GetValue() == "IsExpanded" && ((o.GetName() == Key) || _children.Any(c => c.Key == o.GetName()))))
+				if (changes.UpdateSidebarItems().Any(o => o.GetValue() == "IsExpanded" && ((o.GetName() == Key) || _children.Any(c => c.Key == o.GetName()))))
 					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _children.Update(); }));
 
 				// Any bookmark touching a child may change its Index, so the order is rebuilt.
-				if (changes.Bookmarks().Any(u => _children.Any(c => c.Key == u.GetName())))
+				if (changes.UpdateSidebarItems().Any(u => _children.Any(c => c.Key == u.GetName())))
 					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _children.Sort(); }));
 			}
 		}

@@ -38,9 +38,9 @@ namespace Snippets.UI.ViewModels.Domain
 		{
 			if (_snippets != null)
 			{
-				var existingSnippetKeysUpdated = changes.Attachments().Any(o => _snippets.Any(s => s.Key == o.GetName()));
+				var existingSnippetKeysUpdated = changes.UpdateSnippets().Any(o => _snippets.Any(s => s.Key == o.GetName()));
 				// A change in links that name this group as second key may add or remove members.
-				var ourGroupUpdated = changes.ChildLinks().Any(pair => pair.Key2 == Key) || changes.SiblingLinks().Any(pair => pair.Key2 == Key);
+				var ourGroupUpdated = changes.AddedLinksBetweenSnippetsAndSidebarItems().Any(pair => pair.Key2 == Key) || changes.RemovedLinksBetweenSnippetsAndSidebarItems().Any(pair => pair.Key2 == Key);
 
 				if (existingSnippetKeysUpdated || ourGroupUpdated)
 					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));

@@ -42,7 +42,7 @@ namespace Snippets.UI.ViewModels.Domain
 
 		void StorageUpdatedHandler(DataSnapshot changes)
 		{
-			var update = changes.Comments().Where(u => u.GetName() == Key);
+			var update = changes.UpdateHighlights().Where(u => u.GetName() == Key);
 
 			// Bindings are refreshed on every snapshot, even when no comment matches this key, so
 			// the dispatcher call always happens.
@@ -50,10 +50,10 @@ namespace Snippets.UI.ViewModels.Domain
 
 			if (_snippets != null)
 			{
-				var existingSnippetKeysUpdated = changes.Attachments().Any(o => _snippets.Any(s => s.Key == o.GetName()));
+				var existingSnippetKeysUpdated = changes.UpdateSnippets().Any(o => _snippets.Any(s => s.Key == o.GetName()));
 				// Refilter when this highlight changes or a listed snippet's highlight changes,
 				// since a snippet can move out of the list.
-				var highlightKeysUpdated = changes.Attachments().Any(o => o.GetValue() == "HighlightKey" && (((o.GetData() as string) == Key) || _snippets.Any(c => c.Key == o.GetName())));
+				var highlightKeysUpdated = changes.UpdateSnippets().Any(o => o.GetValue() == "HighlightKey" && (((o.GetData() as string) == Key) || _snippets.Any(c => c.Key == o.GetName())));
 
 				if(existingSnippetKeysUpdated || highlightKeysUpdated)
 					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));

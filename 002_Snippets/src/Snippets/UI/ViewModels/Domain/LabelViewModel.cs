@@ -46,7 +46,7 @@ namespace Snippets.UI.ViewModels.Domain
 
 		void StorageUpdatedHandler(DataSnapshot changes)
 		{
-			var update = changes.Notes().Where(u => u.GetName() == Key);
+			var update = changes.UpdateLabels().Where(u => u.GetName() == Key);
 
 			// Runs for every snapshot; UpdateBindings receives an empty sequence when nothing
 			// concerns this label.
@@ -54,10 +54,10 @@ namespace Snippets.UI.ViewModels.Domain
 
 			if (_snippets != null)
 			{
-				var existingSnippetKeysUpdated = changes.Attachments().Any(o => _snippets.Any(s => s.Key == o.GetName()));
+				var existingSnippetKeysUpdated = changes.UpdateSnippets().Any(o => _snippets.Any(s => s.Key == o.GetName()));
 				// Related or parent links naming this label as second key change which snippets
 				// belong to it.
-				var ourLabelUpdated = changes.RelatedLinks().Any(pair => pair.Key2 == Key) || changes.ParentLinks().Any(pair => pair.Key2 == Key);
+				var ourLabelUpdated = changes.AddedLinksBetweenSnippetsAndLabels().Any(pair => pair.Key2 == Key) || changes.RemovedLinksBetweenSnippetsAndLabels().Any(pair => pair.Key2 == Key);
 
 				if (existingSnippetKeysUpdated || ourLabelUpdated)
 					ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(delegate { _snippets.Update(); }));

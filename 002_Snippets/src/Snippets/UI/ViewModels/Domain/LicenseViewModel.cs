@@ -41,7 +41,7 @@ namespace Snippets.UI.ViewModels.Domain
 
 		void StorageUpdatedHandler(DataSnapshot changes)
 		{
-			var update = changes.Tags().Where(u => u.GetName() == Key);
+			var update = changes.UpdateLicenses().Where(u => u.GetName() == Key);
 
 			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
 		}

@@ -45,12 +45,12 @@ namespace Snippets.UI.ViewModels.Domain
 
 		void StorageUpdatedHandler(DataSnapshot changes)
 		{
-			var update = changes.Bookmarks().Where(u => u.GetName() == Key);
+			var update = changes.UpdateSidebarItems().Where(u => u.GetName() == Key);
 
 			ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => this.UpdateBindings(update)));
 
 			// Expansion is raised separately so tree views re-read IsExpanded from the model.
-			if (changes.Bookmarks().Any(u => u.GetName() == Key && u.GetValue() == "IsExpanded"))
+			if (changes.UpdateSidebarItems().Any(u => u.GetName() == Key && u.GetValue() == "IsExpanded"))
 				RaisePropertyChanged("IsExpanded");
 		}
 

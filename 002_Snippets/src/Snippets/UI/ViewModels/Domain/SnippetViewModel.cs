@@ -55,7 +55,7 @@ namespace Snippets.UI.ViewModels.Domain
         {
             // Only attachment changes whose name matches this snippet's key raise property
             // notifications. Each changed property name is raised as it is.
-            var updatedEntities = changes.Attachments().Where(o => o.GetName() == Key);
+            var updatedEntities = changes.UpdateSnippets().Where(o => o.GetName() == Key);
             // Invoke is synchronous, so the storage thread waits until the UI has been notified.
             // Bound views must be touched on the dispatcher thread.
             ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(
@@ -63,16 +63,16 @@ namespace Snippets.UI.ViewModels.Domain
             
             // Related or parent link changes for this key can change which labels are linked. The
             // filter is built lazily, so there is nothing to refresh until Labels has been read.
-            if (changes.RelatedLinks().Any(l => l.Key1 == Key)
-                || changes.ParentLinks().Any(l => l.Key1 == Key))
+            if (changes.AddedLinksBetweenSnippetsAndLabels().Any(l => l.Key1 == Key)
+                || changes.RemovedLinksBetweenSnippetsAndLabels().Any(l => l.Key1 == Key))
             {
                 if (_labels != null)
                     ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _labels.Refresh()));
             }
             // Child or sibling link changes for this key can change group membership. This is
             // skipped until Groups has been read.
-            if (changes.ChildLinks().Any(l => l.Key1 == Key)
-                || changes.SiblingLinks().Any(l => l.Key1 == Key))
+            if (changes.AddedLinksBetweenSnippetsAndSidebarItems().Any(l => l.Key1 == Key)
+                || changes.RemovedLinksBetweenSnippetsAndSidebarItems().Any(l => l.Key1 == Key))
             {
                 if (_groups != null)
                     ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _groups.Refresh()));

@@ -40,7 +40,7 @@ namespace Snippets.UI.ViewModels.Sidebar
         /// </summary>
         private void StorageUpdatedHandler(DataSnapshot changes)
         {
-            if (!CollectionGuards.HasItems(changes.Comments()))
+            if (!CollectionGuards.HasItems(changes.UpdateHighlights()))
             {
                 return;
             }

@@ -37,7 +37,7 @@ namespace Snippets.UI.ViewModels.Sidebar
         /// </summary>
         private void StorageUpdatedHandler(DataSnapshot changes)
         {
-            if (!CollectionGuards.HasItems(changes.Notes()))
+            if (!CollectionGuards.HasItems(changes.UpdateLabels()))
             {
                 return;
             }

@@ -62,7 +62,7 @@ namespace Snippets.UI.ViewModels.Sidebar
         /// </summary>
         private void StorageUpdatedHandler(DataSnapshot changes)
         {
-            if (!CollectionGuards.HasItems(changes.Bookmarks()))
+            if (!CollectionGuards.HasItems(changes.UpdateSidebarItems()))
             {
                 return;
             }
