@@ -8,9 +8,9 @@ using Snippets.Sync.HttpRequests;
 internal sealed class ApiException:ApiExceptionBase
 {
 	#region private
-	private HttpStatusCode restHttpStatusCodeToSet;
-	private ApiErrorEnum restHttpStatusTextErrorEnumToSet;
-	private string restHttpStatusTextErrorDescriptionToSet;
+	private HttpStatusCode statusCode;
+	private ApiErrorEnum apiError;
+	private string errorMessage;
 	#endregion private
 	
 	#region constructor
@@ -43,27 +43,27 @@ internal sealed class ApiException:ApiExceptionBase
 	#region property
 	public HttpStatusCode GetStatusCode()
 	{
-		return this.restHttpStatusCodeToSet;
+		return this.statusCode;
 	}
 	public void SetStatusCode(HttpStatusCode value)
 	{
-		this.restHttpStatusCodeToSet=value;
+		this.statusCode=value;
 	}
 	public ApiErrorEnum GetApiError()
 	{
-		return this.restHttpStatusTextErrorEnumToSet;
+		return this.apiError;
 	}
 	public void SetApiError(ApiErrorEnum value)
 	{
-		this.restHttpStatusTextErrorEnumToSet=value;
+		this.apiError=value;
 	}
 	public string GetErrorMessage()
 	{
-		return this.restHttpStatusTextErrorDescriptionToSet;
+		return this.errorMessage;
 	}
 	public void SetErrorMessage(string value)
 	{
-		this.restHttpStatusTextErrorDescriptionToSet=value;
+		this.errorMessage=value;
 	}
 	#endregion property
 }

@@ -25,7 +25,7 @@ public sealed class AppPaths : IAppPaths
         return Path.Combine(GetUserDataFolder(), DATABASE_FILE_NAME);
     }
 
-    public string GetUserDataDatabaseBackupFilePath()
+    public string GetUserDataDatabaseBackupFolder()
     {
         return GetUserDataSubfolder(BACKUP_FOLDER_NAME);
     }

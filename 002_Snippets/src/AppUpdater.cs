@@ -4,12 +4,12 @@ using System.Linq;
 internal sealed class AppUpdater
 {
 	private readonly AppVersionProvider _versionProvider;
-	private readonly Action<Version> _fileEdited;
+	private readonly Action<Version> _updateApplicationVersion;
 
-	public AppUpdater(AppVersionProvider versionProvider, Action<Version> fileEdited)
+	public AppUpdater(AppVersionProvider versionProvider, Action<Version> updateApplicationVersion)
 	{
 		_versionProvider = versionProvider;
-		_fileEdited = fileEdited;
+		_updateApplicationVersion = updateApplicationVersion;
 	}
 
 	/// <summary>
@@ -65,7 +65,7 @@ internal sealed class AppUpdater
 						item.Apply();
 						// The version is recorded after each step, so a later failure leaves the
 						// record at the last successful step.
-						_fileEdited(item.Version);
+						_updateApplicationVersion(item.Version);
 
 						Logger.Write(Snippets.Resources.DiagnosticsDatabaseUpdateLeaveMessage, new object[] {item.Version});
 					}
@@ -87,7 +87,7 @@ internal sealed class AppUpdater
 		}
 
 		// The program version is recorded even when no step applied.
-		_fileEdited(newest);
+		_updateApplicationVersion(newest);
 	}
 
 	/// <summary>

@@ -6,7 +6,7 @@ using Snippets.UI.ViewModels.Sidebar;
 /// The sidebar command that adds a new group.
 /// </summary>
 internal sealed class CreateGroupAction : AddSidebarItemCommand {
-    public CreateGroupAction(SidebarElementViewModelBase n, StorageUpdater v) : base(n, v) { }
+    public CreateGroupAction(SidebarElementViewModelBase parent, StorageUpdater storage) : base(parent, storage) { }
 
     /// <summary>
     /// Resolved from the string table on every read rather than stored.

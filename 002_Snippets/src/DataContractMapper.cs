@@ -197,7 +197,7 @@ internal static class DataContractMapper
         // returned earlier.
         if (type == typeof(DateTime?))
         {
-            return UnixTimeConverter.FromNullableUnixTime((DateTime?) value).ToString();
+            return UnixTimeConverter.ToNullableUnixTime((DateTime?) value).ToString();
         }
 
         throw new NotImplementedException(string.Format(StringTable.wd(-644032792), type, value));

@@ -23,11 +23,11 @@ internal sealed class DatabaseBackup
 	{
 		try
 		{
-			var databaseBackupFilePath = _UserDataDatabaseFileProvider.GetUserDataDatabaseBackupFilePath();
+			var backupFolder = _UserDataDatabaseFileProvider.GetUserDataDatabaseBackupFolder();
 			var userDataDbPath = _UserDataDatabaseFileProvider.GetUserDataDatabaseFilePath();
 			// One file per day, named by date, so a second start on the same day keeps the first
 			// copy of that day.
-			var todayBackupFilePath = Path.Combine(databaseBackupFilePath, FormatBackupName(DateTime.Today));
+			var todayBackupFilePath = Path.Combine(backupFolder, FormatBackupName(DateTime.Today));
 
 			// Check if a copy haven't been created yet
 			if (!File.Exists(todayBackupFilePath))
@@ -40,7 +40,7 @@ internal sealed class DatabaseBackup
 			}
 
 			// Clean the backups in a separate thread
-			Task.Factory.StartNew(CleanBackups, databaseBackupFilePath);
+			Task.Factory.StartNew(CleanBackups, backupFolder);
 		}
 		catch (Exception exception)
 		{

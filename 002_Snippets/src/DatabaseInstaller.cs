@@ -22,7 +22,7 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 		if (File.Exists(appPaths.GetUserDataDatabaseFilePath()))
 		{
 			_DatabaseConnection = new SqliteDatabase();
-			_DatabaseConnection.Open2();
+			_DatabaseConnection.Open();
 
 			var applicationversion = new AppVersionProvider(_DatabaseConnection);
 
@@ -31,14 +31,14 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 			if (IsDatabaseVersionActual())
 			{
 				Logger.Log(StringTable.Get(-644049228), applicationversion.GetVersionText(), appPaths.GetUserDataDatabaseFilePath());
-				var updater = new AppUpdater(applicationversion, new Action<Version>(UpdateApplicationVersion));
+				var updater = new AppUpdater(applicationversion, UpdateApplicationVersion);
 				updater.CheckForUpdates();
 			}
 			else
 			{
 				Logger.Log(StringTable.Get(-644049308), appPaths.GetUserDataDatabaseFilePath());
 				// The connection must be closed before the file can be deleted.
-				_DatabaseConnection.Close2();
+				_DatabaseConnection.Close();
 				DeleteDatabaseFile(appPaths.GetUserDataDatabaseFilePath());
 
 				ExecuteInstall();
@@ -88,7 +88,7 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 		// file.
 		ExtractDatabaseFile();
 		_DatabaseConnection = new SqliteDatabase();
-		_DatabaseConnection.Open2();
+		_DatabaseConnection.Open();
 
 		EstablishDatabase();
 		Logger.Log(StringTable.Get(-644049080));
@@ -170,21 +170,21 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 		}
 	}
 
-	public void CompactDatabase()
+	public void ImportDemoData()
 	{
-		var traceSource = ScopeState.Enter();
+		var startTimestamp = ScopeState.Enter();
 		// The current setting is kept so it can be restored after the demo import.
-		var connectedTables = ServiceLocator.Resolve<LinkRepository>().CreateUpdater(false);
+		var updater = ServiceLocator.Resolve<LinkRepository>().CreateUpdater(false);
 		try
 		{
-			var demoDataImporter = new DemoDataImporter(ServiceLocator.Resolve<EmbeddedResources>(), connectedTables);
+			var demoDataImporter = new DemoDataImporter(ServiceLocator.Resolve<EmbeddedResources>(), updater);
 			demoDataImporter.Import();
 		}
 		finally
 		{
 			// Restored even when the import fails.
-			ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(connectedTables);
-			ScopeState.Exit(traceSource, "DEBUG_FOREIGNKEYS");
+			ServiceLocator.Resolve<LinkRepository>().ReleaseUpdater(updater);
+			ScopeState.Exit(startTimestamp, "DEBUG_FOREIGNKEYS");
 		}
 	}
 
@@ -220,7 +220,7 @@ internal sealed class DatabaseInstaller : IDisposable, IDataStore
 	public void Dispose()
 	{
 		// Throws if Run was never called, because the connection is still null.
-		_DatabaseConnection.Close2();
+		_DatabaseConnection.Close();
 	}
 
 	private void UpdateApplicationVersion(Version version)

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Snippets.Sync;
 using Snippets.TaskbarAndTray;
+using Snippets.UI.ViewModels;
 
 /// <summary>
 /// Settings held as strings in a thread-safe in-memory dictionary, loaded once from the database;
@@ -140,8 +141,7 @@ internal sealed class DatabaseSettingsStore : SettingsStore
 	{
 		// Null is stored as an empty string, so reading it back gives an empty string, not the
 		// default.
-		var v = value ?? String.Empty;
-		Set( field, v );
+		Set( field, value ?? String.Empty );
 	}
 	#endregion
 	#region private double GetDouble( SettingKey field, double defaultValue )
@@ -354,7 +354,7 @@ internal sealed class DatabaseSettingsStore : SettingsStore
 	{
 		// A stored number is cast without a range check, so values outside the enum come back
 		// unchanged.
-		get { return (ProxyUsingEnum)GetInt( SettingKey.Sync_ProxyUsing, 0 ); }
+		get { return (ProxyUsingEnum)GetInt( SettingKey.Sync_ProxyUsing, (int)ProxyUsingEnum.System ); }
 		set { SetInt( SettingKey.Sync_ProxyUsing, (int)value ); }
 	}
 	#endregion
@@ -439,14 +439,14 @@ internal sealed class DatabaseSettingsStore : SettingsStore
 	#region public int UiInspectorViewMode
 	public int UiInspectorViewMode
 	{
-		get { return GetInt( SettingKey.UI_InspectorViewMode, 1 ); }
+		get { return GetInt( SettingKey.UI_InspectorViewMode, (int)DetailedViewEnum.EditParameters ); }
 		set { SetInt( SettingKey.UI_InspectorViewMode, value ); }
 	}
 	#endregion
 	#region public int UiSnippetsViewMode
 	public int UiSnippetsViewMode
 	{
-		get { return GetInt( SettingKey.UI_SnippetsViewMode, 1 ); }
+		get { return GetInt( SettingKey.UI_SnippetsViewMode, (int)SnippetsViewEnum.Grid ); }
 		set { SetInt( SettingKey.UI_SnippetsViewMode, value ); }
 	}
 	#endregion
@@ -558,7 +558,7 @@ internal sealed class DatabaseSettingsStore : SettingsStore
 	#region public TaskbarTrayVisibilityEnum UiTaskbarTrayVisibility
 	public TaskbarTrayVisibilityEnum UiTaskbarTrayVisibility
 	{
-		get { return (TaskbarTrayVisibilityEnum)GetInt( SettingKey.UI_TaskbarTrayVisibility, 0 ); }
+		get { return (TaskbarTrayVisibilityEnum)GetInt( SettingKey.UI_TaskbarTrayVisibility, (int)TaskbarTrayVisibilityEnum.TrayAndTaskbar ); }
 		set { SetInt( SettingKey.UI_TaskbarTrayVisibility, (int)value ); }
 	}
 	#endregion

@@ -50,7 +50,7 @@ internal sealed class EntityCache
     }
 
     /// <summary>
-    /// Gets shit from the cache.
+    /// Gets every cached entity of one type.
     /// </summary>
     public IEnumerable<T> GetAll<T>() where T : class
     {
@@ -210,9 +210,9 @@ internal sealed class EntityCache
     }
 
     /// <summary>
-    /// Saves shit into the cache.
+    /// Applies a unit of work to the cache and returns what it really changed.
     /// </summary>
-    public DataSnapshot Apply(ChangeSet daUpdateBuffer)
+    public DataSnapshot Apply(ChangeSet changes)
     {
         // Steps run in a fixed order: adds, then property edits, then removals with repair of
         // dependent records, then link adds, then link removals. The returned snapshot holds only
@@ -223,7 +223,7 @@ internal sealed class EntityCache
 
         try
         {
-            foreach (var snippet in daUpdateBuffer.AddedSnippets())
+            foreach (var snippet in changes.AddedSnippets())
             {
                 // An add never overwrites an entry that already exists. Duplicates are silently
                 // dropped and not reported.
@@ -235,7 +235,7 @@ internal sealed class EntityCache
                 retVal.Snippets().Add(snippet);
             }
 
-            foreach (var sidebarItem in daUpdateBuffer.AddedSidebarItems())
+            foreach (var sidebarItem in changes.AddedSidebarItems())
             {
                 if (this.sidebarItems.ContainsKey(sidebarItem.Key))
                     continue;
@@ -245,7 +245,7 @@ internal sealed class EntityCache
                 retVal.SidebarItems().Add(sidebarItem);
             }
 
-            foreach (var label in daUpdateBuffer.AddedLabels())
+            foreach (var label in changes.AddedLabels())
             {
                 if (this.labels.ContainsKey(label.Key))
                     continue;
@@ -255,7 +255,7 @@ internal sealed class EntityCache
                 retVal.Labels().Add(label);
             }
 
-            foreach (var highlight in daUpdateBuffer.AddedHighlights())
+            foreach (var highlight in changes.AddedHighlights())
             {
                 if (this.highlights.ContainsKey(highlight.Key))
                     continue;
@@ -265,7 +265,7 @@ internal sealed class EntityCache
                 retVal.Highlights().Add(highlight);
             }
 
-            foreach(var license in daUpdateBuffer.AddedLicenses())
+            foreach(var license in changes.AddedLicenses())
             {
                 if (this.licenses.ContainsKey(license.Key))
                     continue;
@@ -275,7 +275,7 @@ internal sealed class EntityCache
                 retVal.Licenses().Add(license);
             }
 
-            foreach (var update in daUpdateBuffer.UpdateSnippets())
+            foreach (var update in changes.UpdateSnippets())
             {
                 Snippet daSnippet;
                 // Edits for keys missing from the store, including ones removed later in this same
@@ -289,7 +289,7 @@ internal sealed class EntityCache
                 }
             }
 
-            foreach (var update in daUpdateBuffer.UpdateSidebarItems())
+            foreach (var update in changes.UpdateSidebarItems())
             {
                 SidebarItem daSidebarItem;
                 if (this.sidebarItems.TryGetValue(update.GetName(), out daSidebarItem))
@@ -301,7 +301,7 @@ internal sealed class EntityCache
                 }
             }
 
-            foreach (var update in daUpdateBuffer.UpdateLabels())
+            foreach (var update in changes.UpdateLabels())
             {
                 Label daLabel;
                 if(this.labels.TryGetValue(update.GetName(), out daLabel))
@@ -313,7 +313,7 @@ internal sealed class EntityCache
                 }
             }
 
-            foreach (var update in daUpdateBuffer.UpdateHighlights())
+            foreach (var update in changes.UpdateHighlights())
             {
                 Highlight daHighlight;
                 if (this.highlights.TryGetValue(update.GetName(), out daHighlight))
@@ -325,7 +325,7 @@ internal sealed class EntityCache
                 }
             }
 
-            foreach (var update in daUpdateBuffer.UpdateLicenses())
+            foreach (var update in changes.UpdateLicenses())
             {
                 License daLicense;
                 if (this.licenses.TryGetValue(update.GetName(), out daLicense))
@@ -339,14 +339,14 @@ internal sealed class EntityCache
 
             // Removing a snippet also drops every link where it is Key1. This runs even if the
             // snippet itself was already gone.
-            foreach (var daKey in daUpdateBuffer.RemovedSnippets())
+            foreach (var removedKey in changes.RemovedSnippets())
             {
                 // Remove the actual object itself.
-                if (this.snippets.Remove(daKey))
-                    retVal.RemovedSnippets().Add(daKey);
+                if (this.snippets.Remove(removedKey))
+                    retVal.RemovedSnippets().Add(removedKey);
 
                 // Get related links
-                foreach(var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key1.Equals(daKey)).ToArray())
+                foreach(var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key1.Equals(removedKey)).ToArray())
                 {
                     // If for some reason we hadn't removed the links, 
                     // when the relational object was removed... then we'll attempt to do so now.
@@ -354,7 +354,7 @@ internal sealed class EntityCache
                         retVal.RemovedLinksBetweenSnippetsAndSidebarItems().Add(linkToRemove);
                 }
 
-                foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key1.Equals(daKey)).ToArray())
+                foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key1.Equals(removedKey)).ToArray())
                 {
                     // If for some reason we hadn't removed the links, 
                     // when the relational object was removed... then we'll attempt to do so now.
@@ -363,12 +363,12 @@ internal sealed class EntityCache
                 }
             }
 
-            foreach (var daKey in daUpdateBuffer.RemovedSidebarItems())
+            foreach (var removedKey in changes.RemovedSidebarItems())
             {
-                if (this.sidebarItems.Remove(daKey))
-                    retVal.RemovedSidebarItems().Add(daKey);
+                if (this.sidebarItems.Remove(removedKey))
+                    retVal.RemovedSidebarItems().Add(removedKey);
 
-                foreach (var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key2.Equals(daKey)).ToArray())
+                foreach (var linkToRemove in this.linksBetweenSnippetsAndSidebarItems.Where(c => c.Key2.Equals(removedKey)).ToArray())
                 {
                     if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
                         retVal.RemovedLinksBetweenSnippetsAndSidebarItems().Add(linkToRemove);
@@ -377,7 +377,7 @@ internal sealed class EntityCache
                 // Children of a removed sidebar item are detached by setting ParentKey to null. If
                 // this batch already recorded a ParentKey edit for that child, the child is
                 // skipped and the edit is kept.
-                foreach (var descendent in this.sidebarItems.Values.Where(c => c.ParentKey == daKey))
+                foreach (var descendent in this.sidebarItems.Values.Where(c => c.ParentKey == removedKey))
                 {
                     if (!retVal.UpdateSidebarItems().Any(c => c.GetName() == descendent.Key && c.GetValue() == @"ParentKey"))
                     {
@@ -387,63 +387,63 @@ internal sealed class EntityCache
                 }
             }
 
-            foreach (var daKey in daUpdateBuffer.RemovedLabels())
+            foreach (var removedKey in changes.RemovedLabels())
             {
-                if (this.labels.Remove(daKey))
-                    retVal.RemovedLabels().Add(daKey);
+                if (this.labels.Remove(removedKey))
+                    retVal.RemovedLabels().Add(removedKey);
 
-                foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key2.Equals(daKey)).ToArray())
+                foreach (var linkToRemove in this.linksBetweenSnippetsAndLabels.Where(c => c.Key2.Equals(removedKey)).ToArray())
                 {
                     if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
                         retVal.RemovedLinksBetweenSnippetsAndLabels().Add(linkToRemove);
                 }
             }
 
-            foreach (var daKey in daUpdateBuffer.RemovedHighlights())
+            foreach (var removedKey in changes.RemovedHighlights())
             {
-                if (this.highlights.Remove(daKey))
-                    retVal.RemovedHighlights().Add(daKey);
+                if (this.highlights.Remove(removedKey))
+                    retVal.RemovedHighlights().Add(removedKey);
 
                 // Snippets pointing at a removed highlight are moved to the default highlight, or,
                 // when none is marked IsDefault, to the first one left. With no highlight left,
                 // First() throws and the earlier steps stay applied, because nothing is rolled back.
-                foreach (var snipz in this.snippets.Values.Where(c => c.HighlightKey == daKey))
+                foreach (var snippet in this.snippets.Values.Where(c => c.HighlightKey == removedKey))
                 {
-                    if (!retVal.UpdateSnippets().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"HighlightKey"))
+                    if (!retVal.UpdateSnippets().Any(c => c.GetName() == snippet.Key && c.GetValue() == @"HighlightKey"))
                     {
                         // This lookup runs after the removal above, so the removed highlight can
                         // never be picked as the replacement.
-                        var zsimchas = this.highlights.Values.FirstOrDefault(c => c.IsDefault);
+                        var replacement = this.highlights.Values.FirstOrDefault(c => c.IsDefault);
 
-                        if (zsimchas == null)
-                            zsimchas = this.highlights.Values.First();
+                        if (replacement == null)
+                            replacement = this.highlights.Values.First();
 
-                        snipz.HighlightKey = zsimchas.Key;
-                        retVal.UpdateSnippets().Add(new NameValuePair(snipz.Key, @"HighlightKey", zsimchas.Key));
+                        snippet.HighlightKey = replacement.Key;
+                        retVal.UpdateSnippets().Add(new NameValuePair(snippet.Key, @"HighlightKey", replacement.Key));
                     }
                 }
             }
 
-            foreach (var daKey in daUpdateBuffer.RemovedLicenses())
+            foreach (var removedKey in changes.RemovedLicenses())
             {
-                if (this.licenses.Remove(daKey))
-                    retVal.RemovedLicenses().Add(daKey);
+                if (this.licenses.Remove(removedKey))
+                    retVal.RemovedLicenses().Add(removedKey);
 
                 // License references are cleared rather than reassigned, so LicenseKey may be
                 // null.
-                foreach (var snipz in this.snippets.Values.Where(c => c.LicenseKey == daKey))
+                foreach (var snippet in this.snippets.Values.Where(c => c.LicenseKey == removedKey))
                 {
-                    if (!retVal.UpdateSnippets().Any(c => c.GetName() == snipz.Key && c.GetValue() == @"LicenseKey"))
+                    if (!retVal.UpdateSnippets().Any(c => c.GetName() == snippet.Key && c.GetValue() == @"LicenseKey"))
                     {
-                        snipz.LicenseKey = null;
-                        retVal.UpdateSnippets().Add(new NameValuePair(snipz.Key, @"LicenseKey", null));
+                        snippet.LicenseKey = null;
+                        retVal.UpdateSnippets().Add(new NameValuePair(snippet.Key, @"LicenseKey", null));
                     }
                 }
             }
 
             // Link adds run after all removals. A link to an entity removed in this batch is
             // therefore still added.
-            foreach (var linkToAdd in daUpdateBuffer.AddedLinksBetweenSnippetsAndSidebarItems())
+            foreach (var linkToAdd in changes.AddedLinksBetweenSnippetsAndSidebarItems())
             {
                 if (this.linksBetweenSnippetsAndSidebarItems.Add(linkToAdd))
                     retVal.AddedLinksBetweenSnippetsAndSidebarItems().Add(linkToAdd);
@@ -451,19 +451,19 @@ internal sealed class EntityCache
 
             // A link both added and removed in the same batch ends up absent, because the removal
             // runs last.
-            foreach (var linkToRemove in daUpdateBuffer.RemovedLinksBetweenSnippetsAndSidebarItems())
+            foreach (var linkToRemove in changes.RemovedLinksBetweenSnippetsAndSidebarItems())
             {
                 if (this.linksBetweenSnippetsAndSidebarItems.Remove(linkToRemove))
                     retVal.RemovedLinksBetweenSnippetsAndSidebarItems().Add(linkToRemove);
             }
 
-            foreach (var linkToAdd in daUpdateBuffer.AddedLinksBetweenSnippetsAndLabels())
+            foreach (var linkToAdd in changes.AddedLinksBetweenSnippetsAndLabels())
             {
                 if (this.linksBetweenSnippetsAndLabels.Add(linkToAdd))
                     retVal.AddedLinksBetweenSnippetsAndLabels().Add(linkToAdd);
             }
 
-            foreach (var linkToRemove in daUpdateBuffer.RemovedLinksBetweenSnippetsAndLabels())
+            foreach (var linkToRemove in changes.RemovedLinksBetweenSnippetsAndLabels())
             {
                 if (this.linksBetweenSnippetsAndLabels.Remove(linkToRemove))
                     retVal.RemovedLinksBetweenSnippetsAndLabels().Add(linkToRemove);

@@ -11,7 +11,7 @@ internal sealed class EntitySyncHandler
 {
     private readonly LinkRepository repository;
 
-    private readonly EntityContext data;
+    private readonly EntityContext context;
 
     /// <summary>
     /// Constructs a new instance of the <see cref="EntitySyncHandler"/> with a specified <paramref name="context"/>.
@@ -19,7 +19,7 @@ internal sealed class EntitySyncHandler
     /// <param name="context"></param>
     public EntitySyncHandler(EntityContext context)
     {
-        this.data = context;
+        this.context = context;
 
         // Gets the repository used for lookups.
         this.repository = ServiceLocator.Resolve<LinkRepository>();
@@ -46,7 +46,7 @@ internal sealed class EntitySyncHandler
         var model = EntityMapper.ToModel(dto);
 
         // Inserts the object to the client.
-        this.data.Insert(model);
+        this.context.Insert(model);
     }
 
     /// <summary>
@@ -74,9 +74,9 @@ internal sealed class EntitySyncHandler
     /// </summary>
     public void UpdateLicense(LicenseContract dto)
     {
-        this.data.SetProperty<License>(dto.Key, "Name", dto.Name);
+        this.context.SetProperty<License>(dto.Key, "Name", dto.Name);
 
-        this.data.SetProperty<License>(dto.Key, "Text", dto.Text);
+        this.context.SetProperty<License>(dto.Key, "Text", dto.Text);
     }
 
     /// <summary>
@@ -100,7 +100,7 @@ internal sealed class EntitySyncHandler
         }
 
         // Execute changes for local model.
-        DataContractMapper.ApplyValuesToEntity<License>(this.data, typeof(LicenseContract), key, changeSet.Changes);
+        DataContractMapper.ApplyValuesToEntity<License>(this.context, typeof(LicenseContract), key, changeSet.Changes);
     }
 
     /// <summary>
@@ -124,11 +124,11 @@ internal sealed class EntitySyncHandler
         foreach (var snippet in this.repository.GetAll<Snippet>().Where(x => x.LicenseKey == key))
         {
             // Sets the license reference to null.
-            this.data.SetProperty<Snippet>(snippet.Key, "LicenseKey", null);
+            this.context.SetProperty<Snippet>(snippet.Key, "LicenseKey", null);
         }
 
         // Removes the object.
-        this.data.Remove<License>(key);
+        this.context.Remove<License>(key);
     }
 
     public void CreateHighlight(HighlightContract dto)
@@ -148,7 +148,7 @@ internal sealed class EntitySyncHandler
         var model = EntityMapper.ToModel(dto);
 
         // Inserts the object to the client.
-        this.data.Insert(model);
+        this.context.Insert(model);
     }
 
     public void CreateHighlightFromChangeSet(ChangeSetContract changeSet)
@@ -168,13 +168,13 @@ internal sealed class EntitySyncHandler
 
     public void UpdateHighlight(HighlightContract dto)
     {
-        this.data.SetProperty<Highlight>(dto.Key, "Name", dto.Name);
+        this.context.SetProperty<Highlight>(dto.Key, "Name", dto.Name);
 
-        this.data.SetProperty<Highlight>(dto.Key, "Config", dto.Config);
+        this.context.SetProperty<Highlight>(dto.Key, "Config", dto.Config);
 
-        this.data.SetProperty<Highlight>(dto.Key, "IsDefault", dto.IsDefault);
+        this.context.SetProperty<Highlight>(dto.Key, "IsDefault", dto.IsDefault);
 
-        this.data.SetProperty<Highlight>(dto.Key, "IsHidden", dto.IsHidden);
+        this.context.SetProperty<Highlight>(dto.Key, "IsHidden", dto.IsHidden);
     }
 
     /// <summary>
@@ -205,7 +205,7 @@ internal sealed class EntitySyncHandler
         if (changeSet != null)
         {
             // Execute changes for local model.
-            DataContractMapper.ApplyValuesToEntity<Highlight>(this.data, typeof(HighlightContract), key, changeSet.Changes);
+            DataContractMapper.ApplyValuesToEntity<Highlight>(this.context, typeof(HighlightContract), key, changeSet.Changes);
 
             return;
         }
@@ -215,7 +215,7 @@ internal sealed class EntitySyncHandler
             var highlight = EntityMapper.ToModel(dto);
 
             // Insert
-            this.data.Insert(highlight);
+            this.context.Insert(highlight);
         }
     }
 
@@ -243,11 +243,11 @@ internal sealed class EntitySyncHandler
         foreach (var snippet in this.repository.GetAll<Snippet>().Where(x => x.HighlightKey == key))
         {
             // Sets the snippets highlight to the fallback.
-            this.data.SetProperty<Snippet>(snippet.Key, "HighlightKey", fallback.Key);
+            this.context.SetProperty<Snippet>(snippet.Key, "HighlightKey", fallback.Key);
         }
 
         // Removes the object.
-        this.data.Remove<Highlight>(key);
+        this.context.Remove<Highlight>(key);
     }
 
     /// <summary>
@@ -268,7 +268,7 @@ internal sealed class EntitySyncHandler
         var model = EntityMapper.ToModel(dto);
 
         // Insert
-        this.data.Insert(model);
+        this.context.Insert(model);
     }
 
     public void CreateLabelFromChangeSet(ChangeSetContract changeSet)
@@ -301,7 +301,7 @@ internal sealed class EntitySyncHandler
             return;
         }
 
-        DataContractMapper.ApplyValuesToEntity<Label>(this.data, typeof(LabelContract), key, changeSet.Changes);
+        DataContractMapper.ApplyValuesToEntity<Label>(this.context, typeof(LabelContract), key, changeSet.Changes);
     }
 
     /// <summary>
@@ -325,11 +325,11 @@ internal sealed class EntitySyncHandler
         foreach (var link in this.repository.GetLinks<Snippet, Label>().Where(x => x.Key2 == key))
         {
             // Removes the link between the snippet and the label.
-            this.data.UnlinkWith<Snippet, Label>(link.Key1, link.Key2);
+            this.context.UnlinkWith<Snippet, Label>(link.Key1, link.Key2);
         }
 
         // Removes local object.
-        this.data.Remove<Label>(key);
+        this.context.Remove<Label>(key);
     }
 
     /// <summary>
@@ -349,13 +349,13 @@ internal sealed class EntitySyncHandler
 
         // Mark parent as expanded.
         if (dto.ParentKey != null)
-            this.data.SetProperty<SidebarItem>(dto.ParentKey, "IsExpanded", true);
+            this.context.SetProperty<SidebarItem>(dto.ParentKey, "IsExpanded", true);
 
         // Populate
         var model = EntityMapper.ToModel(dto);
 
         // Insert
-        this.data.Insert(model);
+        this.context.Insert(model);
     }
 
     public void CreateSidebarItemFromChangeSet(ChangeSetContract changeSet)
@@ -392,7 +392,7 @@ internal sealed class EntitySyncHandler
         }
 
         // Execute changes for local model.
-        DataContractMapper.ApplyValuesToEntity<SidebarItem>(this.data, typeof(SidebarItemContract), key, changeSet.Changes);
+        DataContractMapper.ApplyValuesToEntity<SidebarItem>(this.context, typeof(SidebarItemContract), key, changeSet.Changes);
     }
 
     /// <summary>
@@ -418,7 +418,7 @@ internal sealed class EntitySyncHandler
             foreach (var link in this.repository.GetLinks<Snippet, SidebarItem>().Where(x => x.Key2 == key))
             {
                 // Removes the link between the snippet and this sidebar item.
-                this.data.UnlinkWith<Snippet, SidebarItem>(link.Key1, link.Key2);
+                this.context.UnlinkWith<Snippet, SidebarItem>(link.Key1, link.Key2);
             }
         }
 
@@ -430,12 +430,12 @@ internal sealed class EntitySyncHandler
             foreach (var child in this.repository.GetAll<SidebarItem>().Where(x => x.ParentKey == key))
             {
                 // Clears the parent key of the child sidebar items.
-                this.data.SetProperty<SidebarItem>(child.Key, "ParentKey", null);
+                this.context.SetProperty<SidebarItem>(child.Key, "ParentKey", null);
             }
         }
 
         // Removes the sidebar item.
-        this.data.Remove<SidebarItem>(key);
+        this.context.Remove<SidebarItem>(key);
     }
 
     /// <summary>
@@ -461,18 +461,18 @@ internal sealed class EntitySyncHandler
         var model = EntityMapper.ToModel(dto, out sidebarLinks, out labelLinks);
 
         // Insert
-        this.data.Insert(model);
+        this.context.Insert(model);
 
         foreach (var sidebarLink in sidebarLinks)
         {
             // Add a link between this snippet and a set of sidebar items.
-            this.data.LinkWith<Snippet, SidebarItem>(model.Key, sidebarLink);
+            this.context.LinkWith<Snippet, SidebarItem>(model.Key, sidebarLink);
         }
 
         foreach (var labelLink in labelLinks)
         {
             // Add a link between this snippets and a set of labels.
-            this.data.LinkWith<Snippet, Label>(model.Key, labelLink);
+            this.context.LinkWith<Snippet, Label>(model.Key, labelLink);
         }
     }
 
@@ -507,7 +507,7 @@ internal sealed class EntitySyncHandler
         }
 
         // Execute changes for local model.
-        DataContractMapper.ApplyValuesToEntity<Snippet>(this.data, typeof(SnippetContract), key, changeSet.Changes);
+        DataContractMapper.ApplyValuesToEntity<Snippet>(this.context, typeof(SnippetContract), key, changeSet.Changes);
     }
 
     /// <summary>
@@ -527,6 +527,6 @@ internal sealed class EntitySyncHandler
         }
 
         // Removes the local object.
-        this.data.Remove<Snippet>(key);
+        this.context.Remove<Snippet>(key);
     }
 }

@@ -7,7 +7,7 @@ using Snippets.Sync.HttpRequests;
 internal sealed class HttpClientException:ApiExceptionBase
 {
 	#region private
-	private HttpStatusCode? restHttpStatusCodeToSet;
+	private HttpStatusCode? httpStatus;
 	#endregion private
 
 	#region constructor
@@ -30,14 +30,14 @@ internal sealed class HttpClientException:ApiExceptionBase
 	#region property
 	public HttpStatusCode? GetHttpStatus()
 	{
-		return this.restHttpStatusCodeToSet;
+		return this.httpStatus;
 	}
 	/// <summary>
 	/// A public setter lets the status be attached after construction.
 	/// </summary>
 	public void SetHttpStatus(HttpStatusCode? value)
 	{
-		this.restHttpStatusCodeToSet=value;
+		this.httpStatus=value;
 	}
 	#endregion property
 }

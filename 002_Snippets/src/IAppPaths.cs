@@ -8,7 +8,7 @@ public interface IAppPaths
     /// <summary>
     /// The folder that holds the daily copies of the database.
     /// </summary>
-    string GetUserDataDatabaseBackupFilePath();
+    string GetUserDataDatabaseBackupFolder();
 
     string GetSettingsFolder();
 

@@ -12,7 +12,7 @@ internal interface IDataStore : IDisposable
 	/// <summary>
 	/// Imports the demo data into the database.
 	/// </summary>
-	void CompactDatabase();
+	void ImportDemoData();
 
 	IEnumerable<TEntity> QueryCommand<TEntity>(string command);
 

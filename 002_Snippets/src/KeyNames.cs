@@ -10,7 +10,7 @@ internal static class KeyNames
     internal static class Authenticated
     {
         public const string RequestTokenKey = "oauth_token";
-        public const string RequesterKey = "oauth_token_secret";
+        public const string TokenSecretKey = "oauth_token_secret";
     }
 
     /// <summary>
@@ -18,7 +18,7 @@ internal static class KeyNames
     /// </summary>
     internal static class Snippet
     {
-        public const string LabelsToDelete = "LabelsKeys";
+        public const string LabelsKeys = "LabelsKeys";
     }
 
     /// <summary>
@@ -26,6 +26,6 @@ internal static class KeyNames
     /// </summary>
     internal static class Label
     {
-        public const string SnippetsToDelete = "GroupsKeys";
+        public const string GroupsKeys = "GroupsKeys";
     }
 }

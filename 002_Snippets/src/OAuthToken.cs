@@ -23,7 +23,7 @@ internal sealed class OAuthToken
 
     public override string ToString()
     {
-        return string.Format("{0}={1}&{2}={3}", KeyNames.Authenticated.RequestTokenKey, Token, KeyNames.Authenticated.RequesterKey, Secret);
+        return string.Format("{0}={1}&{2}={3}", KeyNames.Authenticated.RequestTokenKey, Token, KeyNames.Authenticated.TokenSecretKey, Secret);
     }
 
     public static OAuthToken Parse(string text)

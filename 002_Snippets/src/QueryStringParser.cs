@@ -40,7 +40,7 @@ sealed class QueryStringParser
     }
     public static string GetVerifierFromQuery(string queryString)
     {
-        return GetParameterValue(queryString, KeyNames.Authenticated.RequesterKey);
+        return GetParameterValue(queryString, KeyNames.Authenticated.TokenSecretKey);
     }
     #endregion
 }

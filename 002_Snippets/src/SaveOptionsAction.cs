@@ -45,7 +45,7 @@ internal sealed class SaveOptionsAction : CommandBase
 		var context = _storageUpdater.BeginTransaction();
 		foreach (var highlight in _viewModel.Highlights)
 		{
-			context.SetProperty<Highlight>(highlight.Key, Highlight.IsDisabledKey, !highlight.IsVisible);
+			context.SetProperty<Highlight>(highlight.Key, Highlight.IsHiddenKey, !highlight.IsVisible);
 			context.SetProperty<Highlight>(highlight.Key, "IsDefault", highlight.IsDefault);
 		}
 		context.Commit();

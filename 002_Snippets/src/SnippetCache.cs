@@ -23,7 +23,7 @@ internal sealed class SnippetCache : IDisposable
 	/// <summary>
 	/// Looks up the entities by key.
 	/// </summary>
-	private readonly LinkRepository _helper;
+	private readonly LinkRepository _repository;
 
 	/// <summary>
 	/// Collects the storage changes and processes them on its own.
@@ -47,7 +47,7 @@ internal sealed class SnippetCache : IDisposable
 	internal SnippetCache(StorageUpdater storage)
 	{
 		_storage = storage;
-		_helper = ServiceLocator.Resolve<LinkRepository>();
+		_repository = ServiceLocator.Resolve<LinkRepository>();
 		_processChangesSafeThrottle = new BatchWriter<DataSnapshot>(ProcessChangesSafe);
 	}
 
@@ -109,7 +109,7 @@ internal sealed class SnippetCache : IDisposable
 		// The trash state must be captured before observing commits; otherwise the first change
 		// could not tell a new trash move from an old one.
 		_trashedSnippets = new HashSet<string>();
-		foreach (Snippet snippet in _helper.GetAll<Snippet>().Where(s => s.IsInTrash))
+		foreach (Snippet snippet in _repository.GetAll<Snippet>().Where(s => s.IsInTrash))
 		{
 			_trashedSnippets.Add(snippet.Key);
 		}
@@ -161,7 +161,7 @@ internal sealed class SnippetCache : IDisposable
 
 		foreach (NameValuePair modifiedField in delta.UpdateSnippets())
 		{
-			var snippet = _helper.Find<Snippet>(modifiedField.GetName());
+			var snippet = _repository.Find<Snippet>(modifiedField.GetName());
 			if (null == snippet) continue;
 			// A snippet newly found in the trash raises OnDeleted once; later edits while still
 			// trashed raise OnChanged.
@@ -200,7 +200,7 @@ internal sealed class SnippetCache : IDisposable
 
 		foreach (string sidebarKey in sidebars)
 		{
-			Snippet snippet = _helper.Find<Snippet>(sidebarKey);
+			Snippet snippet = _repository.Find<Snippet>(sidebarKey);
 			if (null != snippet) OnChanged(snippet);
 		}
 	}

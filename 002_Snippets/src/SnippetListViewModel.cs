@@ -7,7 +7,7 @@ using Snippets.UI.ViewModels.Domain;
 internal sealed class SnippetListViewModel
 {
 	private readonly StorageUpdater _storage;
-	private readonly DomainViewModelsContainer _ui;
+	private readonly DomainViewModelsContainer _rootContainer;
 
 	private readonly ObservableCollection<SnippetViewModel> _snippets;
 	private ReadOnlyObservableCollection<SnippetViewModel> _rsnippets;
@@ -15,10 +15,10 @@ internal sealed class SnippetListViewModel
 	/// <summary>
 	/// Constructs the collection.
 	/// </summary>
-	public SnippetListViewModel(StorageUpdater storage, DomainViewModelsContainer ui)
+	public SnippetListViewModel(StorageUpdater storage, DomainViewModelsContainer rootContainer)
 	{
 		_storage = storage;
-		_ui = ui;
+		_rootContainer = rootContainer;
 		_snippets = new ObservableCollection<SnippetViewModel>();
 		Snippets = new ReadOnlyObservableCollection<SnippetViewModel>(_snippets);
 
@@ -60,7 +60,7 @@ internal sealed class SnippetListViewModel
 
 	private void Put(Snippet snippet)
 	{
-		var viewModel = new SnippetViewModel(snippet, _storage, _ui);
+		var viewModel = new SnippetViewModel(snippet, _storage, _rootContainer);
 
 		ServiceLocator.CurrentApp().GetUiDispatcher().Invoke(new Action(() => _snippets.Add(viewModel)));
 	}

@@ -22,7 +22,7 @@ internal sealed class SqliteDatabase
 	/// <summary>
 	/// Establishes a connection to database.
 	/// </summary>
-	public void Open2()
+	public void Open()
 	{
 		var userDataDatabase = ServiceLocator.Resolve<IAppPaths>();
 
@@ -141,7 +141,7 @@ internal sealed class SqliteDatabase
 	/// <summary>
 	/// Closes the connection.
 	/// </summary>
-	public void Close2()
+	public void Close()
 	{
 		// Safe to call more than once; after closing, the field is null and a later call does
 		// nothing.

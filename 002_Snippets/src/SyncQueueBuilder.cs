@@ -27,63 +27,63 @@ sealed class SyncQueueBuilder: IDisposable
     {
         _dataStore.RemoveSnapshotHandler(EnqueueSnapshot);
     }
-    void EnqueueSnapshot(DataSnapshot accessor)
+    void EnqueueSnapshot(DataSnapshot snapshot)
     {
-        _queue.Enqueue(accessor);
+        _queue.Enqueue(snapshot);
     }
-    void QueueRunnableHandler(DataSnapshot accessor)
+    void QueueRunnableHandler(DataSnapshot snapshot)
     {
-        var snippetsOnQueue = new List<SyncQueueItem>();
-        snippetsOnQueue.AddRange(accessor.RemovedLicenses().Select(LicenseToQueueable));
-        snippetsOnQueue.AddRange(accessor.RemovedHighlights().Select(HighlightToQueueable));
-        snippetsOnQueue.AddRange(accessor.RemovedLabels().Select(LabelToQueueable));
-        snippetsOnQueue.AddRange(accessor.RemovedSidebarItems().Select(SidebarItemToQueueable));
-        snippetsOnQueue.AddRange(accessor.RemovedSnippets().Select(SnippetToQueueable));
-        snippetsOnQueue.AddRange(accessor.UpdateLicenses().Select(LicenseToQueueable));
-        snippetsOnQueue.AddRange(accessor.UpdateHighlights().Select(HighlightToQueueable));
-        snippetsOnQueue.AddRange(accessor.UpdateLabels().Select(LabelToQueueable));
-        snippetsOnQueue.AddRange(accessor.UpdateSidebarItems().Select(SidebarItemToQueueable));
-        snippetsOnQueue.AddRange(accessor.UpdateSnippets().Select(SnippetToQueueable));
-        snippetsOnQueue.AddRange(accessor.Licenses().Select(LicenseToQueueable));
-        snippetsOnQueue.AddRange(accessor.Highlights().Select(HighlightToQueueable));
-        snippetsOnQueue.AddRange(accessor.Labels().Select(LabelToQueueable));
-        var sidebarsOnQueue = new List<SidebarItem>(accessor.SidebarItems());
-        SidebarItemSorter.SortByParentDepth(sidebarsOnQueue);
-        snippetsOnQueue.AddRange(sidebarsOnQueue.Select(SidebarItemToQueueable));
-        snippetsOnQueue.AddRange(accessor.Snippets().Select(SnippetToQueueable));
+        var queueItems = new List<SyncQueueItem>();
+        queueItems.AddRange(snapshot.RemovedLicenses().Select(LicenseToQueueable));
+        queueItems.AddRange(snapshot.RemovedHighlights().Select(HighlightToQueueable));
+        queueItems.AddRange(snapshot.RemovedLabels().Select(LabelToQueueable));
+        queueItems.AddRange(snapshot.RemovedSidebarItems().Select(SidebarItemToQueueable));
+        queueItems.AddRange(snapshot.RemovedSnippets().Select(SnippetToQueueable));
+        queueItems.AddRange(snapshot.UpdateLicenses().Select(LicenseToQueueable));
+        queueItems.AddRange(snapshot.UpdateHighlights().Select(HighlightToQueueable));
+        queueItems.AddRange(snapshot.UpdateLabels().Select(LabelToQueueable));
+        queueItems.AddRange(snapshot.UpdateSidebarItems().Select(SidebarItemToQueueable));
+        queueItems.AddRange(snapshot.UpdateSnippets().Select(SnippetToQueueable));
+        queueItems.AddRange(snapshot.Licenses().Select(LicenseToQueueable));
+        queueItems.AddRange(snapshot.Highlights().Select(HighlightToQueueable));
+        queueItems.AddRange(snapshot.Labels().Select(LabelToQueueable));
+        var addedSidebarItems = new List<SidebarItem>(snapshot.SidebarItems());
+        SidebarItemSorter.SortByParentDepth(addedSidebarItems);
+        queueItems.AddRange(addedSidebarItems.Select(SidebarItemToQueueable));
+        queueItems.AddRange(snapshot.Snippets().Select(SnippetToQueueable));
 
-        var multiSnippetDependendants = new HashSet<string>();
-        foreach (var link in accessor.AddedLinksBetweenSnippetsAndSidebarItems())
+        var snippetsWithSidebarLinkChanges = new HashSet<string>();
+        foreach (var link in snapshot.AddedLinksBetweenSnippetsAndSidebarItems())
         {
-            multiSnippetDependendants.Add(link.Key1);
+            snippetsWithSidebarLinkChanges.Add(link.Key1);
         }
-        foreach (var link in accessor.RemovedLinksBetweenSnippetsAndSidebarItems())
+        foreach (var link in snapshot.RemovedLinksBetweenSnippetsAndSidebarItems())
         {
-            multiSnippetDependendants.Add(link.Key1);
+            snippetsWithSidebarLinkChanges.Add(link.Key1);
         }
         {
-            var multiLabelDependendants = new HashSet<string>();
-            foreach (var link in accessor.AddedLinksBetweenSnippetsAndLabels())
+            var snippetsWithLabelLinkChanges = new HashSet<string>();
+            foreach (var link in snapshot.AddedLinksBetweenSnippetsAndLabels())
             {
-                multiLabelDependendants.Add(link.Key1);
+                snippetsWithLabelLinkChanges.Add(link.Key1);
             }
-            foreach (var link in accessor.RemovedLinksBetweenSnippetsAndLabels())
+            foreach (var link in snapshot.RemovedLinksBetweenSnippetsAndLabels())
             {
-                multiLabelDependendants.Add(link.Key1);
+                snippetsWithLabelLinkChanges.Add(link.Key1);
             }
-            snippetsOnQueue.AddRange(multiSnippetDependendants.Select(LabelItemToQueueable));
-            snippetsOnQueue.AddRange(multiLabelDependendants.Select(SnippetItemToQueueable));
+            queueItems.AddRange(snippetsWithSidebarLinkChanges.Select(SidebarKeysEditQueueable));
+            queueItems.AddRange(snippetsWithLabelLinkChanges.Select(LabelKeysEditQueueable));
             
-            snippetsOnQueue.RemoveAll(o => Equals(o, null));
+            queueItems.RemoveAll(o => Equals(o, null));
 
-            if (snippetsOnQueue.Any())
+            if (queueItems.Any())
             {
-                _syncQueueAccessor.Enqueue(snippetsOnQueue.ToArray());
+                _syncQueueAccessor.Enqueue(queueItems.ToArray());
             }
         }
     }
     
-    SyncQueueItem Unqueueable(object item, Type type, string key)
+    SyncQueueItem UpsertQueueable(object item, Type type, string key)
     {            
         object serialization;
         if (type == typeof(Snippet))
@@ -124,38 +124,38 @@ sealed class SyncQueueBuilder: IDisposable
     }
     SyncQueueItem FieldEditQueueable(NameValuePair item, Type type)
     {
-        if (type == typeof (Highlight) && item.GetValue() == Highlight.IsDisabledKey &&
+        if (type == typeof (Highlight) && item.GetValue() == Highlight.IsHiddenKey &&
             item.GetData() is bool && !(bool)item.GetData())
         {
             // This is so that if a deleted highlight was undeleted, that undelete action (and only that) is not synced.
             return null;
         }
-        if (type == typeof (SidebarItem) && item.GetValue() == SidebarItem.IsVisualSectionKey)
+        if (type == typeof (SidebarItem) && item.GetValue() == SidebarItem.IsExpandedKey)
         {
             // Don't sync the exposed 'is visual section' on sidebar items
             return null;
         }
         return new SyncQueueItem(item.GetName(), TypeToTypeEnum(type), QueueOperation.FieldEdit, SyncChangeSerializer.SerializeChanges(new FieldEditActionContainer{Edits = new[]{new FieldEditAction(item.GetValue(), item.GetData())}}));
     }
-    SyncQueueItem ItemToQueueable(string item, Type type)
+    SyncQueueItem DeleteQueueable(string item, Type type)
     {
         return new SyncQueueItem(item, TypeToTypeEnum(type), QueueOperation.Delete, null);
     }
-    SyncQueueItem SnippetItemToQueueable(string key)
+    SyncQueueItem LabelKeysEditQueueable(string key)
     {
         var labelKeys = ServiceLocator.Resolve<LinkRepository>().GetLinks<Snippet, Label>().Where(o => o.Key1 == key).Select(o=>o.Key2).ToArray();
         var value = new FieldEditActionContainer
         {
-            Edits = new[]{new FieldEditAction(KeyNames.Snippet.LabelsToDelete, labelKeys)}
+            Edits = new[]{new FieldEditAction(KeyNames.Snippet.LabelsKeys, labelKeys)}
         };
         return new SyncQueueItem(key, ItemKind.Snippet, QueueOperation.FieldEdit, SyncChangeSerializer.SerializeChanges(value));
     }
-    SyncQueueItem LabelItemToQueueable(string key)
+    SyncQueueItem SidebarKeysEditQueueable(string key)
     {
         var sidebarKeys = ServiceLocator.Resolve<LinkRepository>().GetLinks<Snippet, SidebarItem>().Where(o => o.Key1 == key).Select(o=>o.Key2).ToArray();
         var value = new FieldEditActionContainer
         {
-            Edits = new[]{new FieldEditAction(KeyNames.Label.SnippetsToDelete, sidebarKeys)}
+            Edits = new[]{new FieldEditAction(KeyNames.Label.GroupsKeys, sidebarKeys)}
         };
         return new SyncQueueItem(key, ItemKind.Snippet, QueueOperation.FieldEdit, SyncChangeSerializer.SerializeChanges(value));
     }
@@ -179,23 +179,23 @@ sealed class SyncQueueBuilder: IDisposable
     }
     SyncQueueItem LicenseToQueueable(string item)
     {
-        return ItemToQueueable(item, typeof(License));
+        return DeleteQueueable(item, typeof(License));
     }
     SyncQueueItem HighlightToQueueable(string item)
     {
-        return ItemToQueueable(item, typeof(Highlight));
+        return DeleteQueueable(item, typeof(Highlight));
     }
     SyncQueueItem LabelToQueueable(string item)
     {
-        return ItemToQueueable(item, typeof(Label));
+        return DeleteQueueable(item, typeof(Label));
     }
     SyncQueueItem SidebarItemToQueueable(string item)
     {
-        return ItemToQueueable(item, typeof(SidebarItem));
+        return DeleteQueueable(item, typeof(SidebarItem));
     }
     SyncQueueItem SnippetToQueueable(string item)
     {
-        return ItemToQueueable(item, typeof(Snippet));
+        return DeleteQueueable(item, typeof(Snippet));
     }
     SyncQueueItem LicenseToQueueable(NameValuePair item)
     {
@@ -219,22 +219,22 @@ sealed class SyncQueueBuilder: IDisposable
     }
     SyncQueueItem LicenseToQueueable(License item)
     {
-        return Unqueueable(item, typeof(License), item.Key);
+        return UpsertQueueable(item, typeof(License), item.Key);
     }
     SyncQueueItem HighlightToQueueable(Highlight item)
     {
-        return Unqueueable(item, typeof(Highlight), item.Key);
+        return UpsertQueueable(item, typeof(Highlight), item.Key);
     }
     SyncQueueItem LabelToQueueable(Label item)
     {
-        return Unqueueable(item, typeof(Label), item.Key);
+        return UpsertQueueable(item, typeof(Label), item.Key);
     }
     SyncQueueItem SidebarItemToQueueable(SidebarItem item)
     {
-        return Unqueueable(item, typeof(SidebarItem), item.Key);
+        return UpsertQueueable(item, typeof(SidebarItem), item.Key);
     }
     SyncQueueItem SnippetToQueueable(Snippet item)
     {
-        return Unqueueable(item, typeof(Snippet), item.Key);
+        return UpsertQueueable(item, typeof(Snippet), item.Key);
     }
 }

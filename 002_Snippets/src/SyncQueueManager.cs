@@ -96,7 +96,7 @@ internal sealed class SyncQueueManager : SyncTransport
 				var item =
 					_storage.QueryCommand<SyncQueueItem>(UpdateCommands.SelectSingleSyncItem).Single();
 				_lockId = item.ID;
-				return new SyncQueueLease(item, SuccessOperation, FailOperation);
+				return new SyncQueueLease(item, CommitLease, ReleaseLease);
 			}
 		}
 		catch
@@ -121,7 +121,7 @@ internal sealed class SyncQueueManager : SyncTransport
 
 	#region Helpers
 
-	private void SuccessOperation()
+	private void CommitLease()
 	{
 		try
 		{
@@ -143,11 +143,11 @@ internal sealed class SyncQueueManager : SyncTransport
 		finally
 		{
 			// The lease is always released, even if the delete fails.
-			FailOperation();
+			ReleaseLease();
 		}
 	}
 
-	private void FailOperation()
+	private void ReleaseLease()
 	{
 		_lockId = null;
 	}
@@ -183,7 +183,7 @@ internal sealed class SyncQueueManager : SyncTransport
 			queueContainedKeys.Add(item.ObjectKey);
 		}
 
-		var link2Sync = new HashSet<long>();
+		var idsToMoveFirst = new HashSet<long>();
 		foreach (var key in queueContainedKeys)
 		{
 			var connected = items.Where(q => q.ObjectKey == key).ToArray();
@@ -195,36 +195,36 @@ internal sealed class SyncQueueManager : SyncTransport
 				{
 					foreach (var id in connected.Select(q => q.ID))
 					{
-						link2Sync.Add(id);
+						idsToMoveFirst.Add(id);
 					}
 				}
 				else
 				{
 					foreach (var id in connected.Where(q => q.Action != QueueOperation.Link).Select(q => q.ID))
 					{
-						link2Sync.Add(id);
+						idsToMoveFirst.Add(id);
 					}
 				}
 			}
 		}
 
-		StringForQuery(link2Sync.Select(q => q.ToString()).ToArray());
+		MoveToFront(idsToMoveFirst.Select(q => q.ToString()).ToArray());
 	}
 
-	private void StringForQuery(string[] keys)
+	private void MoveToFront(string[] ids)
 	{
 		// IDs are processed in chunks of 100 for each statement. For example, 250 IDs give 3
 		// statements with 100, 100 and 50 IDs.
-		var count = (keys.Length % 100 == 0) ? keys.Length / 100 : (keys.Length / 100) + 1;
+		var count = (ids.Length % 100 == 0) ? ids.Length / 100 : (ids.Length / 100) + 1;
 		var result = new string[count];
 		var passed = 0;
 		for (var i = 0; i < count; i++)
 		{
-			var inner = ((keys.Length - passed) / 100 > 0) ? 100 : keys.Length - passed;
+			var inner = ((ids.Length - passed) / 100 > 0) ? 100 : ids.Length - passed;
 
 
 			result[i] = String.Format(Snippets.Resources.SyncQueueIDsClearanceSql,
-			                          String.Join(",", keys, passed, inner));
+			                          String.Join(",", ids, passed, inner));
 			passed += 100;
 		}
 		_storage.ExecuteCommands(result);

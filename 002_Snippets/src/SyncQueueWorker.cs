@@ -14,14 +14,14 @@ using Snippets.Sync.SyncQueueSerialization;
 /// </summary>
 internal sealed class SyncQueueWorker : QueueProcessorBase
 {
-	private readonly ISyncApi _distributor;
+	private readonly ISyncApi _api;
 	private readonly SyncTransport _syncQueueDatabase;      //Where the sync commands are being enqueued
 	private readonly RetryBackoff _retryBackoff;
 
-	public SyncQueueWorker(ISyncApi distributor,
+	public SyncQueueWorker(ISyncApi api,
 		SyncTransport syncQueueDatabase)
 	{
-		_distributor = distributor;
+		_api = api;
 		_syncQueueDatabase = syncQueueDatabase;
 		_retryBackoff = new RetryBackoff();
 	}
@@ -133,7 +133,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 		if (item.GetItem().ObjectType == ItemKind.Snippet && item.GetItem().Action == QueueOperation.Add)
 		{
 			Logger.Log("SendDistributorApiCall: Add Snippet");
-			_distributor.PostSnippet((SnippetContract) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data),
+			_api.PostSnippet((SnippetContract) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data),
 				item.GetItem().Timestamp);
 			item.Commit();
 		}
@@ -144,7 +144,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			{
 				// For edits and deletes, ObjectNotFound means the object is already gone on the
 				// server, so the item is committed rather than retried forever.
-				_distributor.PostSnippetFieldEdit(item.GetItem().ObjectKey,
+				_api.PostSnippetFieldEdit(item.GetItem().ObjectKey,
 					(FieldEditActionContainer) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data), item.GetItem().Timestamp);
 			}
 			catch (ApiException ex)
@@ -161,7 +161,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			Logger.Log("SendDistributorApiCall: DeleteEntirely of Snippet");
 			try
 			{
-				_distributor.DeleteSnippet(item.GetItem().ObjectKey, item.GetItem().Timestamp);
+				_api.DeleteSnippet(item.GetItem().ObjectKey, item.GetItem().Timestamp);
 			}
 			catch (ApiException ex)
 			{
@@ -178,7 +178,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 		else if (item.GetItem().ObjectType == ItemKind.SidebarItem && item.GetItem().Action == QueueOperation.Add)
 		{
 			Logger.Log("SendDistributorApiCall: Add SidebarItem");
-			_distributor.PostSidebarItem((SidebarItemContract) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data),
+			_api.PostSidebarItem((SidebarItemContract) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data),
 				item.GetItem().Timestamp);
 			item.Commit();
 		}
@@ -187,7 +187,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			Logger.Log("SendDistributorApiCall: UpdateFields of SidebarItem");
 			try
 			{
-				_distributor.PostSidebarItemFieldEdit(item.GetItem().ObjectKey,
+				_api.PostSidebarItemFieldEdit(item.GetItem().ObjectKey,
 					(FieldEditActionContainer) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data), item.GetItem().Timestamp);
 			}
 			catch (ApiException ex)
@@ -204,7 +204,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			Logger.Log("SendDistributorApiCall: DeleteEntirely of SidebarItem");
 			try
 			{
-				_distributor.DeleteSidebarItem(item.GetItem().ObjectKey, item.GetItem().Timestamp);
+				_api.DeleteSidebarItem(item.GetItem().ObjectKey, item.GetItem().Timestamp);
 			}
 			catch (ApiException ex)
 			{
@@ -221,7 +221,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 		else if (item.GetItem().ObjectType == ItemKind.Label && item.GetItem().Action == QueueOperation.Add)
 		{
 			Logger.Log("SendDistributorApiCall: Add Label");
-			_distributor.PostLabel((LabelContract) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data),
+			_api.PostLabel((LabelContract) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data),
 				item.GetItem().Timestamp);
 			item.Commit();
 		}
@@ -230,7 +230,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			Logger.Log("SendDistributorApiCall: UpdateFields of Label");
 			try
 			{
-				_distributor.PostLabelFieldEdit(item.GetItem().ObjectKey,
+				_api.PostLabelFieldEdit(item.GetItem().ObjectKey,
 					(FieldEditActionContainer) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data), item.GetItem().Timestamp);
 			}
 			catch (ApiException ex)
@@ -247,7 +247,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			Logger.Log("SendDistributorApiCall: DeleteEntirely of Label");
 			try
 			{
-				_distributor.DeleteLabel(item.GetItem().ObjectKey, item.GetItem().Timestamp);
+				_api.DeleteLabel(item.GetItem().ObjectKey, item.GetItem().Timestamp);
 			}
 			catch (ApiException ex)
 			{
@@ -266,7 +266,7 @@ internal sealed class SyncQueueWorker : QueueProcessorBase
 			Logger.Log("SendDistributorApiCall: UpdateFields for Distributor itself");
 			try
 			{
-				_distributor.PostHighlightFieldEdit(item.GetItem().ObjectKey,
+				_api.PostHighlightFieldEdit(item.GetItem().ObjectKey,
 					(FieldEditActionContainer) SyncChangeSerializer.DeserializeChanges(item.GetItem().Data), item.GetItem().Timestamp);
 			}
 			catch (ApiException ex)

@@ -23,7 +23,7 @@ internal static class UnixTimeConverter
 		return value.HasValue ? FromUnixTime(value.Value) : (DateTime?)null;
 	}
 
-	public static long? FromNullableUnixTime(DateTime? value)
+	public static long? ToNullableUnixTime(DateTime? value)
 	{
 		return value.HasValue ? ToUnixTime(value.Value) : (long?)null;
 	}

@@ -8,21 +8,21 @@ using System.Runtime.Serialization;
 [Serializable]
 public sealed class UpdateRequiredException : Exception
 {
-	private string _name;
-	private string _detail;
+	private string _dataVersion;
+	private string _programVersion;
 
 	public UpdateRequiredException()
 	{
 	}
 
 	/// <summary>
-	/// Name holds the data version text and detail holds the program version text, matching the
+	/// The data version text and the program version text, in the
 	/// order the updater passes them in.
 	/// </summary>
-	public UpdateRequiredException(string name, string detail)
+	public UpdateRequiredException(string dataVersion, string programVersion)
 	{
-		SetName(name);
-		SetDetail(detail);
+		SetDataVersion(dataVersion);
+		SetProgramVersion(programVersion);
 	}
 
 	public UpdateRequiredException(string message) : base(message)
@@ -37,23 +37,23 @@ public sealed class UpdateRequiredException : Exception
 	{
 	}
 
-	public string GetName()
+	public string GetDataVersion()
 	{
-		return _name;
+		return _dataVersion;
 	}
 
-	private void SetName(string name)
+	private void SetDataVersion(string dataVersion)
 	{
-		_name = name;
+		_dataVersion = dataVersion;
 	}
 
-	public string GetDetail()
+	public string GetProgramVersion()
 	{
-		return _detail;
+		return _programVersion;
 	}
 
-	private void SetDetail(string detail)
+	private void SetProgramVersion(string programVersion)
 	{
-		_detail = detail;
+		_programVersion = programVersion;
 	}
 }

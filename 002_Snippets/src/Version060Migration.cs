@@ -16,7 +16,7 @@ public sealed class Version060Migration : IUpgrade
 	/// The placeholder names match the member names of the argument object passed with each
 	/// statement.
 	/// </summary>
-	private const string DeleteLabelSql = "UPDATE SyncQueue SET ObjectKey = $key$ WHERE ID = $queueID$";
+	private const string UpdateQueueItemKeySql = "UPDATE SyncQueue SET ObjectKey = $key$ WHERE ID = $queueID$";
 	private const string DeleteSnippetSql = "UPDATE Snippets SET Deleted = 1, NameHash = -1 WHERE Key = $oldKey$";
 	/// <summary>
 	/// The quoted placeholder is bound as a parameter like the others, so the serialized item needs
@@ -28,7 +28,7 @@ public sealed class Version060Migration : IUpgrade
 	/// Maps each old highlight key to its replacement; a key that is not in this table is left
 	/// unchanged by the migration.
 	/// </summary>
-	private readonly Dictionary<string, string> _filters = new Dictionary<string, string>
+	private readonly Dictionary<string, string> _keyReplacements = new Dictionary<string, string>
 	{
 		#region Authoring
 
@@ -124,8 +124,8 @@ public sealed class Version060Migration : IUpgrade
 		{
 			// When several rows share a key, the last one read wins because the indexer
 			// overwrites.
-			if (_filters.ContainsKey(pair.Value))
-				pairs[pair.Key] = _filters[pair.Value];
+			if (_keyReplacements.ContainsKey(pair.Value))
+				pairs[pair.Key] = _keyReplacements[pair.Value];
 		}
 
 		var queueItems = db.QueryCommand<SyncQueueItem>(UpdateCommands.GetAllSyncQueueItems).ToList();
@@ -137,7 +137,7 @@ public sealed class Version060Migration : IUpgrade
 			// value.
 			if (item.ObjectType == ItemKind.Label && pairs.ContainsKey(item.ObjectKey))
 			{
-				actionsToUpdate.Add(new ApiCall(DeleteLabelSql,
+				actionsToUpdate.Add(new ApiCall(UpdateQueueItemKeySql,
 				                                new ObjectIdPair<string, long>(pairs[item.ObjectKey], item.ID)));
 			}
 

@@ -10,8 +10,8 @@ public class DatabaseBackupTests
     {
         var paths = new TempAppPaths();
         File.WriteAllText(paths.GetUserDataDatabaseFilePath(), "first");
-        string old = Path.Combine(paths.GetUserDataDatabaseBackupFilePath(), DatabaseBackup.FormatBackupName(DateTime.Today.AddDays(-11)));
-        string kept = Path.Combine(paths.GetUserDataDatabaseBackupFilePath(), DatabaseBackup.FormatBackupName(DateTime.Today.AddDays(-10)));
+        string old = Path.Combine(paths.GetUserDataDatabaseBackupFolder(), DatabaseBackup.FormatBackupName(DateTime.Today.AddDays(-11)));
+        string kept = Path.Combine(paths.GetUserDataDatabaseBackupFolder(), DatabaseBackup.FormatBackupName(DateTime.Today.AddDays(-10)));
         File.WriteAllText(old, "old");
         File.WriteAllText(kept, "kept");
 
@@ -19,7 +19,7 @@ public class DatabaseBackupTests
         File.WriteAllText(paths.GetUserDataDatabaseFilePath(), "second");
         new DatabaseBackup(paths).BackupDatabase();
 
-        string today = Path.Combine(paths.GetUserDataDatabaseBackupFilePath(), DatabaseBackup.FormatBackupName(DateTime.Today));
+        string today = Path.Combine(paths.GetUserDataDatabaseBackupFolder(), DatabaseBackup.FormatBackupName(DateTime.Today));
         Assert.Equal("first", File.ReadAllText(today));
         for (int i = 0; i < 500 && File.Exists(old); i++) Thread.Sleep(20);
         Assert.False(File.Exists(old));

@@ -33,7 +33,7 @@ public class DatabaseTests
 
         Assert.Equal(StringTable.Get(-644049030), failure.Message);
         Assert.False(File.Exists(paths.GetUserDataDatabaseFilePath()));
-        string backup = Path.Combine(paths.GetUserDataDatabaseBackupFilePath(), DatabaseBackup.FormatBackupName(DateTime.Today));
+        string backup = Path.Combine(paths.GetUserDataDatabaseBackupFolder(), DatabaseBackup.FormatBackupName(DateTime.Today));
         Assert.Equal("not a database", File.ReadAllText(backup));
     }
 
@@ -41,7 +41,7 @@ public class DatabaseTests
     public void ABatchIsWrittenWhollyOrNotAtAll()
     {
         var database = new SqliteDatabase();
-        database.Open2();
+        database.Open();
         try
         {
             database.ExecuteScripts(new[] { "CREATE TABLE Batch (Value INTEGER)" });
@@ -58,7 +58,7 @@ public class DatabaseTests
         }
         finally
         {
-            database.Close2();
+            database.Close();
             File.Delete(ServiceLocator.Resolve<IAppPaths>().GetUserDataDatabaseFilePath());
         }
     }

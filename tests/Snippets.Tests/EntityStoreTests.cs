@@ -98,7 +98,7 @@ public class EntityStoreTests
     {
         var store = Store();
 
-        new DatabaseInstaller().CompactDatabase();
+        new DatabaseInstaller().ImportDemoData();
 
         var web = store.GetAll<SidebarItem>().Single(i => i.Name == "Web");
         Assert.Equal(store.GetAll<SidebarItem>().Single(i => i.Name == "Demo snippets").Key, web.ParentKey);
@@ -116,7 +116,7 @@ public class EntityStoreTests
         context.Remove<Snippet>(debounce.Key);
         context.Commit();
         store.ReleaseUpdater(updater);
-        new DatabaseInstaller().CompactDatabase();
+        new DatabaseInstaller().ImportDemoData();
 
         Assert.Single(store.GetAll<SidebarItem>(), i => i.Name == "Web");
         Assert.Single(store.GetAll<Label>(), l => l.Name == "Useful");

@@ -10,7 +10,7 @@ sealed class TempAppPaths : IAppPaths
     public string DatabaseName = "Snippets.db";
 
     public string GetUserDataDatabaseFilePath() { return Path.Combine(Root, DatabaseName); }
-    public string GetUserDataDatabaseBackupFilePath() { return Directory.CreateDirectory(Path.Combine(Root, "Backup")).FullName; }
+    public string GetUserDataDatabaseBackupFolder() { return Directory.CreateDirectory(Path.Combine(Root, "Backup")).FullName; }
     public string GetSettingsFolder() { return Directory.CreateDirectory(Path.Combine(Root, "Settings")).FullName; }
     public string GetUserRedistJavaScriptFolder() { return Directory.CreateDirectory(Path.Combine(Root, "JavaScript")).FullName; }
     public string GetUserRedistCSharpFolder() { return Directory.CreateDirectory(Path.Combine(Root, "CSharp")).FullName; }

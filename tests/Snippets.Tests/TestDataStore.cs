@@ -30,13 +30,13 @@ sealed class TestDataStore : IDataStore
 
     public TestDataStore()
     {
-        _database.Open2();
+        _database.Open();
         ExecuteCommands(Schema);
     }
 
     public void Run() { }
 
-    public void CompactDatabase() { throw new NotSupportedException(); }
+    public void ImportDemoData() { throw new NotSupportedException(); }
 
     public IEnumerable<TEntity> QueryCommand<TEntity>(string command)
     {
@@ -80,6 +80,6 @@ sealed class TestDataStore : IDataStore
 
     public void Dispose()
     {
-        _database.Close2();
+        _database.Close();
     }
 }

@@ -220,7 +220,7 @@ namespace Snippets
                 {
                     UpdateRequiredException updateRequiredException = (UpdateRequiredException)inner;
                     Logger.DebugText("startup failed because there already was a process of your Snippets application running - let them check");
-                    DialogService.GetInstance().ShowFormattedDialog(updateRequiredException.GetName(), updateRequiredException.GetDetail());
+                    DialogService.GetInstance().ShowFormattedDialog(updateRequiredException.GetDataVersion(), updateRequiredException.GetProgramVersion());
                 }
                 else if (inner is UpdateException)
                 {

@@ -35,7 +35,7 @@ namespace Snippets.UI.Views
 			{
 				try
 				{
-					ServiceLocator.Resolve<IDataStore>().CompactDatabase();
+					ServiceLocator.Resolve<IDataStore>().ImportDemoData();
 				}
 				catch (Exception e)
 				{

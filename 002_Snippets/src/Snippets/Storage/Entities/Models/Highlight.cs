@@ -36,7 +36,7 @@ namespace Snippets.Storage.Entities.Models
         /// <summary>
         /// Name of the field that hides (disables) a highlight.
         /// </summary>
-        public const string IsDisabledKey = nameof(IsHidden);
+        public const string IsHiddenKey = nameof(IsHidden);
 
         private string _mainFileType;
         public string MainFileType

@@ -14,7 +14,7 @@ namespace Snippets.Storage.Entities.Models
         /// <summary>
         /// Name of the field that only records how the sidebar shows the item.
         /// </summary>
-        public const string IsVisualSectionKey = nameof(IsExpanded);
+        public const string IsExpandedKey = nameof(IsExpanded);
         /// <summary>
         /// Filter text for smart groups.
         /// </summary>
