@@ -113,12 +113,10 @@ internal sealed class ContextMenuBuilder {
         if (!Uri.TryCreate(path, UriKind.Absolute, out uri))
             return null;
 
-        Image img = new Image() {
+        return new Image() {
             Source = new BitmapImage(uri),
             Width = 16,
             Height = 16,
         };
-
-        return img;
     }
 }

@@ -123,13 +123,11 @@ internal static class DataContractMapper
 
     public static List<FieldChange> BuildHeaderFields(string key, DateTime timestamp)
     {
-        var changes = new List<FieldChange>
+        return new List<FieldChange>
         {
             new FieldChange(StringTable.wd(-644041698), key),
             new FieldChange(StringTable.wd(-644032803), FormatValue(timestamp))
         };
-
-        return changes;
     }
 
     /// <summary>

@@ -192,9 +192,7 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 		if (import == null)
 			return null;
 
-		var result = UnloadDistributor(import);
-
-		if (!result)
+		if (!UnloadDistributor(import))
 			return null;
 
 		return import;

@@ -7,7 +7,7 @@ using System.Linq;
 internal sealed class DistributorWatchCommand : CommandBase {
 
     private readonly string _distributorKey;
-    private InstallStepBase _monitorViewModel;
+    private InstallStepBase _operation;
 
     public DistributorWatchCommand(String distributorKey) {
         _distributorKey = distributorKey;
@@ -26,22 +26,22 @@ internal sealed class DistributorWatchCommand : CommandBase {
         if (ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey) == null || !ServiceLocator.Resolve<DistributingFeature>().Operations.Any(this.Predicate)) {
             return;
         }
-        ((System.Collections.Specialized.INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().Operations).CollectionChanged += this.monitors_CollectionChanged;
+        ((System.Collections.Specialized.INotifyCollectionChanged)ServiceLocator.Resolve<DistributingFeature>().Operations).CollectionChanged += this.Operations_CollectionChanged;
         // The distributor is kept so its Owner is still reachable after the list has emptied.
-        this._monitorViewModel = ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey);
+        this._operation = ServiceLocator.Resolve<DistributingFeature>().GetDistributor(this._distributorKey);
     }
 
     #endregion
 
-    private void monitors_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) {
-        System.Collections.ObjectModel.ReadOnlyObservableCollection<InstallStepBase> distributors = ServiceLocator.Resolve<DistributingFeature>().Operations;
+    private void Operations_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) {
+        System.Collections.ObjectModel.ReadOnlyObservableCollection<InstallStepBase> operations = ServiceLocator.Resolve<DistributingFeature>().Operations;
         // Only an empty list counts as done; the handler unsubscribes itself so the screen opens
         // once per subscription.
-        if (distributors.Count == 0) {
-            ((System.Collections.Specialized.INotifyCollectionChanged)distributors).CollectionChanged -= this.monitors_CollectionChanged;
-            if (this._monitorViewModel != null && this._monitorViewModel.Owner != null) {
+        if (operations.Count == 0) {
+            ((System.Collections.Specialized.INotifyCollectionChanged)operations).CollectionChanged -= this.Operations_CollectionChanged;
+            if (this._operation != null && this._operation.Owner != null) {
                 // The list empties on the installing thread; the window opens on the UI thread.
-                ServiceLocator.CurrentApp().GetUiDispatcher().BeginInvoke(new Action(() => ServiceLocator.CurrentApp().GetMainViewModel().OpenDistributorsWindowCommand.Execute(this._monitorViewModel.Owner)));
+                ServiceLocator.CurrentApp().GetUiDispatcher().BeginInvoke(new Action(() => ServiceLocator.CurrentApp().GetMainViewModel().OpenDistributorsWindowCommand.Execute(this._operation.Owner)));
             }
         }
     }

@@ -17,8 +17,7 @@ internal sealed class EmbeddedResourceProvider : EmbeddedResources
         string name = GetResourceName(packageName);
         if (name == null) return null;
 
-        Assembly currentAssembly = Assembly.GetExecutingAssembly();
-        return currentAssembly.GetManifestResourceStream(name);
+        return Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ internal sealed class EntityFactory
 	public static Snippet CreateSnippet(string highlightKey)
 	{
 		var currentDate = DateTime.Now;
-		var snippet = new Snippet
+		return new Snippet
 			{
 				Key = GuidEncoder.NewEncodedGuid(),
 				SourceCode = string.Empty,
@@ -21,24 +21,21 @@ internal sealed class EntityFactory
 				DateModified = currentDate,
 				HighlightKey = highlightKey
 			};
-		return snippet;
 	}
 
 	public static SidebarItem CreateSidebarItem()
 	{
-		var item = new SidebarItem
+		return new SidebarItem
 			{
 				Key = GuidEncoder.NewEncodedGuid()
 			};
-		return item;
 	}
 
 	public static Label CreateLabel()
 	{
-		var label = new Label
+		return new Label
 			{
 				Key = GuidEncoder.NewEncodedGuid()
 			};
-		return label;
 	}
 }

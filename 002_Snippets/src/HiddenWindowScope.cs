@@ -9,16 +9,16 @@ using System.Windows.Forms;
 /// </summary>
 internal sealed class HiddenWindowScope {
     private IntPtr _hWndNextViewer;
-    private HiddenForm _backup_hWnd;
+    private HiddenForm _hiddenForm;
 
     public HiddenWindowScope() {
         this._hWndNextViewer = IntPtr.Zero;
         try {
             IntPtr owner_hWnd = IntPtr.Zero;
-            this._backup_hWnd = null;
-            this._backup_hWnd = new HiddenForm();
-            owner_hWnd = this._backup_hWnd.Handle;
-            if(this._backup_hWnd.Handle == IntPtr.Zero) {
+            this._hiddenForm = null;
+            this._hiddenForm = new HiddenForm();
+            owner_hWnd = this._hiddenForm.Handle;
+            if(this._hiddenForm.Handle == IntPtr.Zero) {
                 Logger.Error(StringTable.Get(-644038817));
                 return;
             }
@@ -40,19 +40,19 @@ internal sealed class HiddenWindowScope {
     }
 
     public void Release() {
-        if(this._backup_hWnd != null && this._backup_hWnd.Handle != IntPtr.Zero) {
+        if(this._hiddenForm != null && this._hiddenForm.Handle != IntPtr.Zero) {
             try {
                 // Unlinks this window and reconnects the chain to the saved next viewer before the
                 // form is disposed.
-                bool bResult = NativeWindowHelper.ChangeClipboardChain(this._backup_hWnd.Handle, this._hWndNextViewer);
+                bool bResult = NativeWindowHelper.ChangeClipboardChain(this._hiddenForm.Handle, this._hWndNextViewer);
                 if(!bResult) {
                     Logger.Error(StringTable.Get(-644038859));
                 }
             } catch(Exception ex) {
                 Logger.Error(StringTable.Get(-644039432), ex);
             }
-            this._backup_hWnd.Dispose();
-            this._backup_hWnd = null;
+            this._hiddenForm.Dispose();
+            this._hiddenForm = null;
         }
         this._hWndNextViewer = IntPtr.Zero;
         GC.SuppressFinalize(this);

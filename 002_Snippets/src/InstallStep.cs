@@ -68,9 +68,7 @@ internal sealed class InstallStep : InstallStepBase
     {
         // One installation per name: if the key is already held, only the start message is
         // reported and no runner is created.
-        var acquired = this.locks.TryAcquire(this.Name);
-
-        if (!acquired)
+        if (!this.locks.TryAcquire(this.Name))
         {
             this.ReportStart();
             return;

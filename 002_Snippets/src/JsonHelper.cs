@@ -26,8 +26,7 @@ internal static class JsonHelper
     /// </summary>
     public static T DeserializeJson<T>(string jsonString)
     {
-        MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(jsonString));
-        return DeserializeJsonStream<T>(stream);
+        return DeserializeJsonStream<T>(new MemoryStream(Encoding.UTF8.GetBytes(jsonString)));
     }
 
     public static T DeserializeJsonStream<T>(Stream value)

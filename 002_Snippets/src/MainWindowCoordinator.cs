@@ -87,12 +87,12 @@ internal sealed class MainWindowCoordinator
             {
                 // Packages are collected and installed in one call after the loop, so a mixed drop
                 // both creates snippets and installs.
-                List<string> removeFiles = new List<string>();
+                List<string> distributorFiles = new List<string>();
                 foreach (string file in files)
                 {
                     if (ServiceLocator.Resolve<DistributingFeature>().IsDistributorFile(file))
                     {
-                        removeFiles.Add(file);
+                        distributorFiles.Add(file);
                     }
                     else
                     {
@@ -113,9 +113,9 @@ internal sealed class MainWindowCoordinator
                     }
                 }
 
-                if (CollectionGuards.HasItems(removeFiles))
+                if (CollectionGuards.HasItems(distributorFiles))
                 {
-                    MyWindowModel.DistributorLocalInstallCommand.Execute(removeFiles.ToArray());
+                    MyWindowModel.DistributorLocalInstallCommand.Execute(distributorFiles.ToArray());
                 }
             }
         }

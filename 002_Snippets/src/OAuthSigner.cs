@@ -27,17 +27,16 @@ sealed class OAuthSigner
         return formedUri;
     }
 
-    static List<FieldChange> GetOAuthStandardParameterPairs(ClientSettings consumerTokens, string requestToken, string requesterId)
+    static List<FieldChange> GetOAuthStandardParameterPairs(ClientSettings consumerTokens, string timestamp, string nonce)
     {
-        var standardNonOAuthNvps = new List<FieldChange>
+        return new List<FieldChange>
         {
-            new FieldChange("oauth_nonce", requesterId),
+            new FieldChange("oauth_nonce", nonce),
             new FieldChange("oauth_consumer_key", ClientIdFor(consumerTokens)),
-            new FieldChange("oauth_token", requestToken),
-            new FieldChange("oauth_timestamp", requestToken),
+            new FieldChange("oauth_token", timestamp),
+            new FieldChange("oauth_timestamp", timestamp),
             new FieldChange("oauth_signature_method", RequestSigner.SignatureMethod)
         };
-        return standardNonOAuthNvps;
     }
     public static string FormatParameter(string name, string signature)
     {
@@ -47,43 +46,43 @@ sealed class OAuthSigner
     {
         return string.Format(StringTable.Get(-644024065), name, KeyNames.Authenticated.RequestTokenKey, token.GetToken());
     }
-    public static string BuildSignedPost(Uri destination, ClientSettings consumerTokens, string tokenToUse, string idToUse, out string signatureBase)
+    public static string BuildSignedPost(Uri destination, ClientSettings consumerTokens, string timestamp, string nonce, out string signatureBase)
     {
-        var nvpList = GetOAuthStandardParameterPairs(consumerTokens, tokenToUse, idToUse);
+        var nvpList = GetOAuthStandardParameterPairs(consumerTokens, timestamp, nonce);
         nvpList.Add(new FieldChange("oauth_version", "unspecified"));
         nvpList.Sort(new ParameterComparer());
         signatureBase = JoinParameters(nvpList);
         return string.Format("{0}&{1}&{2}", HttpMethod.POST, Sanitizer.Encode(HashedUrlComparibleFormFromUri(destination.ToString())), Sanitizer.Encode(signatureBase));
     }
-    public static string BuildSignedPostWithToken(Uri destination, ClientSettings consumerTokens, string tokenToUse, string idToUse, OAuthToken token, string verifier, out string signatureBase)
+    public static string BuildSignedPostWithToken(Uri destination, ClientSettings consumerTokens, string timestamp, string nonce, OAuthToken token, string verifier, out string signatureBase)
     {
-        var nvpList = GetOAuthStandardParameterPairs(consumerTokens, tokenToUse, idToUse);
+        var nvpList = GetOAuthStandardParameterPairs(consumerTokens, timestamp, nonce);
         nvpList.Add(new FieldChange(KeyNames.Authenticated.RequestTokenKey, token.GetToken()));
         nvpList.Add(new FieldChange(StringTable.Get(-644024134), verifier));
         nvpList.Sort(new ParameterComparer());
         signatureBase = JoinParameters(nvpList);
         return string.Format("{0}&{1}&{2}", HttpMethod.POST, Sanitizer.Encode(HashedUrlComparibleFormFromUri(destination.ToString())), Sanitizer.Encode(signatureBase));
     }
-    public static string BuildRequestString(string destination, HttpMethod type, ClientSettings consumerTokens, string tokenToUse, string idToUse, OAuthToken token, List<FieldChange> data)
+    public static string BuildRequestString(string destination, HttpMethod type, ClientSettings consumerTokens, string timestamp, string nonce, OAuthToken token, List<FieldChange> data)
     {
-        var nvpList = GetOAuthStandardParameterPairs(consumerTokens, tokenToUse, idToUse);
+        var nvpList = GetOAuthStandardParameterPairs(consumerTokens, timestamp, nonce);
         nvpList.Add(new FieldChange(KeyNames.Authenticated.RequestTokenKey, token.GetToken()));
         nvpList.AddRange(data ?? new List<FieldChange>());
         nvpList.Sort(new ParameterComparer());
         return string.Format("{0}&{1}&{2}", type, Sanitizer.Encode(HashedUrlComparibleFormFromUri(destination)), Sanitizer.Encode(JoinParameters(nvpList)));
     }
-    public static string BuildAuthorizationHeader(string idToUse, string tokenToUse, ClientSettings consumerTokens, OAuthToken token, string signature)
+    public static string BuildAuthorizationHeader(string nonce, string timestamp, ClientSettings consumerTokens, OAuthToken token, string signature)
     {
         var result = new StringBuilder(StringTable.Get(-644024249));
         result.Append(string.Format(StringTable.Get(-644024210), "oauth_consumer_key", ClientIdFor(consumerTokens)));
         result.Append(StringTable.Get(-644041604));
-        result.Append(string.Format(StringTable.Get(-644024210), "oauth_token", tokenToUse));
+        result.Append(string.Format(StringTable.Get(-644024210), "oauth_token", timestamp));
         result.Append(StringTable.Get(-644041604));
         result.Append(string.Format(StringTable.Get(-644024210), "oauth_signature_method", RequestSigner.SignatureMethod));
         result.Append(StringTable.Get(-644041604));
-        result.Append(string.Format(StringTable.Get(-644024210), "oauth_timestamp", tokenToUse));
+        result.Append(string.Format(StringTable.Get(-644024210), "oauth_timestamp", timestamp));
         result.Append(StringTable.Get(-644041604));
-        result.Append(string.Format(StringTable.Get(-644024210), "oauth_nonce", idToUse));
+        result.Append(string.Format(StringTable.Get(-644024210), "oauth_nonce", nonce));
         result.Append(StringTable.Get(-644041604));
         result.Append(string.Format(StringTable.Get(-644024210), KeyNames.Authenticated.RequestTokenKey, token.GetToken()));
         result.Append(StringTable.Get(-644041604));

@@ -28,6 +28,6 @@ internal sealed class OAuthToken
 
     public static OAuthToken Parse(string text)
     {
-        return new OAuthToken { Token = QueryStringParser.GetTokenFromQuery(text), Secret = QueryStringParser.GetVerifierFromQuery(text) };
+        return new OAuthToken { Token = QueryStringParser.GetTokenFromQuery(text), Secret = QueryStringParser.GetTokenSecretFromQuery(text) };
     }
 }

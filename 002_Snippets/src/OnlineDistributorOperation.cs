@@ -52,9 +52,7 @@ internal sealed class OnlineDistributorOperation : InstallStepBase
 
 	public void StartInstall()
 	{
-		var acquired = locks.TryAcquire(Name);
-
-		if (!acquired)
+		if (!locks.TryAcquire(Name))
 		{
 			ReportStart();
 		}

@@ -38,7 +38,7 @@ sealed class QueryStringParser
     {
         return GetParameterValue(queryString, KeyNames.Authenticated.RequestTokenKey);
     }
-    public static string GetVerifierFromQuery(string queryString)
+    public static string GetTokenSecretFromQuery(string queryString)
     {
         return GetParameterValue(queryString, KeyNames.Authenticated.TokenSecretKey);
     }

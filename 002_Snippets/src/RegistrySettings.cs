@@ -23,11 +23,11 @@ internal static class RegistrySettings
     private static RegistryKey GetRunKey()
     {
         RegistryKey root = Registry.CurrentUser;
-        using (RegistryKey microsoft = root.OpenSubKey("SOFTWARE"))
+        using (RegistryKey software = root.OpenSubKey("SOFTWARE"))
         {
-            if (microsoft == null) return null;
+            if (software == null) return null;
 
-            return microsoft.OpenSubKey("Microsoft\\Windows\\CurrentVersion\\Run", true);
+            return software.OpenSubKey("Microsoft\\Windows\\CurrentVersion\\Run", true);
         }
     }
 

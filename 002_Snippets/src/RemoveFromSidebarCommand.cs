@@ -52,11 +52,10 @@ internal sealed class RemoveFromSidebarCommand : MainWindowCommandBase
 			}
 		}
 
-		var isNodeOneOf = commandParameter.GetSelectedElement() is GroupViewModel ||
-		                  commandParameter.GetSelectedElement() is FavoritesElementViewModel ||
-		                  commandParameter.GetSelectedElement() is HighlightViewModel ||
-		                  commandParameter.GetSelectedElement() is LabelViewModel;
-		return isNodeOneOf;
+		return commandParameter.GetSelectedElement() is GroupViewModel ||
+		       commandParameter.GetSelectedElement() is FavoritesElementViewModel ||
+		       commandParameter.GetSelectedElement() is HighlightViewModel ||
+		       commandParameter.GetSelectedElement() is LabelViewModel;
 	}
 	public override void Execute(object parameter)
 	{

@@ -39,8 +39,7 @@ internal sealed class SettingsFileStore
 		{
 			if (!_cache.ContainsKey(distributor.DistributorId))
 			{
-				var newRootContainer = new RootContainer {Id = distributor.DistributorId};
-				_cache[distributor.DistributorId] = newRootContainer;
+				_cache[distributor.DistributorId] = new RootContainer {Id = distributor.DistributorId};
 			}
 			return _cache[distributor.DistributorId];
 		}
@@ -177,8 +176,7 @@ internal sealed class SettingsFileStore
 	/// </summary>
 	public bool IsEnabled(DistributorModel distributor)
 	{
-		var res = GetOrCreateCachedDistributorSettings(distributor);
-		return (res.Enabled);
+		return GetOrCreateCachedDistributorSettings(distributor).Enabled;
 	}
 
 	/// <summary>
@@ -196,8 +194,7 @@ internal sealed class SettingsFileStore
 	/// </summary>
 	public StandardFilter GetFilter(DistributorModel distributor)
 	{
-		var res = GetOrCreateCachedDistributorSettings(distributor);
-		return (res.Filter);
+		return GetOrCreateCachedDistributorSettings(distributor).Filter;
 	}
 
 	/// <summary>
@@ -215,8 +212,7 @@ internal sealed class SettingsFileStore
 	/// </summary>
 	public CustomPreferences GetCustomPreferences(DistributorModel distributor)
 	{
-		var res = GetOrCreateCachedDistributorSettings(distributor);
-		return (res.CustomPreferences);
+		return GetOrCreateCachedDistributorSettings(distributor).CustomPreferences;
 	}
 	/// <summary>
 	/// Sets the custom preferences

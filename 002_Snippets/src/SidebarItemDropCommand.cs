@@ -23,43 +23,43 @@ internal sealed class SidebarItemDropCommand : MainWindowCommandBase
     {
         SidebarDropContext payload = (SidebarDropContext)parameter;
 
-        SidebarElementViewModelBase popDroppedSidebarElement = payload.Source;
-        SidebarElementViewModelBase popCurrentSeletedSidebarItemInDropping = payload.Target;
+        SidebarElementViewModelBase source = payload.Source;
+        SidebarElementViewModelBase target = payload.Target;
         // Dropping an element onto itself is never allowed.
-        if (popDroppedSidebarElement == popCurrentSeletedSidebarItemInDropping)
+        if (source == target)
         {
             return false;
         }
 
         // A label can only be dropped onto another label, whatever the drop type.
-        if (popDroppedSidebarElement is LabelViewModel)
+        if (source is LabelViewModel)
         {
-            return popCurrentSeletedSidebarItemInDropping is LabelViewModel;
+            return target is LabelViewModel;
         }
 
         // Blocks moving a folder or the library into one of its own descendants, which would make
         // a cycle.
-        if (CheckIfTheFolderWasDroppingToItsChild(popDroppedSidebarElement, popCurrentSeletedSidebarItemInDropping))
+        if (CheckIfTheFolderWasDroppingToItsChild(source, target))
         {
             return false;
         }
 
         if (payload.DropType == SidebarItemDroppingTypeEnum.PutInto)
         {
-            if ((popCurrentSeletedSidebarItemInDropping is FolderViewModel) || (popCurrentSeletedSidebarItemInDropping is LibraryElementViewModel))
+            if ((target is FolderViewModel) || (target is LibraryElementViewModel))
             {
-                if (popDroppedSidebarElement is SidebarItemViewModelBase)
+                if (source is SidebarItemViewModelBase)
                 {
                     // Putting an item into the parent it already has is refused, since nothing
                     // would change.
-                    return ((SidebarItemViewModelBase)popDroppedSidebarElement).Parent != (popCurrentSeletedSidebarItemInDropping as SidebarItemViewModelBase);
+                    return ((SidebarItemViewModelBase)source).Parent != (target as SidebarItemViewModelBase);
                 }
             }
             return false;
         }
         else if ((payload.DropType == SidebarItemDroppingTypeEnum.InsertBefore) || (payload.DropType == SidebarItemDroppingTypeEnum.InsertAfter))
         {
-            if (popCurrentSeletedSidebarItemInDropping is SidebarItemViewModelBase)
+            if (target is SidebarItemViewModelBase)
             {
                 return true;
             }
@@ -110,7 +110,7 @@ internal sealed class SidebarItemDropCommand : MainWindowCommandBase
 
         // Labels returned above, so the source is assumed to be a sidebar item here; any other
         // element type would throw on this cast.
-        var dragItem = ((SidebarItemViewModelBase)droppedSidebarElement).Model as SidebarItem;
+        var dragItem = ((SidebarItemViewModelBase)droppedSidebarElement).Model;
 
         string destParentKey,
                destSiblingKey;
@@ -162,7 +162,7 @@ internal sealed class SidebarItemDropCommand : MainWindowCommandBase
 
             // The source parent's order is rewritten without the dragged item, which storage still
             // lists under its old parent, so no gap is left there.
-            UpdatingDBByShufflingListContent(UpdatingOrderingAfterMovingItemFromSidebarElement(srcParentKey, dragItem.Key), updater);
+            WriteOrderAsIndexes(UpdatingOrderingAfterMovingItemFromSidebarElement(srcParentKey, dragItem.Key), updater);
 
             // The dragged item is removed first so its old position cannot leave a duplicate key
             // in the list.
@@ -177,7 +177,7 @@ internal sealed class SidebarItemDropCommand : MainWindowCommandBase
                 InsertItemToList(destSortings, dragItem.Key, destSiblingKey, orderOfDropping);
             }
 
-            UpdatingDBByShufflingListContent(destSortings, updater);
+            WriteOrderAsIndexes(destSortings, updater);
         }
         else
         {
@@ -185,7 +185,7 @@ internal sealed class SidebarItemDropCommand : MainWindowCommandBase
 
             InsertItemToList(srcSortings, dragItem.Key, destSiblingKey, orderOfDropping);
 
-            UpdatingDBByShufflingListContent(srcSortings, updater);
+            WriteOrderAsIndexes(srcSortings, updater);
         }
 
         // Nothing is written until this call commits the collected updates.
@@ -255,7 +255,7 @@ internal sealed class SidebarItemDropCommand : MainWindowCommandBase
     /// Writes each key's list position as its stored index, so indexes become 0..n-1 with no gaps,
     /// e.g. [a,c,b] gives a=0, c=1, b=2.
     /// </summary>
-    private static void UpdatingDBByShufflingListContent(List<string> sortings, EntityContext updater)
+    private static void WriteOrderAsIndexes(List<string> sortings, EntityContext updater)
     {
         for (int index = 0; index < sortings.Count; index++)
         {
@@ -266,7 +266,7 @@ internal sealed class SidebarItemDropCommand : MainWindowCommandBase
 
     public void PersistChildOrder(string parentKey, EntityContext updater)
     {
-        UpdatingDBByShufflingListContent(GetSortsFromSidebarElement(parentKey), updater);
+        WriteOrderAsIndexes(GetSortsFromSidebarElement(parentKey), updater);
     }
 
     /// <summary>

@@ -114,9 +114,7 @@ internal sealed class SnippetsTableLayout
 
 		foreach (var column in _table.Columns)
 		{
-			var isSorted = column.SortDirection != null;
-
-			if (isSorted)
+			if (column.SortDirection != null)
 			{
 				var sortIndex = (int) column.SortDirection;
 

@@ -37,8 +37,7 @@ internal sealed class StorageFileStore
 		{
 			if (!_cache.ContainsKey(distributor.DistributorId))
 			{
-				var newRootContainer = new RootContainer { Id = distributor.DistributorId };
-				_cache[distributor.DistributorId] = newRootContainer;
+				_cache[distributor.DistributorId] = new RootContainer { Id = distributor.DistributorId };
 			}
 			return _cache[distributor.DistributorId];
 		}
@@ -116,8 +115,7 @@ internal sealed class StorageFileStore
 	/// </summary>
 	public DistributorStorage GetDistributorStorage(DistributorModel distributor)
 	{
-		var res = GetOrCreateCachedRoot(distributor);
-		return (res.DistributorStorage);
+		return GetOrCreateCachedRoot(distributor).DistributorStorage;
 	}
 
 	/// <summary>

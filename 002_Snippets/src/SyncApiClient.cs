@@ -65,7 +65,7 @@ internal sealed class SyncApiClient : ISyncApi
 
         var token = new OAuthToken();
         token.Token = QueryStringParser.GetTokenFromQuery(resultText);
-        token.Secret = QueryStringParser.GetVerifierFromQuery(resultText);
+        token.Secret = QueryStringParser.GetTokenSecretFromQuery(resultText);
         return token;
     }
 
@@ -92,7 +92,7 @@ internal sealed class SyncApiClient : ISyncApi
 
         var token = new OAuthToken();
         token.Token = QueryStringParser.GetTokenFromQuery(resultText);
-        token.Secret = QueryStringParser.GetVerifierFromQuery(resultText);
+        token.Secret = QueryStringParser.GetTokenSecretFromQuery(resultText);
         return token;
     }
 
@@ -270,7 +270,7 @@ internal sealed class SyncApiClient : ISyncApi
     {
         // Passing null selects the token overload. The no-fields overload gives SendGet an empty
         // list, so ReplaceIdPlaceholder never sees null.
-        string resultText = this.SendGet(ServerPath.GetRootUrl(), null).GetContent();
+        string resultText = this.SendGet(ServerPath.GetLabelsUrl(), null).GetContent();
         ApiResponse response = JsonSerializer.Parse<LabelContract>(resultText);
         var collection = response as ResultList<LabelContract>;
         // A response that is not a list is logged and treated as no items, so a sync pass does not
@@ -287,7 +287,7 @@ internal sealed class SyncApiClient : ISyncApi
     public LabelContract GetLabel(string id)
     {
         string resultText = this.SendGet(
-            ServerPath.GetDownloadUrl(),
+            ServerPath.GetLabelUrl(),
             new List<FieldChange> { new FieldChange(StringTable.Get(-644041698), id) },
             null).GetContent();
         // An empty body, as returned for ObjectNotFound, means the item does not exist on the
@@ -312,19 +312,19 @@ internal sealed class SyncApiClient : ISyncApi
     public void PostLabel(LabelContract label, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildChangeList(label, changeTime);
-        this.SendPost(ServerPath.GetRootUrl(), fields);
+        this.SendPost(ServerPath.GetLabelsUrl(), fields);
     }
 
     public void PostLabelFieldEdit(string id, FieldEditActionContainer edits, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildFieldEditList(typeof(LabelContract), id, edits, changeTime);
-        this.SendPost(ServerPath.GetDownloadUrl(), fields);
+        this.SendPost(ServerPath.GetLabelUrl(), fields);
     }
 
     public void DeleteLabel(string id, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildHeaderFields(id, changeTime);
-        this.SendDelete(ServerPath.GetDownloadUrl(), fields);
+        this.SendDelete(ServerPath.GetLabelUrl(), fields);
     }
 
     #endregion Labels
@@ -333,7 +333,7 @@ internal sealed class SyncApiClient : ISyncApi
 
     public List<LicenseContract> GetLicenses()
     {
-        string resultText = this.SendGet(ServerPath.GetUploadUrl(), null).GetContent();
+        string resultText = this.SendGet(ServerPath.GetLicensesUrl(), null).GetContent();
         ApiResponse response = JsonSerializer.Parse<LicenseContract>(resultText);
         var collection = response as ResultList<LicenseContract>;
         if (collection == null)
@@ -348,7 +348,7 @@ internal sealed class SyncApiClient : ISyncApi
     public LicenseContract GetLicense(string id)
     {
         string resultText = this.SendGet(
-            ServerPath.GetProfileUrl(),
+            ServerPath.GetLicenseUrl(),
             new List<FieldChange> { new FieldChange(StringTable.Get(-644041698), id) },
             null).GetContent();
         if (string.IsNullOrEmpty(resultText))
@@ -373,7 +373,7 @@ internal sealed class SyncApiClient : ISyncApi
 
     public List<SnippetContract> GetSnippets()
     {
-        string resultText = this.SendGet(ServerPath.GetSearchUrl(), null).GetContent();
+        string resultText = this.SendGet(ServerPath.GetSnippetsUrl(), null).GetContent();
         ApiResponse response = JsonSerializer.Parse<SnippetContract>(resultText);
         var collection = response as ResultList<SnippetContract>;
         if (collection == null)
@@ -388,7 +388,7 @@ internal sealed class SyncApiClient : ISyncApi
     public SnippetContract GetSnippet(string id)
     {
         string resultText = this.SendGet(
-            ServerPath.GetGalleryUrl(),
+            ServerPath.GetSnippetUrl(),
             new List<FieldChange> { new FieldChange(StringTable.Get(-644041698), id) },
             null).GetContent();
         if (string.IsNullOrEmpty(resultText))
@@ -410,19 +410,19 @@ internal sealed class SyncApiClient : ISyncApi
     public void PostSnippet(SnippetContract snippet, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildChangeList(snippet, changeTime);
-        this.SendPost(ServerPath.GetSearchUrl(), fields);
+        this.SendPost(ServerPath.GetSnippetsUrl(), fields);
     }
 
     public void PostSnippetFieldEdit(string id, FieldEditActionContainer edits, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildFieldEditList(typeof(SnippetContract), id, edits, changeTime);
-        this.SendPost(ServerPath.GetGalleryUrl(), fields);
+        this.SendPost(ServerPath.GetSnippetUrl(), fields);
     }
 
     public void DeleteSnippet(string id, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildHeaderFields(id, changeTime);
-        this.SendDelete(ServerPath.GetGalleryUrl(), fields);
+        this.SendDelete(ServerPath.GetSnippetUrl(), fields);
     }
 
     #endregion Snippets
@@ -431,7 +431,7 @@ internal sealed class SyncApiClient : ISyncApi
 
     public List<SidebarItemContract> GetSidebarItems()
     {
-        string resultText = this.SendGet(ServerPath.GetDistributorUrl(), null).GetContent();
+        string resultText = this.SendGet(ServerPath.GetSidebarItemsUrl(), null).GetContent();
         ApiResponse response = JsonSerializer.Parse<SidebarItemContract>(resultText);
         var collection = response as ResultList<SidebarItemContract>;
         if (collection == null)
@@ -446,7 +446,7 @@ internal sealed class SyncApiClient : ISyncApi
     public SidebarItemContract GetSidebarItem(string id)
     {
         string resultText = this.SendGet(
-            ServerPath.GetUpdateUrl(),
+            ServerPath.GetSidebarItemUrl(),
             new List<FieldChange> { new FieldChange(StringTable.Get(-644041698), id) },
             null).GetContent();
         if (string.IsNullOrEmpty(resultText))
@@ -468,19 +468,19 @@ internal sealed class SyncApiClient : ISyncApi
     public void PostSidebarItem(SidebarItemContract item, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildChangeList(item, changeTime);
-        this.SendPost(ServerPath.GetDistributorUrl(), fields);
+        this.SendPost(ServerPath.GetSidebarItemsUrl(), fields);
     }
 
     public void PostSidebarItemFieldEdit(string id, FieldEditActionContainer edits, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildFieldEditList(typeof(SidebarItemContract), id, edits, changeTime);
-        this.SendPost(ServerPath.GetUpdateUrl(), fields);
+        this.SendPost(ServerPath.GetSidebarItemUrl(), fields);
     }
 
     public void DeleteSidebarItem(string id, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildHeaderFields(id, changeTime);
-        this.SendDelete(ServerPath.GetUpdateUrl(), fields);
+        this.SendDelete(ServerPath.GetSidebarItemUrl(), fields);
     }
 
     #endregion SidebarItems
@@ -489,7 +489,7 @@ internal sealed class SyncApiClient : ISyncApi
 
     public List<HighlightContract> GetHighlights()
     {
-        string resultText = this.SendGet(ServerPath.GetSyncUrl(), null).GetContent();
+        string resultText = this.SendGet(ServerPath.GetHighlightsUrl(), null).GetContent();
         ApiResponse response = JsonSerializer.Parse<HighlightContract>(resultText);
         var collection = response as ResultList<HighlightContract>;
         if (collection == null)
@@ -504,7 +504,7 @@ internal sealed class SyncApiClient : ISyncApi
     public HighlightContract GetHighlight(string id)
     {
         string resultText = this.SendGet(
-            ServerPath.GetFeedbackUrl(),
+            ServerPath.GetHighlightUrl(),
             new List<FieldChange> { new FieldChange(StringTable.Get(-644041698), id) },
             null).GetContent();
         if (string.IsNullOrEmpty(resultText))
@@ -526,7 +526,7 @@ internal sealed class SyncApiClient : ISyncApi
     public void PostHighlightFieldEdit(string id, FieldEditActionContainer edits, DateTime changeTime)
     {
         List<FieldChange> fields = DataContractMapper.BuildFieldEditList(typeof(HighlightContract), id, edits, changeTime);
-        this.SendPost(ServerPath.GetFeedbackUrl(), fields);
+        this.SendPost(ServerPath.GetHighlightUrl(), fields);
     }
 
     #endregion Highlights
@@ -572,10 +572,10 @@ internal sealed class SyncApiClient : ISyncApi
         {
             response = fromNumber.HasValue
                 ? this.SendGet(
-                    ServerPath.GetHelpUrl(),
+                    ServerPath.GetChangeSetsUrl(),
                     new List<FieldChange> { new FieldChange(StringTable.Get(-644026053), fromNumber.ToString()) },
                     null)
-                : this.SendGet(ServerPath.GetHelpUrl(), null);
+                : this.SendGet(ServerPath.GetChangeSetsUrl(), null);
         }
         catch (HttpClientException exception)
         {
@@ -610,7 +610,7 @@ internal sealed class SyncApiClient : ISyncApi
 
     public UserInfoContract GetUserInfo()
     {
-        string resultText = this.SendGet(ServerPath.GetLicenseUrl(), null).GetContent();
+        string resultText = this.SendGet(ServerPath.GetUserInfoUrl(), null).GetContent();
         if (string.IsNullOrEmpty(resultText))
         {
             return null;
@@ -663,7 +663,7 @@ internal sealed class SyncApiClient : ISyncApi
     public static OnlineDistributor[] GetOnlineDistributors()
     {
         var appInfo = ServiceLocator.Resolve<AppInfo>();
-        string url = ServerPath.GetDownloadUrlFor(appInfo.Version);
+        string url = ServerPath.GetOnlineDistributorsUrl(appInfo.Version);
 
         var transport = new HttpTransport();
         HttpResult response = transport.Send(new Uri(url), HttpMethod.GET, null);

@@ -93,8 +93,7 @@ internal sealed class SyncBootstrapper : UserInfoProvider
 	{
 		if (key == SettingKey.Sync_IsEnabled)
 		{
-			bool enabled = ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled;
-			if (enabled)
+			if (ServiceLocator.Resolve<SettingsStore>().SyncIsEnabled)
 			{
 				_queueWorker.Start();
 				_downloadWorker.Start();

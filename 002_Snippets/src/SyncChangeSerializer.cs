@@ -30,8 +30,7 @@ internal sealed class SyncChangeSerializer
             stream.Position = 0L;
             // The reader detects the encoding from the byte order mark the serializer writes, so
             // the returned string decodes correctly.
-            var reader = new StreamReader(stream);
-            return reader.ReadToEnd();
+            return new StreamReader(stream).ReadToEnd();
         }
     }
 

@@ -218,7 +218,7 @@ internal sealed class TemplateParser {
     }
 
     private static string FormatText(string text) {
-        return text.Replace(Texts.InvalidFormattingCommandString2, Texts.InvalidFormattingCommandString)
+        return text.Replace(Texts.OpenBraceSyntax, Texts.DisabledOpenBraceSyntax)
                    .Replace(Texts.CloseFormattingCommandSyntax, Texts.DisabledCloseFormattingCommandSyntax);
     }
 }

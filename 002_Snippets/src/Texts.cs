@@ -28,12 +28,12 @@ internal static class Texts
 	/// <summary>
 	/// A literal opening brace as a composite format string writes it.
 	/// </summary>
-	public const string InvalidFormattingCommandString = "{{";
+	public const string DisabledOpenBraceSyntax = "{{";
 
 	/// <summary>
 	/// A literal opening brace in template text.
 	/// </summary>
-	public const string InvalidFormattingCommandString2 = "{";
+	public const string OpenBraceSyntax = "{";
 
 	/// <summary>
 	/// A literal closing brace as a composite format string writes it.

@@ -47,9 +47,7 @@ internal sealed class TrayIconController : INotificationCenter
     {
         if (option != SettingKey.UI_TaskbarTrayVisibility) return;
 
-        TaskbarTrayVisibilityEnum newVis = ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility;
-
-        UpdateVisibility(newVis);
+        UpdateVisibility(ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility);
     }
 
     private void UpdateVisibility(TaskbarTrayVisibilityEnum visibility)
@@ -112,13 +110,12 @@ internal sealed class TrayIconController : INotificationCenter
 
     private static Image CreateImageForMenu(string uri)
     {
-        Image result = new Image
+        return new Image
         {
             Source = new BitmapImage(new Uri(uri)),
             Width = 16,
             Height = 16
         };
-        return result;
     }
 
     private void ShowTrayIconContextMenu()
@@ -129,10 +126,10 @@ internal sealed class TrayIconController : INotificationCenter
         menu.Items.Add(BuildRecentlyUsedMenu());
         menu.Items.Add(new Separator());
 
-        List<MenuItem> re = BuildMySidebar();
-        if (re.Count > 0)
+        List<MenuItem> sidebarMenuItems = BuildMySidebar();
+        if (sidebarMenuItems.Count > 0)
         {
-            re.ForEach(item => menu.Items.Add(item));
+            sidebarMenuItems.ForEach(item => menu.Items.Add(item));
             menu.Items.Add(new Separator());
         }
 
@@ -335,7 +332,6 @@ internal sealed class TrayIconController : INotificationCenter
 
     private Snippet GetTargetSnippetFromLink(Link link)
     {
-        Snippet result = _MyStorage.Find<Snippet>(link.Key1);
-        return result;
+        return _MyStorage.Find<Snippet>(link.Key1);
     }
 }

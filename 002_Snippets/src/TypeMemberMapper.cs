@@ -4,27 +4,26 @@ using System.Reflection;
 public sealed class TypeMemberMapper : Dapper.SqlMapper.ITypeMap {
     private readonly Type _Type;
 
-    private readonly Func<Type, string, PropertyInfo> _PropertyInfo;
+    private readonly Func<Type, string, PropertyInfo> _propertyResolver;
 
-    public TypeMemberMapper(Type type, Func<Type, string, PropertyInfo> propInfo) {
+    public TypeMemberMapper(Type type, Func<Type, string, PropertyInfo> propertyResolver) {
         if(type == null)
             throw new ArgumentNullException(StringTable.Get(-644040749));
-        if(propInfo == null)
+        if(propertyResolver == null)
             throw new ArgumentNullException(StringTable.Get(-644040730));
 
         this._Type = type;
-        this._PropertyInfo = propInfo;
+        this._propertyResolver = propertyResolver;
     }
 
-    #region ITableNameResolver Members
+    #region ITypeMap Members
 
     /// <summary>
     /// Always returns the parameterless constructor and ignores the requested names and types; this
     /// is null when the type has none.
     /// </summary>
     public ConstructorInfo FindConstructor(string[] propertyNames, Type[] args) {
-        var ci = _Type.GetConstructor(new Type[0]);
-        return ci;
+        return _Type.GetConstructor(new Type[0]);
     }
 
     public ConstructorInfo FindExplicitConstructor() {
@@ -41,7 +40,7 @@ public sealed class TypeMemberMapper : Dapper.SqlMapper.ITypeMap {
 
     public Dapper.SqlMapper.IMemberMap GetMember(string propertyName) {
         // A null result tells Dapper that no property matches the column.
-        PropertyInfo pi = _PropertyInfo.Invoke(_Type, propertyName);
+        PropertyInfo pi = _propertyResolver.Invoke(_Type, propertyName);
         if(pi == null)
             return null;
         return new TableMapper(propertyName, pi); ;

@@ -15,7 +15,7 @@ internal interface UpdateSource
     /// and the result tells whether that version is newer than the running program. Throws when
     /// the appcast cannot be read.
     /// </summary>
-    bool DownloadUpdate(out NetSparkleAppCastItem item);
+    bool CheckForUpdate(out NetSparkleAppCastItem item);
 
     /// <summary>
     /// Offers the download of the version to the user.

@@ -41,7 +41,7 @@ internal sealed class ZipExtractStep : ExecutableStepBase
         {
             var zipEntry = zipInputStream.GetNextEntry();
             // An empty archive has no first entry, so the step fails before any file is written;
-            // the temp path from line 39 stays unset in ExtractedPath.
+            // the temp path stays unset in ExtractedPath.
             if (zipEntry == null)
             {
                 throw new InvalidOperationException(StringTable.Get(-644048459));

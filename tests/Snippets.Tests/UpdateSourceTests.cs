@@ -21,16 +21,16 @@ public class UpdateSourceTests
             var source = new UpdateSourceService(server.Address + "appcast.xml", appInfo);
 
             server.Appcast = server.AppcastOf(newer);
-            Assert.True(source.DownloadUpdate(out item));
+            Assert.True(source.CheckForUpdate(out item));
             Assert.Equal(newer.ToString(), item.Version);
             Assert.Equal(server.Address + "Snippets-" + newer + ".msi", item.DownloadLink);
 
             server.Appcast = server.AppcastOf(running);
-            Assert.False(source.DownloadUpdate(out item));
+            Assert.False(source.CheckForUpdate(out item));
             Assert.Equal(running.ToString(), item.Version);
 
             server.Appcast = server.AppcastOf(null);
-            Assert.False(source.DownloadUpdate(out item));
+            Assert.False(source.CheckForUpdate(out item));
             Assert.Null(item);
         }
     }

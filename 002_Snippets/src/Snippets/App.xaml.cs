@@ -26,18 +26,18 @@ namespace Snippets
         /// </summary>
         private Action mExitHandlers;
 
-        private IntPtr mDiscoveryWindowHandle;
+        private IntPtr mMainWindowHandle;
         private MainWindowViewModel mMainWindowViewModel;
-        private Dispatcher mApplicationThreadDispatcher;
+        private Dispatcher mUiDispatcher;
 
         public IntPtr GetMainWindowHandle()
         {
-            return mDiscoveryWindowHandle;
+            return mMainWindowHandle;
         }
 
         private void SetMainWindowHandle(IntPtr handle)
         {
-            mDiscoveryWindowHandle = handle;
+            mMainWindowHandle = handle;
         }
 
         public MainWindowViewModel GetMainViewModel()
@@ -52,12 +52,12 @@ namespace Snippets
 
         public Dispatcher GetUiDispatcher()
         {
-            return mApplicationThreadDispatcher;
+            return mUiDispatcher;
         }
 
         private void SetUiDispatcher(Dispatcher dispatcher)
         {
-            mApplicationThreadDispatcher = dispatcher;
+            mUiDispatcher = dispatcher;
         }
 
         /// <summary>
@@ -160,19 +160,19 @@ namespace Snippets
 
                     // Copy Distributor files to the target directories that are located in the users directory
                     {
-                        string targetPath = ServiceLocator.Resolve<IAppPaths>().GetUserRedistJavaScriptFolder();
-                        string targetPath2 = ServiceLocator.Resolve<IAppPaths>().GetUserRedistCSharpFolder();
+                        string javaScriptRedistFolder = ServiceLocator.Resolve<IAppPaths>().GetUserRedistJavaScriptFolder();
+                        string cSharpRedistFolder = ServiceLocator.Resolve<IAppPaths>().GetUserRedistCSharpFolder();
                         string distributorSetupPath = Path.Combine(ServiceLocator.Resolve<IAppPaths>().GetDefaultProgramFolder(), IO.DISTRIBUTOR_RESOURCE_FOLDER_NAME);
 
                         // Files are overwritten on every start, so the user redist folders always
                         // match the program folder.
                         foreach (string file in Directory.GetFiles(distributorSetupPath, IO.DISTRIBUTOR_RESOURCE_COLLECTION_FILE_NAME))
                         {
-                            File.Copy(file, Path.Combine(targetPath, Path.GetFileName(file)), true);
+                            File.Copy(file, Path.Combine(javaScriptRedistFolder, Path.GetFileName(file)), true);
                         }
                         foreach (string file in Directory.GetFiles(distributorSetupPath, IO.DISTRIBUTOR_RESOURCE_COLLECTIONREQUIRE_FILE_NAME))
                         {
-                            File.Copy(file, Path.Combine(targetPath2, Path.GetFileName(file)), true);
+                            File.Copy(file, Path.Combine(cSharpRedistFolder, Path.GetFileName(file)), true);
                         }
                     }
                 });
@@ -181,10 +181,9 @@ namespace Snippets
             // Load the database and the settings
             Task convertDatabase = Task.Factory.StartNew(() =>
                 {
-                    IDataStore dataStore = ServiceLocator.Resolve<IDataStore>();
                     // The data store runs first because the settings, the sync queue and the links
                     // all read from it.
-                    dataStore.Run();
+                    ServiceLocator.Resolve<IDataStore>().Run();
 
                     ServiceLocator.Resolve<SettingsStore>().Initialize();
 

@@ -10,73 +10,73 @@ namespace Snippets.Base
             return string.Format("http://homepage.example/s.{0}", route);
         }
 
-        public static string GetRootUrl()
+        public static string GetLabelsUrl()
         {
             return GetServerAddress("register");
         }
 
-        public static string GetDownloadUrl()
+        public static string GetLabelUrl()
         {
             return GetServerAddress("exists");
         }
         
-        public static string GetUploadUrl()
+        public static string GetLicensesUrl()
         {
             return GetServerAddress("login");
         }
 
-        public static string GetProfileUrl()
+        public static string GetLicenseUrl()
         {
             return GetServerAddress("u/s.email");
         }
         
-        public static string GetSearchUrl()
+        public static string GetSnippetsUrl()
         {
             return GetServerAddress("u/s.pass");
         }
 
-        public static string GetGalleryUrl()
+        public static string GetSnippetUrl()
         {
             return GetServerAddress("version");
         }
 
-        public static string GetDistributorUrl()
+        public static string GetSidebarItemsUrl()
         {
             return GetServerAddress("distr");
         }
 
-        public static string GetUpdateUrl()
+        public static string GetSidebarItemUrl()
         {
             return GetServerAddress("color");
         }
 
-        public static string GetSyncUrl()
+        public static string GetHighlightsUrl()
         {
             return GetServerAddress("remote");
         }
 
-        public static string GetFeedbackUrl()
+        public static string GetHighlightUrl()
         {
             return GetServerAddress("reminder");
         }
 
-        public static string GetLicenseUrl()
+        public static string GetUserInfoUrl()
         {
             return GetServerAddress("reset");
         }
 
-        public static string GetHelpUrl()
+        public static string GetChangeSetsUrl()
         {
             return GetServerAddress("notifications");
         }
 
         /// <summary>
-        /// Same base as GetDistributorUrl with the user name as an extra path segment. The name is
-        /// inserted without URL escaping.
+        /// Same base as GetSidebarItemsUrl with the program version as an extra path segment. The version
+        /// is inserted without URL escaping.
         /// </summary>
-        public static string GetDownloadUrlFor(string username)
+        public static string GetOnlineDistributorsUrl(string version)
         {
-            return string.Format("http://homepage.example/s.distr/{0}", username);
+            return string.Format("http://homepage.example/s.distr/{0}", version);
         }
     }
 }

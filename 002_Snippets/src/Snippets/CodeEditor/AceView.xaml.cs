@@ -258,8 +258,7 @@ namespace Snippets.CodeEditor
             if (!ace.pageIsReady)
                 return;
 
-            var themeName = (string)e.NewValue;
-            ace.SetThemeTo(themeName);
+            ace.SetThemeTo((string)e.NewValue);
         }
 
         private void OnInitializePage(object sender, RoutedEventArgs e)
@@ -464,8 +463,8 @@ namespace Snippets.CodeEditor
                 return;
 
             // Copy stays available while locked; every editing entry follows IsLocked.
-            this.formatMenuItem.IsEnabled = !this.viewModel.IsLocked;
-            this.commentMenuItem.IsEnabled = !this.viewModel.IsLocked;
+            this.undoMenuItem.IsEnabled = !this.viewModel.IsLocked;
+            this.redoMenuItem.IsEnabled = !this.viewModel.IsLocked;
             cutMenuItem.IsEnabled = !viewModel.IsLocked;
             copyMenuItem.IsEnabled = true;
             pasteMenuItem.IsEnabled = !viewModel.IsLocked;

@@ -46,7 +46,7 @@ namespace Snippets.Update
             }
         }
 
-        public bool DownloadUpdate(out NetSparkleAppCastItem item)
+        public bool CheckForUpdate(out NetSparkleAppCastItem item)
         {
             NetSparkleConfiguration config = new NetSparkleConfiguration(APPLICATION_NAME, GetAppInfo().GetProductVersionText());
             return new Sparkle(GetAppcastUrl()).IsUpdateRequired(config, out item);
@@ -80,7 +80,7 @@ namespace Snippets.Update
             try
             {
                 NetSparkleAppCastItem item;
-                if (DownloadUpdate(out item))
+                if (CheckForUpdate(out item))
                 {
                     ServiceLocator.CurrentApp().GetUiDispatcher().BeginInvoke(new Action(() => ShowDownload(item)));
                 }

@@ -54,7 +54,7 @@ namespace Snippets.UI.Views {
             _updateWorker.DoWork += (o, args) => {
                 var data = new UpdateCheckResult();
                 NetSparkleAppCastItem item;
-                data.IsUpdate = ServiceLocator.Resolve<UpdateSource>().DownloadUpdate(out item);
+                data.IsUpdate = ServiceLocator.Resolve<UpdateSource>().CheckForUpdate(out item);
                 data.Item = item;
                 args.Result = data;
             };
