@@ -20,26 +20,26 @@ namespace Snippets.UI.Converters
             if (value is int)
             {
                 // Double so the kilo and mega divisions keep fractions, such as 1500 becoming 1.5.
-                double int_value = (int)value;
-                if (int_value == 0)
+                double length = (int)value;
+                if (length == 0)
                 {
                     return "NoCharactersPlural";
                 }
-                else if (int_value == 1)
+                else if (length == 1)
                 {
                     return "NoCharactersSingular";
                 }
-                else if (int_value > 1 && int_value < KB_SIZE)
+                else if (length > 1 && length < KB_SIZE)
                 {
-                    return string.Format("NoCharactersFormatPlural", int_value);
+                    return string.Format("NoCharactersFormatPlural", length);
                 }
-                else if (int_value >= KB_SIZE && int_value < MB_SIZE)
+                else if (length >= KB_SIZE && length < MB_SIZE)
                 {
-                    return string.Format("NoCharactersKilo", int_value / KB_SIZE);
+                    return string.Format("NoCharactersKilo", length / KB_SIZE);
                 }
-                else if (int_value >= MB_SIZE)
+                else if (length >= MB_SIZE)
                 {
-                    return string.Format("NoCharactersMega", int_value / MB_SIZE);
+                    return string.Format("NoCharactersMega", length / MB_SIZE);
                 }
             }
 

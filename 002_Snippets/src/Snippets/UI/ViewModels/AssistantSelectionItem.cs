@@ -5,14 +5,14 @@ public class AssistantSelectionItem {
     Name   = name;
     // One arrow per depth level, so depth 2 gives "→→". A negative depth makes the string
     // constructor throw.
-    Intent = new string('→', depth);
+    Indent = new string('→', depth);
   }
 
   public string Key { get; set; }
 
   public string Name { get; set; }
 
-  public string Intent { get; set; }
+  public string Indent { get; set; }
 
   public override string ToString() {
     return Name;

@@ -55,7 +55,7 @@ namespace Snippets.UI.ViewModels
 			_copyCodeCommand = new CopyCodeAction(this);
 			_distributorLocalInstallCommand = new DistributorInstallationsCommand(this);
 
-            ServiceLocator.Resolve<SettingsStore>().FieldUpdated += new Action<SettingKey>(Meta_MetaItemChanged);
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated += new Action<SettingKey>(Settings_FieldUpdated);
 
 			// The stored integers are cast straight to the enums. A stored value outside either
 			// enum leaves both view fields unset, so SetSnippetsViews builds no view.
@@ -89,7 +89,7 @@ namespace Snippets.UI.ViewModels
             // Teardown runs roughly in the reverse order of construction. The storage updater is
             // unsubscribed and removed last, after the containers built on it are disposed.
             UnsubscribeFromSnippetsCollection();
-            ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= new Action<SettingKey>(Meta_MetaItemChanged);
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= new Action<SettingKey>(Settings_FieldUpdated);
 			_sidebarViewModel.PropertyChanged -= SidebarViewModel_PropertyChanged;
 			_sidebarViewModel.Dispose();
 			_domainViewModelsContainer.Dispose();
@@ -144,15 +144,15 @@ namespace Snippets.UI.ViewModels
         /// Maps a changed settings key to the bound property that reads it. Keys not listed here
         /// raise no notification.
         /// </summary>
-        private void Meta_MetaItemChanged(SettingKey type)
+        private void Settings_FieldUpdated(SettingKey key)
         {
-            if (type == SettingKey.UI_CodeEditor_FontName)
+            if (key == SettingKey.UI_CodeEditor_FontName)
                 RaisePropertyChanged("CodeEditorFont");
-            else if (type == SettingKey.UI_CodeEditor_FontSize)
+            else if (key == SettingKey.UI_CodeEditor_FontSize)
                 RaisePropertyChanged("CodeEditorFontSize");
-            else if (type == SettingKey.UI_CodeEditor_WordWrap)
+            else if (key == SettingKey.UI_CodeEditor_WordWrap)
                 RaisePropertyChanged("CodeEditorWordWrap");
-            else if (type == SettingKey.UI_CodeEditor_Theme)
+            else if (key == SettingKey.UI_CodeEditor_Theme)
                 RaisePropertyChanged("CodeEditorTheme");
         }
         #endregion CodeEditor
@@ -192,7 +192,7 @@ namespace Snippets.UI.ViewModels
 		{
 			if (SnippetsView == SnippetsViewEnum.List)
 			{
-				_snippetsListView = new ListCollectionView((IList)_domainViewModelsContainer.SnippetsContainer.Snippets);
+				_snippetsListView = new ListCollectionView(_domainViewModelsContainer.SnippetsContainer.Snippets);
 				_snippetsListView.Filter = SnippetsView_Filter;
 				// The list view shows newest snippets first. The grid view gets no sort here.
 				_snippetsListView.SortDescriptions.Add(new SortDescription("DateAdded", ListSortDirection.Descending));
@@ -200,7 +200,7 @@ namespace Snippets.UI.ViewModels
 			}
 			else if (SnippetsView == SnippetsViewEnum.Grid)
 			{
-				_snippetsGridView = new ListCollectionView((IList)_domainViewModelsContainer.SnippetsContainer.Snippets);
+				_snippetsGridView = new ListCollectionView(_domainViewModelsContainer.SnippetsContainer.Snippets);
 				_snippetsGridView.Filter = SnippetsView_Filter;				
 				_snippetsListView = null;
 			}

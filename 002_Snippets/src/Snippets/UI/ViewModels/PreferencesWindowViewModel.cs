@@ -54,20 +54,20 @@ namespace Snippets.UI.ViewModels
             _rootContainer = rootContainer;
             // The store is resolved once here. The handler that updates the last-sync display
             // resolves it again at event time.
-            var meta = ServiceLocator.Resolve<SettingsStore>();
+            var settings = ServiceLocator.Resolve<SettingsStore>();
 
             _saveOptionsCommand = new SaveOptionsAction(this, uiUpdater);
 
-            _syncEnabled = meta.SyncIsEnabled;
-            _taskbarTrayVisibility = meta.UiTaskbarTrayVisibility;
-            _maxRecentItems = meta.UiAssistantMaxRecentItems;
-            _newSnippetHotKey = meta.UiHotKeysNewSnippet;
-            _popupSearchHotKey = meta.UiHotKeysPopupSearch;
+            _syncEnabled = settings.SyncIsEnabled;
+            _taskbarTrayVisibility = settings.UiTaskbarTrayVisibility;
+            _maxRecentItems = settings.UiAssistantMaxRecentItems;
+            _newSnippetHotKey = settings.UiHotKeysNewSnippet;
+            _popupSearchHotKey = settings.UiHotKeysPopupSearch;
             // Without a stored sync time, LastSyncTime stays null and the dialog shows no text for
             // it.
-            if (meta.IsExists(SettingKey.Sync_LastSyncTime))
+            if (settings.IsExists(SettingKey.Sync_LastSyncTime))
             {
-                SetLastSyncTime(meta.SyncLastSyncTime);
+                SetLastSyncTime(settings.SyncLastSyncTime);
             }
 
             // This must run before anything reads AssistantSelectedItem. It sets both the
@@ -79,19 +79,19 @@ namespace Snippets.UI.ViewModels
                 .ToList();
 
             _selectedFont = FontFinder
-                .FindFontFamily(meta.UiCodeEditorFontName);
-            _fontSize = meta.UiCodeEditorFontSize;
-            _wordWrap = meta.UiCodeEditorWordWrap;
+                .FindFontFamily(settings.UiCodeEditorFontName);
+            _fontSize = settings.UiCodeEditorFontSize;
+            _wordWrap = settings.UiCodeEditorWordWrap;
             // First throws InvalidOperationException if no theme in the fixed Themes list matches
             // the stored base and colour names. An unknown or renamed stored theme therefore stops
             // the dialog from opening.
             _theme = Themes.First(
                 th =>
-                th.Name == meta.UiCodeEditorTheme);
+                th.Name == settings.UiCodeEditorTheme);
 
-            _proxyUsing = meta.SyncProxyUsing;
-            _manualProxyAddress = meta.SyncManualProxyAddress;
-            _manualProxyPort = meta.SyncManualProxyPort;
+            _proxyUsing = settings.SyncProxyUsing;
+            _manualProxyAddress = settings.SyncManualProxyAddress;
+            _manualProxyPort = settings.SyncManualProxyPort;
             
             // User details are fetched only when sync is on. Otherwise UserName, UserEmail,
             // IsPremium and UserAvatar keep their defaults.
@@ -102,7 +102,7 @@ namespace Snippets.UI.ViewModels
 
             // The store holds a reference to this handler until Unsubscribe, which the command
             // that opens the dialog calls once it is closed.
-            meta.FieldUpdated += Meta_MetaItemChanged;
+            settings.FieldUpdated += Settings_FieldUpdated;
         }
 
         /// <summary>
@@ -110,16 +110,16 @@ namespace Snippets.UI.ViewModels
         /// </summary>
         internal void Unsubscribe()
         {
-            ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= Meta_MetaItemChanged;
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= Settings_FieldUpdated;
         }
 
         /// <summary>
         /// Only a change to the last sync time is handled. All other keys are ignored, so a
         /// background sync can refresh that line while the dialog is open.
         /// </summary>
-        private void Meta_MetaItemChanged(SettingKey type)
+        private void Settings_FieldUpdated(SettingKey key)
         {
-            if (type != SettingKey.Sync_LastSyncTime)
+            if (key != SettingKey.Sync_LastSyncTime)
             {
                 return;
             }
@@ -310,7 +310,7 @@ namespace Snippets.UI.ViewModels
                 // Distinct collapses enum members that share a value, for example Return and
                 // Enter, and Next and PageDown. Each key then appears once in the list.
                 var all = (System.Windows.Forms.Keys[])Enum.GetValues(typeof(System.Windows.Forms.Keys));
-                var allValues = all
+                return all
                     .Where(k => 
                         k == System.Windows.Forms.Keys.Back ||
                         k == System.Windows.Forms.Keys.Delete ||
@@ -332,8 +332,6 @@ namespace Snippets.UI.ViewModels
                         (k >= System.Windows.Forms.Keys.D0 && k <= System.Windows.Forms.Keys.D9))
                     .Distinct()
                     .ToArray();
-
-                return allValues;
             }
         }
 

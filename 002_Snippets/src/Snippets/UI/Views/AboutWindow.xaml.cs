@@ -37,10 +37,7 @@ namespace Snippets.UI.Views
             }
         }
 
-        /// <summary>
-        /// Despite its name, this handler is wired to KeyDown in the markup, not to PreviewKeyDown.
-        /// </summary>
-        private void PreviewKeyDown(object sender, KeyEventArgs e)
+        private void OnKeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
                 Close();

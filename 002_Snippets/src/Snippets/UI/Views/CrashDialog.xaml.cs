@@ -57,8 +57,7 @@ namespace Snippets.UI.Views
 				StreamResourceInfo streamResourceInfo = System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/Snippets;component/Resources/small-loading.gif"));
 				if (streamResourceInfo != null)
 				{
-					var image = System.Drawing.Image.FromStream(streamResourceInfo.Stream);
-					this.ScreenshotPicture.Image = image;
+					this.LoadingPicture.Image = System.Drawing.Image.FromStream(streamResourceInfo.Stream);
 				}
 
 				this.SendButton.IsEnabled = false;
@@ -78,26 +77,26 @@ namespace Snippets.UI.Views
 
 		private void OnSendWork(object sender, DoWorkEventArgs e)
 		{
-			int num;
+			int userId;
 
 			try
 			{
-				num = ServiceLocator.Resolve<SettingsStore>().SyncUserId;
+				userId = ServiceLocator.Resolve<SettingsStore>().SyncUserId;
 			}
 			catch
 			{
 				// A failed user ID lookup falls back to zero so the report is still sent.
-				num = 0;
+				userId = 0;
 			}
 
-			SyncApiClient.SendDiagnostics(this._report, (string)e.Argument, num);
+			SyncApiClient.SendDiagnostics(this._report, (string)e.Argument, userId);
 		}
 
 		private void OnSendCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			try
 			{
-				this.ScreenshotPicture.Visible = false;
+				this.LoadingPicture.Visible = false;
 				// After a stop, _done is true and no error is reported; the dialog still closes
 				// below.
 				if (this._done)

@@ -8,11 +8,11 @@ namespace Snippets.UI.Views {
         /// </summary>
         public CustomDialogWindow() {
             InitializeComponent();
-            var mw = Application.Current.MainWindow as MainWindow;
-            Owner = mw != null && mw.IsActive ? mw : null;
+            var mainWindow = Application.Current.MainWindow as MainWindow;
+            Owner = mainWindow != null && mainWindow.IsActive ? mainWindow : null;
         }
 
-        void OnLoaded( object c, RoutedEventArgs d ) {
+        void OnLoaded( object sender, RoutedEventArgs args ) {
             // Button texts are read in Loaded, so setters must be called before ShowDialog. A null
             // or empty primary text keeps the XAML caption "OK".
             if( !string.IsNullOrEmpty( GetPrimaryButtonText() ) ) {
@@ -34,8 +34,8 @@ namespace Snippets.UI.Views {
             return primaryButtonText;
         }
 
-        public void SetPrimaryButtonText( string c ) {
-            primaryButtonText = c;
+        public void SetPrimaryButtonText( string text ) {
+            primaryButtonText = text;
         }
 
         string secondaryButtonText;
@@ -44,8 +44,8 @@ namespace Snippets.UI.Views {
             return secondaryButtonText;
         }
 
-        public void SetSecondaryButtonText( string c ) {
-            secondaryButtonText = c;
+        public void SetSecondaryButtonText( string text ) {
+            secondaryButtonText = text;
         }
 
         string messageText;
@@ -54,15 +54,15 @@ namespace Snippets.UI.Views {
             return messageText;
         }
 
-        public void SetMessageText( string c ) {
-            messageText = c;
+        public void SetMessageText( string text ) {
+            messageText = text;
         }
 
         /// <summary>
         /// Only the primary button sets DialogResult true; closing by the secondary button or Esc
         /// yields false.
         /// </summary>
-        void OnConfirmClick( object c, RoutedEventArgs d ) {
+        void OnConfirmClick( object sender, RoutedEventArgs args ) {
             DialogResult = true;
             Close();
         }

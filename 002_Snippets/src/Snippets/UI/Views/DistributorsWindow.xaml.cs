@@ -5,7 +5,7 @@ namespace Snippets.UI.Views
 {
 	public sealed partial class DistributorsWindow : Window
 	{
-		private DistributorWindowPresenter _controller;
+		private DistributorWindowPresenter _presenter;
 
 		public DistributorsWindow()
 		{
@@ -15,14 +15,14 @@ namespace Snippets.UI.Views
 		private void OnLoaded(object sender, RoutedEventArgs e)
 		{
 			// Created on Loaded so the presenter sees a fully built window.
-			this._controller = new DistributorWindowPresenter(this);
-			this._controller.Init();
+			this._presenter = new DistributorWindowPresenter(this);
+			this._presenter.Init();
 		}
 
 		private void OnClosed(object sender, EventArgs e)
 		{
-			// Assumes Loaded ran first; otherwise _controller is still null here.
-			this._controller.FormClosed();
+			// Assumes Loaded ran first; otherwise _presenter is still null here.
+			this._presenter.FormClosed();
 		}
 
 		private void OnActivated(object sender, EventArgs e)

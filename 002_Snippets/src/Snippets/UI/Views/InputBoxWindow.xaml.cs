@@ -15,7 +15,7 @@ namespace Snippets.UI.Views {
         /// <summary>
         /// Selecting before focusing lets typing replace any preset Text at once.
         /// </summary>
-        void OnLoaded( object c, RoutedEventArgs d ) {
+        void OnLoaded( object sender, RoutedEventArgs args ) {
             InputTextBox.SelectAll();
             InputTextBox.Focus();
         }
@@ -24,7 +24,7 @@ namespace Snippets.UI.Views {
         /// Cancel and Esc leave DialogResult false, so callers should read Text only when
         /// ShowDialog returns true.
         /// </summary>
-        void OnOkClick( object c, RoutedEventArgs d ) {
+        void OnOkClick( object sender, RoutedEventArgs args ) {
             DialogResult = true;
             Close();
         }

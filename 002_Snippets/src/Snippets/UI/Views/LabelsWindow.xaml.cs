@@ -22,16 +22,16 @@ namespace Snippets.UI.Views {
         /// Created on Loaded and disposed in OnClosed, so it lives exactly as long as the shown
         /// window.
         /// </summary>
-        void OnLoaded( object c, RoutedEventArgs d ) {
+        void OnLoaded( object sender, RoutedEventArgs args ) {
             inactiveSelectionBehavior = new InactiveSelectionBehavior(
                 LabelsGrid );
         }
 
-        internal void SetMainViewModel( MainWindowViewModel cmk ) {
-            mainViewModel = cmk;
+        internal void SetMainViewModel( MainWindowViewModel viewModel ) {
+            mainViewModel = viewModel;
         }
 
-        void OnDeleteClick( object c, RoutedEventArgs d ) {
+        void OnDeleteClick( object sender, RoutedEventArgs args ) {
             try {
                 // The selection is copied first because commits may refresh Labels and change
                 // SelectedItems during the loop.
@@ -49,33 +49,32 @@ namespace Snippets.UI.Views {
             }
         }
 
-        void OnMergeClick( object c, RoutedEventArgs d ) {
+        void OnMergeClick( object sender, RoutedEventArgs args ) {
             try {
-                var labelsModel = new MergeLabelsParameters();
+                var mergeParameters = new MergeLabelsParameters();
                 // The first selected item becomes the merge target and every other selected label
                 // merges into it. The button is enabled only with two or more selected, so index 0
                 // exists.
-                labelsModel.TargetLabel = (LabelViewModel)LabelsGrid.SelectedItems[0];
+                mergeParameters.TargetLabel = (LabelViewModel)LabelsGrid.SelectedItems[0];
 
-                var baseLabelViewModels =
+                mergeParameters.SourceLabels =
                     LabelsGrid.SelectedItems.Cast<LabelViewModel>()
-                        .Where( l => l != labelsModel.TargetLabel ).ToList();
+                        .Where( l => l != mergeParameters.TargetLabel ).ToList();
 
-                labelsModel.SourceLabels = baseLabelViewModels;
                 // SetMainViewModel must be called before this; otherwise the null reference is
                 // caught and only logged.
-                mainViewModel.MergeLabelsCommand.Execute( labelsModel );
+                mainViewModel.MergeLabelsCommand.Execute( mergeParameters );
             } catch( Exception e ) {
                 Logger.Error( e );
             }
         }
 
-        void OnSelectedCellsChanged( object c, SelectedCellsChangedEventArgs d ) {
+        void OnSelectedCellsChanged( object sender, SelectedCellsChangedEventArgs args ) {
             DeleteButton.IsEnabled = LabelsGrid.SelectedItems.Count > 0;
             MergeButton.IsEnabled = LabelsGrid.SelectedItems.Count > 1;
         }
 
-        void OnClosed( object c, EventArgs d ) {
+        void OnClosed( object sender, EventArgs args ) {
             inactiveSelectionBehavior.Dispose();
         }
     }

@@ -10,7 +10,6 @@ using Snippets.UI.Views.Controls;
 using Snippets.UI.ViewModels;
 using Snippets.UI.ViewModels.Domain;
 using Snippets.TaskbarAndTray;
-using DragDrop = Snippets.UI.Helpers.DragAndDropBehavior;
 
 namespace Snippets.UI.Views
 {
@@ -36,15 +35,15 @@ namespace Snippets.UI.Views
             _inactiveSelectionBehavior = new InactiveSelectionBehavior(SnippetsGrid.columnsGrid);
             _listLinkedSelectionBehavior = new LinkedSelectionBehavior(SnippetsList.snippetsListBox, SnippetsGrid.columnsGrid);
             _gridSettingsManager = new SnippetsTableLayout(SnippetsGrid.columnsGrid);
-            _dragDrop = new DragDrop(Sidebar.sidebarTree, SnippetsGrid.columnsGrid, SnippetsList.snippetsListBox);
+            _dragDrop = new DragAndDropBehavior(Sidebar.sidebarTree, SnippetsGrid.columnsGrid, SnippetsList.snippetsListBox);
             // The highlighter needs the same drag-and-drop instance that the tree, grid and list
             // share.
             TreeViewDropHighlighter.SetDragDropBehavior(_dragDrop);
             
             // The coordinator gets this window and attaches its handlers right away;
             // OnWindowClosed detaches them.
-            _viewModelFeedbackHandler = new MainWindowCoordinator(this);
-            _viewModelFeedbackHandler.AttachDragHandlers();
+            _coordinator = new MainWindowCoordinator(this);
+            _coordinator.AttachDragHandlers();
         }
 
 
@@ -57,7 +56,7 @@ namespace Snippets.UI.Views
             RestoreSettings();
             // This subscription is removed in OnWindowClosed, so the settings store does not keep
             // holding the closed window.
-            ServiceLocator.Resolve<SettingsStore>().FieldUpdated += MainPropertyChanged;
+            ServiceLocator.Resolve<SettingsStore>().FieldUpdated += Settings_FieldUpdated;
             this.ManageApplicationTaskbarPresence(ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility);
         }
 
@@ -77,7 +76,7 @@ namespace Snippets.UI.Views
             // after it and is only logged.
             try
             {
-                ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= MainPropertyChanged;
+                ServiceLocator.Resolve<SettingsStore>().FieldUpdated -= Settings_FieldUpdated;
 
                 // Save runs before the behaviors are disposed, while the grid sizes can still be
                 // read.
@@ -85,7 +84,7 @@ namespace Snippets.UI.Views
 
                 _inactiveSelectionBehavior.Dispose();
                 _dragDrop.Dispose();
-                _viewModelFeedbackHandler.DetachDragHandlers();
+                _coordinator.DetachDragHandlers();
                 _listLinkedSelectionBehavior.Dispose();
             }
             catch (Exception e)
@@ -110,12 +109,12 @@ namespace Snippets.UI.Views
                     return;
 
                 // Marked handled so the Enter press does not also reach the focused control.
-                MoveFoucsToNextElement();
+                MoveFocusToNextElement();
                 e.Handled = true;
             }
         }
 
-        private static void MoveFoucsToNextElement()
+        private static void MoveFocusToNextElement()
         {
             var requestNext = new TraversalRequest(FocusNavigationDirection.Next);
             var keyboardFocus = Keyboard.FocusedElement as UIElement;
@@ -348,16 +347,15 @@ namespace Snippets.UI.Views
         }
 
 
-        private void MainPropertyChanged(SettingKey propName)
+        private void Settings_FieldUpdated(SettingKey key)
         {
-            if (propName == SettingKey.UI_TaskbarTrayVisibility)
+            if (key == SettingKey.UI_TaskbarTrayVisibility)
             {
-                TaskbarTrayVisibilityEnum viz = ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility;
-                this.ManageApplicationTaskbarPresence(viz);
+                this.ManageApplicationTaskbarPresence(ServiceLocator.Resolve<SettingsStore>().UiTaskbarTrayVisibility);
             }
         }
         
-        private MainWindowCoordinator _viewModelFeedbackHandler;
+        private MainWindowCoordinator _coordinator;
         private InactiveSelectionBehavior _inactiveSelectionBehavior;
         private LinkedSelectionBehavior _listLinkedSelectionBehavior;
         private SnippetsTableLayout _gridSettingsManager;

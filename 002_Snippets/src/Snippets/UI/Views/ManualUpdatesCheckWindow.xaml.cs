@@ -42,8 +42,7 @@ namespace Snippets.UI.Views {
             var stream = System.Windows.Application.GetResourceStream(new Uri(@"UI/Assets/Images/applicationicon.ico", UriKind.Relative));
             if (stream != null)
             {
-                var image = System.Drawing.Image.FromStream(stream.Stream);
-                _snippetIcon.Image = image;
+                _snippetIcon.Image = System.Drawing.Image.FromStream(stream.Stream);
             }
 
             this.StatusTextBlock.Text = @"Поиск обновлений...";

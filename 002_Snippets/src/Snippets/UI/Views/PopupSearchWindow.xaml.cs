@@ -63,7 +63,7 @@ namespace Snippets.UI.Views
             ((UIElement)SearchBox).KeyDown += OnAutoCompleteKeyDown;
 
 
-            SearchBox.AddEnterHandler(new Action(OnSelectionChanged));
+            SearchBox.AddEnterHandler(new Action(OnSearchBoxEnter));
             SearchBox.Populated += OnPopulated;
 
         }
@@ -115,7 +115,7 @@ namespace Snippets.UI.Views
             return this.AllSnippets.FirstOrDefault(x => x.PopupWindowOrder == orderNum);
         }
 
-        private void OnSelectionChanged()
+        private void OnSearchBoxEnter()
         {
             if (this.SearchBox.SelectedItem != null)
             {
@@ -123,7 +123,7 @@ namespace Snippets.UI.Views
 
                 // The Enter handler is removed once a snippet is picked, so a second Enter cannot
                 // choose again while the window closes.
-                this.SearchBox.RemoveEnterHandler(new Action(OnSelectionChanged));
+                this.SearchBox.RemoveEnterHandler(new Action(OnSearchBoxEnter));
 
                 OnSelectedSnippetChosen();
             }

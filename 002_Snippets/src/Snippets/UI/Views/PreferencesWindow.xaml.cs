@@ -20,7 +20,7 @@ namespace Snippets.UI.Views
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             // make selection line visible on lost focus
-            _inactiveSelectionBehavior = new InactiveSelectionBehavior(SnippetsDataGrid);
+            _inactiveSelectionBehavior = new InactiveSelectionBehavior(HighlightsDataGrid);
 
         }
 

@@ -221,8 +221,7 @@ namespace Snippets.UI.ViewModels.Distributing
 
                 try
                 {
-                    MemoryStream memoryStream = new MemoryStream(Model.Icon);
-                    return BitmapFrame.Create(memoryStream);
+                    return BitmapFrame.Create(new MemoryStream(Model.Icon));
                 }
                 catch (Exception ex)
                 {

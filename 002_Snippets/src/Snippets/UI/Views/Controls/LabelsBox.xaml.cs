@@ -21,12 +21,12 @@ namespace Snippets.UI.Views.Controls
         /// Set on Escape so the LostFocus that follows skips adding a label; the flag is cleared
         /// when that focus loss is handled.
         /// </summary>
-        bool _mouseDown;
+        bool _escapePressed;
 
         public LabelsBox()
         {
             InitializeComponent();
-            _mouseDown = false;
+            _escapePressed = false;
         }
 
         public IEnumerable LabelsSource
@@ -58,14 +58,14 @@ namespace Snippets.UI.Views.Controls
         /// </summary>
         void TextBox_LostFocus(object source, RoutedEventArgs eventArgs)
         {
-            if (!_mouseDown)
+            if (!_escapePressed)
             {
                 var newLabel = GetTextBox().Text;
                 if (ViewModel().AddLabelCommand.CanExecute(newLabel))
                     ViewModel().AddLabelCommand.Execute(newLabel);
             }
             else
-                _mouseDown = false;
+                _escapePressed = false;
         }
 
         void TextBox_KeyDown(object source, KeyEventArgs eventArgs)
@@ -74,7 +74,7 @@ namespace Snippets.UI.Views.Controls
             {
                 // Escape moves focus away, which fires LostFocus; the flag makes that handler
                 // cancel instead of adding the text.
-                _mouseDown = true;
+                _escapePressed = true;
                 MoveFocusToNext();
                 eventArgs.Handled = true;
             }
