@@ -9,7 +9,7 @@ internal abstract class BackgroundWorkerBase
         __nedd96152afc5514f8c2cca53();
     }
 
-    public void CheckUploadActive()
+    public void Restart()
     {
         __nedd96152afc5514f8c2cca53();
     }

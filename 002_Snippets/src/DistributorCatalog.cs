@@ -51,9 +51,9 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 	}
 
 	/// <summary>
-	/// Gets the specified import.
+	/// Loads the given file and adds it to the imports.
 	/// </summary>
-	public DistributorModel Get(string filePath)
+	public DistributorModel Mount(string filePath)
 	{
 		lock (_sync)
 			return MountDistributor(filePath);
@@ -61,20 +61,20 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 
 	private DistributorModel MountDistributor(string filePath)
 	{
-		var host = LoadDistributor(filePath);
+		var distributor = LoadDistributor(filePath);
 
-		if (host == null)
+		if (distributor == null)
 			return null;
 
-		_imports.Add(host);
-		Logger.Write("Loaded assembly \"{0}\" (V{1}, {2}).", host.DistributorId, host.Version, host.DisplayName);
-		return host;
+		_imports.Add(distributor);
+		Logger.Write("Loaded assembly \"{0}\" (V{1}, {2}).", distributor.DistributorId, distributor.Version, distributor.DisplayName);
+		return distributor;
 	}
 
 	/// <summary>
 	/// Removes and unloads all hosts.
 	/// </summary>
-	public void ReloadAll()
+	public void UnmountAll()
 	{
 		lock (_sync)
 		{
@@ -88,7 +88,7 @@ internal sealed class DistributorCatalog : IDistributorRegistry
 	/// <summary>
 	/// Removes and unloads the given import.
 	/// </summary>
-	public void Replace(DistributorModel import)
+	public void Unmount(DistributorModel import)
 	{
 		lock (_sync)
 		{

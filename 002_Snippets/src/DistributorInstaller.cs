@@ -45,7 +45,7 @@ internal sealed class DistributorInstaller : ExecutableStepBase
 		File.Delete(_distributorPath);
 		NotifyProgress(50);
 
-		var installed = _catalog.Get(target);
+		var installed = _catalog.Mount(target);
 		if (installed == null)
 			throw new InvalidOperationException(string.Format("\"{0}\" is no distributor.", target));
 

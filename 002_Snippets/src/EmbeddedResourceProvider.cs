@@ -12,9 +12,9 @@ using Snippets.Distributing.Updates;
 internal sealed class EmbeddedResourceProvider : EmbeddedResources
 {
     /// <inheritdoc />
-    public Stream GetResourceStream(string packageName)
+    public Stream GetResourceStream(string resourceName)
     {
-        string name = GetResourceName(packageName);
+        string name = GetResourceName(resourceName);
         if (name == null) return null;
 
         return Assembly.GetExecutingAssembly().GetManifestResourceStream(name);

@@ -8,5 +8,5 @@ public interface EmbeddedResources
     /// <summary>
     /// The resource whose manifest name contains the given name, or null.
     /// </summary>
-    Stream GetResourceStream(string packageName);
+    Stream GetResourceStream(string resourceName);
 }

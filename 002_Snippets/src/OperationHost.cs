@@ -112,7 +112,7 @@ internal sealed class OperationHost
 	/// </summary>
 	public void Unmount(DistributorModel distributor)
 	{
-		Enqueue(distributor, new WorkItem(() => _catalog.Replace(distributor)));
+		Enqueue(distributor, new WorkItem(() => _catalog.Unmount(distributor)));
 	}
 
 	/// <summary>

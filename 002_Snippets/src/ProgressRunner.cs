@@ -41,7 +41,7 @@ internal sealed class ProgressRunner : ExecutableStepBase
 		}
 
 		NotifyProgress(50);
-		_catalog.Replace(_distributor);
+		_catalog.Unmount(_distributor);
 		NotifyProgress(100);
 	}
 

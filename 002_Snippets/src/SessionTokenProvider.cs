@@ -48,7 +48,7 @@ internal sealed class SessionTokenProvider : RequestFactory
 					if (cookie != null)
 					{
 						ServiceLocator.Resolve<SettingsStore>().SyncAccessToken = cookie.ToString();
-						ServiceLocator.Resolve<BackgroundWorkerBase>().CheckUploadActive();
+						ServiceLocator.Resolve<BackgroundWorkerBase>().Restart();
 						return cookie;
 					}
 				}

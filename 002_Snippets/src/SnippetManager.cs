@@ -340,7 +340,7 @@ internal sealed partial class SnippetManager : DistributingFeature, ISnippetMana
         storageUpdater.RemoveSnapshotHandler(OnDataChanged);
         // Reloading the catalog here leaves the Distributors collection populated after the
         // feature is turned off.
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 
     /// <summary>

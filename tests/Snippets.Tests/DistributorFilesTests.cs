@@ -11,7 +11,7 @@ public class DistributorFilesTests
     {
         string folder = new TempAppPaths().GetSettingsFolder();
         var catalog = new DistributorCatalog(folder);
-        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        DistributorModel model = catalog.Mount(TestAddIn.CopyTo(folder));
 
         // Both stores get the settings folder, as SnippetManager gives it to them.
         new SettingsFileStore(folder).SetEnabled(model, true);
@@ -31,15 +31,15 @@ public class DistributorFilesTests
         }
         Assert.True(enabled);
         Assert.Equal("v", stored);
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 
     [Fact]
-    public void AddInsOnTwoThreadsShareOneStorageOfAnAddIn()
+    public void TwoThreadsGetTheSameStorageOfAnAddIn()
     {
         string folder = new TempAppPaths().GetSettingsFolder();
         var catalog = new DistributorCatalog(folder);
-        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        DistributorModel model = catalog.Mount(TestAddIn.CopyTo(folder));
 
         for (int round = 0; round < 2000; round++)
         {
@@ -53,6 +53,6 @@ public class DistributorFilesTests
             thread.Join();
             Assert.Same(mine, other);
         }
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 }

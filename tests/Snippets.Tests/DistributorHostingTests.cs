@@ -20,7 +20,7 @@ public class DistributorHostingTests
         catalog.Remount();
         Assert.Empty(catalog.Imports);
 
-        DistributorModel model = catalog.Get(file);
+        DistributorModel model = catalog.Mount(file);
         Assert.Equal("TestDistributor", model.DistributorId);
         Assert.Equal(new Version(1, 2, 0, 0), model.Version);
         Assert.Equal("Test Distributor", model.DisplayName);
@@ -28,7 +28,7 @@ public class DistributorHostingTests
         Assert.NotEqual(AppDomain.CurrentDomain.Id, model.AppDomain.Id);
         Assert.DoesNotContain(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "TestDistributor");
 
-        catalog.ReloadAll();
+        catalog.UnmountAll();
         Assert.Empty(catalog.Imports);
         Assert.Throws<AppDomainUnloadedException>(() => model.AppDomain.FriendlyName);
         Assert.Equal("TestDistributor", model.DistributorId);
@@ -43,7 +43,7 @@ public class DistributorHostingTests
 
         var catalog = new DistributorCatalog(folder);
 
-        Assert.Null(catalog.Get(file));
+        Assert.Null(catalog.Mount(file));
         Assert.Empty(catalog.Imports);
     }
 
@@ -52,7 +52,7 @@ public class DistributorHostingTests
     {
         string folder = new TempAppPaths().GetSettingsFolder();
         var catalog = new DistributorCatalog(folder);
-        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        DistributorModel model = catalog.Mount(TestAddIn.CopyTo(folder));
         var sync = new PreferenceSync(catalog);
         var saved = new BlockingCollection<Tuple<DistributorModel, Dictionary<string, string>>>();
         sync.AddStorageChangedHandler((d, values) => saved.Add(Tuple.Create(d, values)));
@@ -65,7 +65,7 @@ public class DistributorHostingTests
         Assert.Same(model, report.Item1);
         Assert.Equal("first", report.Item2["updated"]);
         Assert.Equal(model.AppDomain.FriendlyName, report.Item2["domain"]);
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 
     [Fact]
@@ -73,7 +73,7 @@ public class DistributorHostingTests
     {
         string folder = new TempAppPaths().GetSettingsFolder();
         var catalog = new DistributorCatalog(folder);
-        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        DistributorModel model = catalog.Mount(TestAddIn.CopyTo(folder));
         var queue = new TaskQueue(model);
         var messages = new BlockingCollection<Tuple<string, bool>>();
         var finished = new ManualResetEventSlim();
@@ -89,7 +89,7 @@ public class DistributorHostingTests
         Assert.True(finished.Wait(10000));
         Assert.Equal(new[] {Tuple.Create("fail", true), Tuple.Create("fail", false), Tuple.Create("critical", true)}, messages.Take(3).ToArray());
         Assert.False(ranAfterCritical);
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public class DistributorSettingsTests
     {
         string folder = new TempAppPaths().GetSettingsFolder();
         var catalog = new DistributorCatalog(folder);
-        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        DistributorModel model = catalog.Mount(TestAddIn.CopyTo(folder));
 
         // As DistributorViewModel's filter setters do: read the filter, change a field, store it.
         var settings = new SettingsFileStore(folder);
@@ -32,7 +32,7 @@ public class DistributorSettingsTests
         Assert.Equal(DistributorFilterSelectionTypeEnum.Include, read.HighlightsFilterType);
         Assert.Equal(new[] {"cs"}, read.FilteredHighlights);
         Assert.Contains("<HighlightsFilterType>Include</HighlightsFilterType>", File.ReadAllText(Path.Combine(folder, "TestDistributor.xml")));
-        catalog.ReloadAll();
+        catalog.UnmountAll();
 
         // The file holds no preferences; the next filter change of a switched-on add-in sends them
         // (SnippetManager.SetFilter). The add-in is unloaded first, so no queued call is under way in it then.

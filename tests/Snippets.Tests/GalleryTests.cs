@@ -9,9 +9,9 @@ using SyncServer;
 using Xunit;
 
 /// <summary>
-/// The online gallery and the installs of Distributing II, against the local server
-/// (stubs/SyncServer). The path reaches settings and AppInfo through ServiceLocator and the
-/// operation host, so this builds once App compiles.
+/// The online gallery and add-in installs (from the gallery and from a package file), against the
+/// local server (stubs/SyncServer). The path reaches settings and AppInfo through ServiceLocator
+/// and the operation host.
 /// </summary>
 public class GalleryTests
 {
@@ -30,7 +30,7 @@ public class GalleryTests
             ServiceLocator.Resolve<SettingsStore>().SyncServerAddress = server.Address.ToString();
             string folder = new TempAppPaths().GetSettingsFolder();
             var catalog = new DistributorCatalog(folder);
-            catalog.Get(TestAddIn.CopyTo(folder));
+            catalog.Mount(TestAddIn.CopyTo(folder));
             var loader = new OnlineDistributorLoader(new Mounted(catalog));
 
             loader.Start();
@@ -39,7 +39,7 @@ public class GalleryTests
             Assert.Equal(new Version(9, 0, 0, 0), loader.UpdatedDistributors.Single(d => d.DistributorId == "TestDistributor").Version);
             Assert.Equal("Other", loader.AvailableDistributors.Single().DistributorId);
             loader.Stop();
-            catalog.ReloadAll();
+            catalog.UnmountAll();
         }
     }
 
@@ -72,7 +72,7 @@ public class GalleryTests
             Assert.Equal("end:", events.Last());
             Assert.Equal(Path.Combine(folder, "TestDistributor.dll"), operation.Owner.AssemblyPath);
             Assert.Same(operation.Owner, catalog.Imports.Single());
-            catalog.ReloadAll();
+            catalog.UnmountAll();
         }
     }
 
@@ -97,7 +97,7 @@ public class GalleryTests
 
         Assert.Equal("Test Distributor", installation.TitleString());
         Assert.Equal(Path.Combine(folder, "TestDistributor.dll"), catalog.Imports.Single().AssemblyPath);
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 
     private static List<object> Run(InstallStepBase operation, Action start)

@@ -12,7 +12,7 @@ public class OperationHostTests
     {
         string folder = new TempAppPaths().GetSettingsFolder();
         var catalog = new DistributorCatalog(folder);
-        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        DistributorModel model = catalog.Mount(TestAddIn.CopyTo(folder));
         var host = new OperationHost(catalog, new SettingsFileStore(folder), new StorageFileStore(folder));
         var sync = new PreferenceSync(catalog);
         var saved = new BlockingCollection<Dictionary<string, string>>();
@@ -46,7 +46,7 @@ public class OperationHostTests
         Assert.True(report.ContainsKey("uninstalled"));
 
         host.Stop();
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 
     [Fact]
@@ -54,7 +54,7 @@ public class OperationHostTests
     {
         string folder = new TempAppPaths().GetSettingsFolder();
         var catalog = new DistributorCatalog(folder);
-        DistributorModel model = catalog.Get(TestAddIn.CopyTo(folder));
+        DistributorModel model = catalog.Mount(TestAddIn.CopyTo(folder));
         var settings = new SettingsFileStore(folder);
         var filter = settings.GetFilter(model);
         filter.HighlightsFilterType = Snippets.Distributing.DistributorFilterSelectionTypeEnum.Include;
@@ -74,6 +74,6 @@ public class OperationHostTests
         Assert.Equal("cs", report["updated"]);
 
         host.Stop();
-        catalog.ReloadAll();
+        catalog.UnmountAll();
     }
 }

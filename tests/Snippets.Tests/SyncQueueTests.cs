@@ -11,7 +11,7 @@ using Xunit;
 /// <summary>
 /// Local edits queued and uploaded, refused uploads retried, the server's data applied, against
 /// the local replacement of the service (stubs/SyncServer). The store, the queue and the settings
-/// come through ServiceLocator, so this builds once App compiles.
+/// come through ServiceLocator.
 /// </summary>
 public class SyncQueueTests
 {

@@ -13,7 +13,7 @@ using Xunit;
 
 /// <summary>
 /// The sync client's jobs against the local replacement of the service (stubs/SyncServer). The
-/// path resolves settings and AppInfo through ServiceLocator, so this builds once App compiles.
+/// path resolves settings and AppInfo through ServiceLocator.
 /// </summary>
 public class SyncServerTests
 {
@@ -197,6 +197,4 @@ public class SyncServerTests
 
         public ISyncApi __n41365dfbf7cb443bd91c1e7d() { return Client; }
     }
-
-    /// <summary>A database without rows; writes are dropped.</summary>
 }

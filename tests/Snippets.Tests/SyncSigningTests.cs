@@ -8,7 +8,7 @@ using Xunit;
 public class SyncSigningTests
 {
     [Fact]
-    public void SignedHeaderCarriesTheParametersOAuthSignerComputes()
+    public void SignatureBaseListsTheSortedParametersAndTheHeaderStopsAtItsHiddenFormat()
     {
         var token = new OAuthToken { Token = "tok", Secret = "sec" };
         var fields = new List<FieldChange> { new FieldChange("q", "a%20b") };
