@@ -11,7 +11,7 @@ namespace Snippets.Base
         {
             get
             {
-                return Properties.Resourcess.AceView_Nameless_Snippet;
+                return Properties.Resources.AceView_Nameless_Snippet;
             }
         }
 

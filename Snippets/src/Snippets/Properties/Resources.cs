@@ -3,7 +3,7 @@ namespace Snippets.Properties
 	/// <summary>
 	/// Display texts of the program.
 	/// </summary>
-	internal static class Resourcess
+	internal static class Resources
 	{
 		/// <summary>
 		/// Shown in place of the name of a snippet that has none.
