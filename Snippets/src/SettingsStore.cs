@@ -3,9 +3,9 @@ using Snippets.Sync;
 using Snippets.TaskbarAndTray;
 
 /// <summary>
-/// The program's settings (registered as DatabaseSettingsStore): typed values with their defaults, read
-/// from memory and written to the database in the background. FieldUpdated is raised with the key
-/// of every value set.
+/// The program's settings (registered as DatabaseSettingsStore): typed values with their
+/// defaults, read from memory and written to the database in the background. FieldUpdated is
+/// raised with the key of every value set.
 /// </summary>
 internal interface SettingsStore
 {

@@ -71,8 +71,8 @@ namespace Snippets.Base
         }
 
         /// <summary>
-        /// Same base as GetSidebarItemsUrl with the program version as an extra path segment. The version
-        /// is inserted without URL escaping.
+        /// Same base as GetSidebarItemsUrl with the program version as an extra path segment. The
+        /// version is inserted without URL escaping.
         /// </summary>
         public static string GetOnlineDistributorsUrl(string version)
         {
